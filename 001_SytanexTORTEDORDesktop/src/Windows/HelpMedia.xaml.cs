@@ -1,0 +1,72 @@
+using Sytanex.TORTEDOR.EventManagers.Classes;
+using Sytanex.TORTEDOR.EventsArgs.Events;
+using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.Logging;
+using System;
+using System.Windows;
+
+namespace Sytanex.TORTEDOR.Desktop.Windows
+{
+    /// <summary>
+    /// Interaction logic for HelpMedia.xaml
+    /// </summary>
+    public partial class HelpMedia
+    {
+        public HelpMedia()
+        {
+            InitializeComponent();
+            Icon = GenericHelper.GetWinIcon();
+            SetMediaForShowing();
+        }
+
+        private void SetMediaForShowing()
+        {
+            // A bad logo path is logged and ignored, so the window opens with the default icon
+            // from the constructor.
+            try
+            {
+                var appLogo = ApplicationConfigurationService.Current.AppLogo;
+                if (!string.IsNullOrEmpty(appLogo))
+                {
+                    var u = new Uri(appLogo, UriKind.RelativeOrAbsolute);
+                    Icon = System.Windows.Media.Imaging.BitmapFrame.Create(u);
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.Log("Icon setup error: " + e.Message, Logger.LEVEL.Error);
+
+            }
+            var trainingVideo = ApplicationConfigurationService.Current.TrainingVideo;
+            if (!string.IsNullOrEmpty(trainingVideo))
+            {
+                wbMain.Visibility = Visibility.Visible;
+                // This Uri must be absolute. A relative or malformed value throws here, outside
+                // the try, and the exception leaves the constructor.
+                var project = new Uri(trainingVideo);
+                wbMain.Navigate(project);
+            }
+            else
+            {
+                // The browser and the message share one grid cell, so only one of them is visible.
+                wbMain.Visibility = Visibility.Collapsed;
+                tbStatusInfo.Text = LanguageService.Current.HelpMediaInitView;
+                tbStatusInfo.Visibility = Visibility.Visible;
+            }
+        }
+
+        private void WbMainUnloaded(object sender, RoutedEventArgs e)
+        {
+            // Release the hosted browser control when the element unloads.
+            wbMain.Dispose();
+        }
+
+        private void WindowLoaded(object sender, RoutedEventArgs e)
+        {
+            FontSize = ProfileConfigurationService.Current.Profile.FontSize;
+            EventManager.ChangeFontSizeEvent += (obj, args) => FontSize = args.FontSize;
+            FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
+            EventManager.ChangeFontWeightEvent += (obj, args) => FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+    }
+}
