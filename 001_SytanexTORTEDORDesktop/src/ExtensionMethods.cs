@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
-using static Sytanex.TORTEDOR.Common.Constants;
+using Sytanex.TORTEDOR.Common.Constants;
 
 namespace Sytanex.TORTEDOR.Desktop
 {

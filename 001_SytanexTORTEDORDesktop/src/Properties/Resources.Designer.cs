@@ -327,6 +327,15 @@ namespace Sytanex.TORTEDOR.Desktop.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Lock Speed Dials.
+        /// </summary>
+        public static string AppWindowLockSpeedDials {
+            get {
+                return ResourceManager.GetString("AppWindowLockSpeedDials", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to About...
         /// </summary>
         public static string AppWindowMainMenuAbout {
@@ -893,6 +902,15 @@ namespace Sytanex.TORTEDOR.Desktop.Properties {
         public static string AppWindowToolBarHuntGroupNonActiveToolTip {
             get {
                 return ResourceManager.GetString("AppWindowToolBarHuntGroupNonActiveToolTip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unlock Speed Dials.
+        /// </summary>
+        public static string AppWindowUnLockSpeedDials {
+            get {
+                return ResourceManager.GetString("AppWindowUnLockSpeedDials", resourceCulture);
             }
         }
         
@@ -4352,6 +4370,15 @@ namespace Sytanex.TORTEDOR.Desktop.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Log.config.
+        /// </summary>
+        public static string LogConfigFilename {
+            get {
+                return ResourceManager.GetString("LogConfigFilename", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Directory {0} doesn&apos;t exist..
         /// </summary>
         public static string LogFilePackageServiceMessageDirectoryDoesnotExist {
@@ -5809,6 +5836,24 @@ namespace Sytanex.TORTEDOR.Desktop.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Delete Speed Dial Tab.
+        /// </summary>
+        public static string SpeedDialDelete {
+            get {
+                return ResourceManager.GetString("SpeedDialDelete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Are you sure you want to delete this speed dial tab?.
+        /// </summary>
+        public static string SpeedDialDeleteMessage {
+            get {
+                return ResourceManager.GetString("SpeedDialDeleteMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Browse....
         /// </summary>
         public static string SpeedDialRemoteImportControlBrowseToolTip {
@@ -6502,6 +6547,24 @@ namespace Sytanex.TORTEDOR.Desktop.Properties {
         public static string TrialContinueMessage {
             get {
                 return ResourceManager.GetString("TrialContinueMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please enter a valid e-mail address..
+        /// </summary>
+        public static string TrialInvalidEmail {
+            get {
+                return ResourceManager.GetString("TrialInvalidEmail", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please enter your first name, last name and e-mail address..
+        /// </summary>
+        public static string TrialValidationMsg {
+            get {
+                return ResourceManager.GetString("TrialValidationMsg", resourceCulture);
             }
         }
     }

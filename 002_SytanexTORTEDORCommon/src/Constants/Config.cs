@@ -1,0 +1,7 @@
+namespace Sytanex.TORTEDOR.Common.Constants
+{
+    public static class Config
+    {
+        public const string COMMA_DELIMITER = ",";
+    }
+}

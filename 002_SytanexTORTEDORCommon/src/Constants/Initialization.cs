@@ -1,0 +1,7 @@
+namespace Sytanex.TORTEDOR.Common.Constants
+{
+    public static class Initialization
+    {
+        public const string BLANK_SPACE = " ";
+    }
+}
