@@ -442,7 +442,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 speedDial.Save();
 
 
-                ObservableCollection<CustomizableColumnWidths> directoryColumnsWidth = directoryList.GetColumnsWidth();
+                var directoryColumnsWidth = directoryList.GetColumnsWidth();
                 FieldMappingService.SetColumnsWidth(directoryColumnsWidth);
                 bool isSaveMappingListSuccede = FieldMappingService.SaveCurrentMappingList();
                 EventManager.SaveProfileLines();

@@ -191,8 +191,8 @@ namespace Sytanex.TORTEDOR.Desktop
 
       ApplyTemplate();
 
-      // Saved under AppTheme so the choice survives a restart.
-      Properties.Settings.Default["AppTheme"] = changeFontSizeEventArg.ThemeName;
+      // Saved under Theme, which LoadTheme reads, so the choice survives a restart.
+      Properties.Settings.Default["Theme"] = changeFontSizeEventArg.ThemeName;
       Properties.Settings.Default.Save();
     }
 

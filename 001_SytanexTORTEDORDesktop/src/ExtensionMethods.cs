@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
-using Sytanex.TORTEDOR.Common.Constants;
+using static Sytanex.TORTEDOR.Common.Constants;
 
 namespace Sytanex.TORTEDOR.Desktop
 {

@@ -96,7 +96,7 @@ namespace Sytanex.TORTEDOR.Desktop
             string[] arrayOfString = Environment.GetLogicalDrives();
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_WINDOWS_DRIVE + string.Join(Sytanex.TORTEDOR.Common.Constants.Config.COMMA_DELIMITER, arrayOfString));
 
-            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Constants.SPACE_SEPARATOR);
+            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.SPACE_SEPARATOR);
         }
 
         /// <summary>

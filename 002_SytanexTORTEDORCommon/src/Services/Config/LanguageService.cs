@@ -101,6 +101,16 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string ExchangeOptionsControlValidateEmptyUrl => Get();
         public string ExchangeOptionsControlValidateFailed => Get();
         public string ExchangeOptionsControlValidateSucceeded => Get();
+        public string FieldMappingServiceMappingNameBusinessNumber => Get();
+        public string FieldMappingServiceMappingNameDepartment => Get();
+        public string FieldMappingServiceMappingNameEmail => Get();
+        public string FieldMappingServiceMappingNameFirstName => Get();
+        public string FieldMappingServiceMappingNameHomeNumber => Get();
+        public string FieldMappingServiceMappingNameLastName => Get();
+        public string FieldMappingServiceMappingNameManagerId => Get();
+        public string FieldMappingServiceMappingNameMobileNumber => Get();
+        public string FieldMappingServiceMappingNamePartition => Get();
+        public string FieldMappingServiceMappingNameTitle => Get();
         public string HelpMediaInitView => Get();
         public string InitialConfigWizardButtonFinish => Get();
         public string InitialConfigWizardButtonNext => Get();

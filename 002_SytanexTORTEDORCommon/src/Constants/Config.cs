@@ -1,7 +1,0 @@
-namespace Sytanex.TORTEDOR.Common.Constants
-{
-    public static class Config
-    {
-        public const string COMMA_DELIMITER = ",";
-    }
-}

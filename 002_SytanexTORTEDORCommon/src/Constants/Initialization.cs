@@ -1,7 +1,0 @@
-namespace Sytanex.TORTEDOR.Common.Constants
-{
-    public static class Initialization
-    {
-        public const string BLANK_SPACE = " ";
-    }
-}

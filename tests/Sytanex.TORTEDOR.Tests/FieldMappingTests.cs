@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.Services.FieldMappings;
+using Xunit;
+
+namespace Sytanex.TORTEDOR.Tests
+{
+    [Collection("LocalData")]
+    public class FieldMappingTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly string _otherFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+
+        public FieldMappingTests()
+        {
+            var resources = new ResourceManager("Sytanex.TORTEDOR.Desktop.Properties.Resources", typeof(FieldMappingTests).Assembly);
+            LanguageService.Init(resources, CultureInfo.InvariantCulture);
+            UseFolder(_folder);
+        }
+
+        public void Dispose()
+        {
+            foreach (var folder in new[] { _folder, _otherFolder })
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        private static void UseFolder(string folder)
+        {
+            ApplicationConfigurationService.Init(new NameValueCollection { { "LocalDataDirectory", folder } });
+        }
+
+        [Fact]
+        public void TheMappingListSavesAndLoads()
+        {
+            FieldMappingService.GetMappingsList().First().IsVisible = false;
+            FieldMappingService.SetColumnsWidth(new Dictionary<string, double> { { "PhoneNBR", 120 } });
+            Assert.True(FieldMappingService.SaveCurrentMappingList());
+
+            // Another folder in between, so the list is read from the file again.
+            UseFolder(_otherFolder);
+            FieldMappingService.GetMappingsList();
+            UseFolder(_folder);
+            var loaded = FieldMappingService.GetMappingsList().ToList();
+
+            Assert.False(loaded[0].IsVisible);
+            var phone = loaded.Single(m => m.PropertyName == "PhoneNBR");
+            Assert.Equal(120, phone.Width);
+            Assert.Equal("Business Number", FieldMappingService.GetMappedColumnHeaderText(phone));
+        }
+
+        [Fact]
+        public void WithoutAFileTheListIsTheDefaultsAllVisible()
+        {
+            var mappings = FieldMappingService.GetMappingsList().ToList();
+
+            Assert.Equal(FieldMappingService.GetDefaultMappingsList().Select(m => m.PropertyName), mappings.Select(m => m.PropertyName));
+            Assert.All(mappings, m => Assert.True(m.IsVisible));
+            Assert.Contains(mappings, m => m.PropertyName == "PhoneNBR" && m.MappedName == "Business Number");
+        }
+
+        [Fact]
+        public void ChangingADefaultMappingChangesNeitherTheDefaultsNorTheList()
+        {
+            var mapping = FieldMappingService.GetDefaultMappingsList().First();
+            mapping.SampleData = "Ann";
+            mapping.IsVisible = false;
+
+            Assert.Null(FieldMappingService.GetDefaultMappingsList().First().SampleData);
+            Assert.True(FieldMappingService.GetMappingsList().First().IsVisible);
+        }
+
+        [Fact]
+        public void SavingWhereNoFolderCanBeMadeReturnsFalse()
+        {
+            Directory.CreateDirectory(_otherFolder);
+            var file = Path.Combine(_otherFolder, "file");
+            File.WriteAllText(file, string.Empty);
+            UseFolder(file);
+
+            Assert.False(FieldMappingService.SaveCurrentMappingList());
+        }
+    }
+}
