@@ -4,6 +4,7 @@ using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.Logging;
 using System;
 using System.Windows;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Windows
 {

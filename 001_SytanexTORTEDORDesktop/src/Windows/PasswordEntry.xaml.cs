@@ -9,6 +9,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
     using Sytanex.TORTEDOR.Services.Config;
 
     using C1.WPF;
+    using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
     /// <summary>
     /// Interaction logic for PasswordEntry.xaml

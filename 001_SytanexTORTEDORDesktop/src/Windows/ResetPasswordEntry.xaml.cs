@@ -9,6 +9,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
     using Sytanex.TORTEDOR.EventManagers.Classes;
     using Sytanex.TORTEDOR.EventsArgs.Events;
     using Sytanex.TORTEDOR.Services.Config;
+    using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
     /// <summary>
     /// Interaction logic for ResetPasswordEntry.xaml

@@ -74,7 +74,14 @@ namespace Sytanex.Logging
                 line.Append(" | ").Append(exception);
             lock (_lock)
             {
-                File.AppendAllText(_logFile, line.AppendLine().ToString());
+                try
+                {
+                    File.AppendAllText(_logFile, line.AppendLine().ToString());
+                }
+                catch (IOException)
+                {
+                    // A line that cannot be written is dropped; logging never stops the caller.
+                }
             }
         }
 

@@ -48,10 +48,14 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string ContactUsMail => Get(nameof(ContactUsMail));
         public string DirectoryCSVTemplate => Get(nameof(DirectoryCSVTemplate));
         public string HelpContent => Get(nameof(HelpContent));
+        /// <summary>An address whose answer tells that the network is reached.</summary>
+        public string InternetCheckUrl => Get(nameof(InternetCheckUrl));
         public string JtapiVersion => Get(nameof(JtapiVersion));
         public string Killtorestartinterval => Get(nameof(Killtorestartinterval));
         public string LDAPFieldMap => Get(nameof(LDAPFieldMap));
         public string LDAPSearchFilter => Get(nameof(LDAPSearchFilter));
+        /// <summary>The licence server; the request kind ("volume", "trial") is added to it.</summary>
+        public string LicenseServerUrl => Get(nameof(LicenseServerUrl));
         public string LocalDataDirectory => GetFolder(nameof(LocalDataDirectory));
         public string LogFileName => GetFolder(nameof(LogFileName));
         public string NativeStringSeparator => Get(nameof(NativeStringSeparator));
@@ -77,7 +81,7 @@ namespace Sytanex.TORTEDOR.Services.Config
 
         public void SaveCallHistory(ObservableCollection<string> numbers)
         {
-            Directory.CreateDirectory(LocalDataDirectory);
+            System.IO.Directory.CreateDirectory(LocalDataDirectory);
             File.WriteAllLines(CallHistoryFile, numbers ?? new ObservableCollection<string>());
         }
 
@@ -93,24 +97,24 @@ namespace Sytanex.TORTEDOR.Services.Config
         /// </summary>
         public void CopyDataFolders()
         {
-            if (!Directory.Exists(ObsoleteDataDirectory))
+            if (!System.IO.Directory.Exists(ObsoleteDataDirectory))
                 return;
-            foreach (var folder in Directory.GetDirectories(ObsoleteDataDirectory))
+            foreach (var folder in System.IO.Directory.GetDirectories(ObsoleteDataDirectory))
                 CopyFolder(folder, Path.Combine(LocalDataDirectory, Path.GetFileName(folder)));
         }
 
         private static void CopyFolder(string source, string target)
         {
-            if (!Directory.Exists(source))
+            if (!System.IO.Directory.Exists(source))
                 return;
-            Directory.CreateDirectory(target);
-            foreach (var file in Directory.GetFiles(source))
+            System.IO.Directory.CreateDirectory(target);
+            foreach (var file in System.IO.Directory.GetFiles(source))
             {
                 var copy = Path.Combine(target, Path.GetFileName(file));
                 if (!File.Exists(copy))
                     File.Copy(file, copy);
             }
-            foreach (var folder in Directory.GetDirectories(source))
+            foreach (var folder in System.IO.Directory.GetDirectories(source))
                 CopyFolder(folder, Path.Combine(target, Path.GetFileName(folder)));
         }
     }

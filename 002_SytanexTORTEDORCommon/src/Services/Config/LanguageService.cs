@@ -54,6 +54,8 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string AppWindowRemoteConfigErrorMessage => Get();
         public string AppWindowRemoteConfigErrorMessageTitle => Get();
         public string AppWindowUnLockSpeedDials => Get();
+        public string AxlPrimaryUrlValidationMessage => Get();
+        public string CUCMPrimaryIPValidationMessage => Get();
         public string CallManagerControlHeader => Get();
         public string ConfigDirectoryRuleDisclaimerFull => Get();
         public string ConfigurationControlEnableDebugMode => Get();
@@ -136,6 +138,10 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string LicenseFormLicenseRevoked => Get();
         public string LicenseFormMessageImportError => Get();
         public string LicenseFormMessagetTitleImportError => Get();
+        public string LicenseServiceLicenseFileLocation => Get();
+        public string LicenseServiceLicenseStatusTemplate => Get();
+        public string LicenseServiceLicenseTrialTemplate => Get();
+        public string LicenseServiceSubscriptionLicenseStatusTemplate => Get();
         public string LogFilePackageServiceMessagePackageFailed => Get();
         public string LogFilePackageServiceMessageTitleLogSaved => Get();
         public string MainWindowMessageAxlPrimaryIPFailed => Get();

@@ -70,7 +70,7 @@ namespace Sytanex.TORTEDOR.Services.Config
             {
                 layout.DockContainers = ReadDockTree();
             }
-            Directory.CreateDirectory(ApplicationConfigurationService.Current.LocalDataDirectory);
+            System.IO.Directory.CreateDirectory(ApplicationConfigurationService.Current.LocalDataDirectory);
             WriteLayout(layout).Save(LayoutFile);
         }
 

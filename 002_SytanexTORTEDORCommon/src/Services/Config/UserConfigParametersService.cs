@@ -21,7 +21,7 @@ namespace Sytanex.TORTEDOR.Services.Config
             try
             {
                 var folder = ApplicationConfigurationService.Current.LocalDataDirectory;
-                Directory.CreateDirectory(folder);
+                System.IO.Directory.CreateDirectory(folder);
                 File.WriteAllLines(Path.Combine(folder, FileName), parameters.Select(p => p.Key + "=" + p.Value));
                 return true;
             }

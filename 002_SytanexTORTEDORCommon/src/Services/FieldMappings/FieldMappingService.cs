@@ -89,7 +89,7 @@ namespace Sytanex.TORTEDOR.Services.FieldMappings
             try
             {
                 List<FieldMapping> mappings = Mappings;
-                Directory.CreateDirectory(ApplicationConfigurationService.Current.LocalDataDirectory);
+                System.IO.Directory.CreateDirectory(ApplicationConfigurationService.Current.LocalDataDirectory);
                 new XElement("FieldMappings", mappings.Select(WriteMapping)).Save(MappingsFile);
                 return true;
             }

@@ -1,0 +1,28 @@
+namespace Sytanex.TORTEDOR.Models.BaseEntities
+{
+    /// <summary>
+    /// A line of the monitored device, as the profile keeps it.
+    /// </summary>
+    public class Line
+    {
+        public string Number { get; set; }
+
+        public string E164Number { get; set; }
+
+        /// <summary>
+        /// How the line is used on the device; "Primary" marks the user's primary line.
+        /// </summary>
+        public string TkPatternUsage { get; set; }
+
+        public string MAC { get; set; }
+
+        public string Label { get; set; }
+
+        public bool IsSilenced { get; set; }
+
+        /// <summary>
+        /// The colour shown for the line, as "#RRGGBB".
+        /// </summary>
+        public string LineColor { get; set; }
+    }
+}

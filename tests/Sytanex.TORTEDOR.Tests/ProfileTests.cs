@@ -1,0 +1,198 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Resources;
+using System.Threading.Tasks;
+using Sytanex.TORTEDOR.Models.BaseEntities;
+using Sytanex.TORTEDOR.Models.Entities;
+using Sytanex.TORTEDOR.Models.States;
+using Sytanex.TORTEDOR.Models.States.SearchBehavior;
+using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.Services.Directory;
+using Sytanex.TORTEDOR.Services.Exchange;
+using Sytanex.TORTEDOR.Services.Profiles;
+using Xunit;
+
+namespace Sytanex.TORTEDOR.Tests
+{
+    /// <summary>
+    /// The profile file is pointed at a temporary folder for each test and put back afterwards.
+    /// </summary>
+    public class ProfileTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly string _profilePath;
+
+        public ProfileTests()
+        {
+            _profilePath = ProfileConfigurationService.Current.mPath;
+            ProfileConfigurationService.Current.mPath = Path.Combine(_folder, "Profile.xml");
+        }
+
+        public void Dispose()
+        {
+            ProfileConfigurationService.Current.mPath = _profilePath;
+            if (Directory.Exists(_folder))
+                Directory.Delete(_folder, true);
+        }
+
+        private static Profile FilledProfile()
+        {
+            var profile = new Profile
+            {
+                CUCMPrimaryIP = "10.0.0.1",
+                AxlPrimaryUrl = "10.0.0.2",
+                AxlUserName = "axl",
+                CUCMAppPassword = "secret",
+                MonitoredDevice = "SEP001122334455",
+                Culture = "de-DE",
+                FontSize = 15.5,
+                IsBoldFont = true,
+                IsConsoleManegedByServer = true,
+                SearchBehavior = SearchBehaviorEnum.ExactlyTheSame,
+                SelectedDepartmentIndex = 3,
+                Exchange = new ExchangeUserInformation { EmailAddress = "op@example.org", IsSuccessfullValidated = true },
+                DirectorySettings = new DirectorySourceSettings { SourceType = DirectorySourceTypes.LDAP, ConnectionString = "LDAP://dc", AuthenticationType = 0 }
+            };
+            profile.MonitoredDev.Lines.Add(new Line { Number = "200", E164Number = "+49200", TkPatternUsage = "Primary", MAC = "001122334455", Label = "Desk", IsSilenced = true, LineColor = "#FFABA5" });
+            profile.DialRules.Add(new DialRule { Name = "Out", Prefix = "0", NumberOfDigits = "10", DigitsToRemove = 1, AppliedPrefix = "9", IgnoredChar = "-", RemoveNonDigits = true, ApplyAfterNonDigits = true });
+            profile.DirectoryLookupRules.Add(new DialRule { Name = "Lookup", DigitsToRemove = 2 });
+            profile.SetHuntPilots("5000, 5001");
+            return profile;
+        }
+
+        private static void AssertFilled(Profile profile)
+        {
+            Assert.Equal("10.0.0.1", profile.CUCMPrimaryIP);
+            Assert.Equal("axl", profile.AxlUserName);
+            Assert.Equal("secret", profile.CUCMAppPassword);
+            Assert.Equal("SEP001122334455", profile.MonitoredDevice);
+            Assert.Equal("de-DE", profile.Culture);
+            Assert.Equal(15.5, profile.FontSize);
+            Assert.True(profile.IsBoldFont);
+            Assert.True(profile.IsConsoleManegedByServer);
+            Assert.Equal(SearchBehaviorEnum.ExactlyTheSame, profile.SearchBehavior);
+            Assert.Equal(3, profile.SelectedDepartmentIndex);
+            Assert.Equal("op@example.org", profile.Exchange.EmailAddress);
+            Assert.True(profile.Exchange.IsSuccessfullValidated);
+
+            Assert.Equal(DirectorySourceTypes.LDAP, profile.DirectorySettings.SourceType);
+            Assert.Equal("LDAP://dc", profile.DirectorySettings.ConnectionString);
+            Assert.Equal(0, profile.DirectorySettings.AuthenticationType);
+
+            var line = Assert.Single(profile.MonitoredDev.Lines);
+            Assert.Equal(("200", "+49200", "Primary", "001122334455", "Desk", true, "#FFABA5"),
+                (line.Number, line.E164Number, line.TkPatternUsage, line.MAC, line.Label, line.IsSilenced, line.LineColor));
+
+            var rule = Assert.Single(profile.DialRules);
+            Assert.Equal(("Out", "0", "10", 1, "9", "-", true, true),
+                (rule.Name, rule.Prefix, rule.NumberOfDigits, rule.DigitsToRemove, rule.AppliedPrefix, rule.IgnoredChar, rule.RemoveNonDigits, rule.ApplyAfterNonDigits));
+            Assert.Equal("Lookup", Assert.Single(profile.DirectoryLookupRules).Name);
+            Assert.Equal(new[] { "5000", "5001" }, profile.HuntPilots);
+        }
+
+        [Fact]
+        public void ASavedProfileLoadsBackWithItsValues()
+        {
+            var service = ProfileConfigurationService.Current;
+
+            Assert.True(service.SaveProfile(FilledProfile()));
+            Assert.True(service.LoadProfile(service.mPath));
+
+            AssertFilled(service.GetProfile());
+        }
+
+        [Fact]
+        public async Task AProfileDownloadedByUrlIsApplied()
+        {
+            var service = ProfileConfigurationService.Current;
+            service.SaveProfile(FilledProfile());
+            var content = File.ReadAllBytes(service.mPath);
+            service.SaveProfile(new Profile());
+
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var url = "http://127.0.0.1:" + port + "/profile.xml";
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                var serve = Task.Run(() =>
+                {
+                    var context = listener.GetContext();
+                    context.Response.OutputStream.Write(content, 0, content.Length);
+                    context.Response.Close();
+                });
+
+                Assert.True(service.LoadProfileByUrl(url));
+                await serve;
+            }
+
+            AssertFilled(service.Profile);
+        }
+
+        [Fact]
+        public void TheRequiredAddressesReportAnErrorWhileEmpty()
+        {
+            LanguageService.Init(new ResourceManager("Sytanex.TORTEDOR.Desktop.Properties.Resources", typeof(ProfileTests).Assembly), new CultureInfo("en-US"));
+            var profile = new Profile { CUCMPrimaryIP = " ", AxlUserName = "" };
+
+            Assert.Equal("Primary IP is required.", profile["CUCMPrimaryIP"]);
+            Assert.Equal("Primary URL is required.", profile["AxlPrimaryUrl"]);
+            Assert.Null(profile["AxlUserName"]);
+
+            profile["CUCMPrimaryIP"] = "10.0.0.1";
+            profile["AxlPrimaryUrl"] = "10.0.0.2";
+
+            Assert.Null(profile["CUCMPrimaryIP"]);
+            Assert.Null(profile["AxlPrimaryUrl"]);
+            Assert.Equal(string.Empty, profile.Error);
+        }
+
+        [Fact]
+        public void ACopyCanBeEditedWithoutChangingTheOriginal()
+        {
+            var original = FilledProfile();
+
+            var copy = original.Copy();
+            copy.DialRules[0].Prefix = "00";
+            copy.DirectoryLookupRules.Clear();
+            copy.MonitoredDev.Lines[0].Label = "Other";
+            copy.Exchange.EmailAddress = "other@example.org";
+            copy.DirectorySettings.ConnectionString = "LDAP://other";
+            copy.SetHuntPilots("6000");
+
+            AssertFilled(original);
+            Assert.Equal("00", copy.DialRules[0].Prefix);
+        }
+
+        [Fact]
+        public void HuntPilotsAreKeptOnlyWhenEveryEntryIsADialPattern()
+        {
+            var profile = new Profile();
+
+            Assert.True(profile.SetHuntPilots("5000\r\n+4930XX,\r\n"));
+            Assert.Equal("5000, +4930XX", profile.HuntPilotsAsString);
+
+            Assert.False(profile.SetHuntPilots("5000, sales"));
+            Assert.Equal("5000, +4930XX", profile.HuntPilotsAsString);
+        }
+
+        [Fact]
+        public void AnotherMonitoredDeviceDropsTheLinesOfThePreviousOne()
+        {
+            var profile = FilledProfile();
+
+            profile.SetMonitoredDevice("SEP001122334455");
+            Assert.Single(profile.MonitoredDev.Lines);
+
+            profile.SetMonitoredDevice("SEP667788990011");
+            Assert.Equal("SEP667788990011", profile.MonitoredDevice);
+            Assert.Empty(profile.MonitoredDev.Lines);
+        }
+    }
+}
