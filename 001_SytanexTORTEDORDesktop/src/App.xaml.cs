@@ -299,7 +299,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     }
                     else if (!string.IsNullOrEmpty(lMail))
                     {
-                        var lFailedResult = CustomMessageBox.Show(string.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, lMail));
+                        var lFailedResult = CustomMessageBox.Show(string.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, ApplicationConfigurationService.Current.LocalDataDirectory, lMail));
                     }
 
                     Logger.Log(@"TORTEDOR Desktop version " + Extensions.Extensions.GetApplicationVersion() + @" stopped", Logger.LEVEL.Debug);

@@ -147,7 +147,7 @@ namespace Sytanex.TORTEDOR.Desktop
             }
             else if (!string.IsNullOrEmpty(error))
             {
-                Sytanex.TORTEDOR.Desktop.Windows.CustomMessageBox.Show(string.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, error));
+                Sytanex.TORTEDOR.Desktop.Windows.CustomMessageBox.Show(string.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, ApplicationConfigurationService.Current.LocalDataDirectory, error));
             }
 
 

@@ -605,11 +605,11 @@ namespace Sytanex.TORTEDOR.Desktop
 
             LogFilePackageService.Current.CreateFeedBackPackage(ref packageFullName);
 
-            // The message is shown only when the service filled in a package path. With an empty
-            // path nothing is shown.
+            // The service fills in the reason only when packing failed; after a success nothing
+            // is shown.
             if (!string.IsNullOrEmpty(packageFullName))
             {
-                MessageBox.Show(String.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, packageFullName));
+                MessageBox.Show(String.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, ApplicationConfigurationService.Current.LocalDataDirectory, packageFullName));
             }
         }
 

@@ -12,8 +12,6 @@ using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Desktop.Helpers;
 
-using Akkadian.ClientSdk;
-
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Windows
@@ -62,9 +60,9 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             txtEmail.Text = LicenseService.email;
             txtOrganization.Text = LicenseService.organization;
             txtLicenseKey.Text = LicenseService.licenseKey;
-            // This is the same LicenseValidator hardware id that GetResultMessage puts into the
-            // support message for a FAIL state.
-            txtHDHash.Text = LicenseValidator.HardwareId(true, true, true, true);
+            // This is the same hardware id that GetResultMessage puts into the support message
+            // for a FAIL state.
+            txtHDHash.Text = LicenseService.Current.GetHardwareID();
 
             // Only whether a key is present goes to the log, not the key itself.
             Logger.Log("License Key ... :" + (string.IsNullOrEmpty(LicenseService.licenseKey) ? "not set" : "set"));
@@ -99,7 +97,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             switch (State)
             {
                 case LicenseCheckStates.FAIL:
-                    result = string.Format(LanguageService.Current.LicenseFormLicenseGenerationContactSupport, LicenseValidator.HardwareId(true, true, true, true));
+                    result = string.Format(LanguageService.Current.LicenseFormLicenseGenerationContactSupport, LicenseService.Current.GetHardwareID());
                     break;
                 case LicenseCheckStates.EXPIRED:
                     result = LanguageService.Current.LicenseFormLicenseExpired;
@@ -280,8 +278,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             switch (result)
             {
                 case LicenseCheckStates.FAIL:
-                    // FAIL and ALREADY_USED show the same support text, here with the hardware id
-                    // from LicenseService rather than LicenseValidator.
+                    // FAIL and ALREADY_USED show the same support text with the hardware id.
                     MessageBoxResult resultb = CustomMessageBox.Show(string.Format(LanguageService.Current.LicenseFormLicenseGenerationContactSupport, LicenseService.Current.GetHardwareID()));
                     break;
                 case LicenseCheckStates.EXPIRED:

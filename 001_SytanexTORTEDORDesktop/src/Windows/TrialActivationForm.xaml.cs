@@ -1,4 +1,3 @@
-using Akkadian.ClientSdk;
 using Sytanex.TORTEDOR.Desktop.Helpers;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
@@ -70,7 +69,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 case LicenseCheckStates.InvalidHardwareID:
                     message = string.Format(
                         LanguageService.Current.LicenseFormLicenseGenerationContactSupport,
-                        LicenseValidator.HardwareId(true, true, true, true));
+                        LicenseService.Current.GetHardwareID());
                     break;
                 case LicenseCheckStates.MaxActivationReached:
                     message = LanguageService.Current.LicenseFormLicenseMaxOut;
@@ -101,8 +100,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             tbFirstName.Text = LicenseService.firstName;
             tbLastName.Text = LicenseService.lastName;
             tbEmail.Text = LicenseService.email;
-            // Read-only, so the displayed id always comes from the validator and can't be edited.
-            tbHardwareId.Text = LicenseValidator.HardwareId(true, true, true, true);
+            // Read-only, so the displayed id always comes from the licence service and can't be edited.
+            tbHardwareId.Text = LicenseService.Current.GetHardwareID();
             Logger.Log("Trial License :" + (string.IsNullOrEmpty(LicenseService.licenseKey) ? "not set" : "set"), Logger.LEVEL.INFO);
             // Checked once when the window is created, and the result is only logged.
             IsInternetConnected = LicenseService.Current.CheckForInternetConnection();
@@ -121,10 +120,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 if (Email.StartsWith(".") == false)
                     if (Email.StartsWith("-") == false)
                         if (Email.EndsWith("-") == false)
-                            if (Email.Contains("@") == false)
-                                if (Email.Contains(".") == false)
-                                    if (Email.Contains(" ") == false)
-                                        return true;
+                            if (Email.Contains(" ") == false)
+                                return true;
             }
             return false;
         }
@@ -136,7 +133,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         protected override void OnClosed(EventArgs e)
         {
             // IsClosedClicked stays false when Continue was pressed, because btnActivate_Click
-            // sets IsContinueClicked before calling Close.
+            // sets IsContinueClicked before closing.
             if (IsContinueClicked == false)
             {
                 IsClosedClicked = true;
@@ -242,12 +239,10 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 case LicenseCheckStates.LicenseExpired:
                     MessageBoxResult messageBoxResult =
                 CustomMessageBox.Show(LanguageService.Current.LicenseFormLicenseExpired);
-                    this.DialogResult = true;
                     break;
                 case LicenseCheckStates.LicenseRevoked:
                     MessageBoxResult messageBoxResult2 =
                     CustomMessageBox.Show(LanguageService.Current.LicenseFormLicenseRevoked);
-                    this.DialogResult = true;
                     break;
                 case LicenseCheckStates.MachineChanged:
                     // MachineChanged and Success swap in the Continue panel, and the window stays
@@ -261,7 +256,6 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 case LicenseCheckStates.MaxActivationReached:
                     MessageBoxResult messageBoxResult6 =
                     CustomMessageBox.Show(LanguageService.Current.LicenseFormLicenseMaxOut);
-                    this.DialogResult = true;
                     break;
                 case LicenseCheckStates.Success:
                     trialActivateStackPanel.Visibility = Visibility.Hidden;
@@ -270,7 +264,6 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 case LicenseCheckStates.InternetConnectionFailed:
                     MessageBoxResult messageBoxResult8 =
                     CustomMessageBox.Show("Internet connection required");
-                    this.DialogResult = true;
                     break;
                 case LicenseCheckStates.ResourceActivated:
                     MessageBoxResult messageBoxResult7 =
@@ -295,9 +288,11 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         private void btnActivate_Click(object sender, RoutedEventArgs e)
         {
-            // Must be set before Close, because OnClosed reads it while the window is closing.
+            // Must be set before closing, because OnClosed reads it while the window is closing.
+            // Setting DialogResult closes the window; it is true only when a licence granted here
+            // now passes the check, so the program starts.
             IsContinueClicked = true;
-            Close();
+            DialogResult = LicenseService.Current.LicenseCheck();
         }
     }
 }

@@ -11,6 +11,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
     {
         public static event EventHandler<ChangeFontSizeEventArg> ChangeFontSizeEvent;
         public static event EventHandler<ChangeFontWeightEventArg> ChangeFontWeightEvent;
+        public static event EventHandler<ChangeThemeEventArgs> ChangeThemeEvent;
         public static event EventHandler ReloadLicenseInformation;
 
         /// <summary>Sends the profile's font size and weight to every window that follows them.</summary>
@@ -19,6 +20,11 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             var profile = ProfileConfigurationService.Current.Profile;
             ChangeFontSizeEvent?.Invoke(null, new ChangeFontSizeEventArg { FontSize = profile.FontSize });
             ChangeFontWeightEvent?.Invoke(null, new ChangeFontWeightEventArg { IsBold = profile.IsBoldFont });
+        }
+
+        public static void ChangeTheme(string themeName)
+        {
+            ChangeThemeEvent?.Invoke(null, new ChangeThemeEventArgs { ThemeName = themeName });
         }
 
         public static void RaiseReloadLicenseInformation()

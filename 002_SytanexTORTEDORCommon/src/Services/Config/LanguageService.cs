@@ -142,6 +142,8 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string LicenseServiceLicenseStatusTemplate => Get();
         public string LicenseServiceLicenseTrialTemplate => Get();
         public string LicenseServiceSubscriptionLicenseStatusTemplate => Get();
+        public string LogFilePackageServiceMessageDirectoryDoesnotExist => Get();
+        public string LogFilePackageServiceMessageLogSaved => Get();
         public string LogFilePackageServiceMessagePackageFailed => Get();
         public string LogFilePackageServiceMessageTitleLogSaved => Get();
         public string MainWindowMessageAxlPrimaryIPFailed => Get();

@@ -93,13 +93,8 @@ namespace Sytanex.TORTEDOR.Services.License
         /// </summary>
         public bool ImportLicense(string file, out bool tryDecrypt)
         {
-            var license = ReadLicense(file);
-            tryDecrypt = license != null;
-            if (Validate(license) != LicenseCheckStates.VALID)
-                return false;
-            System.IO.Directory.CreateDirectory(Path.GetDirectoryName(LicenseFilename));
-            File.Copy(file, LicenseFilename, true);
-            return ValidateLocalLicense();
+            tryDecrypt = ReadLicense(file) != null;
+            return Install(file);
         }
 
         public LicenseCheckStates GenerateVolumeLicense(string key, LicenseRequest request)
@@ -181,8 +176,8 @@ namespace Sytanex.TORTEDOR.Services.License
         }
 
         /// <summary>
-        /// Sends the request to the licence server. An answered licence is stored and checked; a
-        /// refusal gives the state the server names (FAIL when it names none).
+        /// Sends the request to the licence server. An answered licence is stored and granted only
+        /// when it passes the check; a refusal is FAIL.
         /// </summary>
         private LicenseCheckStates RequestLicense(string kind, LicenseRequest request, LicenseCheckStates granted, LicenseCheckStates unreachable)
         {
@@ -213,26 +208,36 @@ namespace Sytanex.TORTEDOR.Services.License
                 {
                     answer = reader.ReadToEnd();
                 }
-                System.IO.Directory.CreateDirectory(Path.GetDirectoryName(LicenseFilename));
-                File.WriteAllText(LicenseFilename, answer);
-                return ValidateLocalLicense() ? granted : LastLicenseStatus = LicenseCheckStates.FAIL;
+                var received = Path.GetTempFileName();
+                File.WriteAllText(received, answer);
+                var installed = Install(received);
+                File.Delete(received);
+                return installed ? granted : LastLicenseStatus = LicenseCheckStates.FAIL;
             }
             catch (WebException ex) when (ex.Response != null)
             {
-                using (var reader = new StreamReader(ex.Response.GetResponseStream()))
-                {
-                    LicenseCheckStates state;
-                    LastLicenseStatus = Enum.TryParse(reader.ReadToEnd().Trim(), out state) ? state : LicenseCheckStates.FAIL;
-                }
                 ex.Response.Dispose();
-                Logger.Log("License server refused the " + kind + " request: " + LastLicenseStatus, Logger.LEVEL.ERROR);
-                return LastLicenseStatus;
+                Logger.Log("License server refused the " + kind + " request: " + ex.Message, Logger.LEVEL.ERROR);
+                return LastLicenseStatus = LicenseCheckStates.FAIL;
             }
             catch (Exception ex)
             {
                 Logger.Log("License server not reached: " + ex.Message, Logger.LEVEL.ERROR);
                 return LastLicenseStatus = unreachable;
             }
+        }
+
+        /// <summary>
+        /// Makes the licence file the local licence when it is valid here; the local licence is
+        /// left as it is otherwise.
+        /// </summary>
+        private bool Install(string file)
+        {
+            if (Validate(ReadLicense(file)) != LicenseCheckStates.VALID)
+                return false;
+            System.IO.Directory.CreateDirectory(Path.GetDirectoryName(LicenseFilename));
+            File.Copy(file, LicenseFilename, true);
+            return ValidateLocalLicense();
         }
 
         private LicenseCheckStates Validate(Dictionary<string, string> license)

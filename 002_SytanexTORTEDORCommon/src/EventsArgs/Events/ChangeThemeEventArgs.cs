@@ -1,0 +1,9 @@
+using System;
+
+namespace Sytanex.TORTEDOR.EventsArgs.Events
+{
+    public class ChangeThemeEventArgs : EventArgs
+    {
+        public string ThemeName { get; set; }
+    }
+}
