@@ -20,6 +20,7 @@ namespace Sytanex.TORTEDOR.Tests
     /// <summary>
     /// The profile file is pointed at a temporary folder for each test and put back afterwards.
     /// </summary>
+    [Collection("LocalData")]
     public class ProfileTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
