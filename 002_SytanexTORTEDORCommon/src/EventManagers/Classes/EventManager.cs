@@ -1,18 +1,58 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
+using Sytanex.TORTEDOR.Models.BaseEntities;
+using Sytanex.TORTEDOR.Models.Entities;
+using Sytanex.TORTEDOR.Models.Entities.Calls;
+using Sytanex.TORTEDOR.Models.States;
+using Sytanex.TORTEDOR.Monitoring;
 using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.ViewModels.Entities.Calls;
+using Sytanex.TORTEDOR.ViewModels.Entities.Lines;
 
 namespace Sytanex.TORTEDOR.EventManagers.Classes
 {
     /// <summary>
     /// The program's events: windows and services raise them here and every subscriber gets them.
+    /// It also keeps the monitored lines, their calls and the parked calls, which the JTAPI helper's
+    /// events fill, and sends the call commands of the windows on through CUCMCommandManager.
     /// </summary>
     public static class EventManager
     {
+        private static readonly ObservableCollection<RegularLineVM> RegularLines = new ObservableCollection<RegularLineVM>();
+        private static readonly ObservableCollection<DirectCallVM> DirectCalls = new ObservableCollection<DirectCallVM>();
+
         public static event EventHandler<ChangeFontSizeEventArg> ChangeFontSizeEvent;
         public static event EventHandler<ChangeFontWeightEventArg> ChangeFontWeightEvent;
         public static event EventHandler<ChangeThemeEventArgs> ChangeThemeEvent;
         public static event EventHandler ReloadLicenseInformation;
+
+        public static event EventHandler<JavaStartEventArgs> JavaStartEvent;
+        public static event EventHandler<JavaReadyEventArg> JavaReadyEvent;
+        public static event EventHandler<JavaProviderInServiceEventArg> JavaProviderInServiceEvent;
+        public static event EventHandler<ParkRegDoneEventArg> ParkRegDoneEvent;
+        /// <summary>The helper monitors a line.</summary>
+        public static event EventHandler ActiveLineDetectedEvent;
+        public static event EventHandler<LineRingingEventArg> LineRingingEvent;
+        public static event EventHandler<StartDirectCallEventArg> StartDirectCallEvent;
+        public static event EventHandler<RemoveDirectCallEventArg> RemoveDirectCallEvent;
+        public static event EventHandler<UnlockDialPadOKButtonEventArg> UnlockDialPadOKButtonEvent;
+        /// <summary>The link to the helper dropped while it was not being stopped.</summary>
+        public static event EventHandler JtapiConnectionLost;
+
+        /// <summary>
+        /// Asks the main window for a dial pad and gets the operator's answer in the argument. A
+        /// field, as the windows invoke it directly.
+        /// </summary>
+        public static EventHandler<DialPadEventArg> DialPadWindow;
+
+        /// <summary>
+        /// The calls waiting on park numbers (ParkedCallDataContext shows them).
+        /// </summary>
+        internal static ObservableCollection<ParkedCallVM> ParkedCalls { get; } = new ObservableCollection<ParkedCallVM>();
 
         /// <summary>Sends the profile's font size and weight to every window that follows them.</summary>
         public static void InitFont()
@@ -31,5 +71,297 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             ReloadLicenseInformation?.Invoke(null, EventArgs.Empty);
         }
+
+        #region Lines
+
+        public static void AddRegularLine(string number, string mac, Partition partition, string label, bool isSilenced, string lineColor)
+        {
+            RegularLines.Add(new RegularLineVM
+            {
+                Number = number,
+                MAC = mac,
+                Partition = partition,
+                Label = label,
+                IsSilenced = isSilenced,
+                LineColor = lineColor
+            });
+        }
+
+        public static void ClearLineCollection()
+        {
+            RegularLines.Clear();
+        }
+
+        public static ObservableCollection<RegularLineVM> GetRegularLineCollection()
+        {
+            return RegularLines;
+        }
+
+        /// <summary>
+        /// The line selected in the lines list; null when none is.
+        /// </summary>
+        public static Line GetSelectedLine()
+        {
+            return RegularLines.FirstOrDefault(l => l.IsSelected);
+        }
+
+        /// <summary>
+        /// Writes what the operator changed on the lines (label, silence, colour) into the profile.
+        /// </summary>
+        public static void SaveProfileLines()
+        {
+            var profileLines = ProfileConfigurationService.Current.Profile.MonitoredDev.Lines;
+            foreach (var line in RegularLines)
+            {
+                var profileLine = profileLines.FirstOrDefault(l => IsSameLine(l, line));
+                if (profileLine == null)
+                    continue;
+                profileLine.Label = line.Label;
+                profileLine.IsSilenced = line.IsSilenced;
+                profileLine.LineColor = line.LineColor;
+            }
+        }
+
+        public static void StopMonitoring()
+        {
+            MonitoringService.StopMonitoringLines();
+        }
+
+        /// <summary>
+        /// The line of the lines list the helper names; a line of its own when the list lacks it.
+        /// </summary>
+        internal static Line FindLine(string mac, string number, string partitionName)
+        {
+            var line = new Line { MAC = mac, Number = number, Partition = new Partition(partitionName, null, null) };
+            return RegularLines.FirstOrDefault(l => IsSameLine(l, line)) ?? line;
+        }
+
+        private static bool IsSameLine(Line first, Line second)
+        {
+            return first.MAC == second.MAC && first.Number == second.Number && first.PartitionName == second.PartitionName;
+        }
+
+        #endregion
+
+        #region Calls
+
+        public static ObservableCollection<DirectCallVM> GetDirectCallCollection()
+        {
+            return DirectCalls;
+        }
+
+        public static IEnumerable<DirectCallVM> GetSelectedDirectCalls()
+        {
+            return DirectCalls.Where(c => c.IsSelected).ToList();
+        }
+
+        public static void MakeCall(string mac, string lineNumber, string destination, Partition partition)
+        {
+            CUCMCommandManager.MakeCall(mac, lineNumber, destination, partition);
+        }
+
+        /// <summary>
+        /// Consults number and transfers the call to it when the operator completes.
+        /// </summary>
+        public static void ConsultTransfer(Call call, string number, bool isLocked)
+        {
+            Consult(call, number, isLocked, DialPadButtonStates.Transfer, DialPadTitles.CompleteTransfer, false);
+        }
+
+        /// <summary>
+        /// Consults number and joins it to the call when the operator completes.
+        /// </summary>
+        public static void Conference(Call call, string number, bool isLocked)
+        {
+            Consult(call, number, isLocked, DialPadButtonStates.Conference, DialPadTitles.CompleteConference, true);
+        }
+
+        /// <summary>
+        /// Conferences the other calls (of the same line) into the call.
+        /// </summary>
+        public static void JoinCalls(Call call, List<Call> calls)
+        {
+            CUCMCommandManager.JoinCalls(call.Line.MAC, call.Line.Number, call.Line.PartitionName, call.ID,
+                calls.Where(c => c.ID != call.ID).Select(c => c.ID));
+        }
+
+        public static void RemoveAllCalls()
+        {
+            DirectCalls.Clear();
+        }
+
+        /// <summary>
+        /// Holds the call and calls number from its line, then asks for a dial pad on which the
+        /// operator completes (transfer or conference) or cancels; with isLocked its OK waits until
+        /// number answers.
+        /// </summary>
+        private static void Consult(Call call, string number, bool isLocked, DialPadButtonStates action, DialPadTitles title, bool conference)
+        {
+            var line = call.Line;
+            CUCMCommandManager.ConsultCall(line.MAC, line.Number, line.PartitionName, call.ID, number);
+            var arg = new DialPadEventArg(action, title, number) { IsLocked = isLocked };
+            DialPadWindow?.Invoke(null, arg);
+            if (arg.DialogResult)
+                CUCMCommandManager.CompleteConsult(line.MAC, line.Number, line.PartitionName, call.ID, conference);
+            else
+                CUCMCommandManager.CancelConsult(line.MAC, line.Number, line.PartitionName, call.ID);
+        }
+
+        /// <summary>
+        /// A call appeared on the line or changed; StartDirectCallEvent tells when it is answered.
+        /// </summary>
+        internal static void SetDirectCall(Line line, int id, CallStates state, string remoteNumber)
+        {
+            var call = DirectCalls.FirstOrDefault(c => c.ID == id && IsSameLine(c.Line, line));
+            var started = state == CallStates.Active && (call == null || call.State == CallStates.Ringing || call.State == CallStates.OutboundDialling);
+            if (call == null)
+            {
+                DirectCalls.Add(new DirectCallVM { ID = id, Line = line, Partition = line.Partition, Number = remoteNumber, RemoteNumber = remoteNumber, State = state });
+            }
+            else
+            {
+                call.RemoteNumber = remoteNumber;
+                call.State = state;
+            }
+            if (started)
+                StartDirectCallEvent?.Invoke(null, new StartDirectCallEventArg());
+        }
+
+        internal static void RemoveDirectCall(Line line, int id)
+        {
+            var call = DirectCalls.FirstOrDefault(c => c.ID == id && IsSameLine(c.Line, line));
+            if (call == null)
+                return;
+            DirectCalls.Remove(call);
+            RemoveDirectCallEvent?.Invoke(null, new RemoveDirectCallEventArg());
+        }
+
+        #endregion
+
+        #region Parked calls
+
+        public static void ParkCall(DirectCallVM call)
+        {
+            CUCMCommandManager.ParkCall(call.Line.MAC, call.Line.Number, call.Line.PartitionName, call.ID);
+        }
+
+        /// <summary>
+        /// Parks the first selected call that is talking.
+        /// </summary>
+        public static void ParkCurrentSelectedActiveCall()
+        {
+            var call = GetSelectedDirectCalls().FirstOrDefault(c => c.State == CallStates.Active);
+            if (call != null)
+                ParkCall(call);
+        }
+
+        /// <summary>
+        /// Parks the first call that is talking.
+        /// </summary>
+        public static void ParkAnyActiveCall()
+        {
+            var call = DirectCalls.FirstOrDefault(c => c.State == CallStates.Active);
+            if (call != null)
+                ParkCall(call);
+        }
+
+        /// <summary>
+        /// Takes the parked call onto the selected line, or the line that parked it when none is selected.
+        /// </summary>
+        public static void UnparkCall(ParkedCall call)
+        {
+            var line = GetSelectedLine() ?? call.Line;
+            CUCMCommandManager.UnparkCall(line.MAC, line.Number, line.PartitionName, call.ParkNumber);
+        }
+
+        /// <summary>
+        /// Sends the parked call back to the line that parked it, where it rings.
+        /// </summary>
+        public static void RevertCall(ParkedCall call)
+        {
+            CUCMCommandManager.RevertCall(call.ParkNumber);
+        }
+
+        public static void RevertCurrentSelectedParkedCall()
+        {
+            var call = ParkedCalls.FirstOrDefault(c => c.IsSelected);
+            if (call != null)
+                RevertCall(call);
+        }
+
+        public static void RemoveAllParkedCall()
+        {
+            ParkedCalls.Clear();
+        }
+
+        internal static void AddParkedCall(string parkNumber, string parkPartition, int id, string number, Line parkedBy)
+        {
+            ParkedCalls.Add(new ParkedCallVM
+            {
+                ParkNumber = parkNumber,
+                Partition = new Partition(parkPartition, null, null),
+                ID = id,
+                Number = number,
+                RemoteNumber = number,
+                Line = parkedBy,
+                State = CallStates.OnHold
+            });
+        }
+
+        internal static void RemoveParkedCall(string parkNumber, int id)
+        {
+            var call = ParkedCalls.FirstOrDefault(c => c.ParkNumber == parkNumber && c.ID == id);
+            if (call != null)
+                ParkedCalls.Remove(call);
+        }
+
+        #endregion
+
+        #region JTAPI helper
+
+        /// <summary>
+        /// Tells whether the link to the JTAPI helper is ready (JavaReadyEvent).
+        /// </summary>
+        public static void RaiseJavaCommunicationReady(bool isReady)
+        {
+            JavaReadyEvent?.Invoke(null, new JavaReadyEventArg { IsReady = isReady });
+        }
+
+        internal static void RaiseJavaStart()
+        {
+            JavaStartEvent?.Invoke(null, new JavaStartEventArgs());
+        }
+
+        internal static void RaiseJavaProviderInService(string callManagerAddress)
+        {
+            JavaProviderInServiceEvent?.Invoke(null, new JavaProviderInServiceEventArg { InServiceCMIP = callManagerAddress });
+        }
+
+        internal static void RaiseParkRegDone()
+        {
+            ParkRegDoneEvent?.Invoke(null, new ParkRegDoneEventArg());
+        }
+
+        internal static void RaiseActiveLineDetected()
+        {
+            ActiveLineDetectedEvent?.Invoke(null, EventArgs.Empty);
+        }
+
+        internal static void RaiseLineRinging(LineRingingEventArg arg)
+        {
+            LineRingingEvent?.Invoke(null, arg);
+        }
+
+        internal static void RaiseUnlockDialPadOKButton(string outboundCallId)
+        {
+            UnlockDialPadOKButtonEvent?.Invoke(null, new UnlockDialPadOKButtonEventArg { OutboundCallID = outboundCallId });
+        }
+
+        internal static void RaiseJtapiConnectionLost()
+        {
+            JtapiConnectionLost?.Invoke(null, EventArgs.Empty);
+        }
+
+        #endregion
     }
 }

@@ -1,3 +1,5 @@
+using Sytanex.TORTEDOR.Models.Entities;
+
 namespace Sytanex.TORTEDOR.Models.BaseEntities
 {
     /// <summary>
@@ -15,6 +17,13 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
         public string TkPatternUsage { get; set; }
 
         public string MAC { get; set; }
+
+        public Partition Partition { get; set; }
+
+        /// <summary>
+        /// The partition's name; empty when the line has none.
+        /// </summary>
+        public string PartitionName => Partition?.Name ?? string.Empty;
 
         public string Label { get; set; }
 

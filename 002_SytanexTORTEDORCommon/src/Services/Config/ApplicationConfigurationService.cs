@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -50,6 +51,12 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string HelpContent => Get(nameof(HelpContent));
         /// <summary>An address whose answer tells that the network is reached.</summary>
         public string InternetCheckUrl => Get(nameof(InternetCheckUrl));
+        /// <summary>The JTAPI helper's program: a file beside the console, or one found on the PATH.</summary>
+        public string JTAPIHelperExecutable => Get(nameof(JTAPIHelperExecutable));
+        /// <summary>The helper's arguments; {0} stands for JTAPIHelperPort.</summary>
+        public string JTAPIHelperArguments => Get(nameof(JTAPIHelperArguments));
+        /// <summary>The port on 127.0.0.1 where the helper takes the console's commands.</summary>
+        public int JTAPIHelperPort => int.Parse(Get(nameof(JTAPIHelperPort)), CultureInfo.InvariantCulture);
         public string JtapiVersion => Get(nameof(JtapiVersion));
         public string Killtorestartinterval => Get(nameof(Killtorestartinterval));
         public string LDAPFieldMap => Get(nameof(LDAPFieldMap));

@@ -10,6 +10,7 @@ using Sytanex.TORTEDOR.Common;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States.SearchBehavior;
+using Sytanex.TORTEDOR.Monitoring;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Directory;
 using Sytanex.TORTEDOR.Services.Exchange;
@@ -334,6 +335,14 @@ namespace Sytanex.TORTEDOR.Services.Profiles
         public void ResetParkPartitionChanges()
         {
             IsParkPartitionChanged = false;
+        }
+
+        /// <summary>
+        /// Has the JTAPI helper monitor the lines of the monitored device.
+        /// </summary>
+        public void StartMonitoringDevice()
+        {
+            MonitoringService.StartMonitoringLines(MonitoredDev.Lines);
         }
 
         #endregion

@@ -1,0 +1,125 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using Sytanex.Logging;
+using Sytanex.TORTEDOR.JavaProxy;
+using Sytanex.TORTEDOR.Services.Config;
+
+namespace Sytanex.TORTEDOR.Services.Java
+{
+    /// <summary>
+    /// Starts and stops the JTAPI helper process that App.config names (JTAPIHelperExecutable,
+    /// JTAPIHelperArguments, JTAPIHelperPort). Its process id and start time are kept in a file of
+    /// the local data folder, so a helper left by a run that ended abruptly can be ended.
+    /// </summary>
+    public static class JavaLauncher
+    {
+        private const string PidFileName = "JTAPIHelper.pid";
+        private const int StopTimeout = 5000;
+
+        private static Process _process;
+
+        private static string PidFile => Path.Combine(ApplicationConfigurationService.Current.LocalDataDirectory, PidFileName);
+
+        /// <summary>
+        /// Ends a helper left running by an earlier run.
+        /// </summary>
+        public static void InitialJavaStartup()
+        {
+            KillJavaPID();
+        }
+
+        /// <summary>
+        /// Starts the helper, looked for in path first, with path as its working folder; true when
+        /// it runs (also when it was running already).
+        /// </summary>
+        public static bool StartJava(string path)
+        {
+            if (_process != null && !_process.HasExited)
+                return true;
+            var settings = ApplicationConfigurationService.Current;
+            var executable = Path.Combine(path, settings.JTAPIHelperExecutable);
+            if (!File.Exists(executable))
+                executable = settings.JTAPIHelperExecutable;
+            var info = new ProcessStartInfo(executable, string.Format(CultureInfo.InvariantCulture, settings.JTAPIHelperArguments, settings.JTAPIHelperPort))
+            {
+                WorkingDirectory = path,
+                UseShellExecute = false
+            };
+            try
+            {
+                _process = Process.Start(info);
+            }
+            catch (Win32Exception ex)
+            {
+                Logger.Log("The JTAPI helper " + executable + " could not be started.", Logger.LEVEL.ERROR, ex);
+                return false;
+            }
+            System.IO.Directory.CreateDirectory(settings.LocalDataDirectory);
+            File.WriteAllText(PidFile, _process.Id.ToString(CultureInfo.InvariantCulture) + " "
+                + _process.StartTime.ToUniversalTime().Ticks.ToString(CultureInfo.InvariantCulture));
+            Logger.Log("JTAPI helper started, process " + _process.Id, Logger.LEVEL.INFO);
+            return true;
+        }
+
+        /// <summary>
+        /// Asks the helper to shut down and waits a while for it to end.
+        /// </summary>
+        public static void StopJava()
+        {
+            if (_process == null || _process.HasExited)
+                return;
+            JTAPIProcessor.Instance.Send("SHUTDOWN");
+            if (!_process.WaitForExit(StopTimeout))
+                Logger.Log("The JTAPI helper did not shut down.", Logger.LEVEL.WARNING);
+        }
+
+        /// <summary>
+        /// Ends the helper whose process id is kept, if it still runs.
+        /// </summary>
+        public static void KillJavaPID()
+        {
+            var process = _process ?? RecordedProcess();
+            _process = null;
+            if (process != null && !process.HasExited)
+            {
+                process.Kill();
+                process.WaitForExit(StopTimeout);
+                Logger.Log("JTAPI helper process " + process.Id + " ended.", Logger.LEVEL.INFO);
+            }
+            if (File.Exists(PidFile))
+                File.Delete(PidFile);
+        }
+
+        /// <summary>
+        /// The process the pid file names, if one with that id and start time runs.
+        /// </summary>
+        private static Process RecordedProcess()
+        {
+            if (!File.Exists(PidFile))
+                return null;
+            var parts = File.ReadAllText(PidFile).Split(' ');
+            try
+            {
+                var process = Process.GetProcessById(int.Parse(parts[0], CultureInfo.InvariantCulture));
+                if (process.StartTime.ToUniversalTime().Ticks == long.Parse(parts[1], CultureInfo.InvariantCulture))
+                    return process;
+            }
+            catch (ArgumentException)
+            {
+                // No process with that id runs.
+            }
+            catch (InvalidOperationException)
+            {
+                // It ended meanwhile.
+            }
+            catch (Win32Exception)
+            {
+                // A process of another user: not the helper.
+            }
+            return null;
+        }
+    }
+}
