@@ -5,14 +5,9 @@ using System.Windows.Controls.Primitives;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Endpoint;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Documents;
 using Sytanex.TORTEDOR.Desktop.Controls;
 using Sytanex.TORTEDOR.Models.States;
-using Sytanex.TORTEDOR.Services.Config;
-using Sytanex.TORTEDOR.EventManagers.Classes;
-using Sytanex.TORTEDOR.EventManagers.Interfaces;
-using Sytanex.TORTEDOR.EventsArgs.Events;
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Windows

@@ -6,7 +6,6 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
     using Sytanex.TORTEDOR.Collections.Windows;
     using Sytanex.TORTEDOR.Desktop.Properties;
-    using Sytanex.TORTEDOR.ViewModels;
 
     /// <summary>
     /// Interaction logic for ShorcutKeysDialog.xaml

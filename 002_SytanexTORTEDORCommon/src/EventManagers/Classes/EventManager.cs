@@ -363,5 +363,17 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         }
 
         #endregion
+
+        // Notes and shortcut keys
+        public static event EventHandler<NotePopupWindowEventArg> NotePopupWindowEvent;
+        public static event EventHandler<NotesListPopWindowEventArg> NotesListPopWindowEvent;
+        public static event EventHandler SelectFirstNoteEvent;
+        public static event EventHandler<ShorcutKeysEventArgs> OpenShorcutKeysDialog;
+
+        /// <summary>Has the open notes lists select their first note.</summary>
+        public static void RaiseSelectFirstNote()
+        {
+            SelectFirstNoteEvent?.Invoke(null, EventArgs.Empty);
+        }
     }
 }
