@@ -18,6 +18,7 @@ using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Monitoring;
+using Sytanex.TORTEDOR.Services.CallHistory;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Java;
 using Sytanex.TORTEDOR.Services.Profiles;
@@ -177,6 +178,27 @@ namespace Sytanex.TORTEDOR.Tests
                     return;
             }
             Assert.Fail("The stand-in did not hear: " + heard);
+        }
+
+        [Fact]
+        public void EndedCallsGoIntoTheHistoryNewestFirst()
+        {
+            StartPhoneSystem();
+            var history = Events.Get(() =>
+            {
+                CallHistoryService.Reinit();
+                return CallHistoryService.GetInstance();
+            });
+
+            foreach (var number in new[] { Outside, "5550000" })
+            {
+                EventManager.MakeCall(Mac, "1001", number, _internal);
+                var call = WaitForCall("1001", c => c.State == CallStates.Connected);
+                CUCMCommandManager.EndCall(Mac, "1001", call.RemoteNumber, call.ID, _internal);
+                WaitFor(() => !EventManager.GetDirectCallCollection().Contains(call));
+            }
+
+            Assert.Equal(new[] { "5550000", Outside }, Events.Get(() => history.Select(h => h.Number).ToArray()));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Sytanex.TORTEDOR.EventManagers.Classes;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Controls
 {

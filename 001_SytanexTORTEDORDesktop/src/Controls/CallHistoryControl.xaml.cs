@@ -1,14 +1,13 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Sytanex.TORTEDOR.Desktop.Classes.Constants;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.Entities.Calls;
-using Sytanex.TORTEDOR.Services.Call;
 using Sytanex.TORTEDOR.Services.CallHistory;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.DialRules;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Controls
 {

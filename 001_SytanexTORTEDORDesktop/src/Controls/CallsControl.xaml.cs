@@ -13,8 +13,6 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
     using Sytanex.TORTEDOR.Desktop.Helpers;
     using Sytanex.TORTEDOR.Desktop.Windows;
     using Sytanex.TORTEDOR.EventManagers.Classes;
-    using Sytanex.TORTEDOR.EventsArgs.Events.Calls;
-    using Sytanex.TORTEDOR.Logging;
     using Sytanex.TORTEDOR.Models.BaseEntities;
     using Sytanex.TORTEDOR.Models.Entities.Calls;
     using Sytanex.TORTEDOR.Models.States;

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Desktop.Helpers;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Controls
 {
@@ -260,7 +261,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
         private void txtDigits_KeyDown(object sender, KeyEventArgs e)
         {
-            // The text box and the whole control both route key presses to the same handler.
+            // Only the box's KeyDown is wired: it bubbles up to the control, whose KeyDown would
+            // send each tone a second time.
             KeyDownKeyboardHandler(e);
         }
 

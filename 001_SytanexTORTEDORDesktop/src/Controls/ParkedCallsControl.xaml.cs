@@ -108,6 +108,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             customGridViewColumns.Add(n);
 
             ParkedCallsGrid.Columns.Clear();
+            // The size handler sizes CallDurationCGVC and CompanyNameCGVC: point them at the
+            // copies shown.
+            CallDurationCGVC = com;
+            CompanyNameCGVC = cust;
 
             // Columns are re-added sorted by their saved display index so the grid opens in the
             // order the operator last left it.

@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Shapes;
 
-using Sytanex.TORTEDOR.Helpers;
 using Sytanex.TORTEDOR.Models.Entities.Calls;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;

@@ -3,17 +3,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using System.Windows.Shapes;
 using System.Windows.Media.Effects;
 
 using Sytanex.TORTEDOR.Collections.Windows;
-using Sytanex.TORTEDOR.Controls;
 using Sytanex.TORTEDOR.Desktop.Properties;
 using Sytanex.TORTEDOR.ViewModels;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using System.Windows.Threading;
-using Sytanex.TORTEDOR.Common.Enums.Settings;
-using com.sytanex.controls.windows;
 using Sytanex.TORTEDOR.Services.Config;
 
 

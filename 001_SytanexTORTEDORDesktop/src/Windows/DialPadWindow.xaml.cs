@@ -10,7 +10,6 @@ using Sytanex.TORTEDOR.Desktop.Controls;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.EventManagers.Classes;
-using Sytanex.TORTEDOR.EventManagers.Interfaces;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
@@ -126,8 +125,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         public string Number
         {
-            get { return dialPadCtl.txbNumber.Text; }
-            set { dialPadCtl.txbNumber.Text = value; }
+            get { return dialPadCtl.txtDigits.Text; }
+            set { dialPadCtl.txtDigits.Text = value; }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

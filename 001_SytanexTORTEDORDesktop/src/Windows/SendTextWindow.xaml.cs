@@ -4,10 +4,9 @@ using System.Windows.Input;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
-using Sytanex.TORTEDOR.Localization.Classes;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Services.Config;
-using Monitoring.Models.UI;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Windows
 {

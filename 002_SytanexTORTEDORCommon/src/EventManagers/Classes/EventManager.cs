@@ -375,5 +375,39 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             SelectFirstNoteEvent?.Invoke(null, EventArgs.Empty);
         }
+
+        // Issues 5 and 7 (call panels): call history, toolbar refresh, messages
+        public static event EventHandler UpdateToolbarEvent;
+        public static event EventHandler<CustomErrorEventArg> CustomErrorMessage;
+
+        /// <summary>
+        /// The calls that left the lines, newest first (CallHistoryService shows them).
+        /// </summary>
+        internal static ObservableCollection<CallHistory> CallHistories { get; } = KeepCallHistory();
+
+        /// <summary>Has the toolbar look again at what can be done (the selection changed).</summary>
+        public static void UpdateToolbar()
+        {
+            UpdateToolbarEvent?.Invoke(null, EventArgs.Empty);
+        }
+
+        /// <summary>Has the main window show the message in a message box.</summary>
+        public static void ShowCustomErrorMessage(string message, string caption, object sender = null)
+        {
+            CustomErrorMessage?.Invoke(sender, new CustomErrorEventArg { Message = message, Caption = caption });
+        }
+
+        private static ObservableCollection<CallHistory> KeepCallHistory()
+        {
+            var history = new ObservableCollection<CallHistory>();
+            DirectCalls.CollectionChanged += (sender, e) =>
+            {
+                if (e.Action != System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
+                    return;
+                foreach (DirectCallVM call in e.OldItems)
+                    history.Insert(0, new CallHistory { Number = call.RemoteNumber, Line = call.Line, State = call.State, SortingDate = DateTime.Now });
+            };
+            return history;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Globalization;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
@@ -28,6 +29,11 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
         public string CallId => ID.ToString(CultureInfo.InvariantCulture);
 
         public Line Line { get; set; }
+
+        /// <summary>
+        /// When the console first saw the call (a parked call: when it was parked).
+        /// </summary>
+        public DateTime CallStartTime { get; } = DateTime.Now;
 
         /// <summary>
         /// The partition of the number the call is at (the line's, or the park number's).

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Sytanex.TORTEDOR.Models.Entities;
 
 namespace Sytanex.TORTEDOR.Models.BaseEntities
@@ -5,8 +6,12 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
     /// <summary>
     /// A line of the monitored device, as the profile keeps it.
     /// </summary>
-    public class Line
+    public class Line : INotifyPropertyChanged
     {
+        private string _lineColor;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public string Number { get; set; }
 
         public string E164Number { get; set; }
@@ -32,6 +37,14 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
         /// <summary>
         /// The colour shown for the line, as "#RRGGBB".
         /// </summary>
-        public string LineColor { get; set; }
+        public string LineColor
+        {
+            get { return _lineColor; }
+            set
+            {
+                _lineColor = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(LineColor)));
+            }
+        }
     }
 }

@@ -1,4 +1,6 @@
 using Sytanex.TORTEDOR.Models.Entities.Calls;
+using Sytanex.TORTEDOR.Models.States;
+using Sytanex.TORTEDOR.Services.Note;
 
 namespace Sytanex.TORTEDOR.ViewModels.Entities.Calls
 {
@@ -11,5 +13,10 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.Calls
         /// Set while the call is selected in the list.
         /// </summary>
         public bool IsSelected { get; set; }
+
+        /// <summary>
+        /// The note kept on the parked party's number for parked calls; empty when there is none.
+        /// </summary>
+        public string Note => NotesService.Get(Number, NotesTypes.Park).Content;
     }
 }
