@@ -85,13 +85,13 @@ namespace Sytanex.TORTEDOR.Desktop
                 }
             }
 
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= 3; i++)
             {
                 try
                 {
                     if (!AxlService.Instance.SendAxlTestReq(Tip, profile.AxlUserName, profile.AxlPassword))
                     {
-                        continue;
+                        throw new AXLAPI.AXLException("Refused");
                     }
 
                     // When a later slot answers, it is swapped into the primary slot and the old
@@ -124,9 +124,8 @@ namespace Sytanex.TORTEDOR.Desktop
                     if (!(ex is AXLAPI.AXLException || ex is UriFormatException))
                         continue;
 
-                    // Only an AXLException or a UriFormatException moves on to the next address. A
-                    // false reply or any other exception keeps the same address for the next pass,
-                    // so each of the four passes can retry one address.
+                    // A refused test, an AXLException or a UriFormatException moves on to the next
+                    // address, so pass i tests slot i; only another exception keeps the address.
                     if (Tip.Equals(profile.AxlPrimaryUrl) && i == 1)
                     {
                         if (sendresultmsg)
@@ -193,13 +192,13 @@ namespace Sytanex.TORTEDOR.Desktop
                 }
             }              
 
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= 3; i++)
             {
                 try
                 {
                     if (!AxlService.Instance.SendAxlTestReq(Tip, profile.CUCMAppUser, profile.CUCMAppPassword))
                     {
-                        continue;
+                        throw new AXLAPI.AXLException("Refused");
                     }
 
                     // Same swap as in ValidateAxlUrl. Example: primary A fails, tertiary C answers

@@ -1,6 +1,8 @@
 // Stand-in for the call manager and the JTAPI helper process that the console starts through
 // JavaLauncher: "PhoneSystem --jtapi-port <port>" serves the helper's socket on 127.0.0.1:<port>
-// (see JtapiServer.cs). Commands typed on its console:
+// (see JtapiServer.cs); "--axl-port <port>" serves the call manager's AXL service on
+// http://127.0.0.1:<port>/ (see AxlServer.cs). Either or both may be given. Commands typed on its
+// console:
 //   ring <line> <from> [name]   rings a monitored line from an outside number
 //   quit                        ends it
 using System;
@@ -13,19 +15,28 @@ namespace PhoneSystem
     {
         public static int Main(string[] args)
         {
-            var index = Array.IndexOf(args, "--jtapi-port");
-            int port;
-            if (index < 0 || index + 1 >= args.Length || !int.TryParse(args[index + 1], NumberStyles.None, CultureInfo.InvariantCulture, out port))
+            var port = Port(args, "--jtapi-port");
+            var axlPort = Port(args, "--axl-port");
+            if (port < 0 || axlPort < 0 || port == 0 && axlPort == 0)
             {
-                Console.Error.WriteLine("Usage: PhoneSystem --jtapi-port <port>");
+                Console.Error.WriteLine("Usage: PhoneSystem [--jtapi-port <port>] [--axl-port <port>]");
                 return 2;
             }
 
             var manager = new CallManager(Console.WriteLine);
+            using (var axl = axlPort > 0 ? new AxlServer(axlPort, AppContext.BaseDirectory) : null)
             using (var server = new JtapiServer(port, manager))
             {
-                server.Start();
-                Console.WriteLine("JTAPI helper stand-in on 127.0.0.1:" + port + ". Commands: ring <line> <from> [name], quit.");
+                if (axl != null)
+                {
+                    axl.Start();
+                    Console.WriteLine("AXL service stand-in on http://127.0.0.1:" + axlPort + "/axl/.");
+                }
+                if (port > 0)
+                {
+                    server.Start();
+                    Console.WriteLine("JTAPI helper stand-in on 127.0.0.1:" + port + ". Commands: ring <line> <from> [name], quit.");
+                }
                 string line;
                 while ((line = Console.ReadLine()) != null)
                 {
@@ -43,6 +54,18 @@ namespace PhoneSystem
                 Thread.Sleep(Timeout.Infinite);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The port after the option: 0 when the option is not given, -1 when no port follows it.
+        /// </summary>
+        private static int Port(string[] args, string option)
+        {
+            var index = Array.IndexOf(args, option);
+            int port;
+            if (index < 0)
+                return 0;
+            return index + 1 < args.Length && int.TryParse(args[index + 1], NumberStyles.None, CultureInfo.InvariantCulture, out port) ? port : -1;
         }
     }
 }

@@ -409,5 +409,14 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             };
             return history;
         }
+
+        // Issue 6: AXL
+        public static event EventHandler AxlConnectionFailedEvent;
+
+        /// <summary>Tells the main window that the call manager's AXL service could not be used.</summary>
+        public static void AxlConnectionFailed()
+        {
+            AxlConnectionFailedEvent?.Invoke(null, EventArgs.Empty);
+        }
     }
 }

@@ -43,6 +43,10 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string AcoUserGuide => Get(nameof(AcoUserGuide));
         public string AppLogo => Get(nameof(AppLogo));
         public string AppTitle => Get(nameof(AppTitle));
+        /// <summary>The port of the call manager's AXL service, used where an address names none.</summary>
+        public int AxlPort => int.Parse(Get(nameof(AxlPort)), CultureInfo.InvariantCulture);
+        /// <summary>How the AXL service is reached: "https" on a call manager, "http" on the stand-in.</summary>
+        public string AxlScheme => Get(nameof(AxlScheme));
         public string BrandLogo => Get(nameof(BrandLogo));
         public string Company_Name => Get(nameof(Company_Name));
         public string ContactUsCCMail => Get(nameof(ContactUsCCMail));

@@ -31,6 +31,7 @@ namespace Sytanex.TORTEDOR.Services.Config
         }
 
         public string AXLServiceUnableToConnect => Get();
+        public string AXLServiceUnableToConnectAxl => Get();
         public string AboutSendEmail => Get();
         public string AboutUserDocumentation => Get();
         public string AboutWebSite => Get();

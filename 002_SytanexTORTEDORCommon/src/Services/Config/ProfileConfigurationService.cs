@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
+using AXLAPI;
 using Sytanex.Logging;
 using Sytanex.TORTEDOR.Services.Profiles;
 
@@ -75,6 +78,26 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string AxlUserName { get; set; }
 
         public string AxlPassword { get; set; }
+
+        /// <summary>
+        /// The E.164 numbers of the signed-in user's lines, in the user's order, as the call
+        /// manager has them over AXL; null when no user is signed in or they cannot be read.
+        /// </summary>
+        public List<string> GetLinesForUser()
+        {
+            if (string.IsNullOrEmpty(CurrentUsername))
+                return null;
+            try
+            {
+                var user = AxlService.Instance.Request(AxlService.NewRequest("getUser", new XElement("userid", CurrentUsername))).Element("user");
+                return user.Elements("lines").Elements("line").Select(l => (string)l.Element("e164Number")).ToList();
+            }
+            catch (AXLException)
+            {
+                // Logged and raised by AxlService.
+                return null;
+            }
+        }
 
         public Profile GetProfile()
         {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using Sytanex.Logging;
 using Sytanex.TORTEDOR.JavaProxy;
 using Sytanex.TORTEDOR.Services.Config;
@@ -17,6 +18,8 @@ namespace Sytanex.TORTEDOR.Services.Java
     public static class JavaLauncher
     {
         private const string PidFileName = "JTAPIHelper.pid";
+        private const string JTAPIJarName = "jtapi.jar";
+        private const string JTAPIJarPath = "/plugins/" + JTAPIJarName;
         private const int StopTimeout = 5000;
 
         private static Process _process;
@@ -29,6 +32,27 @@ namespace Sytanex.TORTEDOR.Services.Java
         public static void InitialJavaStartup()
         {
             KillJavaPID();
+        }
+
+        /// <summary>
+        /// Fetches the JTAPI library from the call manager in use (AxlService.CucmIp) into path;
+        /// false when it cannot be had.
+        /// </summary>
+        public static bool GetJTAPIJar(string path)
+        {
+            try
+            {
+                var uri = AxlService.GetUri(AxlService.Instance.CucmIp, JTAPIJarPath);
+                using (var client = new WebClient())
+                    client.DownloadFile(uri, Path.Combine(path, JTAPIJarName));
+                Logger.Log("JTAPI library fetched from " + uri, Logger.LEVEL.INFO);
+                return true;
+            }
+            catch (Exception ex) when (ex is WebException || ex is UriFormatException)
+            {
+                Logger.Log("The JTAPI library could not be fetched from " + AxlService.Instance.CucmIp, Logger.LEVEL.ERROR, ex);
+                return false;
+            }
         }
 
         /// <summary>

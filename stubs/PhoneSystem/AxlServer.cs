@@ -1,0 +1,218 @@
+// Stand-in for the call manager's AXL service (SOAP 1.1 over HTTP) and its plugin download, on
+// 127.0.0.1:<port> ("PhoneSystem --axl-port <port>"), answering from AxlData.xml beside it.
+//
+// POST /axl/   Basic authentication with a user and password of the data file; any other is
+//   answered 401. The SOAP Body holds one request element, in the AXL namespace; the answer is
+//   <request>Response in the same namespace holding <return>, or a SOAP Fault (500) whose
+//   faultstring tells why. Requests and what <return> holds (child elements unqualified):
+//   getCCMVersion                   componentVersion/version
+//   getPhone name                   phone: name, description, lines/line*: index, label, usage,
+//                                   e164Number, dirn/pattern, dirn/routePartitionName
+//   listLine searchCriteria/pattern line* with that exact pattern: pattern, routePartitionName,
+//                                   associatedDevices/device* (the phones carrying it)
+//   getUser userid                  user: userid, lines/line*: pattern, routePartitionName,
+//                                   e164Number (the user's line appearances, in order)
+//   listApplicationDialRules, listDirectoryLookupDialRules
+//                                   dialRule*: name, numberBeginsWith, numberOfDigits,
+//                                   digitsToBeRemoved, prefixPattern
+//   An unknown phone, user or request is answered with a Fault.
+// GET /plugins/jtapi.jar   the JTAPI library (the file jtapi.jar beside it), without sign-in.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+
+namespace PhoneSystem
+{
+    public class AxlServer : IDisposable
+    {
+        private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
+
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly string _folder;
+        private readonly XElement _data;
+
+        /// <param name="folder">Holds AxlData.xml and jtapi.jar.</param>
+        public AxlServer(int port, string folder)
+        {
+            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            _folder = folder;
+            _data = XDocument.Load(Path.Combine(folder, "AxlData.xml")).Root;
+        }
+
+        public void Start()
+        {
+            _listener.Start();
+            Task.Run(Listen);
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+
+        private async Task Listen()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await _listener.GetContextAsync();
+                }
+                catch (Exception ex) when (ex is HttpListenerException || ex is ObjectDisposedException)
+                {
+                    return;
+                }
+                Answer(context);
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            var request = context.Request;
+            var what = request.HttpMethod + " " + request.Url.AbsolutePath;
+            int status;
+            byte[] body;
+            if (request.HttpMethod == "GET" && request.Url.AbsolutePath == "/plugins/jtapi.jar")
+            {
+                status = 200;
+                body = File.ReadAllBytes(Path.Combine(_folder, "jtapi.jar"));
+            }
+            else if (request.HttpMethod != "POST" || request.Url.AbsolutePath != "/axl/")
+            {
+                status = 404;
+                body = Encoding.UTF8.GetBytes("Not found");
+            }
+            else if (!SignedIn(request.Headers["Authorization"]))
+            {
+                status = 401;
+                body = Encoding.UTF8.GetBytes("Unauthorized");
+                context.Response.AddHeader("WWW-Authenticate", "Basic realm=\"AXL\"");
+            }
+            else
+            {
+                XElement call;
+                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                    call = XDocument.Load(reader).Root.Element(Soap + "Body").Elements().First();
+                what += " " + call.Name.LocalName;
+                XElement answer;
+                try
+                {
+                    answer = new XElement(call.Name + "Response",
+                        new XAttribute(XNamespace.Xmlns + "ns", call.Name.Namespace),
+                        new XElement("return", Result(call)));
+                    status = 200;
+                }
+                catch (InvalidOperationException ex)
+                {
+                    answer = new XElement(Soap + "Fault", new XElement("faultcode", "soapenv:Server"), new XElement("faultstring", ex.Message));
+                    status = 500;
+                }
+                var envelope = new XElement(Soap + "Envelope", new XAttribute(XNamespace.Xmlns + "soapenv", Soap), new XElement(Soap + "Body", answer));
+                body = Encoding.UTF8.GetBytes(envelope.ToString(SaveOptions.DisableFormatting));
+                context.Response.ContentType = "text/xml; charset=utf-8";
+            }
+            Console.WriteLine("{0} -> {1}", what, status);
+            context.Response.StatusCode = status;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// Whether a basic Authorization header names a user of the data file with its password.
+        /// </summary>
+        private bool SignedIn(string authorization)
+        {
+            const string Basic = "Basic ";
+            if (authorization == null || !authorization.StartsWith(Basic, StringComparison.Ordinal))
+                return false;
+            var pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(Basic.Length)));
+            var colon = pair.IndexOf(':');
+            return colon > 0 && _data.Elements("user").Any(u =>
+                (string)u.Attribute("id") == pair.Substring(0, colon) && (string)u.Attribute("password") == pair.Substring(colon + 1));
+        }
+
+        /// <summary>
+        /// What the answer's return element holds; a request that cannot be answered throws
+        /// InvalidOperationException, which becomes a Fault.
+        /// </summary>
+        private object Result(XElement call)
+        {
+            switch (call.Name.LocalName)
+            {
+                case "getCCMVersion":
+                    return new XElement("componentVersion", new XElement("version", (string)_data.Attribute("version")));
+                case "getPhone":
+                    var name = (string)call.Element("name");
+                    var phone = _data.Elements("device").FirstOrDefault(d => (string)d.Attribute("name") == name);
+                    if (phone == null)
+                        throw new InvalidOperationException("Item not valid: the phone " + name + " was not found.");
+                    return new XElement("phone",
+                        new XElement("name", name),
+                        new XElement("description", (string)phone.Attribute("description")),
+                        new XElement("lines", phone.Elements("line").Select(l => new XElement("line",
+                            new XElement("index", (string)l.Attribute("index")),
+                            new XElement("label", (string)l.Attribute("label")),
+                            new XElement("usage", (string)l.Attribute("usage")),
+                            new XElement("e164Number", E164(l)),
+                            new XElement("dirn", Dirn(l))))));
+                case "listLine":
+                    var pattern = (string)call.Element("searchCriteria")?.Element("pattern");
+                    return _data.Elements("line").Where(l => (string)l.Attribute("pattern") == pattern).Select(l => new XElement("line",
+                        Dirn(l),
+                        new XElement("associatedDevices", _data.Elements("device")
+                            .Where(d => d.Elements("line").Any(dl => IsSameLine(dl, l)))
+                            .Select(d => new XElement("device", (string)d.Attribute("name"))))));
+                case "getUser":
+                    var userId = (string)call.Element("userid");
+                    var user = _data.Elements("user").FirstOrDefault(u => (string)u.Attribute("id") == userId);
+                    if (user == null)
+                        throw new InvalidOperationException("Item not valid: the user " + userId + " was not found.");
+                    return new XElement("user",
+                        new XElement("userid", userId),
+                        new XElement("lines", user.Elements("line").Select(l => new XElement("line", Dirn(l), new XElement("e164Number", E164(l))))));
+                case "listApplicationDialRules":
+                    return DialRules("application");
+                case "listDirectoryLookupDialRules":
+                    return DialRules("directoryLookup");
+                default:
+                    throw new InvalidOperationException("The request " + call.Name.LocalName + " is not served here.");
+            }
+        }
+
+        private object DialRules(string kind)
+        {
+            return _data.Elements("dialRule").Where(r => (string)r.Attribute("kind") == kind).Select(r => new XElement("dialRule",
+                new[] { "name", "numberBeginsWith", "numberOfDigits", "digitsToBeRemoved", "prefixPattern" }
+                    .Select(field => new XElement(field, (string)r.Attribute(field)))));
+        }
+
+        /// <summary>
+        /// A reference to a line (an element with pattern and partition) as AXL names it.
+        /// </summary>
+        private static object[] Dirn(XElement line)
+        {
+            return new object[]
+            {
+                new XElement("pattern", (string)line.Attribute("pattern")),
+                new XElement("routePartitionName", (string)line.Attribute("partition"))
+            };
+        }
+
+        private string E164(XElement reference)
+        {
+            var line = _data.Elements("line").FirstOrDefault(l => IsSameLine(l, reference));
+            return (string)line?.Attribute("e164");
+        }
+
+        private static bool IsSameLine(XElement first, XElement second)
+        {
+            return (string)first.Attribute("pattern") == (string)second.Attribute("pattern")
+                && (string)first.Attribute("partition") == (string)second.Attribute("partition");
+        }
+    }
+}
