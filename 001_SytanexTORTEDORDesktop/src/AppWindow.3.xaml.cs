@@ -1,6 +1,7 @@
 using C1.WPF;
 using C1.WPF.Theming;
 using Sytanex.TORTEDOR.Collections.Geolocation;
+using Sytanex.TORTEDOR.Collections.SpeedDials;
 using Sytanex.TORTEDOR.Collections.StatusBar;
 using Sytanex.TORTEDOR.Common.Enums;
 using Sytanex.TORTEDOR.Desktop.Collections.DataContexts;

@@ -13,7 +13,7 @@ namespace PhoneSystem
     /// Every member runs under one lock. Each change ends in Publish, which compares what every
     /// monitored line sees with what the console was last told and sends the difference as events.
     /// </summary>
-    public class CallManager
+    public partial class CallManager
     {
         public const string ParkPartition = "Park";
 
@@ -182,6 +182,12 @@ namespace PhoneSystem
                 case "DTMF":
                     Need(f, 6);
                     Dtmf(LineOf(f), CallOf(f[4]), f[5]);
+                    break;
+                case "WATCH":
+                case "UNWATCH":
+                case "FORWARDSTATE":
+                    Need(f, 2);
+                    Watch(f[0], f[1]);
                     break;
                 case "TEXT":
                     Need(f, 5);
@@ -491,6 +497,8 @@ namespace PhoneSystem
                 var by = call.ParkedBy;
                 Send("PARKEDADDED", call.ParkNumber, ParkPartition, Id(call.Id), RemoteOf(call, null).Number, by.Mac, by.Number, by.Partition);
             }
+
+            PublishWatched();
         }
 
         private static string ParkKey(PhoneCall call)

@@ -21,6 +21,10 @@
 //   REVERT parkNumber                         send a parked call back, ringing, to the line that parked it
 //   DTMF mac number partition callId digit    send a key tone (0-9 * # A-D) into the call
 //   TEXT mac partition title text             show a text on the phone's display
+//   WATCH number                              report whether a number (a speed dial) is busy: now and on
+//                                             every change, by NUMBERSTATE
+//   UNWATCH number                            stop reporting it
+//   FORWARDSTATE number                       ask where the number's calls are forwarded: CALLFORWARD
 //   SHUTDOWN                                  end the helper
 //
 // Events (helper -> console):
@@ -34,6 +38,10 @@
 //   CONSULTCONNECTED mac number partition callId consultCallId        the consulted party answered
 //   PARKEDADDED parkNumber parkPartition callId remoteNumber parkerMac parkerNumber parkerPartition
 //   PARKEDREMOVED parkNumber parkPartition callId
+//   NUMBERSTATE number BUSY|IDLE              a watched number takes part in a call, or none
+//   CALLFORWARD number NONE|NUMBER|VOICEMAIL destination
+//                                             where its calls are forwarded (destination: for NUMBER);
+//                                             also sent when a watched number's forwarding changes
 //   ERROR text                                a command that could not be carried out
 using System;
 using System.IO;

@@ -4,6 +4,8 @@
 // http://127.0.0.1:<port>/ (see AxlServer.cs). Either or both may be given. Commands typed on its
 // console:
 //   ring <line> <from> [name]   rings a monitored line from an outside number
+//   forward <number> [to]       forwards the calls of a number to another ("voicemail" for its
+//                               voicemail), or no more without one
 //   quit                        ends it
 using System;
 using System.Globalization;
@@ -35,7 +37,7 @@ namespace PhoneSystem
                 if (port > 0)
                 {
                     server.Start();
-                    Console.WriteLine("JTAPI helper stand-in on 127.0.0.1:" + port + ". Commands: ring <line> <from> [name], quit.");
+                    Console.WriteLine("JTAPI helper stand-in on 127.0.0.1:" + port + ". Commands: ring <line> <from> [name], forward <number> [to], quit.");
                 }
                 string line;
                 while ((line = Console.ReadLine()) != null)
@@ -47,8 +49,10 @@ namespace PhoneSystem
                         return 0;
                     if (words[0] == "ring" && words.Length >= 3)
                         Console.WriteLine(manager.Ring(words[1], words[2], string.Join(" ", words, 3, words.Length - 3)));
+                    else if (words[0] == "forward" && words.Length >= 2)
+                        Console.WriteLine(manager.Forward(words[1], words.Length > 2 ? words[2] : null));
                     else
-                        Console.WriteLine("Commands: ring <line> <from> [name], quit.");
+                        Console.WriteLine("Commands: ring <line> <from> [name], forward <number> [to], quit.");
                 }
                 // Without a console to read, it runs until the helper is told to shut down.
                 Thread.Sleep(Timeout.Infinite);

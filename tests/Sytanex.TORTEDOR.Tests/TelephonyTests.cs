@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Globalization;
@@ -7,9 +8,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
 using Sytanex.TORTEDOR.Collections.Calls;
+using Sytanex.TORTEDOR.Collections.SpeedDials;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
@@ -23,6 +26,7 @@ using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Java;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Sytanex.TORTEDOR.ViewModels.Entities.Calls;
+using Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials;
 using Xunit;
 
 namespace Sytanex.TORTEDOR.Tests
@@ -220,6 +224,61 @@ namespace Sytanex.TORTEDOR.Tests
             }
         }
 
+        [Fact]
+        public void AMonitoredSpeedDialIsBusyWhileItsNumberIsInACall()
+        {
+            StartPhoneSystem();
+            var tab = MonitoredSpeedDials();
+            try
+            {
+                var speedDial = Events.Get(() => tab.SpeedDials.Single());
+
+                EventManager.MakeCall(Mac, "1001", Outside, _internal);
+                WaitFor(() => speedDial.IsBusy);
+                var call = WaitForCall("1001", c => c.State == CallStates.Connected);
+                CUCMCommandManager.EndCall(Mac, "1001", call.Number, call.ID, _internal);
+                WaitFor(() => !speedDial.IsBusy);
+            }
+            finally
+            {
+                Events.Get(() =>
+                {
+                    tab.StopMonitoring();
+                    return true;
+                });
+            }
+        }
+
+        [Fact]
+        public void ASpeedDialShowsWhereItsNumberIsForwarded()
+        {
+            StartPhoneSystem();
+            _phoneSystem.StandardInput.WriteLine("forward " + Outside + " voicemail");
+            WaitForConsole(Outside + " is forwarded to voicemail.");
+            var tab = MonitoredSpeedDials();
+            try
+            {
+                var speedDial = Events.Get(() => tab.SpeedDials.Single());
+
+                Events.Get(() =>
+                {
+                    EventManager.GetInitialCallForwardPresence();
+                    return true;
+                });
+
+                WaitFor(() => speedDial.CallForwardState == CallForwardStates.ToVoiceMail);
+                Assert.Equal("Call forwarded to voice mail", Events.Get(() => speedDial.CallForwardStatus));
+            }
+            finally
+            {
+                Events.Get(() =>
+                {
+                    tab.StopMonitoring();
+                    return true;
+                });
+            }
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -293,6 +352,34 @@ namespace Sytanex.TORTEDOR.Tests
                 SynchronizationContext.SetSynchronizationContext(context);
                 EventManager.JavaProviderInServiceEvent -= handler;
             }
+        }
+
+        /// <summary>
+        /// A tab with a speed dial of the outside number, whose number the helper watches (as the
+        /// window has it once the helper is in service).
+        /// </summary>
+        private static SpeedDialDataContext MonitoredSpeedDials()
+        {
+            LanguageService.Init(new ResourceManager("Sytanex.TORTEDOR.Desktop.Properties.Resources", typeof(TelephonyTests).Assembly), CultureInfo.InvariantCulture);
+            return Events.Get(() =>
+            {
+                SpeedDialCollection.GetInstance().Initialize();
+                var tab = new SpeedDialDataContext(new ObservableCollection<SpeedDial> { new SpeedDial("Outside", "Outside", Outside, "Contacts", null) }, "Contacts");
+                EventManager.MonitorSpeedDials();
+                return tab;
+            });
+        }
+
+        private void WaitForConsole(string text)
+        {
+            var watch = Stopwatch.StartNew();
+            string line;
+            while (_console.TryTake(out line, Math.Max(0, Timeout - (int)watch.ElapsedMilliseconds)))
+            {
+                if (line == text)
+                    return;
+            }
+            Assert.Fail("The stand-in did not write: " + text);
         }
 
         /// <summary>

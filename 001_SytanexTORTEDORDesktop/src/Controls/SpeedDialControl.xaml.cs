@@ -295,7 +295,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             try
             {
                 //open the CSV file, which has headers
-                using (CsvReader csv = new CsvReader(new StreamReader(System.IO.File.Open(filename, FileMode.Open, FileAccess.ReadWrite)), true))
+                using (CsvReader csv = new CsvReader(new StreamReader(System.IO.File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)), true))
                 {
                     // The first record is read before the headers are taken, so the field mappings
                     // below can sample its values. The do-while loop then processes that same
@@ -468,7 +468,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                                 }
                             }
 
-                            SpeedDial speedDial = new SpeedDial(name, name, number.Replace("+", ""), title, partition1)
+                            SpeedDial speedDial = new SpeedDial(string.IsNullOrEmpty(displayName) ? name : displayName, name, number.Replace("+", ""), title, partition1)
                             {
                                 Email = email,
                                 Department = department

@@ -8,8 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using AXLAPIService;
-using CallControlSDK;
 using C1.WPF;
 using Sytanex.TORTEDOR.Collections.Shared;
 using Sytanex.TORTEDOR.Collections.SpeedDials;
@@ -18,9 +16,6 @@ using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models;
 using Sytanex.TORTEDOR.Models.Entities;
-using Sytanex.TORTEDOR.Models.Entities.Lines;
-using Sytanex.TORTEDOR.Models.Events;
-using Sytanex.TORTEDOR.Models.Interfaces;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.DialRules;
@@ -32,7 +27,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
-using Sytanex.TORTEDOR.Desktop.Base;
 using System.Windows.Data;
 using Sytanex.Logging;
 using Sytanex.TORTEDOR.Desktop.Helpers;
@@ -792,7 +786,6 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                     return;
                 }
 
-                context.EditedSpeedDial.OldNumber = context.EditedSpeedDial.Number;
                 e.Handled = false;
             }
             else
@@ -811,8 +804,6 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
                     return;
                 }
-
-                context.EditedSpeedDial.OldNumber = context.EditedSpeedDial.Number;
 
             }
             // Reached on Enter and on every other key in a regular tab, so all speed dials are
@@ -1231,7 +1222,6 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
                 return;
             }
-            context.EditedSpeedDial.OldNumber = context.EditedSpeedDial.Number;
             SpeedDialListSave();
         }
 

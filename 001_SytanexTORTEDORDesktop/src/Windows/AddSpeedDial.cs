@@ -5,7 +5,6 @@ using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.Entities.Directories;
 using Sytanex.TORTEDOR.Services.Config;
-using Sytanex.TORTEDOR.Services.SpeedDials;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -13,6 +13,7 @@ using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Monitoring;
 using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials;
 
 namespace Sytanex.TORTEDOR.JavaProxy
 {
@@ -116,6 +117,7 @@ namespace Sytanex.TORTEDOR.JavaProxy
             // A helper started anew knows no lines yet.
             foreach (var line in MonitoringService.GetMonitoredPoints())
                 CUCMCommandManager.MonitorLine(line.MAC, line.Number, line.PartitionName);
+            SpeedDialCollection.GetInstance().WatchAgain();
 
             try
             {
@@ -256,6 +258,12 @@ namespace Sytanex.TORTEDOR.JavaProxy
                 case "PARKEDREMOVED":
                     EventManager.RemoveParkedCall(f[1], Id(f[3]));
                     break;
+                case "NUMBERSTATE":
+                    EventManager.SetSpeedDialState(f[1], f[2] == "BUSY");
+                    break;
+                case "CALLFORWARD":
+                    EventManager.SetSpeedDialCallForward(f[1], ForwardOf(f[2]), f[3]);
+                    break;
                 case "ERROR":
                     Logger.Log("The JTAPI helper refused a command: " + f[1], Logger.LEVEL.ERROR);
                     break;
@@ -268,6 +276,19 @@ namespace Sytanex.TORTEDOR.JavaProxy
         private static int Id(string id)
         {
             return int.Parse(id, CultureInfo.InvariantCulture);
+        }
+
+        private static CallForwardStates ForwardOf(string state)
+        {
+            switch (state)
+            {
+                case "NUMBER":
+                    return CallForwardStates.ToNumber;
+                case "VOICEMAIL":
+                    return CallForwardStates.ToVoiceMail;
+                default:
+                    return CallForwardStates.NotEnabled;
+            }
         }
 
         private static CallStates StateOf(string state)

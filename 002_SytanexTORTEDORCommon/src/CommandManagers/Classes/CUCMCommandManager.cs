@@ -128,6 +128,27 @@ namespace Sytanex.TORTEDOR.CommandManagers.Classes
             Send(new[] { "JOIN", mac, lineNumber, partitionName, Id(callId) }.Concat(otherCallIds.Select(Id)).ToArray());
         }
 
+        /// <summary>
+        /// Has the helper report whether the number is busy, now and on every change.
+        /// </summary>
+        internal static void WatchNumber(string number)
+        {
+            Send("WATCH", number);
+        }
+
+        internal static void UnwatchNumber(string number)
+        {
+            Send("UNWATCH", number);
+        }
+
+        /// <summary>
+        /// Asks the helper where the calls of the number are forwarded.
+        /// </summary>
+        internal static void AskCallForward(string number)
+        {
+            Send("FORWARDSTATE", number);
+        }
+
         private static void Send(params string[] fields)
         {
             JTAPIProcessor.Instance.Send(fields);

@@ -418,5 +418,73 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             AxlConnectionFailedEvent?.Invoke(null, EventArgs.Empty);
         }
+
+        // Speed dials (issue 8)
+        public static event EventHandler<DirectoryGridUpdateEventArg> SpeedDialGridUpdateEvent;
+        public static event EventHandler<SearchBehaviorEventArgs> SearchBehaviorEvent;
+        public static event EventHandler<SpeedDialRemoteImportEventArg> SpeedDialRemoteImportEventHandler;
+        public static event EventHandler<PopulateDialBoxEventArg> PopulateDialBoxEvent;
+
+        /// <summary>Has the speed-dial lists build their columns again from the layout.</summary>
+        public static void UpdateSpeedDialGrid()
+        {
+            SpeedDialGridUpdateEvent?.Invoke(null, new DirectoryGridUpdateEventArg());
+        }
+
+        /// <summary>Shows the number in the main window's dial box.</summary>
+        public static void PopulateDialBox(string number)
+        {
+            PopulateDialBoxEvent?.Invoke(null, new PopulateDialBoxEventArg { Number = number });
+        }
+
+        /// <summary>
+        /// Adds the speed dial to the tab its Title names, unless the speed dials are locked or the
+        /// tab is another operator's.
+        /// </summary>
+        public static void AddSpeedDial(SpeedDial speedDial)
+        {
+            ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().AddToTab(speedDial);
+        }
+
+        /// <summary>
+        /// The speed dials changed: they show the states known of their numbers, and the monitoring
+        /// follows their numbers.
+        /// </summary>
+        public static void UpdateSpeedDialMonitor()
+        {
+            ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().Update();
+        }
+
+        /// <summary>
+        /// Has the JTAPI helper watch the numbers of the speed dials: whether each is busy.
+        /// </summary>
+        public static void MonitorSpeedDials()
+        {
+            ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().Monitor();
+        }
+
+        /// <summary>
+        /// Asks the JTAPI helper where the calls of each watched speed-dial number are forwarded.
+        /// </summary>
+        public static void GetInitialCallForwardPresence()
+        {
+            ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().AskCallForward();
+        }
+
+        /// <summary>Asks the window for the speed dials of a phone book at an address.</summary>
+        internal static void RaiseSpeedDialRemoteImport(SpeedDialRemoteImportEventArg arg)
+        {
+            SpeedDialRemoteImportEventHandler?.Invoke(null, arg);
+        }
+
+        internal static void SetSpeedDialState(string number, bool isBusy)
+        {
+            ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().SetState(number, isBusy);
+        }
+
+        internal static void SetSpeedDialCallForward(string number, CallForwardStates state, string destination)
+        {
+            ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().SetCallForward(number, state, destination);
+        }
     }
 }

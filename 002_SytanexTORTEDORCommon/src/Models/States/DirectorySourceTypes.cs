@@ -11,6 +11,7 @@ namespace Sytanex.TORTEDOR.Models.States
         MySQL,
         MSSQL,
         Remote,
-        UDS
+        UDS,
+        SYTANEX
     }
 }

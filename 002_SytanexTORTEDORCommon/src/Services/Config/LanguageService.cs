@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Resources;
 using System.Runtime.CompilerServices;
+using Sytanex.TORTEDOR.Models.States;
 
 namespace Sytanex.TORTEDOR.Services.Config
 {
@@ -57,6 +58,9 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string AppWindowUnLockSpeedDials => Get();
         public string AxlPrimaryUrlValidationMessage => Get();
         public string CUCMPrimaryIPValidationMessage => Get();
+        public string CallForwardStateNotEnabled => Get();
+        public string CallForwardStateToNumber => Get();
+        public string CallForwardStateToVoiceMail => Get();
         public string CallManagerControlHeader => Get();
         public string ConfigDirectoryRuleDisclaimerFull => Get();
         public string ConfigurationControlEnableDebugMode => Get();
@@ -204,5 +208,25 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string StatusBarStatusStartingServices => Get();
         public string TrialInvalidEmail => Get();
         public string TrialValidationMsg => Get();
+
+        /// <summary>
+        /// Writes the speed dial's CallForwardStatus, the text of its CallForwardState.
+        /// </summary>
+        public void ApplyCallForwardStatus(Models.Entities.SpeedDial speedDial)
+        {
+            // Inside Services, SpeedDial names the namespace Services.SpeedDial.
+            switch (speedDial.CallForwardState)
+            {
+                case CallForwardStates.ToNumber:
+                    speedDial.CallForwardStatus = CallForwardStateToNumber;
+                    break;
+                case CallForwardStates.ToVoiceMail:
+                    speedDial.CallForwardStatus = CallForwardStateToVoiceMail;
+                    break;
+                default:
+                    speedDial.CallForwardStatus = CallForwardStateNotEnabled;
+                    break;
+            }
+        }
     }
 }

@@ -1,0 +1,10 @@
+using System;
+using Sytanex.TORTEDOR.Models.States.SearchBehavior;
+
+namespace Sytanex.TORTEDOR.EventsArgs.Events
+{
+    public class SearchBehaviorEventArgs : EventArgs
+    {
+        public SearchBehaviorEnum SearchBehavior { get; set; }
+    }
+}
