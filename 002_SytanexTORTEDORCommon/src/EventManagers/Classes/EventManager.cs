@@ -486,5 +486,56 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().SetCallForward(number, state, destination);
         }
+
+        // Issue 5: main-window events
+        public static event EventHandler ClearDialBoxEvent;
+        public static event EventHandler UpdateStatusEvent;
+        public static event EventHandler<ConfigurationChangedEventArg> ConfigurationChangedEvent;
+        public static event EventHandler<ShowSendTextWindowEventArg> ShowSendTextWindowEvent;
+        public static event EventHandler<LineLabelWindowEventArg> LineLabelWindowEvent;
+        public static event EventHandler<GenericEventArg<Line>> ChangeLineColorPopupWindowEvent;
+        public static event EventHandler ActivateMainWindowEvent;
+        public static event EventHandler<StatusBarStatusEventArg> StatusBarStatusChangedEventHandler;
+        public static event EventHandler<DebugDialogWindowEventArg> OpenDebugDialogWindow;
+        public static event EventHandler ShowOptionsPasswordDialogEvent;
+        public static event EventHandler ReloadProfileEvent;
+        public static event EventHandler RestartConsoleEvent;
+        public static event EventHandler CloseAllWindowsEvent;
+
+        /// <summary>Has the main window look at the connection state again.</summary>
+        public static void RaiseUpdateStatus()
+        {
+            UpdateStatusEvent?.Invoke(null, EventArgs.Empty);
+        }
+
+        /// <summary>Tells the main window whether the options changed what the services use.</summary>
+        public static void ConfigurationChanged(bool isChanged)
+        {
+            ConfigurationChangedEvent?.Invoke(null, new ConfigurationChangedEventArg { IsChanged = isChanged });
+        }
+
+        /// <summary>Shows the text in the status bar; with isControlsEnabled, enables or disables the controls.</summary>
+        public static void RaiseStatusBarStatus(string status, bool? isControlsEnabled = null)
+        {
+            StatusBarStatusChangedEventHandler?.Invoke(null, new StatusBarStatusEventArg { Status = status, IsControlsEnabled = isControlsEnabled });
+        }
+
+        /// <summary>Has the main window open the options behind the configuration password.</summary>
+        public static void RaiseShowOptionsPasswordDialog(object sender)
+        {
+            ShowOptionsPasswordDialogEvent?.Invoke(sender, EventArgs.Empty);
+        }
+
+        /// <summary>Tells every window that the profile was saved anew.</summary>
+        public static void ReloadProfile()
+        {
+            ReloadProfileEvent?.Invoke(null, EventArgs.Empty);
+        }
+
+        /// <summary>Has the main window restart the console.</summary>
+        public static void RestartConsole()
+        {
+            RestartConsoleEvent?.Invoke(null, EventArgs.Empty);
+        }
     }
 }

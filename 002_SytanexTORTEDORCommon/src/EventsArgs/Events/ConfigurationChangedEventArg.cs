@@ -1,0 +1,9 @@
+using System;
+
+namespace Sytanex.TORTEDOR.EventsArgs.Events
+{
+    public class ConfigurationChangedEventArg : EventArgs
+    {
+        public bool IsChanged { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Sytanex.TORTEDOR.EventsArgs.Events
+{
+    public class DebugDialogWindowEventArg : EventArgs
+    {
+        public bool InDebugMode { get; set; }
+    }
+}
