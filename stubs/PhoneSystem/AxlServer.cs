@@ -12,6 +12,8 @@
 //                                   associatedDevices/device* (the phones carrying it)
 //   getUser userid                  user: userid, lines/line*: pattern, routePartitionName,
 //                                   e164Number (the user's line appearances, in order)
+//   doAuthenticateUser userid, password
+//                                   userAuthenticated: whether the data file's user has that password
 //   listApplicationDialRules, listDirectoryLookupDialRules
 //                                   dialRule*: name, numberBeginsWith, numberOfDigits,
 //                                   digitsToBeRemoved, prefixPattern
@@ -175,6 +177,9 @@ namespace PhoneSystem
                     return new XElement("user",
                         new XElement("userid", userId),
                         new XElement("lines", user.Elements("line").Select(l => new XElement("line", Dirn(l), new XElement("e164Number", E164(l))))));
+                case "doAuthenticateUser":
+                    var signingIn = _data.Elements("user").FirstOrDefault(u => (string)u.Attribute("id") == (string)call.Element("userid"));
+                    return new XElement("userAuthenticated", signingIn != null && (string)signingIn.Attribute("password") == (string)call.Element("password"));
                 case "listApplicationDialRules":
                     return DialRules("application");
                 case "listDirectoryLookupDialRules":

@@ -10,6 +10,7 @@ using AXLAPI;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Services;
+using Sytanex.TORTEDOR.Services.Authentication;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.CUCMHelper;
 using Sytanex.TORTEDOR.Services.DeviceCache;
@@ -72,6 +73,15 @@ namespace Sytanex.TORTEDOR.Tests
         {
             Assert.True(AxlService.Instance.SendAxlTestReq(_address, User, Password));
             Assert.False(AxlService.Instance.SendAxlTestReq(_address, User, "wrong"));
+        }
+
+        [Fact]
+        public void DirectSignInTakesTheUsersOwnPasswordOnly()
+        {
+            var profile = ProfileConfigurationService.Current.Profile;
+
+            Assert.True(AuthUserService.AuthenticateUser(profile, "operator", "operator-secret"));
+            Assert.False(AuthUserService.AuthenticateUser(profile, "operator", "wrong"));
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using Sytanex.TORTEDORService.Interfaces;
 using Sytanex.Logging;
 using Sytanex.TORTEDOR.Services.Authentication;
 using Sytanex.TORTEDOR.Services.Config;
@@ -174,7 +173,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                     // the dialog open for another try.
                     if (!status.IsServerCompatible)
                     {
-						MessageBoxResult result = CustomMessageBox.Show("Server Error", Sytanex.TORTEDOR.Services.Config.LanguageService.Current.CredentialDialogAuthFailed, MessageBoxButton.OKCancel);
+						MessageBoxResult result = CustomMessageBox.Show(Sytanex.TORTEDOR.Services.Config.LanguageService.Current.CredentialDialogAuthFailed, "Server Error", MessageBoxButton.OKCancel);
 
                         if (result == MessageBoxResult.OK)
                         {
@@ -206,7 +205,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                         {
 							// Any other failure is treated as a lost connection and offers the
 							// same fallback as an incompatible server.
-							MessageBoxResult result = CustomMessageBox.Show("Server Connection Lost!", Sytanex.TORTEDOR.Services.Config.LanguageService.Current.CredentialDialogAuthFailed, MessageBoxButton.OKCancel);
+							MessageBoxResult result = CustomMessageBox.Show(Sytanex.TORTEDOR.Services.Config.LanguageService.Current.CredentialDialogAuthFailed, "Server Connection Lost!", MessageBoxButton.OKCancel);
 
                             if (result == MessageBoxResult.OK)
                             {

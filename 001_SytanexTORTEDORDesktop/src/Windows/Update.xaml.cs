@@ -6,11 +6,11 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
     using System.Windows;
 
     using Sytanex.TORTEDOR.EventManagers.Classes;
-    using Sytanex.TORTEDOR.Desktop.Windows.Base;
     using System.Windows.Controls;
     using System.Windows.Threading;
     using Sytanex.TORTEDOR.EventsArgs.Events;
     using System.ComponentModel;
+    using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
     /// <summary>
     /// Interaction logic for Update.xaml

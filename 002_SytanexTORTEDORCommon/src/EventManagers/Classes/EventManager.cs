@@ -537,5 +537,14 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             RestartConsoleEvent?.Invoke(null, EventArgs.Empty);
         }
+
+        // Issue 11: management server updates
+        public static event EventHandler<UpdateInfoEventArg> UpdateAvailableEvent;
+
+        /// <summary>Tells what the management server offers as the newest version.</summary>
+        internal static void RaiseUpdateAvailable(UpdateInfoEventArg updateInfo)
+        {
+            UpdateAvailableEvent?.Invoke(null, updateInfo);
+        }
     }
 }

@@ -173,6 +173,7 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string MainWindowStatusLoadingJTAPI => Get();
         public string MainWindowStatusReady => Get();
         public string MainWindowStatusReadyNoParkReg => Get();
+        public string MainWindowStatusServerUnreachable => Get();
         public string MainWindowStatusStartJava => Get();
         public string MainWindowStatusWaitingForJava => Get();
         public string MainWindowStatusWaitingToConnect => Get();
@@ -191,6 +192,7 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string ResetPasswordEntryInvalidCredentials => Get();
         public string SendTextWindowSendMessagaTitle => Get();
         public string SendTextWindowSendMessage => Get();
+        public string ServerControlHeader => Get();
         public string SettingsControlContentNullPassword => Get();
         public string SettingsControlContentPasswordsMatch => Get();
         public string SettingsControlContentPasswordsNotMatch => Get();
