@@ -22,7 +22,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
         private void BtnBrowse_OnClick(object sender, RoutedEventArgs e)
         {
-            var dialog = new OpenFileDialog { DefaultExt = ".exe", Filter = "Executable Files (.exe)|*.exe" };
+            var dialog = new OpenFileDialog { DefaultExt = ".xml", Filter = "XML documents (.xml)|*.xml" };
             var result = dialog.ShowDialog();
 
             if (result.Value)

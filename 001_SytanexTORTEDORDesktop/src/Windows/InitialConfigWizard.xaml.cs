@@ -108,7 +108,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // starts out with matching confirmations.
             Profile.AxlPasswordConfirm = Profile.AxlPassword;
             Profile.CUCMAppPasswordConfirm = Profile.CUCMAppPassword;
-            CallManagerControl.DataContext = Profile;
+            CallManagerControl.Load(Profile);
             DialRulesControl.Load(Profile);
             DialRulesControl.ShowDialRules();
             Server.Load(Profile);
@@ -137,13 +137,13 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             var axlAddress3 = CallManagerControl.AXLAddress3.Text.Trim();
             Logger.Log($"The third AXL IP address is {axlAddress3}", Logger.LEVEL.INFO);
 
-            var axlUserName = CallManagerControl.CUCMAppUserName.Text.Trim();
+            var axlUserName = CallManagerControl.AXLAppUserName.Text.Trim();
             Logger.Log($"The AXL uername is {axlUserName}", Logger.LEVEL.INFO);
 
-            var axlUserNameFromUI = CallManagerControl.CUCMAppUserName.Text.Trim();
+            var axlUserNameFromUI = CallManagerControl.AXLAppUserName.Text.Trim();
             Logger.Log($"The AXL user name from the UI is {axlUserNameFromUI}", Logger.LEVEL.INFO);
 
-            var axlPassword = CallManagerControl.CUCMAppPassword.Password.Trim();
+            var axlPassword = CallManagerControl.AXLAppPassword.Password.Trim();
 
             // Always holds three entries in field order. Blank fields stay in the list as empty
             // strings.
@@ -203,7 +203,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             DialRulesControl.DialRulesMessage.Text = LanguageService.Current.ConfigDirectoryRuleDisclaimerFull;
             DialRulesControl.SaveConfigDialRulesButton.Content = LanguageService.Current.InitialConfigWizardTitleDialRule;
             BackBtn.IsEnabled = true;
-            // Assigning a local value here replaces the Password.IsComplete binding that the
+            // Assigning a local value here replaces the IsComplete binding that the
             // password step puts on this button, so Next is enabled again after going back from
             // that step.
             NextBtn.IsEnabled = true;
@@ -218,7 +218,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             NextBtn.Content = LanguageService.Current.InitialConfigWizardButtonFinish;
             PasswordControl.DataContext = _passwordModel;
             // Finish stays disabled until the password model reports the entry is complete.
-            NextBtn.SetBinding(IsEnabledProperty, "Password.IsComplete");
+            NextBtn.SetBinding(IsEnabledProperty, "IsComplete");
             NextBtn.DataContext = _passwordModel;
         }
 

@@ -3,9 +3,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Sytanex.TORTEDOR.Collections.Windows;
-using Sytanex.TORTEDOR.Controllers.Controllers;
 using Sytanex.TORTEDOR.Desktop.Windows;
-using PageSwitcherDemo;
 using Sytanex.TORTEDOR.Desktop.Properties;
 
 namespace Sytanex.TORTEDOR.Desktop.Windows

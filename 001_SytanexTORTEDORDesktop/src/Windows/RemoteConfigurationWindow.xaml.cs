@@ -109,7 +109,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         {
             // OK is enabled only while the address box has text. Whitespace alone still enables
             // it.
-            btnOK.IsEnabled = !String.IsNullOrEmpty(ctrlRemoteConfig.txtbxRemoteConfig.Text);
+            btnOK.IsEnabled = !String.IsNullOrEmpty(ctrlRemoteConfig.txtPath.Text);
         }
 
         /// <summary>

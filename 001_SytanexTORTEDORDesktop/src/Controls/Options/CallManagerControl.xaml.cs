@@ -1,15 +1,13 @@
-using Sytanex.TORTEDOR.ControlManager.Classes;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Profiles;
-using Sytanex.TORTEDOR.Services.Validation;
-using Sytanex.TORTEDOR.ViewModels.RelayCommand;
 using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 {
@@ -43,6 +41,21 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 		#region Local Members
 
 		private Profile _oProfile;
+
+		#endregion
+
+		#region Fields read by the wizard
+
+		public TextBox CUCMAddress1 { get { return txtCUCMPrimaryIP; } }
+		public TextBox CUCMAddress2 { get { return txtCUCMSecondaryIP; } }
+		public TextBox CUCMAddress3 { get { return txtCUCMTertiaryIP; } }
+		public TextBox AXLAddress { get { return txtAxlPrimaryUrl; } }
+		public TextBox AXLAddress2 { get { return txtAxlSecondUrl; } }
+		public TextBox AXLAddress3 { get { return txtAxlThirdUrl; } }
+		public TextBox CUCMAppUserName { get { return txtCUCMAppUser; } }
+		public PasswordBox CUCMAppPassword { get { return pbAppPassword; } }
+		public TextBox AXLAppUserName { get { return txtUserName; } }
+		public PasswordBox AXLAppPassword { get { return pbAXLPassword; } }
 
 		#endregion
 
@@ -103,6 +116,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 		{
 			// The same profile becomes the binding source and the target of UpdateSource.
 			DataContext = _oProfile = profile;
+			// The password boxes have no binding, so Save keeps the stored passwords only if they are shown.
+			pbAppPassword.Password = profile.CUCMAppPassword;
+			pbAXLPassword.Password = profile.AxlPassword;
 			
 		}
 

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Sytanex.TORTEDOR.Desktop.Helpers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
+using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Services.Config;
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
@@ -44,6 +45,16 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                                       : FontWeights.Normal;
                 EventManager.ChangeFontWeightEvent +=
                     (obj, args) => this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+            }
+
+            private void PasswordChanged(object sender, RoutedEventArgs e)
+            {
+                // A password box cannot be bound, so both entries are handed to the wizard's model.
+                var model = DataContext as PasswordModel;
+                if (model == null)
+                    return;
+                model.Password = tbOldPassword.Password;
+                model.ConfirmPassword = tbNewPassword.Password;
             }
         }
 }

@@ -38,8 +38,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 			{
 				_oldServer = TxtServer.Text = "http://" + profile.AxlPrimaryUrl + ":8080";
 			}
-			_oldUser = TxtUser.Text = profile.RealTimeServerUsername;
-			_oldPassword = TxtPassword.Password = profile.RealTimeServerPassword;
+			_oldUser = TxtUser.Text = profile.RealTimeServerUsername ?? "";
+			_oldPassword = TxtPassword.Password = profile.RealTimeServerPassword ?? "";
 			_oldPilots = TxtPilots.Text = profile.HuntPilotsAsString;
 		}
 		public Profile Save(Profile profile)

@@ -6,6 +6,7 @@ using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Sytanex.TORTEDOR.EventsArgs.Events;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 {

@@ -27,7 +27,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             _defaultDictionary = Application.Current.Resources.MergedDictionaries[0];
             
             // Starts from the saved scheme so SelectCurrent can match it to an item Tag.
-            _scheme = Sytanex.TORTEDOR.Desktop.Properties.Settings.Default["scheme"].ToString();
+            _scheme = Sytanex.TORTEDOR.Desktop.Properties.Settings.Default["Theme"].ToString();
 
             this.InitializeComponent();
         }
@@ -35,7 +35,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         public void CommitCurrentScheme()
         {
             // Only this method persists the choice; selecting an item previews it without saving.
-            Sytanex.TORTEDOR.Desktop.Properties.Settings.Default["scheme"] = _scheme;
+            Sytanex.TORTEDOR.Desktop.Properties.Settings.Default["Theme"] = _scheme;
             Sytanex.TORTEDOR.Desktop.Properties.Settings.Default.Save();
         }
 

@@ -546,5 +546,14 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             UpdateAvailableEvent?.Invoke(null, updateInfo);
         }
+
+        // Issue 10: options pages
+        public static event EventHandler<CustomDataChangedEventArg> CustomDataChangedEvent;
+
+        /// <summary>Tells whether the named options page holds changed data.</summary>
+        public static void CustomDataChanged(string name, bool isChanged)
+        {
+            CustomDataChangedEvent?.Invoke(null, new CustomDataChangedEventArg { Name = name, IsChanged = isChanged });
+        }
     }
 }

@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using Sytanex.TORTEDOR.Models.Entities;
+using Sytanex.TORTEDOR.Services.Profiles;
+using Xunit;
+
+namespace Sytanex.TORTEDOR.Tests
+{
+    public class OptionsTests
+    {
+        [Fact]
+        public void ANewPasswordIsCompleteOnlyWhenBothEntriesAreTheSame()
+        {
+            var model = new PasswordModel();
+            var changes = new List<string>();
+            model.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
+
+            model.Password = "Secret";
+            Assert.False(model.IsComplete);
+
+            model.ConfirmPassword = "secret";
+            Assert.False(model.IsComplete);
+
+            model.ConfirmPassword = "Secret";
+            Assert.True(model.IsComplete);
+            Assert.Equal(new[] { "IsComplete", "IsComplete", "IsComplete" }, changes);
+
+            model.Password = model.ConfirmPassword = "";
+            Assert.False(model.IsComplete);
+        }
+
+        [Fact]
+        public void SwitchingServerManagementRestartsTheConsole()
+        {
+            var before = new Profile { Aco4XWepApiPath = "http://" };
+            var after = before.Copy();
+            after.IsConsoleManegedByServer = true;
+            after.Aco4XWepApiPath = "http://127.0.0.1:8090";
+
+            Assert.True(ProfileChanges.NeedsConsoleRestart(before, after));
+            Assert.True(ProfileChanges.IsServerOptionChanged(before, after));
+        }
+
+        [Fact]
+        public void ServerSettingsCountOnlyForAServerManagedConsole()
+        {
+            var local = new Profile { Aco4XWepApiPath = "http://127.0.0.1:8090" };
+            var localEdited = local.Copy();
+            localEdited.Aco4XWepApiPath = "http://127.0.0.1:8091";
+            localEdited.TenantId = "";
+
+            Assert.False(ProfileChanges.IsServerOptionChanged(local, localEdited));
+
+            var managed = new Profile { IsConsoleManegedByServer = true, Aco4XWepApiPath = "http://127.0.0.1:8090" };
+            var managedEdited = managed.Copy();
+            managedEdited.TenantId = "";
+            Assert.False(ProfileChanges.IsServerOptionChanged(managed, managedEdited));
+
+            managedEdited.IsServerMultiTenant = true;
+            managedEdited.TenantId = "tenant-2";
+            Assert.True(ProfileChanges.IsServerOptionChanged(managed, managedEdited));
+            Assert.False(ProfileChanges.NeedsConsoleRestart(managed, managedEdited));
+        }
+    }
+}
