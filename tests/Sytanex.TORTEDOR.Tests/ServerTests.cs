@@ -10,6 +10,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Sytanex.TORTEDOR.Collections.Windows;
+using Sytanex.TORTEDOR.Services.SpeedDial;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.States;
@@ -123,6 +124,7 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.Equal(new[] { ("sd-1", "op-1", "Reception"), ("sd-2", "op-2", "Night desk") }, tabs.Select(t => (t.Id, t.Owner, t.Title)));
             var speedDial = tabs[0].SpeedDials[0];
             Assert.Equal(("Back office", "1002", "Administration", "Internal"), (speedDial.Name, speedDial.Number, speedDial.Department, speedDial.Partition));
+            Assert.Equal(new[] { "Reception", "Night desk" }, SpeedDialService.LoadSpeedDials().SpeedDialTabs.Select(t => t.Title));
 
             await SpeedDialManager.Instance.DeleteSpeedDialFromServer("sd-1");
             await SpeedDialManager.Instance.GetAllSpeedDialsFromServer();

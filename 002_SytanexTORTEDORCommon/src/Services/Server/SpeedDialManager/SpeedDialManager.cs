@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Sytanex.Logging;
+using Sytanex.TORTEDOR.Models.Entities;
+using Sytanex.TORTEDOR.Services.SpeedDial;
 
 namespace Sytanex.TORTEDOR.Services.Server.SpeedDialManager
 {
@@ -22,13 +25,29 @@ namespace Sytanex.TORTEDOR.Services.Server.SpeedDialManager
         /// <summary>The server's tabs as read last; empty until then.</summary>
         public List<ServerSpeedDialTab> Tabs { get; private set; } = new List<ServerSpeedDialTab>();
 
-        /// <summary>Reads the server's tabs into Tabs; a failure is logged and keeps them.</summary>
+        /// <summary>
+        /// Reads the server's tabs into Tabs and puts them in the stored speed dials in place of
+        /// the server tabs stored before (local tabs stay); a failure is logged and keeps them.
+        /// </summary>
         public async Task GetAllSpeedDialsFromServer()
         {
             try
             {
                 var root = await ServerService.Instance.RequestAsync(HttpMethod.Get, "api/speeddials").ConfigureAwait(false);
                 Tabs = root.Elements("Tab").Select(ReadTab).ToList();
+                var stored = SpeedDialService.LoadSpeedDials();
+                if (stored != null)
+                {
+                    var fromServer = Tabs.Select(t => new SpeedDialTab
+                    {
+                        Title = t.Title,
+                        Id = t.Id,
+                        Owner = t.Owner,
+                        SpeedDials = new ObservableCollection<Models.Entities.SpeedDial>(t.SpeedDials.Select(s =>
+                            new Models.Entities.SpeedDial(s.Name, s.Name, s.Number, t.Title, new Partition(s.Partition, null, null)) { Email = s.Email, Department = s.Department }))
+                    });
+                    SpeedDialService.SaveSpeedDials(new SpeedDials { SpeedDialTabs = stored.SpeedDialTabs.Where(t => string.IsNullOrEmpty(t.Id)).Concat(fromServer).ToArray() });
+                }
             }
             catch (HttpRequestException ex)
             {
