@@ -55,7 +55,7 @@ namespace Sytanex.TORTEDOR.Desktop
             // The CSV casts run only when both types match and are CSV. If the types differ, the
             // first clause is already true and short-circuits them.
             return profile.DirectoryService.GetServiceType() != profilePrevious.DirectoryService.GetServiceType() ||
-                (profile.DirectoryService.GetServiceType() == DirectorySourceTypes.DIRECTORY_SERVICE_CSV &&
+                (profile.DirectoryService.GetServiceType() == DirectorySourceTypes.CSV &&
                 ((CSVDirectoryService)profile.DirectoryService).CSVFilePath != ((CSVDirectoryService)profilePrevious.DirectoryService).CSVFilePath);
         }
 

@@ -18,7 +18,9 @@
 //                                   dialRule*: name, numberBeginsWith, numberOfDigits,
 //                                   digitsToBeRemoved, prefixPattern
 //   An unknown phone, user or request is answered with a Fault.
+//   listUser, the directory of end users: see AxlServer.Directory.cs.
 // GET /plugins/jtapi.jar   the JTAPI library (the file jtapi.jar beside it), without sign-in.
+// GET /cucm-uds/users      the User Data Service's user search: see AxlServer.Directory.cs.
 using System;
 using System.IO;
 using System.Linq;
@@ -29,7 +31,7 @@ using System.Xml.Linq;
 
 namespace PhoneSystem
 {
-    public class AxlServer : IDisposable
+    public partial class AxlServer : IDisposable
     {
         private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
 
@@ -83,6 +85,12 @@ namespace PhoneSystem
             {
                 status = 200;
                 body = File.ReadAllBytes(Path.Combine(_folder, "jtapi.jar"));
+            }
+            else if (request.HttpMethod == "GET" && request.Url.AbsolutePath == UdsUsersPath)
+            {
+                status = 200;
+                body = UdsUsers();
+                context.Response.ContentType = "application/xml; charset=utf-8";
             }
             else if (request.HttpMethod != "POST" || request.Url.AbsolutePath != "/axl/")
             {
@@ -184,6 +192,8 @@ namespace PhoneSystem
                     return DialRules("application");
                 case "listDirectoryLookupDialRules":
                     return DialRules("directoryLookup");
+                case "listUser":
+                    return ListUser(call);
                 default:
                     throw new InvalidOperationException("The request " + call.Name.LocalName + " is not served here.");
             }

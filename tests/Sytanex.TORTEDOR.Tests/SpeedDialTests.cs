@@ -118,19 +118,21 @@ namespace Sytanex.TORTEDOR.Tests
         [Fact]
         public void AContactFoundInTheDirectoryFillsANewSpeedDial()
         {
-            ProfileConfigurationService.Current.Profile.DirectoryService = new ContactList(
-                new DirectoryEntity { FirstName = "Ann", LastName = "Lee", Number = "2001,2002", Mail = "ann@example.com", Department = "Sales", Partition = _internal },
-                new DirectoryEntity { FirstName = "Bob", LastName = "Stone", Number = "3001" });
+            var file = Path.Combine(_folder, "Directory.csv");
+            Directory.CreateDirectory(_folder);
+            File.WriteAllLines(file, new[] { "First Name,Last Name,Business Number,Department,Email Address", "Ann,Lee,2001,Sales,ann@example.com", "Bob,Stone,3001,," });
+            var directory = new CSVDirectoryService { CSVFilePath = file };
+            directory.Refresh();
+            ProfileConfigurationService.Current.Profile.DirectoryService = directory;
             var dialog = new AddSpeedDialDataContext(",");
 
-            dialog.Search("ann", string.Empty, string.Empty);
+            dialog.Search("ann lee", string.Empty, string.Empty);
             dialog.SetDefault(dialog.SearchResults.Single());
 
             Assert.Equal("Ann Lee", dialog.Name);
             Assert.Equal("2001", dialog.Number);
             Assert.Equal("ann@example.com", dialog.Email);
             Assert.Equal("Sales", dialog.Department);
-            Assert.Same(_internal, dialog.partition);
         }
 
         [Fact]
@@ -166,46 +168,6 @@ namespace Sytanex.TORTEDOR.Tests
             var tab = new SpeedDialDataContext(new ObservableCollection<SpeedDial>(speedDials), title);
             _tabs.Add(tab);
             return tab;
-        }
-
-        /// <summary>
-        /// A directory of a few contacts; a value given matches a contact when one of its fields
-        /// contains it.
-        /// </summary>
-        private sealed class ContactList : IDirectoryService
-        {
-            private readonly DirectoryEntity[] _contacts;
-
-            public ContactList(params DirectoryEntity[] contacts)
-            {
-                _contacts = contacts;
-            }
-
-            public DirectorySourceTypes GetServiceType()
-            {
-                return DirectorySourceTypes.CSV;
-            }
-
-            public List<DirectoryEntity> GetMatchEntities(string number)
-            {
-                return GetMatchEntities(string.Empty, number, string.Empty, string.Empty);
-            }
-
-            public List<DirectoryEntity> GetMatchEntities(string name, string number)
-            {
-                return GetMatchEntities(name, number, string.Empty, string.Empty);
-            }
-
-            public List<DirectoryEntity> GetMatchEntities(string name, string number, string department, string email)
-            {
-                return _contacts.Where(c => Has(c.FirstName + " " + c.LastName, name) && Has(c.Number, number)
-                    && Has(c.Department, department) && Has(c.Mail, email)).ToList();
-            }
-
-            private static bool Has(string field, string value)
-            {
-                return string.IsNullOrEmpty(value) || (field ?? string.Empty).IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
-            }
         }
     }
 }

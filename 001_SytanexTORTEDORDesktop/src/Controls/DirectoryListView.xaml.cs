@@ -167,7 +167,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 var columns = FieldMappingService.GetDefaultMappingsList();
                 foreach (var column in columns)
                 {
-                    if ("PhoneNBR".ToLower().Contains(column.MappedName))
+                    if (column.PropertyName == "PhoneNBR")
                     {
                         var type = typeof(Sytanex.TORTEDOR.Models.Entities.Directories.DirectoryEntity);
                         PropertyInfo propertyInfo = type.GetProperty(column.PropertyName);
@@ -365,9 +365,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
             if (column.Column != null)
             {
-                if (!column.Column.Header.Equals("Status") &&
-                    !column.Column.Header.Equals("Notes") &&
-                    !column.Column.Header.Equals("Exchange"))
+                if (!((CustomGridViewColumn)column.Column).ColumnId.Equals("Status") &&
+                    !((CustomGridViewColumn)column.Column).ColumnId.Equals("Notes") &&
+                    !((CustomGridViewColumn)column.Column).ColumnId.Equals("Exchange"))
                 {
                     // The padding header fills the space right of the last column and has no
                     // column to sort.
@@ -487,7 +487,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                         DisplayIndex = LayoutService.Instance.GetDirectoryGridViewColumnDisplayIndex(column.PropertyName, FieldMappingService.GetMappedColumnHeaderText(column), index++)
                     };
 
-                if (dataColumn.Width > 0)
+                if (dataColumn.IsVisible)
                 {
                     if (Math.Abs(column.Width - 0) > 0.0000000001)
                     {

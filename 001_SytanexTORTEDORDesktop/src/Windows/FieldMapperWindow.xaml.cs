@@ -7,6 +7,7 @@ using Sytanex.Logging;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Windows
 {
@@ -22,7 +23,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             InitializeComponent();
             Icon = GenericHelper.GetWinIcon();
             // The XAML uses CenterOwner, so the dialog is placed over the main window.
-            Owner = AppWindow.MainWindow;
+            Owner = Application.Current.MainWindow;
             IsNeedCheck = isNeedCheck;
             // The same instance goes into the field and DataContext, and OK validates through the
             // field.
@@ -33,7 +34,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         {
             InitializeComponent();
             Icon = GenericHelper.GetWinIcon();
-            Owner = AppWindow.MainWindow;
+            Owner = Application.Current.MainWindow;
             DataContext = mDataContext = new FieldMappingDataContext(mappings);
         }
 

@@ -1,4 +1,4 @@
-using Collections.Options;
+using Sytanex.TORTEDOR.Collections.Options;
 using Sytanex.TORTEDOR.Desktop.Windows;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
@@ -91,7 +91,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // to be set.
             set
             {
-                _profile.AreMySqlStringsChanged = !value;
+                _profile.AreMySqlSettingsValid = !value;
                 this._areMySqlStringsChanged = value;
             }
         }
@@ -218,7 +218,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.MySqlSearchFilter = ldapService.SearchFilter;
             dtx.MySqlFieldMapping = ldapService.FieldMapping;
 
-            AreLDAPStringsChanged = false;
+            AreMySqlStringsChanged = false;
 		}
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.MySqlSearchFilter = ldapService.SearchFilter;
             dtx.MySqlFieldMapping = ldapService.FieldMapping;
 
-            AreLDAPStringsChanged = false;
+            AreMySqlStringsChanged = false;
         }
 
         /// <summary>
@@ -412,6 +412,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
                     var ldap = _currentDirectorySource as LDAPDirectoryService;
                     ldap.ConnectionString = this.txtLdapConnectionString.Text.Trim();
+                    ldap.AuthenticationType = (int?)this.cboAuthenticationType.SelectedValue;
                     ldap.UserName = this.txtLdapDefaultUserName.Text.Trim();
                     ldap.Password = this.txtLdapDefaultPassword.Password.Trim();
                     ldap.SearchFilter = this.txtLdapSearchFilter.Text.Trim();
@@ -587,6 +588,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 return null;
 
             ldap.ConnectionString = this.txtLdapConnectionString.Text.Trim();
+            ldap.AuthenticationType = (int?)this.cboAuthenticationType.SelectedValue;
             ldap.UserName = this.txtLdapDefaultUserName.Text.Trim();
             ldap.Password = this.txtLdapDefaultPassword.Password.Trim();
             ldap.SearchFilter = this.txtLdapSearchFilter.Text.Trim();

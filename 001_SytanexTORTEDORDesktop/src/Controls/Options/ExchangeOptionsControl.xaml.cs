@@ -1,7 +1,6 @@
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.Entities;
-using Sytanex.TORTEDOR.Services.Authentication;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Exchange;
 using Sytanex.TORTEDOR.Services.Profiles;

@@ -555,5 +555,45 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             CustomDataChangedEvent?.Invoke(null, new CustomDataChangedEventArg { Name = name, IsChanged = isChanged });
         }
+
+        // Issue 9: directory, its columns and options, Exchange presence
+        public static event EventHandler<DirectoryGridUpdateEventArg> DirectoryGridUpdateEvent;
+        /// <summary>The directory service (the sender) has read its source.</summary>
+        public static event EventHandler RefreshDirectoryDone;
+
+        /// <summary>Builds the profile's directory service anew and starts reading its source.</summary>
+        public static void InitDirectoryService()
+        {
+            ProfileConfigurationService.Current.Profile.InitDirectoryService();
+        }
+
+        public static void RaiseRefreshDirectoryDone(object service)
+        {
+            RefreshDirectoryDone?.Invoke(service, EventArgs.Empty);
+        }
+
+        /// <summary>Has the directory grid build its columns again.</summary>
+        public static void UpdateDirectoryGrid()
+        {
+            DirectoryGridUpdateEvent?.Invoke(null, new DirectoryGridUpdateEventArg());
+        }
+
+        /// <summary>Reads the contacts' Exchange presence now, in the background.</summary>
+        public static void GetExchangeStatus()
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(state => Services.Exchange.ExchangeService.RefreshLogged());
+        }
+
+        /// <summary>Has the main window offer to send a text to the phone mac.</summary>
+        public static void ShowSendTextWindow(string mac, string name)
+        {
+            ShowSendTextWindowEvent?.Invoke(null, new ShowSendTextWindowEventArg { MAC = mac, Name = name });
+        }
+
+        /// <summary>Has the main window show the notes list of the number.</summary>
+        public static void RaiseNotesListPopWindow(string number, NotesTypes notesType)
+        {
+            NotesListPopWindowEvent?.Invoke(null, new NotesListPopWindowEventArg { Number = number, NotesType = notesType });
+        }
     }
 }

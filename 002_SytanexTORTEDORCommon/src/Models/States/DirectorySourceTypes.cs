@@ -12,6 +12,8 @@ namespace Sytanex.TORTEDOR.Models.States
         MSSQL,
         Remote,
         UDS,
+        ExchangeDirectory,
+        // Named by the speed-dial grid, which shows no Exchange column for it; no service reads it.
         SYTANEX
     }
 }

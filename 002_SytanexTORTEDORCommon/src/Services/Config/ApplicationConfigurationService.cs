@@ -52,6 +52,10 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string ContactUsCCMail => Get(nameof(ContactUsCCMail));
         public string ContactUsMail => Get(nameof(ContactUsMail));
         public string DirectoryCSVTemplate => Get(nameof(DirectoryCSVTemplate));
+        /// <summary>Minutes between two readings of the directory source.</summary>
+        public int DirectoryRefreshInterval => int.Parse(Get(nameof(DirectoryRefreshInterval)), CultureInfo.InvariantCulture);
+        /// <summary>Seconds between two readings of the contacts' Exchange presence.</summary>
+        public int ExchangeRefreshInterval => int.Parse(Get(nameof(ExchangeRefreshInterval)), CultureInfo.InvariantCulture);
         public string HelpContent => Get(nameof(HelpContent));
         /// <summary>An address whose answer tells that the network is reached.</summary>
         public string InternetCheckUrl => Get(nameof(InternetCheckUrl));

@@ -96,6 +96,8 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string DirectorySourceControlMessageImportWarning => Get();
         public string DirectorySourceControlMessageTitleErrorOpenFile => Get();
         public string DirectorySourceControlMessageUreconHeaders => Get();
+        public string DirectorySourceLDAPValidateBadConnectionStringFormat => Get();
+        public string DirectorySourceLDAPValidateNoConnectionString => Get();
         public string DirectorySourceLDAPValidateSuccessMessage => Get();
         public string ExchangeOptionsControlDiscoverEmptyEmail => Get();
         public string ExchangeOptionsControlDiscoverEmptyPassword => Get();
@@ -108,6 +110,9 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string ExchangeOptionsControlValidateEmptyUrl => Get();
         public string ExchangeOptionsControlValidateFailed => Get();
         public string ExchangeOptionsControlValidateSucceeded => Get();
+        public string FieldMappingDataContextMandataryStringMandatatoryField => Get();
+        public string FieldMappingDataContextMandataryStringOr => Get();
+        public string FieldMappingDataContextMandataryStringShouldHaveAtLeast => Get();
         public string FieldMappingServiceMappingNameBusinessNumber => Get();
         public string FieldMappingServiceMappingNameDepartment => Get();
         public string FieldMappingServiceMappingNameEmail => Get();

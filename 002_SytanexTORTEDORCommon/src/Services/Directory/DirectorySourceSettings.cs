@@ -40,5 +40,10 @@ namespace Sytanex.TORTEDOR.Services.Directory
         public string SearchFilter { get; set; }
 
         public string FieldMapping { get; set; }
+
+        public DirectorySourceSettings Copy()
+        {
+            return (DirectorySourceSettings)MemberwiseClone();
+        }
     }
 }

@@ -1,3 +1,5 @@
+using Microsoft.Exchange.WebServices.Data;
+
 namespace Sytanex.TORTEDOR.Services.Exchange
 {
     /// <summary>
@@ -11,6 +13,13 @@ namespace Sytanex.TORTEDOR.Services.Exchange
         /// The EWS address.
         /// </summary>
         public string Url { get; set; }
+
+        /// <summary>
+        /// The EWS address Autodiscover found when the account was connected without Url.
+        /// </summary>
+        public string AutodiscoverUrl { get; set; }
+
+        public ExchangeVersion Version { get; set; }
 
         public string Password { get; set; }
 

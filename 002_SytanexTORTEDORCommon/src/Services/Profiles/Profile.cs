@@ -27,6 +27,8 @@ namespace Sytanex.TORTEDOR.Services.Profiles
 
         private static readonly char[] HuntPilotSeparators = { ',', '\r', '\n' };
 
+        private IDirectoryService _directoryService;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         #region Call manager and AXL
@@ -114,10 +116,19 @@ namespace Sytanex.TORTEDOR.Services.Profiles
 
         /// <summary>
         /// The directory source in use. It is not stored: DirectorySettings holds what it is built
-        /// from.
+        /// from, and a service set here brings its settings along.
         /// </summary>
         [XmlIgnore]
-        public IDirectoryService DirectoryService { get; set; }
+        public IDirectoryService DirectoryService
+        {
+            get { return _directoryService; }
+            set
+            {
+                _directoryService = value;
+                if (value != null)
+                    DirectorySettings = value.Settings;
+            }
+        }
 
         /// <summary>
         /// The stored kind and settings of the directory source.
@@ -335,6 +346,21 @@ namespace Sytanex.TORTEDOR.Services.Profiles
         public void ResetParkPartitionChanges()
         {
             IsParkPartitionChanged = false;
+        }
+
+        /// <summary>
+        /// Builds the directory service anew from DirectorySettings and starts reading its source.
+        /// </summary>
+        public void InitDirectoryService()
+        {
+            StopDirectoryRefreshing();
+            DirectoryService = CachedDirectoryService.FromSettings(DirectorySettings);
+            DirectoryService.StartRefreshing();
+        }
+
+        public void StopDirectoryRefreshing()
+        {
+            DirectoryService?.StopRefreshing();
         }
 
         /// <summary>

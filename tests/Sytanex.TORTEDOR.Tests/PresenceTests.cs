@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using Microsoft.Exchange.WebServices.Data;
+using Sytanex.TORTEDOR.Models.Entities.Directories;
+using Sytanex.TORTEDOR.Services.Exchange;
+using Sytanex.TORTEDOR.ViewModels.Entities.Directory;
+using Xunit;
+using ExchangeService = Sytanex.TORTEDOR.Services.Exchange.ExchangeService;
+
+namespace Sytanex.TORTEDOR.Tests
+{
+    /// <summary>
+    /// Exchange presence read from the Exchange stand-in, whose data file the test writes. In the
+    /// LocalData collection, as the directory lists of other tests follow the presence too.
+    /// </summary>
+    [Collection("LocalData")]
+    public class PresenceTests : IDisposable
+    {
+        private const string Url = "https://127.0.0.1/EWS/Exchange.asmx";
+
+        private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+
+        public PresenceTests()
+        {
+            WriteMailboxes("Busy");
+            ExchangeServer.DataFile = _file;
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_file);
+        }
+
+        [Fact]
+        public void TheContactsPresenceIsTheFreeBusyStateOfTheirMailboxes()
+        {
+            var account = new ExchangeUserInformation { EmailAddress = "operator@example.com", Password = "exchange-secret", Version = ExchangeVersion.Exchange2013 };
+            StatusService.Connect(account);
+            Assert.True(StatusService.IsLastConnectionStatusSuccessful);
+            Assert.Equal(Url, account.AutodiscoverUrl);
+
+            var ann = new DirectoryEntityVM(new DirectoryEntity { Mail = "ann.lee@example.com" });
+            var stranger = new DirectoryEntityVM(new DirectoryEntity { Mail = "nobody@example.com" });
+            Assert.Null(ann.ExchangeStatus);
+            ExchangeService.Refresh();
+            Assert.Equal("Busy", ann.ExchangeStatus);
+            Assert.Null(stranger.ExchangeStatus);
+
+            WriteMailboxes("OOF");
+            ExchangeService.Refresh();
+            Assert.Equal("OOF", ann.ExchangeStatus);
+        }
+
+        [Fact]
+        public void AWrongPasswordOrAddressFailsTheConnection()
+        {
+            Assert.True(StatusService.TryToConnect(ExchangeVersion.Exchange2013, "operator@example.com", "exchange-secret", Url));
+            Assert.False(StatusService.TryToConnect(ExchangeVersion.Exchange2013, "operator@example.com", "wrong", Url));
+            Assert.False(StatusService.TryToConnect(ExchangeVersion.Exchange2013, "operator@example.com", "exchange-secret", "https://127.0.0.1/EWS/Other.asmx"));
+            Assert.False(StatusService.IsLastConnectionStatusSuccessful);
+        }
+
+        private void WriteMailboxes(string annFreeBusy)
+        {
+            File.WriteAllText(_file,
+                "<exchange url=\"" + Url + "\">" +
+                "<mailbox address=\"operator@example.com\" password=\"exchange-secret\" freeBusy=\"Free\" />" +
+                "<mailbox address=\"ann.lee@example.com\" freeBusy=\"" + annFreeBusy + "\" />" +
+                "</exchange>");
+        }
+    }
+}
