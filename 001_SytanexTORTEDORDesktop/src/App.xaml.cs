@@ -107,6 +107,8 @@ namespace Sytanex.TORTEDOR.Desktop
             Logger.Log(@"TORTEDOR Desktop started", Logger.LEVEL.Info);
             
             // Either returns with a valid licence or ends the process through Environment.Exit.
+            // Closing a licence dialog must not end the application before AppWindow opens.
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
             _invokeStartup();
 
             if (LicenseService.Current.ShowExpirationWarning())

@@ -19,23 +19,17 @@ using Sytanex.TORTEDOR.Services;
 using Sytanex.TORTEDOR.Services.FieldMappings;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Sytanex.Logging;
-using Sytanex.TORTEDOR.Desktop.Dialog;
 using Sytanex.TORTEDOR.Desktop.Windows;
-using Sytanex.TORTEDOR.ViewModels.Settings;
 using Sytanex.TORTEDOR.Services;
 using System.Reflection;
 using Sytanex.TORTEDOR.Services.Server;
 using Sytanex.TORTEDOR.Services.Server.UpdateManager;
 using Sytanex.TORTEDOR.Desktop.Helpers;
 using Sytanex.TORTEDOR.JavaProxy;
-using Sytanex.TORTEDOR.Services.Java.TrayIconHandler;
 using Sytanex.TORTEDOR.Desktop.Controls;
-using Sytanex.TORTEDOR.Desktop.Common;
-using Sytanex.TORTEDOR.Services.Config.ProfileController;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Microsoft.Win32;
 using System.Windows.Forms;
-using Sytanex.TORTEDOR.Services.DirectoryServices.ExchangeModels;
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop
@@ -177,17 +171,17 @@ namespace Sytanex.TORTEDOR.Desktop
                         {
                             var result = CustomMessageBox.ShowOK(LanguageService.Current.AppWindowRemoteConfigErrorMessage,
                                 LanguageService.Current.AppWindowRemoteConfigErrorMessageTitle);
-                            OpenConfigureDialog();
+                            CheckProfilePassword();
                         }
                     }
                     else
                     {
-                        OpenConfigureDialog();
+                        CheckProfilePassword();
                     }
                 }
                 else
                 {
-                    OpenConfigureDialog();
+                    CheckProfilePassword();
                 }
             }
             #endregion
@@ -393,15 +387,15 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void ReloadProfileEvent(object sender, EventArgs e)
         {
-            profile = ProfileConfigurationService.Current.Profile;
+            _profile = ProfileConfigurationService.Current.Profile;
             EventManager.InitDirectoryService();
             UpdateDebugMode(ProfileConfigurationService.Current.Profile);
         }
         private void ShowOptionsPasswordDialogEvent(object sender, EventArgs e)
         {
-            // The flag is true only while ShowOptionsDialog runs.
+            // The flag is true only while CheckProfilePassword runs.
             IsFromLoginWindow = true;
-            ShowOptionsDialog();
+            CheckProfilePassword();
             IsFromLoginWindow = false;
         }
 
@@ -436,8 +430,8 @@ namespace Sytanex.TORTEDOR.Desktop
                 if (dialPadWindow != null)
                     dialPadWindow.Close();
 
-                if (diagnosticWindow != null)
-                    diagnosticWindow.Close();
+                if (diagnosticsWindow != null)
+                    diagnosticsWindow.Close();
 
                 speedDial.Save();
 
@@ -455,7 +449,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 LayoutService.Instance.layout.AppWindowY = this.Top;
                 LayoutService.Instance.layout.AppWindowHeight = this.Height;
                 LayoutService.Instance.layout.AppWindowWidth = this.Width;
-                LayoutService.Instance.LayoutRoot = layoutRoot;
+                LayoutService.Instance.LayoutRoot = MainDockControl;
                 LayoutService.Instance.SaveLayout();
 #endregion
 
@@ -469,7 +463,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
                 Logger.Log("Stopping Java Server ...");
                 // Flagged before the bridge is stopped and its process is killed.
-                jtapiProcessor.IsShutdown = true;
+                _java.IsShutdown = true;
                 StopJava();
                 JavaLauncher.KillJavaPID();
 
@@ -552,9 +546,8 @@ namespace Sytanex.TORTEDOR.Desktop
 
 
         /// <summary>
-        /// Loops with no retry limit until either the JTS URL or the AXL URL is non-empty. Only an
-        /// exception adds the one-second pause. When both calls return empty without throwing, it
-        /// retries at once. Result is always true.
+        /// Loops with no retry limit until either the JTS URL or the AXL URL is non-empty; a pass
+        /// without a JTS URL ends with a one-second pause. Result is always true.
         /// </summary>
         private void BwDoWork(object sender, System.ComponentModel.DoWorkEventArgs doWorkEventArgs)
         {
@@ -565,8 +558,8 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 try
                 {
-                    jtsUrl = GetJTSServerUrl(ProfileConfigurationService.Current.Profile, false);
-                    axlUrl = GetPrimaryAXLUrl(ProfileConfigurationService.Current.Profile, false, true, true);
+                    jtsUrl = ValidateCucmIp(ProfileConfigurationService.Current.Profile, false);
+                    axlUrl = ValidateAxlUrl(ProfileConfigurationService.Current.Profile, false, true, true);
                     Logger.Log("JTS Primary URL Information: " + jtsUrl);
                 }
 
@@ -574,11 +567,10 @@ namespace Sytanex.TORTEDOR.Desktop
                 {
                     // After a failure the URLs keep their values from the previous pass, which
                     // start as null.
-                    Thread.Sleep(1000);
                 }
                 if (!String.IsNullOrEmpty(jtsUrl))
                     break;
-
+                Thread.Sleep(1000);
 
             } while (String.IsNullOrEmpty(axlUrl));
 

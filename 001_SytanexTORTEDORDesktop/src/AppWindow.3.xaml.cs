@@ -1,19 +1,12 @@
 using C1.WPF;
-using C1.WPF.Theming;
 using Sytanex.TORTEDOR.Collections.Geolocation;
 using Sytanex.TORTEDOR.Collections.SpeedDials;
 using Sytanex.TORTEDOR.Collections.StatusBar;
-using Sytanex.TORTEDOR.Common.Enums;
-using Sytanex.TORTEDOR.Desktop.Collections.DataContexts;
-using Sytanex.TORTEDOR.Desktop.Converters;
-using Sytanex.TORTEDOR.Desktop.Custom_Controls.Collections.DataContexts;
 using Sytanex.TORTEDOR.Desktop.Windows;
 using Sytanex.TORTEDOR.EventManagers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.JTAPIService;
-using Sytanex.TORTEDOR.JTAPIService.Event;
-using Sytanex.TORTEDOR.Licensing;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
@@ -23,7 +16,6 @@ using Sytanex.TORTEDOR.Services.Exchange;
 using Sytanex.TORTEDOR.ViewModels.Entities.Calls;
 using Sytanex.TORTEDOR.ViewModels.Entities.Lines;
 using Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials;
-using Sytanex.JCC.JTAPIServiceProvider.XJAVA;
 using Sytanex.Logging;
 using System;
 using System.ComponentModel;
@@ -32,24 +24,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Sytanex.TORTEDOR.Desktop.Windows.CallParkWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.ChangePasswordWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.ErrorWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.FilterPreferencesWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.FontWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.GeolocationWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.HelpWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.IDS621;
-using Sytanex.TORTEDOR.Desktop.Windows.Login;
-using Sytanex.TORTEDOR.Desktop.Windows.NetworkDirectoryWindow;
-using Sytanex.TORTEDOR.Desktop.Windows.OptionsWindow.OptionsView;
-using Sytanex.TORTEDOR.Desktop.Windows.QueueStatistics;
-using Sytanex.TORTEDOR.Desktop.Windows.RecordedCalls;
-using Sytanex.TORTEDOR.Desktop.Windows.ServerLogFile;
 using Sytanex.TORTEDOR.Monitoring;
 using Sytanex.TORTEDOR.ViewModels.Entities.Directory;
-using JavaProxy.JTAPIServiceEvents;
 using Size = System.Windows.Size;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop
 {
@@ -181,10 +159,10 @@ namespace Sytanex.TORTEDOR.Desktop
     void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeFontSizeEventArg)
     {
       // The theme name maps to a relative resource path; for example, "Blue" loads
-      // Resources/Blue.xaml.
-      ResourceDictionary resDic = new ResourceDictionary { Source = new Uri("Resources/" + changeFontSizeEventArg.ThemeName + ".xaml", UriKind.Relative) };
+      // Styles/Styles.Blue.xaml.
+      ResourceDictionary resDic = new ResourceDictionary { Source = new Uri("Styles/Styles." + changeFontSizeEventArg.ThemeName + ".xaml", UriKind.Relative) };
 
-      ChangeThemeColors(changeFontSizeEventArg.ThemeName);
+      SetCurrentTheme(changeFontSizeEventArg.ThemeName);
 
       // Slot 0 of the merged dictionaries is used as the theme slot; it must already exist, or the
       // indexer throws.
@@ -501,27 +479,6 @@ namespace Sytanex.TORTEDOR.Desktop
       }
     }
 
-    public async Task SetSpeedDials()
-    {
-      // Speed dials count as unlocked if the layout cannot be read.
-      var isSpeedDialsLocked = false;
-
-      try
-      {
-        isSpeedDialsLocked = LayoutService.Instance.layout.IsSpeedDialsLocked;
-      }
-      catch (Exception e)
-      {
-        Logger.Log("AppWindow.SetSpeedDials : " + e.Message, Logger.LEVEL.ERROR);
-      }
-
-      SpeedDialDataContext.ContextMenuCommandText = isSpeedDialsLocked ? LanguageService.Current.AppWindowUnLockSpeedDials : LanguageService.Current.AppWindowLockSpeedDials;
-
-      SpeedDialDataContext.RemoveSpecialColumns();
-
-      await SpeedDialCollection.GetInstance().Initialize();
-      EventManager.UpdateSpeedDialMonitor();
-    }
     private void Start(object sender, JavaStartEventArgs arg)
     {
       // Runs synchronously on the UI thread because the body touches window state and raises UI
@@ -597,7 +554,7 @@ namespace Sytanex.TORTEDOR.Desktop
     {
       this.Dispatcher.Invoke(new Action(delegate
       {
-        ParkReg = true;
+        _parkLinesRegistered = true;
         SetProviderStatus();
         EventManager.UpdateToolbar();
       }));

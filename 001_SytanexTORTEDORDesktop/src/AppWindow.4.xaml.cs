@@ -115,7 +115,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
 
             /* Prevents DockTabControl from displaying tab headers when there is one tab */
-            foreach (object o in this.ccf9d3da47843acf123f0345a88a20aa3.Items)
+            foreach (object o in this.MainDockControl.Items)
             {
                 C1.WPF.Docking.C1DockTabControl control = o as C1.WPF.Docking.C1DockTabControl;
                 if (control != null)
@@ -154,11 +154,11 @@ namespace Sytanex.TORTEDOR.Desktop
         }
         private void txtNumber_MouseLeave(object sender, MouseEventArgs e)
         {
-            this.c42ea2f9754c89ef82e3dac1f2cdbc131.IsDropDownOpen = false;
+            this.DialPadGroupBox.IsDropDownOpen = false;
         }
         private void txtNumber_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            this.c42ea2f9754c89ef82e3dac1f2cdbc131.IsDropDownOpen = true;
+            this.DialPadGroupBox.IsDropDownOpen = true;
         }
         public void txtNumber_Update(string number)
         {
@@ -167,13 +167,13 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 // Resetting ItemsSource can replace the box's text, so the typed text is saved
                 // first and put back afterwards.
-                string orig = this.c42ea2f9754c89ef82e3dac1f2cdbc131.Text;
+                string orig = this.DialPadGroupBox.Text;
                 this.NumList.Insert(0, number);
                 // Clearing and then reassigning makes the box rebuild its items from the list
                 // after the insert.
-                this.c42ea2f9754c89ef82e3dac1f2cdbc131.ItemsSource = null;
-                this.c42ea2f9754c89ef82e3dac1f2cdbc131.ItemsSource = this.NumList;
-                this.c42ea2f9754c89ef82e3dac1f2cdbc131.Text = orig;
+                this.DialPadGroupBox.ItemsSource = null;
+                this.DialPadGroupBox.ItemsSource = this.NumList;
+                this.DialPadGroupBox.Text = orig;
             }
         }
         private void txtNumber_KeyDown(object sender, KeyEventArgs e)
@@ -183,18 +183,18 @@ namespace Sytanex.TORTEDOR.Desktop
                 // The raw text is added to history before any dialing, even when no line is
                 // selected or the line is silenced. Dial rules are applied only to the number that
                 // is dialed.
-                this.txtNumber_Update(this.c42ea2f9754c89ef82e3dac1f2cdbc131.Text);
+                this.txtNumber_Update(this.DialPadGroupBox.Text);
 
                 // The line panel's DataContext must be a RegularLineDataContext; any other type
                 // makes this line throw.
-                c1ee01828b34be66785a8bde5ecb95d3e = (this.c5d4aac684005e90d6a168f38470cbfff.DataContext as RegularLineDataContext).SelectedItem;
-                string adjustedNumber = DialRuleService.Current.ApplyDialRules(this.c42ea2f9754c89ef82e3dac1f2cdbc131.Text);
+                _selectedLine = (this.linesControl.DataContext as RegularLineDataContext).SelectedItem;
+                string adjustedNumber = DialRuleService.Current.ApplyDialRules(this.DialPadGroupBox.Text);
 
-                if (c1ee01828b34be66785a8bde5ecb95d3e != null)
+                if (_selectedLine != null)
                 {
-                    if (!c1ee01828b34be66785a8bde5ecb95d3e.IsSilenced)
+                    if (!_selectedLine.IsSilenced)
                     {
-                        EventManager.MakeCall(c1ee01828b34be66785a8bde5ecb95d3e.MAC, c1ee01828b34be66785a8bde5ecb95d3e.Number, adjustedNumber, c1ee01828b34be66785a8bde5ecb95d3e.Partition);
+                        EventManager.MakeCall(_selectedLine.MAC, _selectedLine.Number, adjustedNumber, _selectedLine.Partition);
                     }
                 }
             }
@@ -209,16 +209,18 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             if (e.Key == Key.Return)
             {
-                this.txtNumber_Update(this.c42ea2f9754c89ef82e3dac1f2cdbc131.Text);
+                this.txtNumber_Update(this.DialPadGroupBox.Text);
 
-                c1ee01828b34be66785a8bde5ecb95d3e = (this.c5d4aac684005e90d6a168f38470cbfff.DataContext as RegularLineDataContext).SelectedItem;
-                string adjudstedNumber= DialRuleService.Current.ApplyDialRules(this.c42ea2f9754c89ef82e3dac1f2cdbc131.Text);
+                _selectedLine = (this.linesControl.DataContext as RegularLineDataContext).SelectedItem;
+                string adjudstedNumber= DialRuleService.Current.ApplyDialRules(this.DialPadGroupBox.Text);
 
 
-                if (c1ee01828b34be66785a8bde5ecb95d3e != null && !c1ee01828b34be66785a8bde5ecb95d3e.IsSilenced)
+                if (_selectedLine != null && !_selectedLine.IsSilenced)
                 {
-                    EventManager.MakeCall(c1ee01828b34be66785a8bde5ecb95d3e.MAC, c1ee01828b34be66785a8bde5ecb95d3e.Number, adjudstedNumber, c1ee01828b34be66785a8bde5ecb95d3e.Partition); 
+                    EventManager.MakeCall(_selectedLine.MAC, _selectedLine.Number, adjudstedNumber, _selectedLine.Partition); 
                 }
+                // Dialled here, so txtNumber_KeyDown does not dial the number again.
+                e.Handled = true;
             }
             else if (e.Key == Key.Space)
             {
@@ -305,29 +307,29 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 // Each two-argument call detaches a tab from its current control and adds it to
                 // the given one; the single-argument calls only detach.
-                removeTab(this.c276c5087b5829b9b9ca0b4dd53c313fd, this.cd7e9834a11b7dd9aead61e8fdf64ca1e);
-                removeTab(this.c5929c8ed3bb626c342b02634389330be, this.cd7e9834a11b7dd9aead61e8fdf64ca1e);
-                removeTab(this.cb346ee125be2917faafd5c1d73eef4e3, this.c74cdfe29ca8808d7ed9b8966c0ca7b9a);
-                removeTab(this.c6406ec4c0ce4daefae34a8d3ce5be0a4, this.ce739c527948cf876872c1f8a90224faf);
-                removeTab(this.c045c7d7513c0edd71fd1c05f212f3907, this.cb3e0db025560161e830fdd19c4c66832);
-                removeTab(this.ca8b8d327f5ff9c7ae6ddf9c5221af393);
-                removeTab(this.c1db2b978d534dc7fb2bb3ac90e0c1aad);
+                removeTab(this.ZoneRightDirectoryTab, this.ZoneLeftOperatorOptionsTabs);
+                removeTab(this.ZoneSpeedDialTab, this.ZoneLeftOperatorOptionsTabs);
+                removeTab(this.ZoneLeftOperatorMonitorTab, this.ZoneLeftOperatorMonitorTabs);
+                removeTab(this.ZoneLeftOperatorStatusTab, this.ZoneLeftOperatorStatusTabs);
+                removeTab(this.ZoneRightOperatorMainWorkSpaceTab, this.ZoneRightOperatorTabs);
+                removeTab(this.ZoneLeftOperatorCallHistoryTab);
+                removeTab(this.ZoneLeftOperatorQueueTab);
 
 
                 // The four tab controls are detached from their dock control or group so they can
                 // be re-added by name while the layout is rebuilt.
-                removeTabControl(this.cd7e9834a11b7dd9aead61e8fdf64ca1e);
-                removeTabControl(this.c74cdfe29ca8808d7ed9b8966c0ca7b9a);
-                removeTabControl(this.ce739c527948cf876872c1f8a90224faf);
-                removeTabControl(this.cb3e0db025560161e830fdd19c4c66832);
+                removeTabControl(this.ZoneLeftOperatorOptionsTabs);
+                removeTabControl(this.ZoneLeftOperatorMonitorTabs);
+                removeTabControl(this.ZoneLeftOperatorStatusTabs);
+                removeTabControl(this.ZoneRightOperatorTabs);
                
 
                 //remove all controls;
-                for (int i = this.ccf9d3da47843acf123f0345a88a20aa3.Items.Count - 1; i > -1; i--)
+                for (int i = this.MainDockControl.Items.Count - 1; i > -1; i--)
                 {
                     // Items are removed from the last index down, so that removing index i never
                     // shifts an item that has not been visited yet.
-                    Control o = this.ccf9d3da47843acf123f0345a88a20aa3.Items[i] as Control;
+                    Control o = this.MainDockControl.Items[i] as Control;
 
                     if (o != null)
                     {
@@ -335,7 +337,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     }
 
                     //Remove from the main
-                    this.ccf9d3da47843acf123f0345a88a20aa3.Items.RemoveAt(i);
+                    this.MainDockControl.Items.RemoveAt(i);
                 }
 
                 foreach (DockContainer dockcontainer in containers.DockContainers)
@@ -346,13 +348,13 @@ namespace Sytanex.TORTEDOR.Desktop
             else
             {
                 //no layout file
-                this.c5929c8ed3bb626c342b02634389330be.IsEnabled = true;
-                this.c276c5087b5829b9b9ca0b4dd53c313fd.IsEnabled = true;
-                this.cb346ee125be2917faafd5c1d73eef4e3.IsEnabled = true;
-                this.c6406ec4c0ce4daefae34a8d3ce5be0a4.IsEnabled = true;
-                this.c045c7d7513c0edd71fd1c05f212f3907.IsEnabled = true;
-                this.ca8b8d327f5ff9c7ae6ddf9c5221af393.IsEnabled = true;
-                this.c1db2b978d534dc7fb2bb3ac90e0c1aad.IsEnabled = true;
+                this.ZoneSpeedDialTab.IsEnabled = true;
+                this.ZoneRightDirectoryTab.IsEnabled = true;
+                this.ZoneLeftOperatorMonitorTab.IsEnabled = true;
+                this.ZoneLeftOperatorStatusTab.IsEnabled = true;
+                this.ZoneRightOperatorMainWorkSpaceTab.IsEnabled = true;
+                this.ZoneLeftOperatorCallHistoryTab.IsEnabled = true;
+                this.ZoneLeftOperatorQueueTab.IsEnabled = true;
             }
         }
 
@@ -373,7 +375,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 }
                 tabControl = InitializeTab(tabControl,t);
 
-                this.ccf9d3da47843acf123f0345a88a20aa3.Items.Add(tabControl);
+                this.MainDockControl.Items.Add(tabControl);
             
 
             }
@@ -381,7 +383,7 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 C1.WPF.Docking.C1DockGroup group = new C1.WPF.Docking.C1DockGroup();
                 group = InitializeGroup(group, container as DockGroup);
-                int ret2 = this.ccf9d3da47843acf123f0345a88a20aa3.Items.Add(group);
+                int ret2 = this.MainDockControl.Items.Add(group);
             }
         }
         private C1.WPF.Docking.C1DockGroup InitializeGroup(C1.WPF.Docking.C1DockGroup newControl, DockGroup dockGroup)
@@ -523,14 +525,14 @@ namespace Sytanex.TORTEDOR.Desktop
 
            
                 // Setting Source loads the file at once. For example, themeName "Blue" gives
-                // ".../Resources/Theme_Blue.xaml", and a missing file throws into the catch below.
+                // "/Styles/Styles.Blue.xaml", and a missing file throws into the catch below.
                 res = new ResourceDictionary
                     {
-                        Source = new Uri("/Sytanex.TORTEDOR.Desktop;component/Resources/Theme_"
+                        Source = new Uri("/Styles/Styles."
                         + themeName + ".xaml", UriKind.Relative)
                     };
-                // RefreshTheme and ChangeTheme run before the new dictionary is merged at the end.
-                this.RefreshTheme(themeName);
+                // SetCurrentTheme and ChangeTheme run before the new dictionary is merged at the end.
+                this.SetCurrentTheme(themeName);
                 EventManager.ChangeTheme(themeName);
 
             }
@@ -539,10 +541,10 @@ namespace Sytanex.TORTEDOR.Desktop
                 res = new ResourceDictionary
                     {
                         //Default if no theme selection
-                        Source = new Uri("Resources/Theme_Grey.xaml", UriKind.Relative)
+                        Source = new Uri("Styles/Styles.DefaultTheme.xaml", UriKind.Relative)
                     };
 
-                this.RefreshTheme("DefaultTheme");
+                this.SetCurrentTheme("DefaultTheme");
                 EventManager.ChangeTheme("DefaultTheme");
             }
             // Slot 0 of the merged dictionaries is replaced, so at least one merged dictionary
@@ -608,7 +610,7 @@ namespace Sytanex.TORTEDOR.Desktop
             control.Dock = C1.WPF.Dock.Left;
             control.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            int ret = this.ccf9d3da47843acf123f0345a88a20aa3.Items.Add(control);
+            int ret = this.MainDockControl.Items.Add(control);
 
 
         }
@@ -624,25 +626,25 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             // The previous Dock and DockMode of each control are saved before moving it to the
             // bottom. Calling this twice overwrites the saved values with Bottom and Docked.
-            cb21288eccc512849fecabdb18c798c78 = this.cd7e9834a11b7dd9aead61e8fdf64ca1e.Dock;
-            c57e722ac54551f76009d5ebcf007f8da = this.cd7e9834a11b7dd9aead61e8fdf64ca1e.DockMode;
-            this.cd7e9834a11b7dd9aead61e8fdf64ca1e.Dock = C1.WPF.Dock.Bottom;
-            this.cd7e9834a11b7dd9aead61e8fdf64ca1e.DockMode = C1.WPF.Docking.DockMode.Docked;
+            cb21288eccc512849fecabdb18c798c78 = this.ZoneLeftOperatorOptionsTabs.Dock;
+            c57e722ac54551f76009d5ebcf007f8da = this.ZoneLeftOperatorOptionsTabs.DockMode;
+            this.ZoneLeftOperatorOptionsTabs.Dock = C1.WPF.Dock.Bottom;
+            this.ZoneLeftOperatorOptionsTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            ce4d400d0740999fa7afeb52a97a99152 = this.c74cdfe29ca8808d7ed9b8966c0ca7b9a.Dock;
-            c35770b89d70eb351529d3087918429ca = this.c74cdfe29ca8808d7ed9b8966c0ca7b9a.DockMode;
-            this.c74cdfe29ca8808d7ed9b8966c0ca7b9a.Dock = C1.WPF.Dock.Bottom;
-            this.c74cdfe29ca8808d7ed9b8966c0ca7b9a.DockMode = C1.WPF.Docking.DockMode.Docked;
+            ce4d400d0740999fa7afeb52a97a99152 = this.ZoneLeftOperatorMonitorTabs.Dock;
+            c35770b89d70eb351529d3087918429ca = this.ZoneLeftOperatorMonitorTabs.DockMode;
+            this.ZoneLeftOperatorMonitorTabs.Dock = C1.WPF.Dock.Bottom;
+            this.ZoneLeftOperatorMonitorTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            cbd8a2f9c842fc59953ac8d2ebc3f336a = this.ce739c527948cf876872c1f8a90224faf.Dock;
-            ce3d68adb16c696d9b10b0960a59542d5 = this.ce739c527948cf876872c1f8a90224faf.DockMode;
-            this.ce739c527948cf876872c1f8a90224faf.Dock = C1.WPF.Dock.Bottom;
-            this.ce739c527948cf876872c1f8a90224faf.DockMode = C1.WPF.Docking.DockMode.Docked;
+            cbd8a2f9c842fc59953ac8d2ebc3f336a = this.ZoneLeftOperatorStatusTabs.Dock;
+            ce3d68adb16c696d9b10b0960a59542d5 = this.ZoneLeftOperatorStatusTabs.DockMode;
+            this.ZoneLeftOperatorStatusTabs.Dock = C1.WPF.Dock.Bottom;
+            this.ZoneLeftOperatorStatusTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            cdf9a82507b89527d2eaac56696952bd9 = this.cb3e0db025560161e830fdd19c4c66832.Dock;
-            cbe98126a81f043724c744fedbe3536f4 = this.cb3e0db025560161e830fdd19c4c66832.DockMode;
-            this.cb3e0db025560161e830fdd19c4c66832.Dock = C1.WPF.Dock.Bottom;
-            this.cb3e0db025560161e830fdd19c4c66832.DockMode = C1.WPF.Docking.DockMode.Docked;
+            cdf9a82507b89527d2eaac56696952bd9 = this.ZoneRightOperatorTabs.Dock;
+            cbe98126a81f043724c744fedbe3536f4 = this.ZoneRightOperatorTabs.DockMode;
+            this.ZoneRightOperatorTabs.Dock = C1.WPF.Dock.Bottom;
+            this.ZoneRightOperatorTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
         }
 
         #endregion

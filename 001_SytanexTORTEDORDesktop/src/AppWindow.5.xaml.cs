@@ -11,55 +11,19 @@ using System.Windows.Controls;
 using C1.WPF;
 using C1.WPF.Docking;
 using Sytanex.TORTEDOR.Common;
-using Sytanex.TORTEDOR.Common.Enums;
 using Sytanex.TORTEDOR.Desktop.LightMVVM.Automation;
-using Sytanex.TORTEDOR.Desktop.LightMVVM.Converters;
-using Sytanex.TORTEDOR.Desktop.LightMVVM.Enums;
-using Sytanex.TORTEDOR.Desktop.LightMVVM.Extensions;
-using Sytanex.TORTEDOR.Desktop.LightMVVM.Messages;
-using Sytanex.TORTEDOR.Desktop.LightMVVM.Messengers;
 using Sytanex.TORTEDOR.Desktop.Windows;
-using Sytanex.TORTEDOR.Desktop.ViewModels;
-using Sytanex.TORTEDOR.Desktop.ViewModels.Calls;
-using Sytanex.TORTEDOR.Desktop.ViewModels.Common;
-using Sytanex.TORTEDOR.Desktop.ViewModels.Layout;
-using Sytanex.TORTEDOR.Desktop.ViewModels.Monitoring;
-using Sytanex.TORTEDOR.Desktop.ViewModels.Operator;
-using Sytanex.TORTEDOR.Desktop.ViewModels.Options;
-using Sytanex.TORTEDOR.Desktop.ViewModels.Phone;
-using Sytanex.TORTEDOR.Desktop.ViewModels.RemoteMonitoring;
 using Sytanex.TORTEDOR.Desktop.Controls.Options;
-using Sytanex.TORTEDOR.Desktop.Controls.UserInterface;
-using Sytanex.TORTEDOR.Desktop.Controls.UserInterface.Constants;
-using Sytanex.TORTEDOR.Desktop.Controls.UserInterface.Operator;
 using Sytanex.TORTEDOR.EventManagers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
-using Sytanex.TORTEDOR.EventManagers.EventsArgs;
-using Sytanex.TORTEDOR.Managers;
-using Sytanex.TORTEDOR.Managers.Configuration;
-using Sytanex.TORTEDOR.Managers.Configuration.v11;
-using Sytanex.TORTEDOR.Managers.Configuration.v11.Periferals;
-using Sytanex.TORTEDOR.Managers.Connections;
-using Sytanex.TORTEDOR.Models.Connections;
 using Sytanex.TORTEDOR.Models.Entities;
-using Sytanex.TORTEDOR.Models.Profiles;
-using Sytanex.TORTEDOR.Models.Users;
 using Sytanex.TORTEDOR.Services;
-using Sytanex.TORTEDOR.Services.Application;
-using Sytanex.TORTEDOR.Services.BLFParking;
 using Sytanex.TORTEDOR.Services.CallHistory;
 using Sytanex.TORTEDOR.Services.Config;
-using Sytanex.TORTEDOR.Services.Dictionary;
 using Sytanex.TORTEDOR.Services.Directory;
 using Sytanex.TORTEDOR.Services.Exchange;
-using Sytanex.TORTEDOR.Services.Login;
-using Sytanex.TORTEDOR.Services.Monitoring;
-using Sytanex.TORTEDOR.Services.Operator;
 using Sytanex.TORTEDOR.Services.Profiles;
-using Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus;
-using Sytanex.TORTEDOR.Services.Services.Operator.PhoneStatus;
 using Sytanex.TORTEDOR.Services.SpeedDial;
-using Sytanex.TORTEDOR.Services.Sync;
 using Sytanex.Logging;
 using Sytanex.TORTEDOR.Monitoring;
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
@@ -348,8 +312,8 @@ namespace Sytanex.TORTEDOR.Desktop
             auxProfile.ResetParkPartitionChanges();
 
             // Must restart service If options changed or an application about the realtime changed 
-            bool forceRestartServices = ValidateNeedLoadServices(auxProfile)
-                    || ValidateNeedProfileReset(auxProfile)
+            bool forceRestartServices = IsCucmIpChanged(auxProfile)
+                    || IsDirectorySettingChanged(auxProfile)
                     || userConfigChanged
                     || auxProfile.IsParkPartitionChanged
                     || directoryRulesChanged
@@ -650,7 +614,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             // Dispatcher.Invoke is synchronous, so this blocks until OnRemoveLastSession finishes
             // on the UI thread.
-            System.Windows.Application.Current.Dispatcher.Invoke(new Action(OnRemoveLastSession));
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(StopLineMonitoring));
         }
 
         /// <summary>
@@ -677,10 +641,10 @@ namespace Sytanex.TORTEDOR.Desktop
 
             try
             {
-                var phoneService = SetPhoneService(profileToVerify, alert_for_error);
-                // SetPhoneService and SaveScreen already ran once inside ValidateFillProfile, so
+                var phoneService = ValidateCucmIp(profileToVerify, alert_for_error);
+                // ValidateCucmIp and ValidateAxlUrl already ran once inside ValidateFillProfile, so
                 // each is called twice per verification.
-                var directoryService = SaveScreen(profileToVerify, false, true, true);
+                var directoryService = ValidateAxlUrl(profileToVerify, false, true, true);
             }
             catch (System.Exception e)
             {
@@ -693,15 +657,15 @@ namespace Sytanex.TORTEDOR.Desktop
         }
 
         /// <summary>
-        /// A null result from either SetPhoneService or SaveScreen fails validation. Exceptions are
+        /// A null result from either ValidateCucmIp or ValidateAxlUrl fails validation. Exceptions are
         /// logged and also mean false.
         /// </summary>
         private bool ValidateFillProfile(Profile profileToVerify)
         {
             try
             {
-                if (SetPhoneService(profileToVerify, false) == null
-                    || SaveScreen(profileToVerify, false, true, true) == null)
+                if (ValidateCucmIp(profileToVerify, false) == null
+                    || ValidateAxlUrl(profileToVerify, false, true, true) == null)
                 {
                     return false;
                 }
@@ -716,7 +680,7 @@ namespace Sytanex.TORTEDOR.Desktop
             var dialog = new GenericDialogBox();
             // When services need loading, a device must be selected in the combo box, otherwise a
             // warning is shown and validation fails.
-            if (ValidateNeedLoadServices(profileToVerify))
+            if (IsCucmIpChanged(profileToVerify))
             {
                 if (DeviceOptionsControl.ComboDevices.SelectedItem == null)
                 {

@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using Sytanex.TORTEDOR.Common;
-using Sytanex.TORTEDOR.Desktop.Models;
 using Sytanex.TORTEDOR.Desktop.Windows;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs;
@@ -17,20 +16,12 @@ using Sytanex.TORTEDOR.Services;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Directory;
 using Sytanex.TORTEDOR.Services.Java;
-using Sytanex.TORTEDOR.Services.ServerConnection;
 using Sytanex.TORTEDOR.ViewModels;
-using Sytanex.TORTEDOR.ViewModels.Enums;
-using Sytanex.TORTEDOR.ViewModels.PopUpMessages;
 using Sytanex.Logging;
 using LumenWorks.Framework.IO.Csv;
 using Microsoft.Exchange.WebServices.Data;
-using WPFFolderBrowser;
 using Sytanex.TORTEDOR.Services.DeviceCache;
 using Sytanex.TORTEDOR.Services.Profiles;
-using Sytanex.TORTEDOR.Connectors.JTAPI06;
-using Sytanex.TORTEDOR.Desktop.Windows.Androids;
-using Sytanex.TORTEDOR.Services.FileIO;
-using Sytanex.TORTEDOR.Desktop.Windows.MessageBox;
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop
@@ -129,7 +120,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     if (Tip.Equals(profile.AxlPrimaryUrl) && i == 1)
                     {
                         if (sendresultmsg)
-                            ShowValidateMessage("Invalid IP", LanguageService.Current.MainWindowMessageAxlPrimaryIPFailed + Tip, !verbose);
+                            ShowValidateMessage("Invalid IP", string.Format(LanguageService.Current.MainWindowMessageAxlPrimaryIPFailed, Tip), !verbose);
 
                         if (string.IsNullOrEmpty(profile.AxlSecondUrl))
                         {
@@ -143,7 +134,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     else if (Tip.Equals(profile.AxlSecondUrl) && i == 2)
                     {
                         if (sendresultmsg)
-                            ShowValidateMessage("Invalid IP", LanguageService.Current.MainWindowMessageAxlSecondIPFailed + Tip, !verbose);
+                            ShowValidateMessage("Invalid IP", string.Format(LanguageService.Current.MainWindowMessageAxlSecondIPFailed, Tip), !verbose);
 
                         if (string.IsNullOrEmpty(profile.AxlThirdUrl))
                         {
@@ -157,7 +148,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     else if (Tip.Equals(profile.AxlThirdUrl) && i == 3)
                     {
                         if (sendresultmsg)
-                            ShowValidateMessage("Invalid IP", LanguageService.Current.MainWindowMessageAxlThirdIPFailed + (!Tip.Trim().Equals("") && !Tip.Trim().Equals(String.Empty) ? " " : "") + LanguageService.Current.MainWindowMessageRedoOptions, !verbose);
+                            ShowValidateMessage("Invalid IP", string.Format(LanguageService.Current.MainWindowMessageAxlThirdIPFailed, Tip) + (!Tip.Trim().Equals("") && !Tip.Trim().Equals(String.Empty) ? " " : "") + LanguageService.Current.MainWindowMessageRedoOptions, !verbose);
                     }
 
                     continue;
@@ -234,7 +225,7 @@ namespace Sytanex.TORTEDOR.Desktop
                         // validateConnectivity only controls whether these dialogs are shown.
                         // Testing and failover run either way.
                         if (validateConnectivity)
-                            ShowValidateMessage("Invalid IP", LanguageService.Current.MainWindowMessagePrimaryIPFailed + Tip, !verbose);
+                            ShowValidateMessage("Invalid IP", string.Format(LanguageService.Current.MainWindowMessagePrimaryIPFailed, Tip), !verbose);
 
                         if (String.IsNullOrEmpty(profile.CUCMSecondaryIP))
                         {
@@ -262,7 +253,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     else if (Tip.Equals(profile.CUCMTertiaryIP) && i == 3)
                     {
                         if (validateConnectivity)
-                            ShowValidateMessage("Invalid IP", LanguageService.Current.MainWindowMessageTertiaryIPFailed + (!Tip.Trim().Equals("") && !Tip.Trim().Equals(String.Empty) ? " " : "") + LanguageService.Current.MainWindowMessageRedoOptions, !verbose);
+                            ShowValidateMessage("Invalid IP", string.Format(LanguageService.Current.MainWindowMessageTertiaryIPFailed, Tip) + (!Tip.Trim().Equals("") && !Tip.Trim().Equals(String.Empty) ? " " : "") + LanguageService.Current.MainWindowMessageRedoOptions, !verbose);
                     }
 
                     continue;
@@ -402,10 +393,6 @@ namespace Sytanex.TORTEDOR.Desktop
             Logger.Log("----PrepareLines()----", Logger.LEVEL.DEBUG);
         }
 
-        private void StopLineMonitoring()
-        {
-            EventManager.StopMonitoring();
-        }
         #endregion
 
         #region JTAPI emitter
@@ -458,7 +445,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 var details = new StringBuilder();
                 details.Append("AXL: " + ProfileConfigurationService.Current.Profile.AxlPrimaryUrl);
                 details.AppendLine();
-                details.Append("JTAPI: " + _jtapiConnectionInfo);
+                details.Append("JTAPI: " + _jtapiConnectionMessage);
                 // State and details are built on the calling thread, then applied through a
                 // synchronous Dispatcher.Invoke. This lets background handlers such as OnJavaCrash
                 // call it.

@@ -182,7 +182,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void menuParkPanel_Click(object sender, RoutedEventArgs e)
         {
-            AddPanesToTabbedControl(_parkedCallPanel);
+            AddPanesToTabbedControl(ZoneLeftOperatorStatusTab);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void menuCallsPanel_Click(object sender, RoutedEventArgs e)
         {
-            AddPanesToTabbedControl(_callsPanel); 
+            AddPanesToTabbedControl(ZoneRightOperatorMainWorkSpaceTab); 
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void menuLinesPanel_Click(object sender, RoutedEventArgs e)
         {
-            AddPanesToTabbedControl(_linesPanel);
+            AddPanesToTabbedControl(ZoneLeftOperatorMonitorTab);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void menuDirectoryPanel_Click(object sender, RoutedEventArgs e)
         {
-            AddPanesToTabbedControl(_directoryPanel);
+            AddPanesToTabbedControl(ZoneRightDirectoryTab);
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void menuSpeedDialPanel_Click(object sender, RoutedEventArgs e)
         {
-            AddPanesToTabbedControl(_speedDialPanel);
+            AddPanesToTabbedControl(ZoneSpeedDialTab);
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void menuCallHistoryPanel_Click(object sender, RoutedEventArgs e)
         {
-            AddPanesToTabbedControl(_callHistoryPanel);
+            AddPanesToTabbedControl(ZoneLeftOperatorCallHistoryTab);
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private void menuQueuedCallsPanel_Click(object sender, RoutedEventArgs e)
         {
-            AddPanesToTabbedControl(_queuedCallPanel);
+            AddPanesToTabbedControl(ZoneLeftOperatorQueueTab);
         }
 
         /// <summary>

@@ -40,6 +40,23 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 await SpeedDialManager.Instance.GetAllSpeedDialsFromServer();
             }
+            // Speed dials count as unlocked if the layout cannot be read.
+            var isSpeedDialsLocked = false;
+
+            try
+            {
+                isSpeedDialsLocked = LayoutService.Instance.layout.IsSpeedDialsLocked;
+            }
+            catch (Exception e)
+            {
+                Logger.Log("AppWindow.SetSpeedDials : " + e.Message, Logger.LEVEL.ERROR);
+            }
+
+            Sytanex.TORTEDOR.Collections.SpeedDials.SpeedDialDataContext.ContextMenuCommandText = isSpeedDialsLocked ? LanguageService.Current.AppWindowUnLockSpeedDials : LanguageService.Current.AppWindowLockSpeedDials;
+
+            Sytanex.TORTEDOR.Collections.SpeedDials.SpeedDialDataContext.RemoveSpecialColumns();
+
+            await Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().Initialize();
             // When the reset flag is set, all tabs are reloaded. Otherwise the tabs are only
             // loaded.
             if (this.speedDialReset)
@@ -48,18 +65,19 @@ namespace Sytanex.TORTEDOR.Desktop
                 this.ce202fa2cca5fa7e78c72631cbc3fb605 = false;
                 // Tab work touches WPF controls, so it runs synchronously on the dispatcher
                 // thread.
-                Application.Current.Dispatcher.Invoke(new Action(this.c431dc682fcc82eb7642aa78f75fa886a));
+                Application.Current.Dispatcher.Invoke(new Action(this.ReloadSpeedDialTabs));
             }
             else
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     Logger.Log("SpeedDials: resetting layout..", Logger.LEVEL.INFO);
-                    this.cf8c2753abcdf0eb499e32e2153dc8d96.LoadTabs();
+                    this.speedDial.LoadTabs();
                 }));
             }
-            this.c84a293eb178c8556488ef76e64388b24 = true;
-            this.cd4bee971b9a3d826a2157dcbb370af09();
+            EventManager.UpdateSpeedDialMonitor();
+            this.isSpeedDialsLoaded = true;
+            this.WaitLineAndExchangeLoadingDone();
         }
 
         #endregion
@@ -74,15 +92,15 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             // All startup flags are cleared before connecting, so each run of this sequence starts
             // from false.
-            this.c95cdb672ce8957e4167f83b24663fcee(true);
+            this.SetControlsEnabledStatus(true);
             _jtapiEventObtained = false;
             this.ce202fa2cca5fa7e78c72631cbc3fb605 = false;
             MinOf1MonitoredLine = false;
             this.ca429bc040bff41d7f419be55db9905b0 = false;
-            this.c84a293eb178c8556488ef76e64388b24 = false;
+            this.isSpeedDialsLoaded = false;
             this.c75cac339ef011b5217be5d2d9f2ec22d = false;
             EventManager.RaiseStatusBarStatus(LanguageService.Current.StatusBarStatusStartingServices, false);
-            this.c01ea406195c108d0c2a3b01622d56986("App", LanguageService.Current.MainWindowStatusWaitingToConnect);
+            this.UpdateJTAPIConnectionStatus("App", LanguageService.Current.MainWindowStatusWaitingToConnect);
             Logger.Log("NetInformer start", Logger.LEVEL.INFO);
             Logger.Log(string.Format("thread id: {0}", Thread.CurrentThread.ManagedThreadId), Logger.LEVEL.INFO);
             // Each pass checks the connection. On failure the user is asked to retry, and only an
@@ -92,9 +110,9 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 try
                 {
-                    if (!this.cf0a59e9b23ddccb40ed4d913d8e7c219())
+                    if (!this.getVersions())
                     {
-                        bool? retry = this.cae39613e732b0c9476797b9473040c49("App", LanguageService.Current.MainWindowStatusCannotCommunicate, true);
+                        bool? retry = this.ShowValidateMessage("App", LanguageService.Current.MainWindowStatusCannotCommunicate, true);
                         if (retry == true)
                         {
                             this.c7cc83dfc9e1293fbe23e96dc6716f7c7();
@@ -114,7 +132,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 {
                     // A malformed address is treated like a failed connection: the same prompt,
                     // then retry or exit.
-                    bool? retry = this.cae39613e732b0c9476797b9473040c49("App", LanguageService.Current.MainWindowStatusCannotCommunicate, true);
+                    bool? retry = this.ShowValidateMessage("App", LanguageService.Current.MainWindowStatusCannotCommunicate, true);
                     if (retry == true)
                     {
                         this.c7cc83dfc9e1293fbe23e96dc6716f7c7();
@@ -149,10 +167,10 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 DeviceExtCache.Current.Init();
             });
-            c0a654ed4b2419133ff08b6a16506cd7f();
+            InitializeStatusService();
             Logger.Log("Loading directory configuration.", Logger.LEVEL.INFO);
             ProfileConfigurationService.Current.Profile.InitDirectoryService();
-            Application.Current.Dispatcher.Invoke(new Action(ccda39efacd957e4554b048add3c8f3fc));
+            Application.Current.Dispatcher.Invoke(new Action(SetDirectoryColumnsVisibility));
             CallForwardStatusBG.Current.Init();
             Logger.Log("Initializing logging service.", Logger.LEVEL.INFO);
             LogFilePackageService.Current.Init(ApplicationConfigurationService.Current.LocalDataDirectory);
@@ -164,19 +182,19 @@ namespace Sytanex.TORTEDOR.Desktop
                 HeartBeat.Instance();
                 await SignalRClient.Instance.StartListening();
             }
-            Application.Current.Dispatcher.Invoke(new Action(c7f177ca171ff47f3a37149421c430e47));
+            Application.Current.Dispatcher.Invoke(new Action(PrepareLines));
             Logger.Log("", Logger.LEVEL.INFO);
             // StopJava runs only while the flag is set, and the flag is then cleared. KillJavaPID
             // runs in every case.
-            if (this.c1510ae569820b9f60c2bd0ad29b26fc7)
+            if (this._isJavaRunning)
             {
                 this.StopJava();
-                this.c1510ae569820b9f60c2bd0ad29b26fc7 = false;
+                this._isJavaRunning = false;
             }
             JavaLauncher.KillJavaPID();
-            this.c959dd1258623ba85629650d0fe5f207a();
+            this.StartJava();
             Logger.Log(string.Format("thread id: {0}", Thread.CurrentThread.ManagedThreadId), Logger.LEVEL.INFO);
-            this.c6839e29915cd1f5278ba1f2a58f56407.StartListening();
+            this._java.StartListening();
         }
 
         private sealed class LineRingingMatcher
@@ -216,7 +234,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
         private void ReloadSpeedDialTabs()
         {
-            this.cf8c2753abcdf0eb499e32e2153dc8d96.ReloadAllTabs();
+            this.speedDial.ReloadAllTabs();
         }
 
         /// <summary>
@@ -230,7 +248,7 @@ namespace Sytanex.TORTEDOR.Desktop
             // Monitoring is stopped before the line collection is cleared.
             MonitoringService.StopMonitoringLines();
             EventManager.ClearLineCollection();
-            this.c98cd5d46f9c1d29e9f5ff6c4530cc2ad.StopDirectoryRefreshing();
+            this._profile.StopDirectoryRefreshing();
             EventManager.RaiseStatusBarStatus(LanguageService.Current.StatusBarStatusLoadingData, false);
         }
 

@@ -1,13 +1,8 @@
 using Sytanex.TORTEDOR.Common;
-using Sytanex.TORTEDOR.Common.Logger;
 using Sytanex.TORTEDOR.Collections.Desktop;
-using Sytanex.TORTEDOR.Common.Themes;
 using EventsArgs;
-using Sytanex.TORTEDOR.Managers;
-using Sytanex.TORTEDOR.Models.PhoneBuilders.DataArgs;
 using Sytanex.TORTEDOR.Services;
 using Sytanex.TORTEDOR.ViewModels;
-using Models.Contracts;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,16 +13,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using CommandManagers;
-using Sytanex.TORTEDOR.Collections.Dialer;
 using Sytanex.TORTEDOR.Models;
 using Sytanex.TORTEDOR.Models.BaseEntities;
-using Sytanex.TORTEDOR.Managers.DataRetrieval;
-using Sytanex.TORTEDOR.Collections.Queues;
-using Sytanex.TORTEDOR.Collections.Manager.Dialer;
-using Sytanex.TORTEDOR.Collections.Forwarding;
 using C1.WPF.Docking;
-using Sytanex.TORTEDOR.Collections.Manager;
 
 namespace Sytanex.TORTEDOR.Desktop
 {

@@ -3,12 +3,8 @@ using Sytanex.TORTEDOR.Desktop.Helpers;
 using Sytanex.TORTEDOR.Desktop.Controls;
 using Sytanex.TORTEDOR.Desktop.Windows;
 using Sytanex.TORTEDOR.EventManagers.Classes;
-using Sytanex.TORTEDOR.EventManagers.Classes.Calls;
-using Sytanex.TORTEDOR.EventManagers.Classes.Lines;
 using Sytanex.TORTEDOR.EventsArgs.Events;
-using Sytanex.TORTEDOR.EventsArgs.UIEvents;
 using Sytanex.TORTEDOR.Services;
-using Sytanex.TORTEDOR.Services.AzureAD;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.License;
 using Sytanex.TORTEDOR.Services.Profiles;
@@ -41,10 +37,8 @@ using TextBox = System.Windows.Controls.TextBox;
 using Dock = C1.WPF.Dock;
 using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 using Sytanex.TORTEDOR.Services.Note;
-using Sytanex.TORTEDOR.EventsArgs.Events.Note;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Services.ShortcutKeys;
-using Sytanex.TORTEDOR.EventsArgs.Events.ShortcutKeys;
 using GridViewColumnInfo = Sytanex.TORTEDOR.Models.Entities.GridViewColumnInfo;
 
 namespace Sytanex.TORTEDOR.Desktop
@@ -63,19 +57,16 @@ namespace Sytanex.TORTEDOR.Desktop
 
         #region Variables
 
-        public bool IsSupportExpired { get; set; }
-
         public ObservableCollection<string> NumList = new ObservableCollection<string>();
         private ImageSource _timerImage;
 
-        private CallAnswerWindow _callAnswerWindow;
+        private CallAnswerWindow callAnswerWindow;
         private Sytanex.TORTEDOR.EventsArgs.Events.DirectorySourceChangedEventArg _sourceChangedEventArgs;
-        private TextBox _dialBox;
         private Profile _profile;
 
         private JTAPIProcessor _java;
-        private DiagnosticsWindow _diagWindow = null;
-        private DialPadWindow _dialpadWindow = null;
+        private DiagnosticsWindow diagnosticsWindow = null;
+        private DialPadWindow dialPadWindow = null;
         public static bool MinOf1MonitoredLine = false;
         private bool _hasConfigurationChanged;
         private double _oldZoom = -1;
@@ -184,7 +175,7 @@ namespace Sytanex.TORTEDOR.Desktop
             #endregion
 
             // update event handling
-            EventManager.UpdateAvailableEvent += UpdateAvailableEvent;
+            EventManager.UpdateAvailableEvent += UpdateInfoEventHandler;
             EventManager.CloseAllWindowsEvent += CloseAllWindowsEvent;
             EventManager.RestartConsoleEvent += RestartConsoleEvent;
             NotesService.Init();
@@ -209,7 +200,7 @@ namespace Sytanex.TORTEDOR.Desktop
             Logger.Log(A.c245f94487fdb649628c9d79fa80477fb.c6500f18ff5e919ad6da624340ead9af7(63022));
             GenericHelper.LogMachineInfo();
             var _fieldMappingsCollection = Sytanex.TORTEDOR.Services.FieldMappings.FieldMappingService.GetMappingsList();
-            // Named elements such as statusBar and the lines, calls and parked-call controls are
+            // Named elements such as StatusBar and the lines, calls and parked-call controls are
             // null until this runs, so everything below that touches them must stay after it.
             InitializeComponent();
             SafeInitializeComponent();
@@ -218,12 +209,11 @@ namespace Sytanex.TORTEDOR.Desktop
             EventManager.InitFont();
             NumList = ApplicationConfigurationService.Current.LoadCallHistory();
 
-            _dialBox = new TextBox { Width = 300, Height = 35 };
             Icon = GenericHelper.GetWinIcon();
             Title = ApplicationConfigurationService.Current.AppTitle;
             // The hard cast throws if the status bar's DataContext is of another type. A null
             // DataContext gives a null here and fails on the next line.
-            StatusBarDataContext sbdc = (StatusBarDataContext)statusBar.DataContext;
+            StatusBarDataContext sbdc = (StatusBarDataContext)StatusBar.DataContext;
             sbdc.StatusText = LanguageService.Current.AppWindowMainMenuInitiallizing;
             ImageBrush b = new ImageBrush();
             var path = ApplicationConfigurationService.Current.WinBackground;
@@ -247,7 +237,7 @@ namespace Sytanex.TORTEDOR.Desktop
             // Copies the window's theme into the theme service so the two start out equal; later
             // changes to the property are not propagated here.
             ThemeService.Instance.CurrentTheme = CurrentTheme;
-            IsSupportExpired = !LicenseService.SupportExpired;
+            IsSupportExpired = LicenseService.SupportExpired;
             SetFocusOnDock();
         }
         #endregion
@@ -314,9 +304,9 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         public Line SelectedLine => linesControl.SelectedItem;
 
-        public IList SelectedCalls => callsControl.SelectedItems;
+        public IList SelectedCalls => _activeCallControl.SelectedItems;
 
-        private ParkedCall SelectedParkedCall => parkedCallsControl.SelectedItem;
+        private ParkedCall SelectedParkedCall => _parkedCallControl.SelectedItem;
 
         /// <summary>
         /// Resolved through the service on every access, so it reflects the service's current

@@ -412,7 +412,7 @@ namespace Sytanex.TORTEDOR.Tests
         /// <summary>
         /// Runs what is posted to it one after the other on its own thread, as the UI thread does.
         /// </summary>
-        private sealed class EventThread : SynchronizationContext
+        internal sealed class EventThread : SynchronizationContext
         {
             private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
 

@@ -595,5 +595,41 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         {
             NotesListPopWindowEvent?.Invoke(null, new NotesListPopWindowEventArg { Number = number, NotesType = notesType });
         }
+
+        // Issue 13: the main window's options flow
+        /// <summary>The hunt-group log-in refresh is to run (true) or pause (false).</summary>
+        public static event EventHandler<GenericEventArg<bool>> HuntLogTimerEvent;
+        /// <summary>The hunt-group log-in button is to be hidden (true) or shown (false).</summary>
+        public static event EventHandler<GenericEventArg<bool>> HLOGButtonVisibilityEvent;
+        public static event EventHandler ClearCountersEvent;
+        public static event EventHandler InitCallQueueStatusEvent;
+
+        /// <summary>Pauses the hunt-group log-in refresh while the options are open.</summary>
+        public static void StopHuntLogTimer()
+        {
+            HuntLogTimerEvent?.Invoke(null, new GenericEventArg<bool>(false));
+        }
+
+        public static void StartHuntLogTimer()
+        {
+            HuntLogTimerEvent?.Invoke(null, new GenericEventArg<bool>(true));
+        }
+
+        public static void SetHLOGButtonVisibility(bool hlogDisabled)
+        {
+            HLOGButtonVisibilityEvent?.Invoke(null, new GenericEventArg<bool>(hlogDisabled));
+        }
+
+        /// <summary>The real-time server changed: its counters start again.</summary>
+        public static void RaiseClearCounters()
+        {
+            ClearCountersEvent?.Invoke(null, EventArgs.Empty);
+        }
+
+        /// <summary>The real-time server changed: the operator's call queues are read anew.</summary>
+        public static void InitCallQueueStatus()
+        {
+            InitCallQueueStatusEvent?.Invoke(null, EventArgs.Empty);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml.Serialization;
 
 namespace Sytanex.TORTEDOR.Models.BaseEntities
 {
@@ -8,5 +9,11 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
     public class Device
     {
         public List<Line> Lines { get; set; } = new List<Line>();
+
+        /// <summary>
+        /// The lines of the device the console monitors.
+        /// </summary>
+        [XmlIgnore]
+        public IEnumerable<Line> MonitoredPoints => Lines;
     }
 }

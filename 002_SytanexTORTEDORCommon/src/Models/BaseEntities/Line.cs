@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Xml.Serialization;
 using Sytanex.TORTEDOR.Models.Entities;
 
 namespace Sytanex.TORTEDOR.Models.BaseEntities
@@ -33,6 +34,12 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
         public string Label { get; set; }
 
         public bool IsSilenced { get; set; }
+
+        /// <summary>
+        /// The device the line is on; not stored with the profile.
+        /// </summary>
+        [XmlIgnore]
+        public Device Owner { get; set; }
 
         /// <summary>
         /// The colour shown for the line, as "#RRGGBB".

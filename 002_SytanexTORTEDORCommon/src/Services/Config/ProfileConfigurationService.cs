@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using AXLAPI;
 using Sytanex.Logging;
+using Sytanex.TORTEDOR.Services.DeviceCache;
 using Sytanex.TORTEDOR.Services.Profiles;
 
 namespace Sytanex.TORTEDOR.Services.Config
@@ -97,6 +98,21 @@ namespace Sytanex.TORTEDOR.Services.Config
                 // Logged and raised by AxlService.
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Starts the services of the profile in use anew, as for a new session: the device's lines
+        /// are read from the call manager, listed and monitored, and the directory is built anew.
+        /// </summary>
+        public void RestartServices()
+        {
+            DeviceExtCache.Current.ResetInitialization();
+            DeviceExtCache.Current.Init();
+            EventManagers.Classes.EventManager.ClearLineCollection();
+            foreach (var line in Profile.MonitoredDev.Lines)
+                EventManagers.Classes.EventManager.AddRegularLine(line.Number, line.MAC, line.Partition, line.Label, line.IsSilenced, line.LineColor);
+            Profile.StartMonitoringDevice();
+            Profile.InitDirectoryService();
         }
 
         public Profile GetProfile()

@@ -29,7 +29,7 @@ namespace Sytanex.TORTEDOR.Services.Directory
             get { return Path.Combine(Path.GetTempPath(), "TORTEDOR" + CacheFileName); }
         }
 
-        private static string CacheFilePath
+        internal static string CacheFilePath
         {
             get { return Path.Combine(ApplicationConfigurationService.Current.LocalDataDirectory, CacheFileName); }
         }

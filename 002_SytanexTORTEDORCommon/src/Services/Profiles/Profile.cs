@@ -371,6 +371,14 @@ namespace Sytanex.TORTEDOR.Services.Profiles
             MonitoringService.StartMonitoringLines(MonitoredDev.Lines);
         }
 
+        /// <summary>
+        /// The JTAPI helper stops monitoring the lines of the device, as before a new session.
+        /// </summary>
+        public void ResetDevice()
+        {
+            MonitoringService.StopMonitoringLines();
+        }
+
         #endregion
     }
 }
