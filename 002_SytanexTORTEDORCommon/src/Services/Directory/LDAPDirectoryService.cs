@@ -14,7 +14,7 @@ namespace Sytanex.TORTEDOR.Services.Directory
     /// and password (none: the Windows account) and the authentication type (0 none, 1 secure).
     /// The field mapping names their attributes.
     /// </summary>
-    public class LDAPDirectoryService : CachedDirectoryService
+    public class LDAPDirectoryService : ConnectedDirectoryService
     {
         private const int PageSize = 1000;
 
@@ -22,36 +22,6 @@ namespace Sytanex.TORTEDOR.Services.Directory
         {
             get { return Settings.AuthenticationType; }
             set { Settings.AuthenticationType = value; }
-        }
-
-        public string ConnectionString
-        {
-            get { return Settings.ConnectionString; }
-            set { Settings.ConnectionString = value; }
-        }
-
-        public string UserName
-        {
-            get { return Settings.UserName; }
-            set { Settings.UserName = value; }
-        }
-
-        public string Password
-        {
-            get { return Settings.Password; }
-            set { Settings.Password = value; }
-        }
-
-        public string SearchFilter
-        {
-            get { return Settings.SearchFilter; }
-            set { Settings.SearchFilter = value; }
-        }
-
-        public string FieldMapping
-        {
-            get { return Settings.FieldMapping; }
-            set { Settings.FieldMapping = value; }
         }
 
         public override DirectorySourceTypes GetServiceType()
