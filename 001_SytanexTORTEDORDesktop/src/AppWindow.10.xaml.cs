@@ -350,7 +350,7 @@ namespace Sytanex.TORTEDOR.Desktop
         }
 
         /// <summary>
-        /// A zone shows its tab strip also when it holds a single tab.
+        /// A zone hides its tab strip while it holds a single tab.
         /// </summary>
         private void RegisterDockZone(C1DockTabControl zone)
         {

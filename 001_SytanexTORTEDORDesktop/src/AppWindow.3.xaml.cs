@@ -50,6 +50,7 @@ namespace Sytanex.TORTEDOR.Desktop
       DialPad.KeyboardTextField.Text = string.Empty;
       DialPad.KeyboardSpeedDialButton.IsEnabled = isEnabled;
       ToolBarPanel.IsControlReady = isEnabled;
+      speedDial.IsControlReady = isEnabled;
       DialPadGroupBox.Text = string.Empty;
       EventManager.UpdateToolbar();
     }
