@@ -43,8 +43,8 @@ namespace Sytanex.TORTEDOR.Tests
         {
             var profile = new Profile
             {
-                CUCMPrimaryIP = "10.0.0.1",
-                AxlPrimaryUrl = "10.0.0.2",
+                CUCMPrimaryIP = "127.0.0.11",
+                AxlPrimaryUrl = "127.0.0.12",
                 AxlUserName = "axl",
                 CUCMAppPassword = "secret",
                 MonitoredDevice = "SEP001122334455",
@@ -66,7 +66,7 @@ namespace Sytanex.TORTEDOR.Tests
 
         private static void AssertFilled(Profile profile)
         {
-            Assert.Equal("10.0.0.1", profile.CUCMPrimaryIP);
+            Assert.Equal("127.0.0.11", profile.CUCMPrimaryIP);
             Assert.Equal("axl", profile.AxlUserName);
             Assert.Equal("secret", profile.CUCMAppPassword);
             Assert.Equal("SEP001122334455", profile.MonitoredDevice);
@@ -146,8 +146,8 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.Equal("Primary URL is required.", profile["AxlPrimaryUrl"]);
             Assert.Null(profile["AxlUserName"]);
 
-            profile["CUCMPrimaryIP"] = "10.0.0.1";
-            profile["AxlPrimaryUrl"] = "10.0.0.2";
+            profile["CUCMPrimaryIP"] = "127.0.0.11";
+            profile["AxlPrimaryUrl"] = "127.0.0.12";
 
             Assert.Null(profile["CUCMPrimaryIP"]);
             Assert.Null(profile["AxlPrimaryUrl"]);
