@@ -538,6 +538,18 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             RestartConsoleEvent?.Invoke(null, EventArgs.Empty);
         }
 
+        /// <summary>Has the main window ask for a line's label; the answer comes back in the argument.</summary>
+        public static void RaiseLineLabelWindow(LineLabelWindowEventArg lineLabel)
+        {
+            LineLabelWindowEvent?.Invoke(null, lineLabel);
+        }
+
+        /// <summary>Has the main window offer the line's colours.</summary>
+        public static void RaiseChangeLineColorPopupWindow(Line line)
+        {
+            ChangeLineColorPopupWindowEvent?.Invoke(null, new GenericEventArg<Line>(line));
+        }
+
         // Issue 11: management server updates
         public static event EventHandler<UpdateInfoEventArg> UpdateAvailableEvent;
 
