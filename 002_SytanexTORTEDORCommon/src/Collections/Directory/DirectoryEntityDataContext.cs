@@ -14,7 +14,7 @@ using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Devices;
 using Sytanex.TORTEDOR.Services.DialRules;
 using Sytanex.TORTEDOR.Services.Exchange;
-using Sytanex.TORTEDOR.ViewModels;
+using Sytanex.TORTEDOR.Collections.Shared;
 using Sytanex.TORTEDOR.ViewModels.Entities.Directory;
 
 namespace Sytanex.TORTEDOR.Collections.Directory

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Windows.Input;
 using Sytanex.Logging;
+using Sytanex.TORTEDOR.Collections.Shared;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Profiles;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Collections.Windows
 {
@@ -25,7 +28,11 @@ namespace Sytanex.TORTEDOR.Collections.Windows
         {
             Departments = ReadDepartments(departmentsUrl);
             _selectedDepartment = _profile.DefaultDepartment;
+            ShortcutKeysCommand = new RelayCommand(() => EventManager.RaiseOpenShorcutKeysDialog(owner as System.Windows.Window));
         }
+
+        /// <summary>Opens the shortcut keys dialog over the preferences.</summary>
+        public ICommand ShortcutKeysCommand { get; }
 
         public event EventHandler ClosingRequest;
 

@@ -370,6 +370,12 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         public static event EventHandler SelectFirstNoteEvent;
         public static event EventHandler<ShorcutKeysEventArgs> OpenShorcutKeysDialog;
 
+        /// <summary>Has the main window show the shortcut keys dialog, owned by the window given.</summary>
+        public static void RaiseOpenShorcutKeysDialog(System.Windows.Window window)
+        {
+            OpenShorcutKeysDialog?.Invoke(null, new ShorcutKeysEventArgs { window = window });
+        }
+
         /// <summary>Has the open notes lists select their first note.</summary>
         public static void RaiseSelectFirstNote()
         {
