@@ -5,6 +5,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Resources;
 using System.Threading.Tasks;
+using Sytanex.TORTEDOR.EventManagers.Classes;
+using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
@@ -194,6 +196,25 @@ namespace Sytanex.TORTEDOR.Tests
             profile.SetMonitoredDevice("SEP667788990011");
             Assert.Equal("SEP667788990011", profile.MonitoredDevice);
             Assert.Empty(profile.MonitoredDev.Lines);
+        }
+
+        [Fact]
+        public void AReloadedProfileSendsItsSearchBehaviourToTheSpeedDials()
+        {
+            ProfileConfigurationService.Current.SaveProfile(new Profile { SearchBehavior = SearchBehaviorEnum.ExactlyTheSame });
+            SearchBehaviorEnum? sent = null;
+            EventHandler<SearchBehaviorEventArgs> handler = (sender, e) => sent = e.SearchBehavior;
+            EventManager.SearchBehaviorEvent += handler;
+            try
+            {
+                EventManager.ReloadProfile();
+            }
+            finally
+            {
+                EventManager.SearchBehaviorEvent -= handler;
+            }
+
+            Assert.Equal(SearchBehaviorEnum.ExactlyTheSame, sent);
         }
     }
 }

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Windows;
 using Sytanex.TORTEDOR.Desktop.Controls.Options;
+using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Profiles;
+using EventManager = Sytanex.TORTEDOR.EventManagers.Classes.EventManager;
 
 namespace Sytanex.TORTEDOR.Desktop.Windows
 {
@@ -127,6 +129,16 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
             themeSelection.CommitCurrentScheme();
             DialogResult = true;
+        }
+
+        /// <summary>Debug mode is checked only once the operator confirms it.</summary>
+        private void chkDebugMode_Click(object sender, RoutedEventArgs e)
+        {
+            if (chkDebugMode.IsChecked != true)
+                return;
+            var arg = new DebugDialogWindowEventArg();
+            EventManager.RaiseOpenDebugDialogWindow(arg);
+            chkDebugMode.IsChecked = arg.InDebugMode;
         }
 
         private void Window_Closed(object sender, System.EventArgs e)

@@ -158,6 +158,8 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         public static void MakeCall(string mac, string lineNumber, string destination, Partition partition)
         {
             CUCMCommandManager.MakeCall(mac, lineNumber, destination, partition);
+            // The number is dialled; the dial box keeps it in its list only.
+            ClearDialBoxEvent?.Invoke(null, EventArgs.Empty);
         }
 
         /// <summary>
@@ -217,6 +219,9 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             if (call == null)
             {
                 DirectCalls.Add(new DirectCallVM { ID = id, Line = line, Partition = line.Partition, Number = remoteNumber, RemoteNumber = remoteNumber, State = state });
+                // Auto focus: a new call, made or received, brings the main window forward.
+                if (ProfileConfigurationService.Current.Profile.IsAutoFocus)
+                    ActivateMainWindowEvent?.Invoke(null, EventArgs.Empty);
             }
             else
             {
@@ -536,18 +541,27 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         public static void ReloadProfile()
         {
             ReloadProfileEvent?.Invoke(null, EventArgs.Empty);
+            // The new profile may search the speed dials otherwise.
+            SearchBehaviorEvent?.Invoke(null, new SearchBehaviorEventArgs { SearchBehavior = ProfileConfigurationService.Current.Profile.SearchBehavior });
         }
 
-        /// <summary>Has the main window restart the console.</summary>
+        /// <summary>Has the main window restart the console; then every window closes.</summary>
         public static void RestartConsole()
         {
             RestartConsoleEvent?.Invoke(null, EventArgs.Empty);
+            CloseAllWindowsEvent?.Invoke(null, EventArgs.Empty);
         }
 
         /// <summary>Has the main window ask for a line's label; the answer comes back in the argument.</summary>
         public static void RaiseLineLabelWindow(LineLabelWindowEventArg lineLabel)
         {
             LineLabelWindowEvent?.Invoke(null, lineLabel);
+        }
+
+        /// <summary>Has the main window ask the operator to confirm debug mode; the answer comes back in the argument.</summary>
+        public static void RaiseOpenDebugDialogWindow(DebugDialogWindowEventArg arg)
+        {
+            OpenDebugDialogWindow?.Invoke(null, arg);
         }
 
         /// <summary>Has the main window offer the line's colours.</summary>
