@@ -3,8 +3,6 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Resources;
 using AXLAPI;
 using Sytanex.TORTEDOR.Models.BaseEntities;
@@ -39,24 +37,15 @@ namespace Sytanex.TORTEDOR.Tests
 
         public AxlTests()
         {
-            var port = FreePort();
+            var port = StandIns.FreePort();
             _address = "127.0.0.1:" + port;
             ApplicationConfigurationService.Init(new NameValueCollection { { "AxlScheme", "http" } });
             LanguageService.Init(new ResourceManager("Sytanex.TORTEDOR.Desktop.Properties.Resources", typeof(AxlTests).Assembly), CultureInfo.InvariantCulture);
             ProfileConfigurationService.Current.mPath = Path.Combine(_folder, "Profile.xml");
             ProfileConfigurationService.Current.SaveProfile(new Profile { AxlPrimaryUrl = _address, AxlUserName = User, AxlPassword = Password });
 
-            _phoneSystem = Process.Start(new ProcessStartInfo("dotnet", "PhoneSystem.dll --axl-port " + port)
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            string line;
-            while ((line = _phoneSystem.StandardOutput.ReadLine()) != null && !line.StartsWith("AXL service", StringComparison.Ordinal))
-            {
-            }
+            _phoneSystem = StandIns.StartPhoneSystem("--axl-port " + port);
+            StandIns.WaitForAxl(_phoneSystem);
         }
 
         public void Dispose()
@@ -87,7 +76,7 @@ namespace Sytanex.TORTEDOR.Tests
         [Fact]
         public void FailOverPicksTheAddressThatAnswersAndFailsWhenNoneDoes()
         {
-            var silent = "127.0.0.1:" + FreePort();
+            var silent = "127.0.0.1:" + StandIns.FreePort();
 
             Assert.Equal(_address, AxlService.Instance.GetValidCucm(silent, "", _address, User, Password));
             var ex = Assert.Throws<AXLException>(() => AxlService.Instance.GetValidAxl(silent, _address, "", User, "wrong"));
@@ -161,15 +150,6 @@ namespace Sytanex.TORTEDOR.Tests
 
             Assert.True(JavaLauncher.GetJTAPIJar(_folder));
             Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "jtapi.jar")), File.ReadAllBytes(Path.Combine(_folder, "jtapi.jar")));
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.License;
@@ -18,10 +16,7 @@ namespace Sytanex.TORTEDOR.Tests
 
         public LicenseServiceTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            _server = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
-            listener.Stop();
+            _server = "http://127.0.0.1:" + StandIns.FreePort() + "/";
             ApplicationConfigurationService.Init(new NameValueCollection
             {
                 { "LocalDataDirectory", _folder },

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Sytanex.TORTEDOR.Collections.Windows;
@@ -40,10 +39,7 @@ namespace Sytanex.TORTEDOR.Tests
             var service = ProfileConfigurationService.Current;
             service.SaveProfile(new Profile { DefaultDepartment = "Sales", SelectedDepartmentIndex = 0 });
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = StandIns.FreePort();
             PreferencesDialogDataContext dataContext;
             using (var listener = new HttpListener())
             {

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Resources;
 using System.Threading.Tasks;
 using Sytanex.TORTEDOR.EventManagers.Classes;
@@ -115,10 +114,7 @@ namespace Sytanex.TORTEDOR.Tests
             var content = File.ReadAllBytes(service.mPath);
             service.SaveProfile(new Profile());
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = StandIns.FreePort();
             var url = "http://127.0.0.1:" + port + "/profile.xml";
             using (var listener = new HttpListener())
             {

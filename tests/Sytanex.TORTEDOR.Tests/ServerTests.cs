@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Sytanex.TORTEDOR.Collections.Windows;
@@ -44,10 +43,7 @@ namespace Sytanex.TORTEDOR.Tests
 
         public ServerTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            _address = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            _address = "http://127.0.0.1:" + StandIns.FreePort();
             ApplicationConfigurationService.Init(new NameValueCollection
             {
                 { "LocalDataDirectory", _folder },

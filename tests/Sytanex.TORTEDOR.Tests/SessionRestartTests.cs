@@ -4,9 +4,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.JavaProxy;
@@ -25,9 +22,8 @@ namespace Sytanex.TORTEDOR.Tests
     [Collection("LocalData")]
     public class SessionRestartTests : IDisposable
     {
-        private const int Timeout = 5000;
-
-        private static readonly TelephonyTests.EventThread Events = new TelephonyTests.EventThread();
+        // The thread the helper's events come on, shared with TelephonyTests.Connect.
+        private static readonly TelephonyTests.EventThread Events = TelephonyTests.Events;
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string _profilePath = ProfileConfigurationService.Current.mPath;
@@ -35,8 +31,8 @@ namespace Sytanex.TORTEDOR.Tests
 
         public SessionRestartTests()
         {
-            var axlPort = FreePort();
-            var jtapiPort = FreePort();
+            var axlPort = StandIns.FreePort();
+            var jtapiPort = StandIns.FreePort();
             ApplicationConfigurationService.Init(new NameValueCollection
             {
                 { "LocalDataDirectory", _folder },
@@ -53,18 +49,9 @@ namespace Sytanex.TORTEDOR.Tests
                 AxlPassword = "axl-secret"
             });
 
-            _phoneSystem = Process.Start(new ProcessStartInfo("dotnet", "PhoneSystem.dll --axl-port " + axlPort + " --jtapi-port " + jtapiPort)
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            string line;
-            while ((line = _phoneSystem.StandardOutput.ReadLine()) != null && !line.StartsWith("AXL service", StringComparison.Ordinal))
-            {
-            }
-            Connect();
+            _phoneSystem = StandIns.StartPhoneSystem("--axl-port " + axlPort + " --jtapi-port " + jtapiPort);
+            StandIns.WaitForAxl(_phoneSystem);
+            TelephonyTests.Connect();
         }
 
         public void Dispose()
@@ -97,7 +84,7 @@ namespace Sytanex.TORTEDOR.Tests
                     ProfileConfigurationService.Current.RestartServices();
                     return true;
                 });
-                WaitFor(() => monitored == 2);
+                TelephonyTests.WaitFor(() => monitored == 2);
             }
             finally
             {
@@ -122,48 +109,6 @@ namespace Sytanex.TORTEDOR.Tests
             ProfileConfigurationService.Current.Profile.ResetDevice();
 
             Assert.False(MonitoringService.IsContainsLine);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// Connects to the helper, its events coming on the event thread, and waits for its provider.
-        /// </summary>
-        private static void Connect()
-        {
-            var inService = false;
-            EventHandler<JavaProviderInServiceEventArg> handler = (sender, e) => inService = true;
-            EventManager.JavaProviderInServiceEvent += handler;
-            var context = SynchronizationContext.Current;
-            try
-            {
-                SynchronizationContext.SetSynchronizationContext(Events);
-                JTAPIProcessor.Instance.StartListening();
-                SynchronizationContext.SetSynchronizationContext(context);
-                WaitFor(() => inService);
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
-                EventManager.JavaProviderInServiceEvent -= handler;
-            }
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!Events.Get(condition))
-            {
-                Assert.True(watch.ElapsedMilliseconds < Timeout, "Timed out waiting for the phone system.");
-                Thread.Sleep(10);
-            }
         }
     }
 }

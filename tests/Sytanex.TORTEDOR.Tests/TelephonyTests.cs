@@ -6,8 +6,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
@@ -44,10 +42,10 @@ namespace Sytanex.TORTEDOR.Tests
         private const string Outside = "5551234";
 
         // Stands for the UI thread: the helper's events and every look at the collections run here.
-        private static readonly EventThread Events = new EventThread();
+        internal static readonly EventThread Events = new EventThread();
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly int _port = FreePort();
+        private readonly int _port = StandIns.FreePort();
         private readonly BlockingCollection<string> _console = new BlockingCollection<string>();
         private readonly Partition _internal = new Partition("Internal", null, null);
         private Process _phoneSystem;
@@ -279,27 +277,13 @@ namespace Sytanex.TORTEDOR.Tests
             }
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         /// <summary>
         /// Starts the stand-in with its console in the test's hands, connects and monitors the lines.
         /// </summary>
         private void StartPhoneSystem()
         {
-            _phoneSystem = Process.Start(new ProcessStartInfo("dotnet", "PhoneSystem.dll --jtapi-port " + _port)
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
+            _phoneSystem = StandIns.StartPhoneSystem("--jtapi-port " + _port);
             _phoneSystem.OutputDataReceived += (sender, e) =>
             {
                 if (e.Data != null)
@@ -334,7 +318,7 @@ namespace Sytanex.TORTEDOR.Tests
         /// <summary>
         /// Connects to the helper, its events coming on the event thread, and waits for its provider.
         /// </summary>
-        private static void Connect()
+        internal static void Connect()
         {
             var inService = false;
             EventHandler<JavaProviderInServiceEventArg> handler = (sender, e) => inService = true;
@@ -399,7 +383,7 @@ namespace Sytanex.TORTEDOR.Tests
             return call;
         }
 
-        private static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
             while (!Events.Get(condition))

@@ -3,8 +3,6 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Directory;
 using Sytanex.TORTEDOR.Services.Profiles;
@@ -27,23 +25,14 @@ namespace Sytanex.TORTEDOR.Tests
 
         public UserDirectoryTests()
         {
-            var port = FreePort();
+            var port = StandIns.FreePort();
             _address = "127.0.0.1:" + port;
             ApplicationConfigurationService.Init(new NameValueCollection { { "AxlScheme", "http" } });
             ProfileConfigurationService.Current.mPath = Path.Combine(_folder, "Profile.xml");
             ProfileConfigurationService.Current.SaveProfile(new Profile { AxlPrimaryUrl = _address, AxlUserName = "axladmin", AxlPassword = "axl-secret" });
 
-            _phoneSystem = Process.Start(new ProcessStartInfo("dotnet", "PhoneSystem.dll --axl-port " + port)
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            string line;
-            while ((line = _phoneSystem.StandardOutput.ReadLine()) != null && !line.StartsWith("AXL service", StringComparison.Ordinal))
-            {
-            }
+            _phoneSystem = StandIns.StartPhoneSystem("--axl-port " + port);
+            StandIns.WaitForAxl(_phoneSystem);
         }
 
         public void Dispose()
@@ -75,15 +64,6 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.Equal(new[] { "Olga", "Ann", "Bert" }, service.Search(null, null).Select(u => u.FirstName));
             var bert = service.GetMatchEntities("Bert Roe", "+49 30 556003").Single();
             Assert.Equal(new[] { "Technician", "operator", "Internal" }, new[] { bert.Title, bert.ManagerId, bert.PartitionName });
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }
