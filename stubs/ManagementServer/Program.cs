@@ -1,6 +1,8 @@
 // Stand-in for the management server and the licence server: starts Server on the address given
-// (default http://127.0.0.1:8090/, the one App.config names) until Enter is pressed.
+// (default http://127.0.0.1:8090/, the one App.config names) until Enter is pressed, or for good
+// when it has no console to read.
 using System;
+using System.Threading;
 
 namespace ManagementServer
 {
@@ -13,7 +15,8 @@ namespace ManagementServer
             {
                 server.Start();
                 Console.WriteLine("Management server stand-in on " + prefix + "; Enter stops it.");
-                Console.ReadLine();
+                if (Console.ReadLine() == null)
+                    Thread.Sleep(Timeout.Infinite);
             }
         }
     }

@@ -15,7 +15,9 @@
 // GET    /updates/<file>       a file of ManagementData/Updates, without sign-in
 // /signalr/...                 the consoles' messages (see SignalRHub.cs)
 // /license/...                 the licence server: always refused, 403 "FAIL"
-// Any other address answers 200, which the console's internet check reads as a reached network.
+// GET    /                     a plain page: the console's internet check (InternetCheckUrl) and its
+//                              site link (SiteUrl) reach it
+// Any other address answers 404 (the user guide of App.config is not part of these files).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -117,9 +119,14 @@ namespace ManagementServer
                 body = Encoding.UTF8.GetBytes(answer == null ? string.Empty : answer.ToString(SaveOptions.DisableFormatting));
                 context.Response.ContentType = "application/xml; charset=utf-8";
             }
+            else if (path == "/" && request.HttpMethod == "GET")
+            {
+                body = Encoding.UTF8.GetBytes("Management server stand-in");
+            }
             else
             {
-                body = Encoding.UTF8.GetBytes("OK");
+                status = 404;
+                body = new byte[0];
             }
             Console.WriteLine("{0} {1} -> {2}", request.HttpMethod, path, status);
             context.Response.StatusCode = status;

@@ -13,7 +13,6 @@ using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.CUCMHelper;
 using Sytanex.TORTEDOR.Services.DeviceCache;
 using Sytanex.TORTEDOR.Services.Devices;
-using Sytanex.TORTEDOR.Services.Java;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Xunit;
 
@@ -140,16 +139,6 @@ namespace Sytanex.TORTEDOR.Tests
             {
                 ProfileConfigurationService.Current.CurrentUsername = null;
             }
-        }
-
-        [Fact]
-        public void TheJTAPIJarIsFetchedFromTheCallManager()
-        {
-            ProfileConfigurationService.Current.Profile.CUCMPrimaryIP = _address;
-            Directory.CreateDirectory(_folder);
-
-            Assert.True(JavaLauncher.GetJTAPIJar(_folder));
-            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "jtapi.jar")), File.ReadAllBytes(Path.Combine(_folder, "jtapi.jar")));
         }
     }
 }

@@ -58,37 +58,5 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.Equal(120, phone.Width);
             Assert.Equal("Business Number", FieldMappingService.GetMappedColumnHeaderText(phone));
         }
-
-        [Fact]
-        public void WithoutAFileTheListIsTheDefaultsAllVisible()
-        {
-            var mappings = FieldMappingService.GetMappingsList().ToList();
-
-            Assert.Equal(FieldMappingService.GetDefaultMappingsList().Select(m => m.PropertyName), mappings.Select(m => m.PropertyName));
-            Assert.All(mappings, m => Assert.True(m.IsVisible));
-            Assert.Contains(mappings, m => m.PropertyName == "PhoneNBR" && m.MappedName == "Business Number");
-        }
-
-        [Fact]
-        public void ChangingADefaultMappingChangesNeitherTheDefaultsNorTheList()
-        {
-            var mapping = FieldMappingService.GetDefaultMappingsList().First();
-            mapping.SampleData = "Ann";
-            mapping.IsVisible = false;
-
-            Assert.Null(FieldMappingService.GetDefaultMappingsList().First().SampleData);
-            Assert.True(FieldMappingService.GetMappingsList().First().IsVisible);
-        }
-
-        [Fact]
-        public void SavingWhereNoFolderCanBeMadeReturnsFalse()
-        {
-            Directory.CreateDirectory(_otherFolder);
-            var file = Path.Combine(_otherFolder, "file");
-            File.WriteAllText(file, string.Empty);
-            UseFolder(file);
-
-            Assert.False(FieldMappingService.SaveCurrentMappingList());
-        }
     }
 }

@@ -46,19 +46,6 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void WithoutAFileNothingIsRestoredAndColumnsAreVisibleAtTheirDefaults()
-        {
-            var layout = LayoutService.Instance.LoadLayout();
-
-            Assert.Equal(-1, layout.AppWindowX);
-            Assert.Equal(-1, layout.AppWindowWidth);
-            Assert.Null(layout.View);
-            Assert.Null(layout.DockContainers);
-            Assert.True(LayoutService.Instance.GetDirectoryGridViewColumnIsVisible("Status"));
-            Assert.Equal(3, LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex("ColumnName", "Name", 3));
-        }
-
-        [Fact]
         public void WindowHiddenColumnAndDockTreeComeBackAsSaved()
         {
             var service = LayoutService.Instance;

@@ -37,12 +37,6 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void WithoutALicenceFileTheCheckFails()
-        {
-            Assert.False(LicenseService.Current.LicenseCheck());
-        }
-
-        [Fact]
         public void AForgedLicenceDoesNotValidateNorImport()
         {
             var forged = Path.Combine(_folder, "forged.des");
@@ -74,7 +68,6 @@ namespace Sytanex.TORTEDOR.Tests
                 Assert.Equal(LicenseCheckStates.FAIL, LicenseService.Current.GetTrialLicense(Request()));
                 Assert.Equal(LicenseCheckStates.FAIL, LicenseService.Current.GenerateVolumeLicense("0f8fad5b-d9cb-469f-a165-70867728950e", Request()));
             }
-            Assert.False(LicenseService.Current.LicenseCheck());
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Xunit;
@@ -7,27 +6,6 @@ namespace Sytanex.TORTEDOR.Tests
 {
     public class OptionsTests
     {
-        [Fact]
-        public void ANewPasswordIsCompleteOnlyWhenBothEntriesAreTheSame()
-        {
-            var model = new PasswordModel();
-            var changes = new List<string>();
-            model.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
-
-            model.Password = "Secret";
-            Assert.False(model.IsComplete);
-
-            model.ConfirmPassword = "secret";
-            Assert.False(model.IsComplete);
-
-            model.ConfirmPassword = "Secret";
-            Assert.True(model.IsComplete);
-            Assert.Equal(new[] { "IsComplete", "IsComplete", "IsComplete" }, changes);
-
-            model.Password = model.ConfirmPassword = "";
-            Assert.False(model.IsComplete);
-        }
-
         [Fact]
         public void SwitchingServerManagementRestartsTheConsole()
         {

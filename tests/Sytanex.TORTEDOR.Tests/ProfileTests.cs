@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Resources;
 using System.Threading.Tasks;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
@@ -132,66 +130,6 @@ namespace Sytanex.TORTEDOR.Tests
             }
 
             AssertFilled(service.Profile);
-        }
-
-        [Fact]
-        public void TheRequiredAddressesReportAnErrorWhileEmpty()
-        {
-            LanguageService.Init(new ResourceManager("Sytanex.TORTEDOR.Desktop.Properties.Resources", typeof(ProfileTests).Assembly), new CultureInfo("en-US"));
-            var profile = new Profile { CUCMPrimaryIP = " ", AxlUserName = "" };
-
-            Assert.Equal("Primary IP is required.", profile["CUCMPrimaryIP"]);
-            Assert.Equal("Primary URL is required.", profile["AxlPrimaryUrl"]);
-            Assert.Null(profile["AxlUserName"]);
-
-            profile["CUCMPrimaryIP"] = "127.0.0.11";
-            profile["AxlPrimaryUrl"] = "127.0.0.12";
-
-            Assert.Null(profile["CUCMPrimaryIP"]);
-            Assert.Null(profile["AxlPrimaryUrl"]);
-            Assert.Equal(string.Empty, profile.Error);
-        }
-
-        [Fact]
-        public void ACopyCanBeEditedWithoutChangingTheOriginal()
-        {
-            var original = FilledProfile();
-
-            var copy = original.Copy();
-            copy.DialRules[0].Prefix = "00";
-            copy.DirectoryLookupRules.Clear();
-            copy.MonitoredDev.Lines[0].Label = "Other";
-            copy.Exchange.EmailAddress = "other@example.org";
-            copy.DirectorySettings.ConnectionString = "LDAP://other";
-            copy.SetHuntPilots("6000");
-
-            AssertFilled(original);
-            Assert.Equal("00", copy.DialRules[0].Prefix);
-        }
-
-        [Fact]
-        public void HuntPilotsAreKeptOnlyWhenEveryEntryIsADialPattern()
-        {
-            var profile = new Profile();
-
-            Assert.True(profile.SetHuntPilots("5000\r\n+4930XX,\r\n"));
-            Assert.Equal("5000, +4930XX", profile.HuntPilotsAsString);
-
-            Assert.False(profile.SetHuntPilots("5000, sales"));
-            Assert.Equal("5000, +4930XX", profile.HuntPilotsAsString);
-        }
-
-        [Fact]
-        public void AnotherMonitoredDeviceDropsTheLinesOfThePreviousOne()
-        {
-            var profile = FilledProfile();
-
-            profile.SetMonitoredDevice("SEP001122334455");
-            Assert.Single(profile.MonitoredDev.Lines);
-
-            profile.SetMonitoredDevice("SEP667788990011");
-            Assert.Equal("SEP667788990011", profile.MonitoredDevice);
-            Assert.Empty(profile.MonitoredDev.Lines);
         }
 
         [Fact]

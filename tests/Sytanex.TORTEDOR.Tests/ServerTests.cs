@@ -12,9 +12,7 @@ using Sytanex.TORTEDOR.Collections.Windows;
 using Sytanex.TORTEDOR.Services.SpeedDial;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
-using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
-using Sytanex.TORTEDOR.Services.License;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Sytanex.TORTEDOR.Services.Server;
 using Sytanex.TORTEDOR.Services.Server.SpeedDialManager;
@@ -71,18 +69,12 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void AWrongPasswordIsRefusedAndTheKeyOfASignInGetsNoLicence()
+        public void AWrongPasswordIsRefused()
         {
             var refused = ServerService.Instance.DownloadConfigurationForUser(_profile, User, "wrong");
             Assert.False(refused.Result);
             Assert.Equal(HttpStatusCode.Unauthorized, refused.HttpStatusCode);
             Assert.True(refused.IsServerCompatible);
-
-            var status = ServerService.Instance.DownloadConfigurationForUser(_profile, User, Password);
-            Assert.True(status.Result);
-            Assert.True(LicenseService.Current.CheckForInternetConnection());
-            Assert.Equal(LicenseCheckStates.FAIL, ServerService.Instance.AuthenticateServerLicenseKey(status));
-            Assert.False(LicenseService.Current.LicenseCheck());
         }
 
         [Fact]

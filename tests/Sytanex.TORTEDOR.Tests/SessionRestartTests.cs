@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Sytanex.TORTEDOR.EventManagers.Classes;
-using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.JavaProxy;
 using Sytanex.TORTEDOR.Monitoring;
 using Sytanex.TORTEDOR.Services.Config;
@@ -94,20 +93,9 @@ namespace Sytanex.TORTEDOR.Tests
             var lines = Events.Get(() => EventManager.GetRegularLineCollection().Select(l => l.Number + " " + l.Label).ToList());
             Assert.Equal(new[] { "1001 Reception", "1002 Back office" }, lines);
             Assert.True(MonitoringService.IsContainsLine);
-        }
 
-        [Fact]
-        public void ResettingTheDeviceEndsTheMonitoringOfItsLines()
-        {
-            Events.Get(() =>
-            {
-                ProfileConfigurationService.Current.RestartServices();
-                return true;
-            });
-            Assert.True(MonitoringService.IsContainsLine);
-
+            // Resetting the device ends the monitoring of its lines.
             ProfileConfigurationService.Current.Profile.ResetDevice();
-
             Assert.False(MonitoringService.IsContainsLine);
         }
     }

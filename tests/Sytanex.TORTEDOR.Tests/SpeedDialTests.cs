@@ -11,7 +11,6 @@ using Sytanex.TORTEDOR.Collections.SpeedDials;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.Entities;
-using Sytanex.TORTEDOR.Models.Entities.Directories;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Directory;
@@ -50,6 +49,8 @@ namespace Sytanex.TORTEDOR.Tests
         [Fact]
         public void TabsAreSavedAndLoadedInTheirOrder()
         {
+            // Nothing saved yet loads no tabs, not null: the window saves only into what it loaded.
+            Assert.Empty(SpeedDialService.LoadSpeedDials().SpeedDialTabs);
             var contacts = Tab("Contacts", new SpeedDial("Ann Lee", "Ann", "2001", "Contacts", _internal) { Email = "ann@example.com", Department = "Sales" });
 
             // As the window saves: each tab with the speed dials its list holds.
@@ -75,13 +76,6 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.Equal("ann@example.com", reloaded.Email);
             Assert.Equal("Sales", reloaded.Department);
             Assert.Equal("Contacts", reloaded.ColumnSpeedDialGroup);
-        }
-
-        [Fact]
-        public void NothingSavedYetLoadsNoTabs()
-        {
-            // Not null: the window saves only into what it loaded.
-            Assert.Empty(SpeedDialService.LoadSpeedDials().SpeedDialTabs);
         }
 
         [Fact]

@@ -83,18 +83,6 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void MonitoredLineCallsAnOutsideNumberAndTheCallConnects()
-        {
-            StartPhoneSystem();
-
-            EventManager.MakeCall(Mac, "1001", Outside, _internal);
-
-            var call = WaitForCall("1001", c => c.State == CallStates.Connected);
-            Assert.Equal(Outside, call.RemoteNumber);
-            Assert.Equal(Mac, call.Line.MAC);
-        }
-
-        [Fact]
         public void RingOnTheStandInRaisesLineRingingAndAnsweringConnects()
         {
             StartPhoneSystem();

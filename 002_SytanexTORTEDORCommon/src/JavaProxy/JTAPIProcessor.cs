@@ -130,11 +130,9 @@ namespace Sytanex.TORTEDOR.JavaProxy
                     Post(() => Handle(fields));
                 }
             }
-            catch (IOException)
+            catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
             {
-            }
-            catch (ObjectDisposedException)
-            {
+                Logger.Log("JTAPIProcessor: the helper's connection ended: " + ex.Message, Logger.LEVEL.INFO);
             }
             client.Close();
             Dropped(session);

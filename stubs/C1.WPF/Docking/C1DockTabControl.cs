@@ -2,8 +2,6 @@
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
 
 namespace C1.WPF.Docking
 {
@@ -11,14 +9,12 @@ namespace C1.WPF.Docking
     /// A dock pane: a tab control holding C1DockTabItems, placed by its C1DockControl or C1DockGroup
     /// at the side its Dock names, DockWidth wide (Left, Right) or DockHeight high (Top, Bottom).
     /// Its template (Themes/Generic.xaml) has the tab strip "HeaderPanel" and the content area
-    /// "ContentPanel", which the pane hides for ShowSingleTab and for the Sliding mode.
+    /// "ContentPanel"; the tab strip is hidden for ShowSingleTab.
     /// </summary>
     [TemplatePart(Name = HeaderPanelPartName, Type = typeof(FrameworkElement))]
-    [TemplatePart(Name = ContentPanelPartName, Type = typeof(FrameworkElement))]
     public class C1DockTabControl : TabControl
     {
         private const string HeaderPanelPartName = "HeaderPanel";
-        private const string ContentPanelPartName = "ContentPanel";
 
         public static readonly DependencyProperty DockProperty = DependencyProperty.Register(
             nameof(Dock), typeof(Dock), typeof(C1DockTabControl),
@@ -26,7 +22,7 @@ namespace C1.WPF.Docking
 
         public static readonly DependencyProperty DockModeProperty = DependencyProperty.Register(
             nameof(DockMode), typeof(DockMode), typeof(C1DockTabControl),
-            new FrameworkPropertyMetadata(DockMode.Docked, FrameworkPropertyMetadataOptions.AffectsParentMeasure, OnLayoutPropertyChanged));
+            new FrameworkPropertyMetadata(DockMode.Docked));
 
         public static readonly DependencyProperty DockWidthProperty = DependencyProperty.Register(
             nameof(DockWidth), typeof(double), typeof(C1DockTabControl),
@@ -43,8 +39,6 @@ namespace C1.WPF.Docking
             new FrameworkPropertyMetadata(true, OnShowSingleTabChanged));
 
         private FrameworkElement _headerPanel;
-        private FrameworkElement _contentPanel;
-        private bool _slidOut;
 
         static C1DockTabControl()
         {
@@ -61,8 +55,7 @@ namespace C1.WPF.Docking
         }
 
         /// <summary>
-        /// Docked (always at full size) or Sliding (shrunk to the tab strip until the mouse or the
-        /// keyboard focus comes in). Default: Docked.
+        /// How the pane is shown at its side (the program keeps and restores it). Default: Docked.
         /// </summary>
         public DockMode DockMode
         {
@@ -90,8 +83,7 @@ namespace C1.WPF.Docking
 
         /// <summary>
         /// Whether the tab strip is shown when the pane holds a single tab (or none); when false,
-        /// such a pane shows only the tab's content. A sliding pane always shows its strip, since
-        /// that is what stays of it when it is slid in. Default: true.
+        /// such a pane shows only the tab's content. Default: true.
         /// </summary>
         public bool ShowSingleTab
         {
@@ -99,19 +91,10 @@ namespace C1.WPF.Docking
             set { SetValue(ShowSingleTabProperty, value); }
         }
 
-        /// <summary>
-        /// True while a sliding pane is slid in: the layout then gives it only its tab strip.
-        /// </summary>
-        internal bool IsSlidIn
-        {
-            get { return DockMode == DockMode.Sliding && !_slidOut; }
-        }
-
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
             _headerPanel = GetTemplateChild(HeaderPanelPartName) as FrameworkElement;
-            _contentPanel = GetTemplateChild(ContentPanelPartName) as FrameworkElement;
             UpdateParts();
         }
 
@@ -122,24 +105,6 @@ namespace C1.WPF.Docking
             C1DockControl.NotifyViewChanged(this);
         }
 
-        protected override void OnMouseEnter(MouseEventArgs e)
-        {
-            base.OnMouseEnter(e);
-            UpdateSlide();
-        }
-
-        protected override void OnMouseLeave(MouseEventArgs e)
-        {
-            base.OnMouseLeave(e);
-            UpdateSlide();
-        }
-
-        protected override void OnIsKeyboardFocusWithinChanged(DependencyPropertyChangedEventArgs e)
-        {
-            base.OnIsKeyboardFocusWithinChanged(e);
-            UpdateSlide();
-        }
-
         private static bool IsValidDockSize(object value)
         {
             double size = (double)value;
@@ -148,13 +113,7 @@ namespace C1.WPF.Docking
 
         private static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            C1DockTabControl pane = (C1DockTabControl)d;
-            if (e.Property == DockModeProperty)
-            {
-                pane.UpdateSlide();
-                pane.UpdateParts();
-            }
-            C1DockControl.NotifyViewChanged(pane);
+            C1DockControl.NotifyViewChanged((C1DockTabControl)d);
         }
 
         private static void OnShowSingleTabChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -162,36 +121,12 @@ namespace C1.WPF.Docking
             ((C1DockTabControl)d).UpdateParts();
         }
 
-        /// <summary>
-        /// Slides a sliding pane out while the mouse is over it or the keyboard focus is in it,
-        /// and back in otherwise.
-        /// </summary>
-        private void UpdateSlide()
-        {
-            bool slidOut = DockMode == DockMode.Sliding && (IsMouseOver || IsKeyboardFocusWithin);
-            if (slidOut == _slidOut)
-            {
-                return;
-            }
-            _slidOut = slidOut;
-            UpdateParts();
-            // The panel of the dock control or group gives a slid-in pane only its tab strip.
-            if (VisualTreeHelper.GetParent(this) is UIElement panel)
-            {
-                panel.InvalidateMeasure();
-            }
-        }
-
         private void UpdateParts()
         {
             if (_headerPanel != null)
             {
-                bool hideHeader = !ShowSingleTab && Items.Count <= 1 && DockMode != DockMode.Sliding;
+                bool hideHeader = !ShowSingleTab && Items.Count <= 1;
                 _headerPanel.Visibility = hideHeader ? Visibility.Collapsed : Visibility.Visible;
-            }
-            if (_contentPanel != null)
-            {
-                _contentPanel.Visibility = IsSlidIn ? Visibility.Collapsed : Visibility.Visible;
             }
         }
     }

@@ -152,12 +152,12 @@ namespace C1.WPF.Docking
         }
 
         /// <summary>
-        /// True for a visible pane that is not a sliding pane slid in to its tab strip.
+        /// True for a visible pane.
         /// </summary>
         private static bool IsFullSizePane(UIElement child, out C1DockTabControl pane)
         {
             pane = child as C1DockTabControl;
-            return pane != null && pane.Visibility != Visibility.Collapsed && !pane.IsSlidIn;
+            return pane != null && pane.Visibility != Visibility.Collapsed;
         }
 
         private static Dock GetDock(UIElement child)

@@ -10,8 +10,8 @@ namespace C1.WPF.Docking
         Docked,
 
         /// <summary>
-        /// The pane shrinks to its tab strip and slides out to its DockWidth or DockHeight while
-        /// the mouse is over it or the keyboard focus is in it.
+        /// A pane slid in to its tab strip. The program only compares with it and sets none; this
+        /// stand-in shows such a pane as docked.
         /// </summary>
         Sliding
     }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Input;
 using AXLAPI;
+using Sytanex.Logging;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
@@ -228,9 +229,9 @@ namespace Sytanex.TORTEDOR.Collections.Directory
                 if (phone != null)
                     EventManager.ShowSendTextWindow(phone, (_selected.FirstName + " " + _selected.LastName).Trim());
             }
-            catch (AXLException)
+            catch (AXLException ex)
             {
-                // Logged and raised by AxlService.
+                Logger.Log("DirectoryEntityDataContext.SendText : " + ex.Message, Logger.LEVEL.ERROR);
             }
         }
 

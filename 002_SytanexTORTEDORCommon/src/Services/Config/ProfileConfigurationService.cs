@@ -93,9 +93,9 @@ namespace Sytanex.TORTEDOR.Services.Config
                 var user = AxlService.Instance.Request(AxlService.NewRequest("getUser", new XElement("userid", CurrentUsername))).Element("user");
                 return user.Elements("lines").Elements("line").Select(l => (string)l.Element("e164Number")).ToList();
             }
-            catch (AXLException)
+            catch (AXLException ex)
             {
-                // Logged and raised by AxlService.
+                Logger.Log("ProfileConfigurationService.GetLinesForUser : " + ex.Message, Logger.LEVEL.ERROR);
                 return null;
             }
         }

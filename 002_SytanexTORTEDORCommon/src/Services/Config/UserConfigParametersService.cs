@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Sytanex.Logging;
 
 namespace Sytanex.TORTEDOR.Services.Config
 {
@@ -25,8 +26,9 @@ namespace Sytanex.TORTEDOR.Services.Config
                 File.WriteAllLines(Path.Combine(folder, FileName), parameters.Select(p => p.Key + "=" + p.Value));
                 return true;
             }
-            catch (IOException)
+            catch (IOException e)
             {
+                Logger.Log("UserConfigParametersService.SaveDictionary : " + e.Message, Logger.LEVEL.ERROR);
                 return false;
             }
         }

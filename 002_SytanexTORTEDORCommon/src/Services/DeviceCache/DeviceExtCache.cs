@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
 using AXLAPI;
+using Sytanex.Logging;
 using Sytanex.TORTEDOR.Models.BaseEntities;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Services.Config;
@@ -54,9 +55,9 @@ namespace Sytanex.TORTEDOR.Services.DeviceCache
             {
                 phone = AxlService.Instance.Request(AxlService.NewRequest("getPhone", new XElement("name", profile.MonitoredDevice))).Element("phone");
             }
-            catch (AXLException)
+            catch (AXLException ex)
             {
-                // Logged and raised by AxlService.
+                Logger.Log("DeviceExtCache.Load : the lines of " + profile.MonitoredDevice + " could not be read: " + ex.Message, Logger.LEVEL.ERROR);
                 return false;
             }
             var known = profile.MonitoredDev.Lines;

@@ -131,17 +131,10 @@ namespace Sytanex.TORTEDOR.Services.Java
                 if (process.StartTime.ToUniversalTime().Ticks == long.Parse(parts[1], CultureInfo.InvariantCulture))
                     return process;
             }
-            catch (ArgumentException)
+            catch (Exception ex) when (ex is ArgumentException || ex is InvalidOperationException || ex is Win32Exception)
             {
-                // No process with that id runs.
-            }
-            catch (InvalidOperationException)
-            {
-                // It ended meanwhile.
-            }
-            catch (Win32Exception)
-            {
-                // A process of another user: not the helper.
+                // No process with that id runs, it ended meanwhile, or it is another user's: not the helper.
+                Logger.Log("JavaLauncher: the recorded helper process is not running: " + ex.Message, Logger.LEVEL.DEBUG);
             }
             return null;
         }
