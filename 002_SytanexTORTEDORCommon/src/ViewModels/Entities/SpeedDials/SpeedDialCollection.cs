@@ -6,6 +6,7 @@ using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.Services.Exchange;
 
 namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
 {
@@ -27,6 +28,7 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
 
         private SpeedDialCollection()
         {
+            ExchangeService.StatusesChanged += (sender, e) => ShowPresence();
         }
 
         public static SpeedDialCollection GetInstance()
@@ -171,6 +173,21 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
                 foreach (SpeedDial speedDial in SpeedDials().Where(s => s.Number == number))
                 {
                     Show(speedDial);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Has every speed dial show the Exchange presence read last. The statuses come on the
+        /// timer's thread, so the lists are copied, not enumerated.
+        /// </summary>
+        private void ShowPresence()
+        {
+            lock (_lock)
+            {
+                foreach (SpeedDialVM speedDial in _tabs.SelectMany(t => t.SpeedDials.ToArray()))
+                {
+                    speedDial.OnExchangeStatusChanged();
                 }
             }
         }

@@ -1,5 +1,6 @@
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
+using Sytanex.TORTEDOR.Services.Exchange;
 using Sytanex.TORTEDOR.Services.Note;
 
 namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
@@ -11,7 +12,6 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
     public class SpeedDialVM : SpeedDial
     {
         private bool _isSelected;
-        private string _columnExchange;
 
         public SpeedDialVM(SpeedDial speedDial)
             : base(speedDial)
@@ -50,16 +50,14 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
         public string ColumnNotes => NotesService.Get(Number, NotesTypes.SpeedDial).Content;
 
         /// <summary>
-        /// The Exchange presence of the contact.
+        /// The Exchange presence of the e-mail address, as the directory shows it; null until it
+        /// is read.
         /// </summary>
-        public string ColumnExchange
+        public string ColumnExchange => ExchangeService.GetStatus(Email);
+
+        internal void OnExchangeStatusChanged()
         {
-            get { return _columnExchange; }
-            set
-            {
-                _columnExchange = value;
-                OnPropertyChanged(nameof(ColumnExchange));
-            }
+            OnPropertyChanged(nameof(ColumnExchange));
         }
 
         protected override void OnPropertyChanged(string propertyName)
@@ -76,6 +74,7 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
                     break;
                 case nameof(Email):
                     base.OnPropertyChanged(nameof(ColumnEmail));
+                    base.OnPropertyChanged(nameof(ColumnExchange));
                     break;
                 case nameof(Department):
                     base.OnPropertyChanged(nameof(ColumnDepartment));
