@@ -140,11 +140,19 @@ namespace Sytanex.TORTEDOR.Services.Config
         }
 
         /// <summary>
-        /// Makes the given profile the one in use and writes it to mPath.
+        /// Makes the given profile the one in use and writes it to mPath. A directory service it
+        /// brings in place of the one in use (the options build one) reads its source from now
+        /// on, and the other stops.
         /// </summary>
         public bool SaveProfile(Profile profile)
         {
+            var previous = _profile;
             _profile = profile;
+            if (previous != null && profile.DirectoryService != previous.DirectoryService)
+            {
+                previous.StopDirectoryRefreshing();
+                profile.DirectoryService?.StartRefreshing();
+            }
             return SaveProfile();
         }
 
