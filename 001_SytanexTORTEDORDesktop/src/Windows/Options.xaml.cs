@@ -109,9 +109,10 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             NewProfile = queueSettings.Save(NewProfile);
             NewProfile = settings.Save(NewProfile);
 
-            // Changed LDAP or MySQL settings are kept only once they connect; the dialog stays
-            // open otherwise.
-            string error = directorySource.ApplyLDAPChanges(NewProfile) ?? directorySource.ApplyMySqlChanges(NewProfile);
+            // Changed LDAP, MySQL or MS SQL settings are kept only once they connect; the dialog
+            // stays open otherwise.
+            string error = directorySource.ApplyLDAPChanges(NewProfile) ?? directorySource.ApplyMySqlChanges(NewProfile)
+                ?? directorySource.ApplyMSSqlChanges(NewProfile);
             if (error != null)
             {
                 CustomMessageBox.Show(this, error);

@@ -696,6 +696,23 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             return true;
         }
 
+        public string ApplyMSSqlChanges(Profile profile)
+        {
+            var mssql = _currentDirectorySource as MSSQLDirectoryService;
+            if (mssql == null || !AreMySqlStringsChanged)
+                return null;
+
+            // The check takes the values of the shared SQL fields into the source.
+            string errorMessage;
+            if (!CheckMSSqlChanges(profile, out errorMessage))
+                return errorMessage;
+
+            cucmRefreshChanged = true;
+            profile.IsConfigurationChanged = true;
+            profile.DirectoryService = mssql;
+            return null;
+        }
+
         public bool CheckMSSqlChanges(Profile profile, out string errorMessage)
         {
             errorMessage = string.Empty;
