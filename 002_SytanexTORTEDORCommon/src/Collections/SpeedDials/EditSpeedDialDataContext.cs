@@ -30,14 +30,14 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
         }
 
         /// <summary>
-        /// Takes the first contact the last search found, which gives the speed dial its
-        /// directory partition.
+        /// Takes the partition of the first contact the last search found, its directory
+        /// partition; the values entered stay the speed dial's until a contact is chosen.
         /// </summary>
         public void DisplayLastSearchEntry()
         {
             if (SearchResults.Any())
             {
-                Take(SearchResults.First());
+                partition = SearchResults.First().Partition;
             }
         }
     }

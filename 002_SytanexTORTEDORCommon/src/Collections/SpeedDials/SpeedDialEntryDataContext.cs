@@ -71,7 +71,7 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
         /// <summary>
         /// The partition of the contact taken; null while none was.
         /// </summary>
-        public Partition partition { get; private set; }
+        public Partition partition { get; protected set; }
 
         /// <summary>
         /// The contacts the last search found.
