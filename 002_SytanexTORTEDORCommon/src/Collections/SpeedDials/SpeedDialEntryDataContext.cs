@@ -95,7 +95,9 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
         }
 
         /// <summary>
-        /// Looks the values that are not empty up in the directory.
+        /// Looks the values that are not empty up in the directory as its search does: the
+        /// contacts whose name holds the name, whose numbers hold the number and whose address
+        /// holds the e-mail, of the department.
         /// </summary>
         protected void Find(string name, string number, string department, string email)
         {
@@ -105,7 +107,8 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
             {
                 return;
             }
-            foreach (DirectoryEntity entity in directory.GetMatchEntities(name, number, department, email))
+            foreach (DirectoryEntity entity in directory.Search(name, department).Intersect(directory.Search(number, department))
+                .Where(e => string.IsNullOrEmpty(email) || (e.Mail ?? string.Empty).IndexOf(email.Trim(), StringComparison.OrdinalIgnoreCase) >= 0))
             {
                 SearchResults.Add(entity);
             }
