@@ -84,7 +84,8 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
 
         /// <summary>
         /// Shows the known states on every speed dial and, while the monitoring runs, has the
-        /// helper watch the numbers that came and no longer those that went.
+        /// helper watch the numbers that came (and tell where their calls are forwarded) and no
+        /// longer those that went.
         /// </summary>
         internal void Update()
         {
@@ -103,6 +104,7 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
                 foreach (string number in numbers.Except(_watched))
                 {
                     CUCMCommandManager.WatchNumber(number);
+                    CUCMCommandManager.AskCallForward(number);
                 }
                 foreach (string number in _watched.Except(numbers))
                 {
