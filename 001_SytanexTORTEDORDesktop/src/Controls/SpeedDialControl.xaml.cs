@@ -88,6 +88,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             ContextMenu.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
             EventManager.ChangeFontWeightEvent += (obj, args) => { ContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal; };
             EventManager.ChangeThemeEvent += OnChangeThemeEvent;
+            EventManager.SpeedDialsChangedEvent += (obj, args) => Dispatcher.Invoke(new Action(ReloadTabs));
 
 
         }
@@ -739,6 +740,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 }
             }
         }
+        /// <summary>
+        /// Shows the stored tabs anew, as the management server changed its tabs.
+        /// </summary>
+        private void ReloadTabs()
+        {
+            foreach (SpeedDialTabItem tab in TabControl.Items.OfType<SpeedDialTabItem>().ToList())
+            {
+                (tab.DataContext as ISpeedDials)?.StopMonitoring();
+                TabControl.Items.Remove(tab);
+            }
+            _onLoadExecuted = false;
+            LoadTabs();
+        }
+
         private void AddSearchAllTab()
         {
             SearchAllSpeedDialDataContext speedDialDataContext = new SearchAllSpeedDialDataContext();

@@ -435,11 +435,18 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         public static event EventHandler<SearchBehaviorEventArgs> SearchBehaviorEvent;
         public static event EventHandler<SpeedDialRemoteImportEventArg> SpeedDialRemoteImportEventHandler;
         public static event EventHandler<PopulateDialBoxEventArg> PopulateDialBoxEvent;
+        public static event EventHandler SpeedDialsChangedEvent;
 
         /// <summary>Has the speed-dial lists build their columns again from the layout.</summary>
         public static void UpdateSpeedDialGrid()
         {
             SpeedDialGridUpdateEvent?.Invoke(null, new DirectoryGridUpdateEventArg());
+        }
+
+        /// <summary>The stored speed dials were read anew from the management server: the tabs show them.</summary>
+        internal static void RaiseSpeedDialsChanged()
+        {
+            SpeedDialsChangedEvent?.Invoke(null, EventArgs.Empty);
         }
 
         /// <summary>Shows the number in the main window's dial box.</summary>

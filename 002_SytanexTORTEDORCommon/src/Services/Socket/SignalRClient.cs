@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR.Client;
 using Sytanex.Logging;
+using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Services.Server;
 using Sytanex.TORTEDOR.Services.Server.SpeedDialManager;
 
@@ -25,15 +26,19 @@ namespace Sytanex.TORTEDOR.Services.Socket
         public static SignalRClient Instance { get; } = new SignalRClient();
 
         /// <summary>
-        /// Connects; SpeedDialsChanged has the speed dials read again. A failure is logged and
-        /// the console runs on without the messages.
+        /// Connects; SpeedDialsChanged has the speed dials read again and shown anew. A failure is
+        /// logged and the console runs on without the messages.
         /// </summary>
         public async Task StartListening()
         {
             _connection?.Stop();
             _connection = new HubConnection(ServerService.Instance.Address.ToString(), new Dictionary<string, string> { { "token", ServerService.Instance.Token } });
             var hub = _connection.CreateHubProxy(HubName);
-            hub.On("SpeedDialsChanged", async () => await SpeedDialManager.Instance.GetAllSpeedDialsFromServer());
+            hub.On("SpeedDialsChanged", async () =>
+            {
+                await SpeedDialManager.Instance.GetAllSpeedDialsFromServer();
+                EventManager.RaiseSpeedDialsChanged();
+            });
             try
             {
                 await _connection.Start();
