@@ -689,8 +689,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
                             if (ProfileConfigurationService.Current.Profile.IsConsoleManegedByServer)
                             {
-                                // A tab is public when another operator owns it.
-                                speedDialDataContext.IsPublic = speedDialTabItem.IsPublic = (speedDialTab.Owner != ServerService.Instance.OperatorsConfig.op.Id);
+                                // A tab is public when another operator owns it; a local tab has no owner.
+                                speedDialDataContext.IsPublic = speedDialTabItem.IsPublic = (!string.IsNullOrEmpty(speedDialTab.Owner) && speedDialTab.Owner != ServerService.Instance.OperatorsConfig.op.Id);
                             }
 
                             speedDialDataContext.CurrentTheme = CurrentTheme;
