@@ -171,9 +171,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                     {
                         var type = typeof(Sytanex.TORTEDOR.Models.Entities.Directories.DirectoryEntity);
                         PropertyInfo propertyInfo = type.GetProperty(column.PropertyName);
-                        // A null property value throws here; the catch logs it and no transfer is
-                        // made.
-                        var strRes = propertyInfo.GetValue(currentDirectoryVM, null).ToString();
+                        // A contact without the number gives an empty text, which matches no cell.
+                        var strRes = Convert.ToString(propertyInfo.GetValue(currentDirectoryVM, null));
 
                         // Both sides are compared as digits only, so "+1 (555) 010-2000" and
                         // "15550102000" match. A cell with no digits never matches, and the row's
