@@ -19,6 +19,12 @@ namespace Sytanex.TORTEDOR.Services.Config
     {
         private const string LayoutFileName = "Layout.xml";
 
+        /// <summary>
+        /// The name of the Exchange columns of the directory and speed-dial lists, which are also
+        /// flagged IsLast: the main window shows them only while Exchange answers.
+        /// </summary>
+        private const string ExchangeStatusColumnName = "Exchange status";
+
         private static LayoutService _instance;
 
         // Held as object, so SaveLayout loads no C1 type while no root was handed over.
@@ -111,7 +117,7 @@ namespace Sytanex.TORTEDOR.Services.Config
 
         public int GetDirectoryGridViewColumnDisplayIndex(string columnId, string name, int defaultIndex)
         {
-            return GetDisplayIndex(layout.DirectoryGridViewColumnsInfo, columnId, name, defaultIndex);
+            return GetDisplayIndex(layout.DirectoryGridViewColumnsInfo, columnId, columnId == "Exchange" ? ExchangeStatusColumnName : name, defaultIndex);
         }
 
         public void UpdateDirectoryGridViewColumnsInfo(string columnId, int newIndex)
@@ -131,7 +137,7 @@ namespace Sytanex.TORTEDOR.Services.Config
 
         public int GetSpeedDialGridViewColumnDisplayIndex(string columnId, string name, int defaultIndex)
         {
-            return GetDisplayIndex(layout.SpeedDialGridViewColumnsInfo, columnId, name, defaultIndex);
+            return GetDisplayIndex(layout.SpeedDialGridViewColumnsInfo, columnId, columnId == "ColumnExchange" ? ExchangeStatusColumnName : name, defaultIndex);
         }
 
         public void UpdateSpeedDialGridViewColumnsInfo(string columnId, int newIndex)
@@ -146,7 +152,7 @@ namespace Sytanex.TORTEDOR.Services.Config
 
         /// <summary>
         /// The saved place of the column; a column not saved yet is added at defaultIndex. The
-        /// name is the header text it is shown with now.
+        /// name is the header text it is shown with now, or ExchangeStatusColumnName.
         /// </summary>
         private static int GetDisplayIndex(List<GridViewColumnInfo> columns, string columnId, string name, int defaultIndex)
         {
@@ -157,6 +163,7 @@ namespace Sytanex.TORTEDOR.Services.Config
                 columns.Add(column);
             }
             column.Name = name;
+            column.IsLast = name == ExchangeStatusColumnName;
             return column.DisplayIndex;
         }
 
