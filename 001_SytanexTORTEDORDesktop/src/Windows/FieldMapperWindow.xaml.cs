@@ -75,6 +75,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 return;
             }
 
+            mDataContext.Apply();
             DialogResult = true;
         }
 

@@ -9,10 +9,13 @@ namespace Sytanex.TORTEDOR.Collections
 {
     /// <summary>
     /// The field mapper: the mappings of a source's fields, each with a sample and whether it is
-    /// in the directory (IsVisible). The mappings shown are those in use, so the choice is kept.
+    /// in the directory (IsVisible). It shows copies of the mappings given (or of those in use);
+    /// Apply gives them the choice.
     /// </summary>
     public class FieldMappingDataContext
     {
+        private readonly List<FieldMapping> _originals = new List<FieldMapping>();
+
         public FieldMappingDataContext()
             : this(FieldMappingService.GetMappingsList())
         {
@@ -20,7 +23,11 @@ namespace Sytanex.TORTEDOR.Collections
 
         public FieldMappingDataContext(IEnumerable<FieldMapping> mappings)
         {
-            FieldMappings = new ObservableCollection<FieldMapping>(mappings);
+            FieldMappings = new ObservableCollection<FieldMapping>();
+            foreach (var mapping in mappings)
+            {
+                Add(mapping, mapping.SampleData);
+            }
         }
 
         public ObservableCollection<FieldMapping> FieldMappings { get; }
@@ -36,11 +43,21 @@ namespace Sytanex.TORTEDOR.Collections
         public void SetFieldMappings(IEnumerable<FieldMapping> mappings)
         {
             FieldMappings.Clear();
+            _originals.Clear();
             foreach (var mapping in mappings)
             {
-                var current = FieldMappingService.GetMappingsList().First(m => m.PropertyName == mapping.PropertyName);
-                current.SampleData = mapping.SampleData;
-                FieldMappings.Add(current);
+                Add(FieldMappingService.GetMappingsList().First(m => m.PropertyName == mapping.PropertyName), mapping.SampleData);
+            }
+        }
+
+        /// <summary>
+        /// Gives the mappings the ticks chosen (OK); until then they keep theirs.
+        /// </summary>
+        public void Apply()
+        {
+            for (var i = 0; i < _originals.Count; i++)
+            {
+                _originals[i].IsVisible = FieldMappings[i].IsVisible;
             }
         }
 
@@ -62,6 +79,12 @@ namespace Sytanex.TORTEDOR.Collections
                     + texts.FieldMappingDataContextMandataryStringShouldHaveAtLeast;
             }
             return ErrorString != null;
+        }
+
+        private void Add(FieldMapping mapping, string sampleData)
+        {
+            _originals.Add(mapping);
+            FieldMappings.Add(new FieldMapping(mapping.PropertyName, mapping.MappedName, mapping.HeaderText, mapping.FieldType, sampleData) { IsVisible = mapping.IsVisible, Width = mapping.Width });
         }
 
         private bool IsInDirectory(string propertyName)
