@@ -23,6 +23,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             Icon = GenericHelper.GetWinIcon();
 
             _profile = profile;
+            Load(profile);
+        }
+
+        /// <summary>
+        /// The pages show a copy of the profile, which OK gives back; after the server page got
+        /// the configuration, a copy of the profile it downloaded.
+        /// </summary>
+        public void Load(Profile profile)
+        {
             NewProfile = profile.Copy();
 
             // The device search uses the AXL settings of the configuration service, which only

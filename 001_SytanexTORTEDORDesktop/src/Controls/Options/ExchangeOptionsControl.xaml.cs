@@ -59,6 +59,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         /// <param name="profile"></param>
         public void Load(Profile profile)
         {
+            // A second Load (a downloaded configuration) lists the versions anew.
+            comboVersions.Items.Clear();
             foreach (var e in Enum.GetValues(typeof(ExchangeVersion)))
             {
                 comboVersions.Items.Add(e);

@@ -36,7 +36,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             btnGetConfig.IsHitTestVisible = false;
             prGetConfig.IsIndeterminate = true;
 
-            await _context.Authenticate();
+            // The options go on with the configuration downloaded, which OK saves.
+            if (await _context.Authenticate())
+                FindUpVisualTree<Windows.Options>(this)?.Load(ProfileConfigurationService.Current.Profile);
 
             // This resumes on the UI thread after the await.
             prGetConfig.IsIndeterminate = false;

@@ -59,9 +59,9 @@ namespace Sytanex.TORTEDOR.Collections.Options
 
         /// <summary>
         /// Signs in with the page's values and makes the server's configuration the profile in
-        /// use; a refusal or a server that cannot be used is shown as a message.
+        /// use (true once it is); a refusal or a server that cannot be used is shown as a message.
         /// </summary>
-        public async Task Authenticate()
+        public async Task<bool> Authenticate()
         {
             var profile = ApplyTo(ProfileConfigurationService.Current.Profile.Copy());
             var userName = UserName;
@@ -69,14 +69,14 @@ namespace Sytanex.TORTEDOR.Collections.Options
             var status = await Task.Run(() => ServerService.Instance.DownloadConfigurationForUser(profile, userName, password));
             if (status.Result)
             {
-                await Task.Run(() => ServerService.Instance.SaveConfig());
-                return;
+                return await Task.Run(() => ServerService.Instance.SaveConfig());
             }
             var refused = status.HttpStatusCode == HttpStatusCode.Unauthorized || status.HttpStatusCode == HttpStatusCode.NotFound;
             EventManager.ShowCustomErrorMessage(
                 refused ? LanguageService.Current.CredentialDialogInvalidCredentials : LanguageService.Current.MainWindowStatusServerUnreachable,
                 LanguageService.Current.ServerControlHeader,
                 this);
+            return false;
         }
 
         /// <summary>Writes the page's values into the profile in use and saves it.</summary>
