@@ -12,10 +12,10 @@ namespace Sytanex.TORTEDOR.Models.States
         SpeedDial,
         CallControl,
         EntityCall,
-        ReadWrite,
         // The callers' other names for the same notes.
         Park = Parked,
         SPEEDDIAL = SpeedDial,
-        Standard = General
+        Standard = General,
+        ReadWrite = EntityCall
     }
 }
