@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.Models.BaseEntities;
+using Sytanex.TORTEDOR.Services.Endpoint;
 
 namespace Sytanex.TORTEDOR.Monitoring
 {
     /// <summary>
-    /// The lines the JTAPI helper monitors for the console (the monitored points).
+    /// The lines the JTAPI helper monitors for the console (the monitored points), whose number
+    /// EndpointCount shows.
     /// </summary>
     public static class MonitoringService
     {
@@ -40,7 +42,10 @@ namespace Sytanex.TORTEDOR.Monitoring
         public static void ClearMonitoredPoints()
         {
             lock (MonitoredPoints)
+            {
                 MonitoredPoints.Clear();
+                EndpointCount.Current.Count = 0;
+            }
         }
 
         /// <summary>
@@ -54,6 +59,7 @@ namespace Sytanex.TORTEDOR.Monitoring
                 {
                     if (!MonitoredPoints.Contains(line))
                         MonitoredPoints.Add(line);
+                    EndpointCount.Current.Count = MonitoredPoints.Count;
                 }
                 CUCMCommandManager.MonitorLine(line.MAC, line.Number, line.PartitionName);
             }
