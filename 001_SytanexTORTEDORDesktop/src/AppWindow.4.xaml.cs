@@ -96,6 +96,12 @@ namespace Sytanex.TORTEDOR.Desktop
             }
         }
 
+        private void menuItemTrainingVideo_Click(object sender, RoutedEventArgs e)
+        {
+            // Plays App.config's TrainingVideo; without one the window shows its own text.
+            new HelpMedia { Owner = this }.Show();
+        }
+
         private void menuHelp_Click(object sender, RoutedEventArgs e)
         {
             // Holding Control while opening Help shows the item; otherwise it is collapsed each
