@@ -105,5 +105,19 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.True(SpinWait.SpinUntil(() => profile.DirectoryService.IsRefreshed, TimeSpan.FromSeconds(10)));
             Assert.Equal("Bert", profile.DirectoryService.GetMatchEntities("1003").Single().FirstName);
         }
+
+        [Fact]
+        public void ASourceTheOptionsBuildIsReadOnceItsProfileIsTheOneInUse()
+        {
+            ProfileConfigurationService.Current.Profile.DirectoryService = new CSVDirectoryService { CSVFilePath = _file };
+            // The options' copy of the profile, its source built anew as OK on the source page does.
+            var edited = ProfileConfigurationService.Current.Profile.Copy();
+            edited.DirectoryService = new CSVDirectoryService { CSVFilePath = _file };
+
+            ProfileConfigurationService.Current.SaveProfile(edited);
+
+            Assert.True(SpinWait.SpinUntil(() => edited.DirectoryService.IsRefreshed, TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { "Ann", "Carla" }, ProfileConfigurationService.Current.Profile.DirectoryService.Search("lee", null).Select(e => e.FirstName));
+        }
     }
 }

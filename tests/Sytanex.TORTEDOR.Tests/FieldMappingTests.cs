@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Resources;
+using Sytanex.TORTEDOR.Collections;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.FieldMappings;
 using Xunit;
@@ -38,6 +39,19 @@ namespace Sytanex.TORTEDOR.Tests
         private static void UseFolder(string folder)
         {
             ApplicationConfigurationService.Init(new NameValueCollection { { "LocalDataDirectory", folder } });
+        }
+
+        [Fact]
+        public void TheMapperChangesTheMappingsInUseOnlyOnOk()
+        {
+            var cancelled = new FieldMappingDataContext();
+            cancelled.FieldMappings.Single(m => m.PropertyName == "Title").IsVisible = false;
+            Assert.True(FieldMappingService.GetMappingsList().Single(m => m.PropertyName == "Title").IsVisible);
+
+            var confirmed = new FieldMappingDataContext();
+            confirmed.FieldMappings.Single(m => m.PropertyName == "Title").IsVisible = false;
+            confirmed.Apply();
+            Assert.False(FieldMappingService.GetMappingsList().Single(m => m.PropertyName == "Title").IsVisible);
         }
 
         [Fact]

@@ -1,7 +1,14 @@
 using System;
+using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Resources;
 using Microsoft.Exchange.WebServices.Data;
+using Sytanex.TORTEDOR.Collections.SpeedDials;
+using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.Entities.Directories;
+using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.Exchange;
 using Sytanex.TORTEDOR.ViewModels.Entities.Directory;
 using Xunit;
@@ -49,6 +56,30 @@ namespace Sytanex.TORTEDOR.Tests
             WriteMailboxes("OOF");
             ExchangeService.Refresh();
             Assert.Equal("OOF", ann.ExchangeStatus);
+        }
+
+        [Fact]
+        public void ASpeedDialShowsThePresenceOfItsAddressAfterEachPoll()
+        {
+            LanguageService.Init(new ResourceManager("Sytanex.TORTEDOR.Desktop.Properties.Resources", typeof(PresenceTests).Assembly), CultureInfo.InvariantCulture);
+            StatusService.Connect(new ExchangeUserInformation { EmailAddress = "operator@example.com", Password = "exchange-secret", Version = ExchangeVersion.Exchange2013 });
+            var tab = new SpeedDialDataContext(new ObservableCollection<SpeedDial> { new SpeedDial("Desk", "Operator", "1001", "Contacts", null) { Email = "operator@example.com" } }, "Contacts");
+            try
+            {
+                var desk = tab.SpeedDials.Single();
+                var shown = 0;
+                desk.PropertyChanged += (sender, e) => shown += e.PropertyName == nameof(desk.ColumnExchange) ? 1 : 0;
+                Assert.Null(desk.ColumnExchange);
+
+                ExchangeService.Refresh();
+
+                Assert.Equal("Free", desk.ColumnExchange);
+                Assert.Equal(1, shown);
+            }
+            finally
+            {
+                tab.StopMonitoring();
+            }
         }
 
         [Fact]

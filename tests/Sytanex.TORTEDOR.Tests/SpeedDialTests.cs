@@ -136,6 +136,28 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
+        public void TheDialogsFindContactsWhileANameIsTypedAndEditingKeepsTheSpeedDialsNumber()
+        {
+            var file = Path.Combine(_folder, "Directory.csv");
+            Directory.CreateDirectory(_folder);
+            File.WriteAllLines(file, new[] { "First Name,Last Name,Business Number,Mobile Number", "Ann,Lee,2001,+49 170 1110002", "Bob,Stone,3001," });
+            var directory = new CSVDirectoryService { CSVFilePath = file };
+            directory.Refresh();
+            ProfileConfigurationService.Current.Profile.DirectoryService = directory;
+
+            var add = new AddSpeedDialDataContext(",");
+            add.Search("ann l", string.Empty, string.Empty);
+            Assert.Equal("Lee", add.SearchResults.Single().LastName);
+
+            // As the edit dialog opens on a speed dial of the contact's mobile number.
+            var edit = new EditSpeedDialDataContext(",") { Name = "Ann Lee", Number = "+491701110002" };
+            edit.Search(edit.Name, edit.Number, string.Empty);
+            edit.DisplayLastSearchEntry();
+            Assert.Single(edit.SearchResults);
+            Assert.Equal("+491701110002", edit.Number);
+        }
+
+        [Fact]
         public void HidingAColumnKeepsItAndRebuildsTheLists()
         {
             LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex("ColumnName", "Name", 0);

@@ -21,6 +21,7 @@ using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Monitoring;
 using Sytanex.TORTEDOR.Services.CallHistory;
 using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.Services.Endpoint;
 using Sytanex.TORTEDOR.Services.Java;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Sytanex.TORTEDOR.ViewModels.Entities.Calls;
@@ -245,6 +246,46 @@ namespace Sytanex.TORTEDOR.Tests
                     return true;
                 });
             }
+        }
+
+        [Fact]
+        public void ASpeedDialAddedLaterIsAskedWhereItsNumberIsForwarded()
+        {
+            StartPhoneSystem();
+            _phoneSystem.StandardInput.WriteLine("forward 5559999 voicemail");
+            WaitForConsole("5559999 is forwarded to voicemail.");
+            var tab = MonitoredSpeedDials();
+            try
+            {
+                var added = Events.Get(() =>
+                {
+                    tab.SetSpeedDial(new SpeedDial("Voice mail", "Voice mail", "5559999", "Contacts", null), null, true);
+                    return tab.SpeedDials.Single(s => s.Number == "5559999");
+                });
+
+                WaitFor(() => added.CallForwardState == CallForwardStates.ToVoiceMail);
+            }
+            finally
+            {
+                Events.Get(() =>
+                {
+                    tab.StopMonitoring();
+                    return true;
+                });
+            }
+        }
+
+        [Fact]
+        public void TheDiagnosticsCountTheMonitoredLines()
+        {
+            var profile = new Profile();
+            profile.MonitoredDev.Lines.Add(new Line { MAC = Mac, Number = "1001", Partition = _internal });
+            profile.MonitoredDev.Lines.Add(new Line { MAC = Mac, Number = "1002", Partition = _internal });
+
+            profile.StartMonitoringDevice();
+            Assert.Equal(2, EndpointCount.Current.Count);
+            profile.ResetDevice();
+            Assert.Equal(0, EndpointCount.Current.Count);
         }
 
         [Fact]
