@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Threading;
 using Microsoft.Exchange.WebServices.Data;
 using Sytanex.TORTEDOR.Collections.SpeedDials;
 using Sytanex.TORTEDOR.Models.Entities;
@@ -74,7 +75,8 @@ namespace Sytanex.TORTEDOR.Tests
                 ExchangeService.Refresh();
 
                 Assert.Equal("Free", desk.ColumnExchange);
-                Assert.Equal(1, shown);
+                // Shown on the thread the tab was made on.
+                Assert.True(SpinWait.SpinUntil(() => shown == 1, TimeSpan.FromSeconds(5)));
             }
             finally
             {

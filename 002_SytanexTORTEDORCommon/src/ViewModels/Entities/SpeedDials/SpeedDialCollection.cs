@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Sytanex.TORTEDOR.Collections.SpeedDials;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
@@ -25,10 +27,12 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
         private readonly Dictionary<string, KeyValuePair<CallForwardStates, string>> _forwards = new Dictionary<string, KeyValuePair<CallForwardStates, string>>();
         private HashSet<string> _watched = new HashSet<string>();
         private bool _isMonitoring;
+        // The thread the tabs are made on (the window's), where the presence is shown.
+        private SynchronizationContext _context;
 
         private SpeedDialCollection()
         {
-            ExchangeService.StatusesChanged += (sender, e) => ShowPresence();
+            ExchangeService.StatusesChanged += (sender, e) => OnTabsThread(ShowPresence);
         }
 
         public static SpeedDialCollection GetInstance()
@@ -56,6 +60,7 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
         {
             lock (_lock)
             {
+                _context = SynchronizationContext.Current;
                 _tabs.Add(tab);
             }
         }
@@ -180,18 +185,25 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
         }
 
         /// <summary>
-        /// Has every speed dial show the Exchange presence read last. The statuses come on the
-        /// timer's thread, so the lists are copied, not enumerated.
+        /// Has every speed dial show the Exchange presence read last.
         /// </summary>
         private void ShowPresence()
         {
             lock (_lock)
             {
-                foreach (SpeedDialVM speedDial in _tabs.SelectMany(t => t.SpeedDials.ToArray()))
+                foreach (SpeedDialVM speedDial in SpeedDials().OfType<SpeedDialVM>())
                 {
                     speedDial.OnExchangeStatusChanged();
                 }
             }
+        }
+
+        private void OnTabsThread(Action action)
+        {
+            if (_context == null)
+                action();
+            else
+                _context.Post(state => action(), null);
         }
 
         private List<SpeedDial> SpeedDials()
