@@ -88,6 +88,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             ContextMenu.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
             EventManager.ChangeFontWeightEvent += (obj, args) => { ContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal; };
             EventManager.ChangeThemeEvent += OnChangeThemeEvent;
+            EventManager.SpeedDialsChangedEvent += (obj, args) => Dispatcher.Invoke(new Action(ReloadTabs));
 
 
         }
@@ -688,8 +689,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
                             if (ProfileConfigurationService.Current.Profile.IsConsoleManegedByServer)
                             {
-                                // A tab is public when another operator owns it.
-                                speedDialDataContext.IsPublic = speedDialTabItem.IsPublic = (speedDialTab.Owner != ServerService.Instance.OperatorsConfig.op.Id);
+                                // A tab is public when another operator owns it; a local tab has no owner.
+                                speedDialDataContext.IsPublic = speedDialTabItem.IsPublic = (!string.IsNullOrEmpty(speedDialTab.Owner) && speedDialTab.Owner != ServerService.Instance.OperatorsConfig.op.Id);
                             }
 
                             speedDialDataContext.CurrentTheme = CurrentTheme;
@@ -739,6 +740,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 }
             }
         }
+        /// <summary>
+        /// Shows the stored tabs anew, as the management server changed its tabs.
+        /// </summary>
+        private void ReloadTabs()
+        {
+            foreach (SpeedDialTabItem tab in TabControl.Items.OfType<SpeedDialTabItem>().ToList())
+            {
+                (tab.DataContext as ISpeedDials)?.StopMonitoring();
+                TabControl.Items.Remove(tab);
+            }
+            _onLoadExecuted = false;
+            LoadTabs();
+        }
+
         private void AddSearchAllTab()
         {
             SearchAllSpeedDialDataContext speedDialDataContext = new SearchAllSpeedDialDataContext();

@@ -23,6 +23,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             Icon = GenericHelper.GetWinIcon();
 
             _profile = profile;
+            Load(profile);
+        }
+
+        /// <summary>
+        /// The pages show a copy of the profile, which OK gives back; after the server page got
+        /// the configuration, a copy of the profile it downloaded.
+        /// </summary>
+        public void Load(Profile profile)
+        {
             NewProfile = profile.Copy();
 
             // The device search uses the AXL settings of the configuration service, which only
@@ -109,9 +118,10 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             NewProfile = queueSettings.Save(NewProfile);
             NewProfile = settings.Save(NewProfile);
 
-            // Changed LDAP or MySQL settings are kept only once they connect; the dialog stays
-            // open otherwise.
-            string error = directorySource.ApplyLDAPChanges(NewProfile) ?? directorySource.ApplyMySqlChanges(NewProfile);
+            // Changed LDAP, MySQL or MS SQL settings are kept only once they connect; the dialog
+            // stays open otherwise.
+            string error = directorySource.ApplyLDAPChanges(NewProfile) ?? directorySource.ApplyMySqlChanges(NewProfile)
+                ?? directorySource.ApplyMSSqlChanges(NewProfile);
             if (error != null)
             {
                 CustomMessageBox.Show(this, error);

@@ -1,11 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Sytanex.TORTEDOR.Collections.SpeedDials;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.Services.Exchange;
 
 namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
 {
@@ -24,9 +27,12 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
         private readonly Dictionary<string, KeyValuePair<CallForwardStates, string>> _forwards = new Dictionary<string, KeyValuePair<CallForwardStates, string>>();
         private HashSet<string> _watched = new HashSet<string>();
         private bool _isMonitoring;
+        // The thread the tabs are made on (the window's), where the presence is shown.
+        private SynchronizationContext _context;
 
         private SpeedDialCollection()
         {
+            ExchangeService.StatusesChanged += (sender, e) => OnTabsThread(ShowPresence);
         }
 
         public static SpeedDialCollection GetInstance()
@@ -54,6 +60,7 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
         {
             lock (_lock)
             {
+                _context = SynchronizationContext.Current;
                 _tabs.Add(tab);
             }
         }
@@ -82,7 +89,8 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
 
         /// <summary>
         /// Shows the known states on every speed dial and, while the monitoring runs, has the
-        /// helper watch the numbers that came and no longer those that went.
+        /// helper watch the numbers that came (and tell where their calls are forwarded) and no
+        /// longer those that went.
         /// </summary>
         internal void Update()
         {
@@ -101,6 +109,7 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
                 foreach (string number in numbers.Except(_watched))
                 {
                     CUCMCommandManager.WatchNumber(number);
+                    CUCMCommandManager.AskCallForward(number);
                 }
                 foreach (string number in _watched.Except(numbers))
                 {
@@ -173,6 +182,28 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
                     Show(speedDial);
                 }
             }
+        }
+
+        /// <summary>
+        /// Has every speed dial show the Exchange presence read last.
+        /// </summary>
+        private void ShowPresence()
+        {
+            lock (_lock)
+            {
+                foreach (SpeedDialVM speedDial in SpeedDials().OfType<SpeedDialVM>())
+                {
+                    speedDial.OnExchangeStatusChanged();
+                }
+            }
+        }
+
+        private void OnTabsThread(Action action)
+        {
+            if (_context == null)
+                action();
+            else
+                _context.Post(state => action(), null);
         }
 
         private List<SpeedDial> SpeedDials()
