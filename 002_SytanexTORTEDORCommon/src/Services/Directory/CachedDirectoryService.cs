@@ -16,7 +16,9 @@ namespace Sytanex.TORTEDOR.Services.Directory
     /// <summary>
     /// The base of the directory services: each reads its source into a cache that the searches
     /// run on. While refreshing runs, the source is read again every DirectoryRefreshInterval
-    /// minutes of the application settings.
+    /// minutes of the application settings, and RefreshDirectoryDone is raised on the
+    /// synchronization context of the thread that called StartRefreshing (the UI thread in the
+    /// program).
     /// </summary>
     public abstract class CachedDirectoryService : IDirectoryService
     {
@@ -32,6 +34,7 @@ namespace Sytanex.TORTEDOR.Services.Directory
         private readonly object _lock = new object();
         private List<DirectoryEntity> _entities = new List<DirectoryEntity>();
         private Timer _timer;
+        private SynchronizationContext _context;
 
         protected CachedDirectoryService()
         {
@@ -115,12 +118,13 @@ namespace Sytanex.TORTEDOR.Services.Directory
                 _entities = entities;
             }
             IsRefreshed = true;
-            EventManager.RaiseRefreshDirectoryDone(this);
+            RaiseRefreshDone();
         }
 
         public void StartRefreshing()
         {
             StopRefreshing();
+            _context = SynchronizationContext.Current;
             var interval = TimeSpan.FromMinutes(ApplicationConfigurationService.Current.DirectoryRefreshInterval);
             _timer = new Timer(state => RefreshLogged(), null, TimeSpan.Zero, interval);
         }
@@ -234,9 +238,30 @@ namespace Sytanex.TORTEDOR.Services.Directory
             }
             catch (Exception ex)
             {
-                // A source that cannot be read keeps the contacts it gave last.
+                // A source that cannot be read keeps the contacts it gave last; the directory
+                // counts as read all the same.
                 Logger.Log("The " + GetServiceType() + " directory could not be read", Logger.LEVEL.ERROR, ex);
+                RaiseRefreshDone();
             }
+        }
+
+        private void RaiseRefreshDone()
+        {
+            SendOrPostCallback raise = state =>
+            {
+                try
+                {
+                    EventManager.RaiseRefreshDirectoryDone(this);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Log("Handling the read " + GetServiceType() + " directory failed", Logger.LEVEL.ERROR, ex);
+                }
+            };
+            if (_context != null)
+                _context.Post(raise, null);
+            else
+                raise(null);
         }
 
         private static string FullName(DirectoryEntity entity)
