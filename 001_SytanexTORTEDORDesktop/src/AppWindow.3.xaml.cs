@@ -305,9 +305,10 @@ namespace Sytanex.TORTEDOR.Desktop
     private void LineRingingEvent(object sender, LineRingingEventArg lineRingingEventArg)
     {
       // The popup opens only while the main window is inactive, when no popup is already open and
-      // when the ringing MAC belongs to a regular line.
+      // when the ringing line (its number and partition) is a regular line.
+      var matcher = new LineRingingMatcher { RingingArgs = lineRingingEventArg };
       if (IsActive || callAnswerWindow != null ||
-          !EventManager.GetRegularLineCollection().Any(x => x.MAC.Equals(lineRingingEventArg.MAC)))
+          !EventManager.GetRegularLineCollection().Any(matcher.MatchesLine))
       {
         return;
       }
@@ -319,7 +320,7 @@ namespace Sytanex.TORTEDOR.Desktop
         // The collection may have changed since the check above; if nothing matches now, indexing
         // throws and the popup still opens with line left null. A silenced line returns here and
         // gets no popup.
-        line = EventManager.GetRegularLineCollection().Where(x => x.MAC.Equals(lineRingingEventArg.MAC)).ToList()[0];
+        line = EventManager.GetRegularLineCollection().Where(matcher.MatchesRingingLine).ToList()[0];
 
         if (line.IsSilenced)
           return;
@@ -329,10 +330,10 @@ namespace Sytanex.TORTEDOR.Desktop
         Logger.Log("Line collection might be empty during direct call. " + e.Message, Logger.LEVEL.ERROR);
       }
 
-      // Call is null when no direct call has this call id.
+      // Call is null when no direct call of the ringing line has this call id.
       callAnswerWindow = new CallAnswerWindow
       {
-        Call = EventManager.GetDirectCallCollection().FirstOrDefault(x => x.CallId == lineRingingEventArg.CallId),
+        Call = EventManager.GetDirectCallCollection().FirstOrDefault(matcher.MatchesCall),
         RemoteInformation = lineRingingEventArg.RemoteInfo + " - " + lineRingingEventArg.RemoteNumber + " ",
         LocalInformation = line == null ? "" : line.Label + " - " + line.Number + " ",
         LineColor = line?.LineColor,
