@@ -6,14 +6,15 @@ namespace Sytanex.TORTEDOR.Services.ShortcutKeys
 {
     /// <summary>
     /// The shortcut key of each call action as a key name, read from and written to the
-    /// userShortCuts setting ("AnswerCall=A;EndCall=E;..."); an action the text lacks keeps its
+    /// userShortCuts setting ("AnswerCall=W;EndCall=E;..."); an action the text lacks keeps its
     /// default. Every shortcut is used with Ctrl.
     /// </summary>
     public class ShortcutKeySettings
     {
         private static readonly Dictionary<string, string> Defaults = new Dictionary<string, string>
         {
-            { "AnswerCall", "A" },
+            // Not A: Ctrl+A selects every entry of a list, and the calls list swallows it.
+            { "AnswerCall", "W" },
             { "EndCall", "E" },
             { "HoldCall", "H" },
             { "ParkCall", "P" },
