@@ -52,8 +52,8 @@ namespace Sytanex.TORTEDOR.Collections.Directory
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// The main window shows a dial pad for what is raised here; the directory list raises
-        /// nothing through it.
+        /// The main window shows a dial pad for what is raised here: the one on which a consult or
+        /// conference of the list is completed.
         /// </summary>
         public static event EventHandler<DialPadEventArg> DialPadWindow;
 
@@ -203,14 +203,14 @@ namespace Sytanex.TORTEDOR.Collections.Directory
         {
             var call = EventManager.GetSelectedDirectCalls().FirstOrDefault();
             if (call != null && !string.IsNullOrEmpty(Destination))
-                EventManager.ConsultTransfer(call, DialRuleService.Current.ApplyDialRules(Destination), false);
+                EventManager.ConsultTransfer(call, DialRuleService.Current.ApplyDialRules(Destination), false, DialPadWindow);
         }
 
         private void Conference()
         {
             var call = EventManager.GetSelectedDirectCalls().FirstOrDefault();
             if (call != null && !string.IsNullOrEmpty(Destination))
-                EventManager.Conference(call, DialRuleService.Current.ApplyDialRules(Destination), false);
+                EventManager.Conference(call, DialRuleService.Current.ApplyDialRules(Destination), false, DialPadWindow);
         }
 
         /// <summary>

@@ -123,6 +123,11 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
         public ICommand ClearCommand { get; }
 
         /// <summary>
+        /// Asks the window for the dial pad of a consult or conference.
+        /// </summary>
+        protected abstract EventHandler<DialPadEventArg> DialPad { get; }
+
+        /// <summary>
         /// Locked speed dials are not changed.
         /// </summary>
         protected static bool IsLocked
@@ -310,11 +315,11 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
             string number = DialRuleService.Current.ApplyDialRules(_lastSelected.Number);
             if (conference)
             {
-                EventManager.Conference(call, number, true);
+                EventManager.Conference(call, number, true, DialPad);
             }
             else
             {
-                EventManager.ConsultTransfer(call, number, true);
+                EventManager.ConsultTransfer(call, number, true, DialPad);
             }
         }
 

@@ -24,10 +24,12 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
         public static event EventHandler<DeleteSpeedDialEventArg> DeleteSpeedDialEventHandler;
 
         /// <summary>
-        /// The window answers it with a dial pad. The search tab consults and conferences through
-        /// EventManager, whose DialPadWindow the window answers alike.
+        /// The window answers it with a dial pad: the one on which a consult or conference of the
+        /// search tab is completed.
         /// </summary>
         public static event EventHandler<DialPadEventArg> DialPadWindow;
+
+        protected override EventHandler<DialPadEventArg> DialPad => DialPadWindow;
 
         public void SetSearchList(List<SpeedDial> speedDials)
         {

@@ -72,8 +72,8 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
         public static event EventHandler<SearchAllEventArg> SearchAllEventHandler;
 
         /// <summary>
-        /// The window answers it with a dial pad. The tabs consult and conference through
-        /// EventManager, whose DialPadWindow the window answers alike.
+        /// The window answers it with a dial pad: the one on which a consult or conference of a
+        /// tab is completed.
         /// </summary>
         public static event EventHandler<DialPadEventArg> DialPadWindow;
 
@@ -125,6 +125,8 @@ namespace Sytanex.TORTEDOR.Collections.SpeedDials
         public ICommand TemplateCommand { get; }
 
         public ICommand LockCommand { get; }
+
+        protected override EventHandler<DialPadEventArg> DialPad => DialPadWindow;
 
         /// <summary>
         /// Drops the saved Exchange column of the speed-dial lists when the directory is one whose

@@ -163,19 +163,21 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         }
 
         /// <summary>
-        /// Consults number and transfers the call to it when the operator completes.
+        /// Consults number and transfers the call to it when the operator completes; dialPad asks
+        /// for the pad (DialPadWindow when none is given).
         /// </summary>
-        public static void ConsultTransfer(Call call, string number, bool isLocked)
+        public static void ConsultTransfer(Call call, string number, bool isLocked, EventHandler<DialPadEventArg> dialPad = null)
         {
-            Consult(call, number, isLocked, DialPadButtonStates.Transfer, DialPadTitles.CompleteTransfer, false);
+            Consult(call, number, isLocked, DialPadButtonStates.Transfer, DialPadTitles.CompleteTransfer, false, dialPad);
         }
 
         /// <summary>
-        /// Consults number and joins it to the call when the operator completes.
+        /// Consults number and joins it to the call when the operator completes; dialPad asks for
+        /// the pad (DialPadWindow when none is given).
         /// </summary>
-        public static void Conference(Call call, string number, bool isLocked)
+        public static void Conference(Call call, string number, bool isLocked, EventHandler<DialPadEventArg> dialPad = null)
         {
-            Consult(call, number, isLocked, DialPadButtonStates.Conference, DialPadTitles.CompleteConference, true);
+            Consult(call, number, isLocked, DialPadButtonStates.Conference, DialPadTitles.CompleteConference, true, dialPad);
         }
 
         /// <summary>
@@ -197,12 +199,12 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         /// operator completes (transfer or conference) or cancels; with isLocked its OK waits until
         /// number answers.
         /// </summary>
-        private static void Consult(Call call, string number, bool isLocked, DialPadButtonStates action, DialPadTitles title, bool conference)
+        private static void Consult(Call call, string number, bool isLocked, DialPadButtonStates action, DialPadTitles title, bool conference, EventHandler<DialPadEventArg> dialPad)
         {
             var line = call.Line;
             CUCMCommandManager.ConsultCall(line.MAC, line.Number, line.PartitionName, call.ID, number);
             var arg = new DialPadEventArg(action, title, number) { IsLocked = isLocked };
-            DialPadWindow?.Invoke(null, arg);
+            (dialPad ?? DialPadWindow)?.Invoke(null, arg);
             if (arg.DialogResult)
                 CUCMCommandManager.CompleteConsult(line.MAC, line.Number, line.PartitionName, call.ID, conference);
             else
