@@ -1,11 +1,14 @@
 // Stand-in for the call manager and the JTAPI helper: the phones (the lines the console monitors),
 // the calls between them and outside numbers, and the park numbers. A dialled number that is a
 // monitored line rings there; any other number is an outside party, which answers after a moment.
+// The users, phones and lines are those of AxlData.xml: the provider opens for a user of it with
+// its password, and only the lines and phones it has can be monitored or sent a text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 
 namespace PhoneSystem
 {
@@ -24,17 +27,22 @@ namespace PhoneSystem
 
         private readonly object _lock = new object();
         private readonly Action<string> _console;
+        private readonly XElement _data;
         private readonly List<LineAddress> _lines = new List<LineAddress>();
         private readonly List<PhoneCall> _calls = new List<PhoneCall>();
         private readonly Dictionary<string, View> _announcedCalls = new Dictionary<string, View>();
         private readonly HashSet<string> _announcedParks = new HashSet<string>();
         private Action<string[]> _send;
         private int _nextCallId = 1;
+        // The call manager address the console's provider is in service on; null before PROVIDER.
+        private string _provider;
 
         /// <param name="console">Writes a line on the console: commands, events and what a phone shows.</param>
-        public CallManager(Action<string> console)
+        /// <param name="data">The root of AxlData.xml.</param>
+        public CallManager(Action<string> console, XElement data)
         {
             _console = console;
+            _data = data;
         }
 
         /// <summary>
@@ -45,12 +53,11 @@ namespace PhoneSystem
             lock (_lock)
             {
                 _send = send;
+                _provider = null;
                 _announcedCalls.Clear();
                 _announcedParks.Clear();
                 Send("JAVASTARTED");
                 Send("JAVAREADY");
-                Send("PROVIDERINSERVICE", "127.0.0.1");
-                Send("PARKREGDONE");
                 Publish();
             }
         }
@@ -109,8 +116,14 @@ namespace PhoneSystem
 
         private void Run(string[] f)
         {
+            if (_provider == null && f[0] != "PROVIDER" && f[0] != "MONITOR")
+                throw new CommandException("no provider in service");
             switch (f[0])
             {
+                case "PROVIDER":
+                    Need(f, 4);
+                    OpenProvider(f[1], f[2], f[3]);
+                    break;
                 case "MONITOR":
                     Need(f, 4);
                     Monitor(f[1], f[2], f[3]);
@@ -191,8 +204,8 @@ namespace PhoneSystem
                     break;
                 case "TEXT":
                     Need(f, 5);
-                    if (!_lines.Any(l => l.Mac == f[1]))
-                        throw new CommandException("no monitored line on device " + f[1]);
+                    if (!_data.Elements("device").Any(d => (string)d.Attribute("name") == f[1]))
+                        throw new CommandException("no device " + f[1]);
                     _console("TEXT on " + f[1] + ": " + f[3] + ": " + f[4]);
                     break;
                 default:
@@ -200,8 +213,30 @@ namespace PhoneSystem
             }
         }
 
+        /// <summary>
+        /// The provider opens on this call manager (127.0.0.1) for a user of the data file with its
+        /// password.
+        /// </summary>
+        private void OpenProvider(string address, string user, string password)
+        {
+            if (address.Split(':')[0] != "127.0.0.1")
+                throw new CommandException("no call manager at " + address);
+            if (!_data.Elements("user").Any(u => (string)u.Attribute("id") == user && (string)u.Attribute("password") == password))
+                throw new CommandException("the call manager at " + address + " refused the user " + user);
+            _provider = address;
+            Send("PROVIDERINSERVICE", address);
+            Send("PARKREGDONE");
+        }
+
         private void Monitor(string mac, string number, string partition)
         {
+            var known = _data.Elements("device").Any(d => (string)d.Attribute("name") == mac
+                && d.Elements("line").Any(l => (string)l.Attribute("pattern") == number && (string)l.Attribute("partition") == partition));
+            if (_provider == null || !known)
+            {
+                Send("MONITORFAILED", mac, number, partition, _provider == null ? "no provider in service" : "no line " + number + " in '" + partition + "' on " + mac);
+                return;
+            }
             var line = _lines.FirstOrDefault(l => l.Number == number && l.Partition == partition);
             if (line == null)
                 _lines.Add(new LineAddress { Mac = mac, Number = number, Partition = partition });

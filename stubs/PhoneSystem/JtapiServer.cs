@@ -4,7 +4,13 @@
 // A line is named by three fields: "mac number partition" (device, directory number, partition).
 //
 // Commands (console -> helper):
-//   MONITOR mac number partition              start monitoring the line (it becomes a phone here)
+//   PROVIDER address user password            open the JTAPI provider on the call manager at address
+//                                             (127.0.0.1 here) with a user and password of
+//                                             AxlData.xml; the first command, and the others are
+//                                             refused until it is accepted
+//   MONITOR mac number partition              start monitoring the line (it becomes a phone here);
+//                                             refused (MONITORFAILED) for a line that AxlData.xml
+//                                             does not have on that device
 //   UNMONITOR mac number partition            stop monitoring it
 //   MAKECALL mac number partition destination call a number from the line
 //   ANSWER mac number partition callId        answer a ringing call
@@ -20,7 +26,7 @@
 //   UNPARK mac number partition parkNumber    take a parked call onto the line
 //   REVERT parkNumber                         send a parked call back, ringing, to the line that parked it
 //   DTMF mac number partition callId digit    send a key tone (0-9 * # A-D) into the call
-//   TEXT mac partition title text             show a text on the phone's display
+//   TEXT mac partition title text             show a text on the display of a phone of AxlData.xml
 //   WATCH number                              report whether a number (a speed dial) is busy: now and on
 //                                             every change, by NUMBERSTATE
 //   UNWATCH number                            stop reporting it
@@ -28,8 +34,10 @@
 //   SHUTDOWN                                  end the helper
 //
 // Events (helper -> console):
-//   JAVASTARTED, JAVAREADY, PROVIDERINSERVICE address, PARKREGDONE    sent on connecting, in this order
+//   JAVASTARTED, JAVAREADY                    sent on connecting
+//   PROVIDERINSERVICE address, PARKREGDONE    PROVIDER was accepted
 //   LINEMONITORED mac number partition
+//   MONITORFAILED mac number partition reason the line cannot be monitored
 //   CALLADDED mac number partition callId state remoteNumber         a call appeared on the line
 //   CALLCHANGED mac number partition callId state remoteNumber       its state or other party changed
 //   CALLREMOVED mac number partition callId                          it left the line

@@ -1,15 +1,17 @@
 // Stand-in for the call manager and the JTAPI helper process that the console starts through
 // JavaLauncher: "PhoneSystem --jtapi-port <port>" serves the helper's socket on 127.0.0.1:<port>
 // (see JtapiServer.cs); "--axl-port <port>" serves the call manager's AXL service on
-// http://127.0.0.1:<port>/ (see AxlServer.cs). Either or both may be given. Commands typed on its
-// console:
+// http://127.0.0.1:<port>/ (see AxlServer.cs). Either or both may be given; both answer from
+// AxlData.xml beside it. Commands typed on its console:
 //   ring <line> <from> [name]   rings a monitored line from an outside number
 //   forward <number> [to]       forwards the calls of a number to another ("voicemail" for its
 //                               voicemail), or no more without one
 //   quit                        ends it
 using System;
 using System.Globalization;
+using System.IO;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace PhoneSystem
 {
@@ -25,7 +27,7 @@ namespace PhoneSystem
                 return 2;
             }
 
-            var manager = new CallManager(Console.WriteLine);
+            var manager = new CallManager(Console.WriteLine, XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AxlData.xml")).Root);
             using (var axl = axlPort > 0 ? new AxlServer(axlPort, AppContext.BaseDirectory) : null)
             using (var server = new JtapiServer(port, manager))
             {

@@ -316,10 +316,15 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         /// <summary>
-        /// Connects to the helper, its events coming on the event thread, and waits for its provider.
+        /// Connects to the helper with the stand-in's CTI account, its events coming on the event
+        /// thread, and waits for its provider.
         /// </summary>
         internal static void Connect()
         {
+            var profile = ProfileConfigurationService.Current.Profile;
+            profile.CUCMPrimaryIP = "127.0.0.1";
+            profile.CUCMAppUser = "ctiuser";
+            profile.CUCMAppPassword = "cti-secret";
             var inService = false;
             EventHandler<JavaProviderInServiceEventArg> handler = (sender, e) => inService = true;
             EventManager.JavaProviderInServiceEvent += handler;

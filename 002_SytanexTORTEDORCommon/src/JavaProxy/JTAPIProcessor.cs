@@ -12,14 +12,17 @@ using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Monitoring;
+using Sytanex.TORTEDOR.Services;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials;
 
 namespace Sytanex.TORTEDOR.JavaProxy
 {
     /// <summary>
-    /// The link to the JTAPI helper process on 127.0.0.1 (port JTAPIHelperPort): it sends the
-    /// commands of CUCMCommandManager and turns the helper's events into EventManager events. The
+    /// The link to the JTAPI helper process on 127.0.0.1 (port JTAPIHelperPort): on connecting it has
+    /// the helper open its provider on the profile's call manager with its CTI user and password,
+    /// then it sends the commands of CUCMCommandManager and turns the helper's events into
+    /// EventManager events. The
     /// messages are lines of tab-separated, percent-encoded fields, listed in
     /// stubs/PhoneSystem/JtapiServer.cs. Events are handled on the synchronization context of the
     /// thread that called StartListening (the UI thread in the program), else on the reading thread.
@@ -114,6 +117,8 @@ namespace Sytanex.TORTEDOR.JavaProxy
                 reader = new StreamReader(client.GetStream(), Utf8);
             }
 
+            var profile = ProfileConfigurationService.Current.Profile;
+            Send("PROVIDER", AxlService.Instance.CucmIp, profile.CUCMAppUser, profile.CUCMAppPassword);
             // A helper started anew knows no lines yet.
             foreach (var line in MonitoringService.GetMonitoredPoints())
                 CUCMCommandManager.MonitorLine(line.MAC, line.Number, line.PartitionName);
