@@ -157,6 +157,8 @@ namespace Sytanex.TORTEDOR.Desktop
             EventManager.ActiveLineDetectedEvent += ActiveLineDetectedEvent;
             EventManager.StatusBarStatusChangedEventHandler += StatusBarStatusChangedEventHandler;
             EventManager.JtapiConnectionLost += JtapiConnectionLostEventHandler;
+            EventManager.DeviceSubscribeFailedEvent += (sender, args) => OnDeviceSubscribeFailed();
+            EventManager.JavaCrashEvent += (sender, args) => OnJavaCrash();
             EventManager.RefreshDirectoryDone += RefreshDirectoryDoneEvent;
             DirectCallDataContext.DialPadWindow += ShowTransferWindow;
             SpeedDialDataContext.DialPadWindow += ShowTransferWindow;

@@ -234,6 +234,10 @@ namespace Sytanex.TORTEDOR.JavaProxy
                 case "LINEMONITORED":
                     EventManager.RaiseActiveLineDetected();
                     break;
+                case "MONITORFAILED":
+                    Logger.Log("The JTAPI helper cannot monitor " + f[2] + " on " + f[1] + ": " + f[4], Logger.LEVEL.ERROR);
+                    EventManager.RaiseDeviceSubscribeFailed();
+                    break;
                 case "CALLADDED":
                 case "CALLCHANGED":
                     EventManager.SetDirectCall(EventManager.FindLine(f[1], f[2], f[3]), Id(f[4]), StateOf(f[5]), f[6]);

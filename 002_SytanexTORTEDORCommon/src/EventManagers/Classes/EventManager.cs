@@ -42,6 +42,10 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         public static event EventHandler<UnlockDialPadOKButtonEventArg> UnlockDialPadOKButtonEvent;
         /// <summary>The link to the helper dropped while it was not being stopped.</summary>
         public static event EventHandler JtapiConnectionLost;
+        /// <summary>The helper could not monitor a line.</summary>
+        public static event EventHandler DeviceSubscribeFailedEvent;
+        /// <summary>The helper process ended without the console asking it to.</summary>
+        public static event EventHandler JavaCrashEvent;
 
         /// <summary>
         /// Asks the main window for a dial pad and gets the operator's answer in the argument. A
@@ -367,6 +371,16 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         internal static void RaiseJtapiConnectionLost()
         {
             JtapiConnectionLost?.Invoke(null, EventArgs.Empty);
+        }
+
+        internal static void RaiseDeviceSubscribeFailed()
+        {
+            DeviceSubscribeFailedEvent?.Invoke(null, EventArgs.Empty);
+        }
+
+        internal static void RaiseJavaCrash()
+        {
+            JavaCrashEvent?.Invoke(null, EventArgs.Empty);
         }
 
         #endregion

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using Sytanex.Logging;
+using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.JavaProxy;
 using Sytanex.TORTEDOR.Services.Config;
 
@@ -13,7 +14,8 @@ namespace Sytanex.TORTEDOR.Services.Java
     /// <summary>
     /// Starts and stops the JTAPI helper process that App.config names (JTAPIHelperExecutable,
     /// JTAPIHelperArguments, JTAPIHelperPort). Its process id and start time are kept in a file of
-    /// the local data folder, so a helper left by a run that ended abruptly can be ended.
+    /// the local data folder, so a helper left by a run that ended abruptly can be ended. A helper
+    /// that ends without StopJava or KillJavaPID asking it to raises EventManager.JavaCrashEvent.
     /// </summary>
     public static class JavaLauncher
     {
@@ -75,6 +77,8 @@ namespace Sytanex.TORTEDOR.Services.Java
             try
             {
                 _process = Process.Start(info);
+                _process.EnableRaisingEvents = true;
+                _process.Exited += HelperExited;
             }
             catch (Win32Exception ex)
             {
@@ -95,6 +99,7 @@ namespace Sytanex.TORTEDOR.Services.Java
         {
             if (_process == null || _process.HasExited)
                 return;
+            _process.Exited -= HelperExited;
             JTAPIProcessor.Instance.Send("SHUTDOWN");
             if (!_process.WaitForExit(StopTimeout))
                 Logger.Log("The JTAPI helper did not shut down.", Logger.LEVEL.WARNING);
@@ -109,12 +114,19 @@ namespace Sytanex.TORTEDOR.Services.Java
             _process = null;
             if (process != null && !process.HasExited)
             {
+                process.Exited -= HelperExited;
                 process.Kill();
                 process.WaitForExit(StopTimeout);
                 Logger.Log("JTAPI helper process " + process.Id + " ended.", Logger.LEVEL.INFO);
             }
             if (File.Exists(PidFile))
                 File.Delete(PidFile);
+        }
+
+        private static void HelperExited(object sender, EventArgs e)
+        {
+            Logger.Log("The JTAPI helper ended by itself.", Logger.LEVEL.ERROR);
+            EventManager.RaiseJavaCrash();
         }
 
         /// <summary>
