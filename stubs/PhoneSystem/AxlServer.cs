@@ -97,7 +97,7 @@ namespace PhoneSystem
                 status = 404;
                 body = Encoding.UTF8.GetBytes("Not found");
             }
-            else if (!SignedIn(request.Headers["Authorization"]))
+            else if (!SignedIn(_data, request.Headers["Authorization"]))
             {
                 status = 401;
                 body = Encoding.UTF8.GetBytes("Unauthorized");
@@ -133,16 +133,17 @@ namespace PhoneSystem
         }
 
         /// <summary>
-        /// Whether a basic Authorization header names a user of the data file with its password.
+        /// Whether a basic Authorization header names a user of the data file (its root) with its
+        /// password.
         /// </summary>
-        private bool SignedIn(string authorization)
+        internal static bool SignedIn(XElement data, string authorization)
         {
             const string Basic = "Basic ";
             if (authorization == null || !authorization.StartsWith(Basic, StringComparison.Ordinal))
                 return false;
             var pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(Basic.Length)));
             var colon = pair.IndexOf(':');
-            return colon > 0 && _data.Elements("user").Any(u =>
+            return colon > 0 && data.Elements("user").Any(u =>
                 (string)u.Attribute("id") == pair.Substring(0, colon) && (string)u.Attribute("password") == pair.Substring(colon + 1));
         }
 

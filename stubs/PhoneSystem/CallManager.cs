@@ -96,18 +96,22 @@ namespace PhoneSystem
         }
 
         /// <summary>
-        /// Rings a monitored line from an outside number (the console command "ring").
+        /// Rings a monitored line or a hunt pilot from an outside number (the console command "ring").
         /// </summary>
         public string Ring(string number, string from, string name)
         {
             lock (_lock)
             {
                 var line = _lines.FirstOrDefault(l => l.Number == number);
-                if (line == null)
-                    return "No monitored line " + number + ".";
+                var pilot = PilotOf(number);
+                if (line == null && pilot == null)
+                    return "No monitored line or hunt pilot " + number + ".";
                 var call = new PhoneCall { Id = _nextCallId++ };
                 call.Parties.Add(new Party { Number = from, Name = name, State = PartyState.Dialling });
-                call.Parties.Add(new Party { Line = line, Number = number, State = PartyState.Ringing });
+                if (pilot != null)
+                    Offer(call, pilot);
+                else
+                    call.Parties.Add(new Party { Line = line, Number = number, State = PartyState.Ringing });
                 _calls.Add(call);
                 Publish();
                 return "Call " + call.Id + " from " + from + " rings " + number + ".";
@@ -261,7 +265,11 @@ namespace PhoneSystem
                 throw new CommandException("no number to call");
             var call = new PhoneCall { Id = _nextCallId++ };
             call.Parties.Add(new Party { Line = line, Number = line.Number, State = PartyState.Dialling });
-            call.Parties.Add(Reach(destination));
+            var pilot = PilotOf(destination);
+            if (pilot != null)
+                Offer(call, pilot);
+            else
+                call.Parties.Add(Reach(destination));
             _calls.Add(call);
             return call;
         }
@@ -296,6 +304,12 @@ namespace PhoneSystem
             if (party.State != PartyState.Ringing)
                 throw new CommandException("call " + call.Id + " is not ringing on " + line.Number);
             Connect(call, party);
+            // A call of a hunt pilot's queue leaves it; the other members' offers end.
+            if (call.Pilot != null)
+            {
+                call.Parties.RemoveAll(p => p.State == PartyState.Ringing);
+                call.Pilot = null;
+            }
         }
 
         /// <summary>
@@ -463,15 +477,16 @@ namespace PhoneSystem
         }
 
         /// <summary>
-        /// The party a line (or, for null, the park number) talks to; "Conference" for several.
+        /// The party a line (or, for null, the park number) talks to; "Conference" for several. The
+        /// offers of a queued call to the other members of its hunt pilot are no parties to it.
         /// </summary>
         private static Party RemoteOf(PhoneCall call, Party party)
         {
-            var others = call.Parties.Where(p => p != party).ToList();
+            var others = call.Parties.Where(p => p != party && !(call.Pilot != null && p.Line != null && p.State == PartyState.Ringing)).ToList();
             if (others.Count == 1)
                 return others[0];
             if (others.Count == 0)
-                return new Party { Number = call.ParkNumber ?? string.Empty };
+                return new Party { Number = call.ParkNumber ?? call.Pilot ?? string.Empty };
             return new Party { Number = "Conference", Name = "Conference" };
         }
 
@@ -481,7 +496,10 @@ namespace PhoneSystem
         /// </summary>
         private void Publish()
         {
-            _calls.RemoveAll(c => c.ParkNumber == null && (c.Parties.Count < 2 || c.Parties.All(p => p.Line == null)));
+            // A queued call lasts while its caller waits.
+            _calls.RemoveAll(c => c.ParkNumber == null && (c.Pilot != null
+                ? !c.Parties.Any(p => p.State == PartyState.Dialling)
+                : c.Parties.Count < 2 || c.Parties.All(p => p.Line == null)));
             if (_send == null)
                 return;
 
@@ -587,6 +605,9 @@ namespace PhoneSystem
             /// <summary>Set while the call waits on a park number.</summary>
             public string ParkNumber;
             public LineAddress ParkedBy;
+            /// <summary>Set while the call waits in the queue of a hunt pilot, since QueuedAt (UTC).</summary>
+            public string Pilot;
+            public DateTime QueuedAt;
         }
 
         /// <summary>

@@ -1,9 +1,10 @@
 // Stand-in for the call manager and the JTAPI helper process that the console starts through
 // JavaLauncher: "PhoneSystem --jtapi-port <port>" serves the helper's socket on 127.0.0.1:<port>
 // (see JtapiServer.cs); "--axl-port <port>" serves the call manager's AXL service on
-// http://127.0.0.1:<port>/ (see AxlServer.cs). Either or both may be given; both answer from
-// AxlData.xml beside it. Commands typed on its console:
-//   ring <line> <from> [name]   rings a monitored line from an outside number
+// http://127.0.0.1:<port>/ (see AxlServer.cs); "--realtime-port <port>" serves the queues of its
+// hunt pilots on http://127.0.0.1:<port>/ (see RealTimeServer.cs). Any of them may be given; all
+// answer from AxlData.xml beside it. Commands typed on its console:
+//   ring <line> <from> [name]   rings a monitored line or a hunt pilot from an outside number
 //   forward <number> [to]       forwards the calls of a number to another ("voicemail" for its
 //                               voicemail), or no more without one
 //   quit                        ends it
@@ -21,20 +22,28 @@ namespace PhoneSystem
         {
             var port = Port(args, "--jtapi-port");
             var axlPort = Port(args, "--axl-port");
-            if (port < 0 || axlPort < 0 || port == 0 && axlPort == 0)
+            var realTimePort = Port(args, "--realtime-port");
+            if (port < 0 || axlPort < 0 || realTimePort < 0 || port == 0 && axlPort == 0 && realTimePort == 0)
             {
-                Console.Error.WriteLine("Usage: PhoneSystem [--jtapi-port <port>] [--axl-port <port>]");
+                Console.Error.WriteLine("Usage: PhoneSystem [--jtapi-port <port>] [--axl-port <port>] [--realtime-port <port>]");
                 return 2;
             }
 
-            var manager = new CallManager(Console.WriteLine, XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AxlData.xml")).Root);
+            var data = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AxlData.xml")).Root;
+            var manager = new CallManager(Console.WriteLine, data);
             using (var axl = axlPort > 0 ? new AxlServer(axlPort, AppContext.BaseDirectory) : null)
+            using (var realTime = realTimePort > 0 ? new RealTimeServer(realTimePort, manager, data) : null)
             using (var server = new JtapiServer(port, manager))
             {
                 if (axl != null)
                 {
                     axl.Start();
                     Console.WriteLine("AXL service stand-in on http://127.0.0.1:" + axlPort + "/axl/.");
+                }
+                if (realTime != null)
+                {
+                    realTime.Start();
+                    Console.WriteLine("Real-time service stand-in on http://127.0.0.1:" + realTimePort + "/realtime/.");
                 }
                 if (port > 0)
                 {
