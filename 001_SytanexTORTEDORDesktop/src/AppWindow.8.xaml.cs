@@ -19,6 +19,7 @@ namespace Sytanex.TORTEDOR.Desktop
     using Sytanex.TORTEDOR.Services.Server.HeartBeatManager;
     using Sytanex.TORTEDOR.Services.Server.SharedNotes;
     using Sytanex.TORTEDOR.Services.Server.SpeedDialManager;
+    using Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus;
     using Sytanex.TORTEDOR.Services.Socket;
     using Sytanex.TORTEDOR.ViewModels.Entities.Calls;
     using Sytanex.TORTEDOR.ViewModels.Entities.Lines;
@@ -170,6 +171,7 @@ namespace Sytanex.TORTEDOR.Desktop
             InitializeStatusService();
             Logger.Log("Loading directory configuration.", Logger.LEVEL.INFO);
             ProfileConfigurationService.Current.Profile.InitDirectoryService();
+            CallQueueStatusService.Current.Start();
             Application.Current.Dispatcher.Invoke(new Action(SetDirectoryColumnsVisibility));
             CallForwardStatusBG.Current.Init();
             Logger.Log("Initializing logging service.", Logger.LEVEL.INFO);
@@ -249,6 +251,7 @@ namespace Sytanex.TORTEDOR.Desktop
             MonitoringService.StopMonitoringLines();
             EventManager.ClearLineCollection();
             this._profile.StopDirectoryRefreshing();
+            CallQueueStatusService.Current.Stop();
             EventManager.RaiseStatusBarStatus(LanguageService.Current.StatusBarStatusLoadingData, false);
         }
 

@@ -8,6 +8,7 @@ using Sytanex.TORTEDOR.Services;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.License;
 using Sytanex.TORTEDOR.Services.Profiles;
+using Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus;
 using C1.WPF.Docking;
 using Sytanex.TORTEDOR.Collections.Calls;
 using Sytanex.TORTEDOR.Collections.Directory;
@@ -126,6 +127,7 @@ namespace Sytanex.TORTEDOR.Desktop
             _loadTime = DateTime.Now;
             // Subscribe to the Event.
             AxlService.ExceptionEventHandler += ExceptionEventHandler;
+            CallQueueStatusService.ExceptionEventHandler += ExceptionEventHandler;
 
             EventManager.PopulateDialBoxEvent += PopulateDialBoxEvent;
             // This is a lambda rather than a method group, so it can only be removed by clearing

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Sytanex.TORTEDOR.Desktop.Helpers;
 using Sytanex.TORTEDOR.Desktop.Properties;
 using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus;
 
 namespace Sytanex.TORTEDOR.Desktop.Controls
     {
@@ -17,6 +18,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             {
                 InitializeComponent();
                 SetGridView();
+                listView.ItemsSource = CallQueueStatusService.Current.QueuedCalls;
                 }
 
             private void SetGridView()

@@ -194,6 +194,7 @@ namespace Sytanex.TORTEDOR.Services.Config
         public string NotesTypesSpeedDial => Get();
         public string OptionsDialogTitleDialRules => Get();
         public string PDFNeededToViewFile => Get();
+        public string QueuedCallsCounterHuntPilot => Get();
         public string ResetPasswordEntryInvalidCredentials => Get();
         public string SendTextWindowSendMessagaTitle => Get();
         public string SendTextWindowSendMessage => Get();

@@ -102,7 +102,8 @@ namespace Sytanex.TORTEDOR.Services.Config
 
         /// <summary>
         /// Starts the services of the profile in use anew, as for a new session: the device's lines
-        /// are read from the call manager, listed and monitored, and the directory is built anew.
+        /// are read from the call manager, listed and monitored, the directory is built anew and the
+        /// hunt pilots' queues are read.
         /// </summary>
         public void RestartServices()
         {
@@ -113,6 +114,7 @@ namespace Sytanex.TORTEDOR.Services.Config
                 EventManagers.Classes.EventManager.AddRegularLine(line.Number, line.MAC, line.Partition, line.Label, line.IsSilenced, line.LineColor);
             Profile.StartMonitoringDevice();
             Profile.InitDirectoryService();
+            Services.Operator.CallQueueStatus.CallQueueStatusService.Current.Start();
         }
 
         public Profile GetProfile()
