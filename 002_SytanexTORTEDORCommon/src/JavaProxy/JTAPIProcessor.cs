@@ -22,8 +22,7 @@ namespace Sytanex.TORTEDOR.JavaProxy
     /// The link to the JTAPI helper process on 127.0.0.1 (port JTAPIHelperPort): on connecting it has
     /// the helper open its provider on the profile's call manager with its CTI user and password,
     /// then it sends the commands of CUCMCommandManager and turns the helper's events into
-    /// EventManager events. The
-    /// messages are lines of tab-separated, percent-encoded fields, listed in
+    /// EventManager events. The messages are lines of tab-separated, percent-encoded fields, listed in
     /// stubs/PhoneSystem/JtapiServer.cs. Events are handled on the synchronization context of the
     /// thread that called StartListening (the UI thread in the program), else on the reading thread.
     /// </summary>
