@@ -63,7 +63,12 @@ namespace Sytanex.TORTEDOR.Tests
         {
             var device = new Profile();
             device.MonitoredDev.Lines.Add(new Line { MAC = "SEP0011AA220001", Number = "1001", Partition = new Partition("Internal", null, null) });
+            var monitored = false;
+            EventHandler handler = (sender, e) => monitored = true;
+            EventManager.ActiveLineDetectedEvent += handler;
             device.StartMonitoringDevice();
+            TelephonyTests.WaitFor(() => monitored);
+            EventManager.ActiveLineDetectedEvent -= handler;
             var queue = CallQueueStatusService.Current.QueuedCalls;
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(Events);

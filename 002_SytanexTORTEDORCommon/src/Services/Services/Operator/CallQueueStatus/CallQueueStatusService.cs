@@ -26,7 +26,7 @@ namespace Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus
     /// </summary>
     public class CallQueueStatusService
     {
-        private const int RefreshInterval = 3000;
+        private const int RefreshInterval = 2000;
         private const int RequestTimeout = 10000;
 
         private readonly object _lock = new object();
