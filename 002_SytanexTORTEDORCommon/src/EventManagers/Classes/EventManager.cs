@@ -42,6 +42,10 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         public static event EventHandler<UnlockDialPadOKButtonEventArg> UnlockDialPadOKButtonEvent;
         /// <summary>The link to the helper dropped while it was not being stopped.</summary>
         public static event EventHandler JtapiConnectionLost;
+        /// <summary>The helper could not monitor a line.</summary>
+        public static event EventHandler DeviceSubscribeFailedEvent;
+        /// <summary>The helper process ended without the console asking it to.</summary>
+        public static event EventHandler JavaCrashEvent;
 
         /// <summary>
         /// Asks the main window for a dial pad and gets the operator's answer in the argument. A
@@ -163,19 +167,21 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         }
 
         /// <summary>
-        /// Consults number and transfers the call to it when the operator completes.
+        /// Consults number and transfers the call to it when the operator completes; dialPad asks
+        /// for the pad (DialPadWindow when none is given).
         /// </summary>
-        public static void ConsultTransfer(Call call, string number, bool isLocked)
+        public static void ConsultTransfer(Call call, string number, bool isLocked, EventHandler<DialPadEventArg> dialPad = null)
         {
-            Consult(call, number, isLocked, DialPadButtonStates.Transfer, DialPadTitles.CompleteTransfer, false);
+            Consult(call, number, isLocked, DialPadButtonStates.Transfer, DialPadTitles.CompleteTransfer, false, dialPad);
         }
 
         /// <summary>
-        /// Consults number and joins it to the call when the operator completes.
+        /// Consults number and joins it to the call when the operator completes; dialPad asks for
+        /// the pad (DialPadWindow when none is given).
         /// </summary>
-        public static void Conference(Call call, string number, bool isLocked)
+        public static void Conference(Call call, string number, bool isLocked, EventHandler<DialPadEventArg> dialPad = null)
         {
-            Consult(call, number, isLocked, DialPadButtonStates.Conference, DialPadTitles.CompleteConference, true);
+            Consult(call, number, isLocked, DialPadButtonStates.Conference, DialPadTitles.CompleteConference, true, dialPad);
         }
 
         /// <summary>
@@ -197,12 +203,12 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         /// operator completes (transfer or conference) or cancels; with isLocked its OK waits until
         /// number answers.
         /// </summary>
-        private static void Consult(Call call, string number, bool isLocked, DialPadButtonStates action, DialPadTitles title, bool conference)
+        private static void Consult(Call call, string number, bool isLocked, DialPadButtonStates action, DialPadTitles title, bool conference, EventHandler<DialPadEventArg> dialPad)
         {
             var line = call.Line;
             CUCMCommandManager.ConsultCall(line.MAC, line.Number, line.PartitionName, call.ID, number);
             var arg = new DialPadEventArg(action, title, number) { IsLocked = isLocked };
-            DialPadWindow?.Invoke(null, arg);
+            (dialPad ?? DialPadWindow)?.Invoke(null, arg);
             if (arg.DialogResult)
                 CUCMCommandManager.CompleteConsult(line.MAC, line.Number, line.PartitionName, call.ID, conference);
             else
@@ -365,6 +371,16 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
         internal static void RaiseJtapiConnectionLost()
         {
             JtapiConnectionLost?.Invoke(null, EventArgs.Empty);
+        }
+
+        internal static void RaiseDeviceSubscribeFailed()
+        {
+            DeviceSubscribeFailedEvent?.Invoke(null, EventArgs.Empty);
+        }
+
+        internal static void RaiseJavaCrash()
+        {
+            JavaCrashEvent?.Invoke(null, EventArgs.Empty);
         }
 
         #endregion
