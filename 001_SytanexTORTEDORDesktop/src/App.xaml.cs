@@ -102,6 +102,15 @@ namespace Sytanex.TORTEDOR.Desktop
                 }
             }
 
+            // The duplicate-instance check runs before Java startup, which would end the running
+            // console's JTAPI helper.
+            if (isAlreadyRunning())
+            {
+                BringApplicationToFront();
+                Shutdown();
+                return;
+            }
+
             JavaLauncher.InitialJavaStartup();
 
             Logger.Log(@"TORTEDOR Desktop started", Logger.LEVEL.Info);
@@ -119,15 +128,6 @@ namespace Sytanex.TORTEDOR.Desktop
             if (splash != null)
             {
                 splash.Close(TimeSpan.FromMilliseconds(300));
-            }
-
-            // The duplicate-instance check runs only after the licence dialogs and Java startup
-            // have run in this process.
-            if (isAlreadyRunning())
-            {
-                BringApplicationToFront();
-                Shutdown();
-                return;
             }
 
             try
