@@ -534,6 +534,7 @@ namespace Sytanex.TORTEDOR.Desktop
           EventManager.RaiseStatusBarStatus(LanguageService.Current.MainWindowStatusReady);
           SetControlsEnabledStatus(false);
           IsReady = true;
+          isConsoleStarted = true;
           connectingToAXL = false; // explicitly unset flag
           return;
         }

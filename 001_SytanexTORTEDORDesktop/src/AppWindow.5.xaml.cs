@@ -542,6 +542,7 @@ namespace Sytanex.TORTEDOR.Desktop
             isMonitoringLoaded = false;
             MinOf1MonitoredLine = false;
             isDeviceReady = false;
+            isConsoleStarted = false;
 
             speedDialReset = true;
             directoryReset = true;
