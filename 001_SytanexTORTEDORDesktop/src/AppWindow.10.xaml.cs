@@ -41,9 +41,6 @@ namespace Sytanex.TORTEDOR.Desktop
         private bool IsReady;
         private bool _parkLinesRegistered;
         private string ProviderStatus;
-        private bool ce202fa2cca5fa7e78c72631cbc3fb605;
-        private bool ca429bc040bff41d7f419be55db9905b0;
-        private bool c75cac339ef011b5217be5d2d9f2ec22d;
 
         private readonly GeolocationCollection geolocationCollection = new GeolocationCollection();
 

@@ -62,7 +62,7 @@ namespace Sytanex.TORTEDOR.Desktop
             if (this.speedDialReset)
             {
                 Logger.Log("SetSpeedDials: ReloadAllTabs", Logger.LEVEL.INFO);
-                this.ce202fa2cca5fa7e78c72631cbc3fb605 = false;
+                this.IsReady = false;
                 // Tab work touches WPF controls, so it runs synchronously on the dispatcher
                 // thread.
                 Application.Current.Dispatcher.Invoke(new Action(this.ReloadSpeedDialTabs));
@@ -94,11 +94,11 @@ namespace Sytanex.TORTEDOR.Desktop
             // from false.
             this.SetControlsEnabledStatus(true);
             _jtapiEventObtained = false;
-            this.ce202fa2cca5fa7e78c72631cbc3fb605 = false;
+            this.IsReady = false;
             MinOf1MonitoredLine = false;
-            this.ca429bc040bff41d7f419be55db9905b0 = false;
+            this.IsAxlReady = false;
             this.isSpeedDialsLoaded = false;
-            this.c75cac339ef011b5217be5d2d9f2ec22d = false;
+            this.exchangeDirectoryLoaded = false;
             EventManager.RaiseStatusBarStatus(LanguageService.Current.StatusBarStatusStartingServices, false);
             this.UpdateJTAPIConnectionStatus("App", LanguageService.Current.MainWindowStatusWaitingToConnect);
             Logger.Log("NetInformer start", Logger.LEVEL.INFO);
