@@ -65,6 +65,8 @@ namespace Sytanex.TORTEDOR.Desktop
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(ProfileConfigurationService.Current.GetProfile().Culture ?? "en-US");
             }
 
+            LogFilePackageService.Current.Init(ApplicationConfigurationService.Current.LocalDataDirectory);
+
             try
             {
                 RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly;
