@@ -70,6 +70,7 @@ namespace Sytanex.TORTEDOR.Services.License
             switch (LastLicenseStatus)
             {
                 case LicenseCheckStates.VALID:
+                    licenseKey = license["LicenseKey"];
                     if (SupportExpired)
                         SupportExpirationEventHandler?.Invoke(this, EventArgs.Empty);
                     return true;
@@ -144,10 +145,16 @@ namespace Sytanex.TORTEDOR.Services.License
             }
         }
 
+        /// <summary>
+        /// The licence text for the About window from a licence that passes the check; else the
+        /// status of the check (when there is a file) and where the licence file belongs.
+        /// </summary>
         public string GetLicenseInfo()
         {
-            LicenseCheck();
-            return GetLicenseInfoNotChecked();
+            if (LicenseCheck())
+                return GetLicenseInfoNotChecked();
+            return (File.Exists(LicenseFilename) ? LastLicenseStatus + "\r" : string.Empty)
+                + LanguageService.Current.LicenseServiceLicenseFileLocation + " " + LicenseFilename;
         }
 
         /// <summary>The licence text for the About window, from the file as it stands.</summary>
@@ -290,7 +297,6 @@ namespace Sytanex.TORTEDOR.Services.License
                 if (root.Name != "License" || new[] { "Type", "LicenseKey", "HardwareId", "ExpiryDate", "SupportExpiryDate", "Signature" }.Any(n => !license.ContainsKey(n)))
                     return null;
                 string value;
-                licenseKey = license["LicenseKey"];
                 firstName = license.TryGetValue("FirstName", out value) ? value : firstName;
                 lastName = license.TryGetValue("LastName", out value) ? value : lastName;
                 email = license.TryGetValue("Email", out value) ? value : email;
