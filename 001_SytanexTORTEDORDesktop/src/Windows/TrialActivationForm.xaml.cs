@@ -115,7 +115,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         /// <returns></returns>
         private bool IsValid_Email(string Email)
         {
-            if (Regex.IsMatch(Email,@"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*)@(?:(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z"))
+            if (Regex.IsMatch(Email,@"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*)@(?:(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase))
             {
                 if (Email.StartsWith(".") == false)
                     if (Email.StartsWith("-") == false)
