@@ -88,8 +88,9 @@ namespace Sytanex.TORTEDOR.Desktop
         }
 
         /// <summary>
-        /// Runs before Loaded. The wizard is skipped when a server-managed profile has an API path,
-        /// or when any one of the three connection fields is set.
+        /// The shorter twin of InitialConfiguration's wizard check, which the start runs instead.
+        /// The wizard is skipped when a server-managed profile has an API path, or when any one of
+        /// the three connection fields is set.
         /// </summary>
         private void MainWindow_Initialized(object sender, EventArgs e)
         {
@@ -151,7 +152,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
             }
             // First run only. Declining the import, or a failed import, both fall back to the
-            // configure dialog.
+            // configure dialog; without an old profile the remote configuration is offered.
             if (ProfileConfigurationService.Current.Profile.IsInitial)
             {
                 if (ProfileConfigurationService.Current.IsObsoleteProfileExists())
@@ -181,7 +182,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 }
                 else
                 {
-                    CheckProfilePassword();
+                    ShowRemoteConfigurationWindow();
                 }
             }
             #endregion
@@ -231,6 +232,9 @@ namespace Sytanex.TORTEDOR.Desktop
             if (DesignerProperties.GetIsInDesignMode(this))
                 return;
 
+            // The first run's language, import or remote configuration, and the wizard while the
+            // profile lacks a connection; run once the window is shown, which owns their dialogs.
+            InitialConfiguration();
 
             #region Initialize Menus
 

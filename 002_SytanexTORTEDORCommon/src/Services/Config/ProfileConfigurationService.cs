@@ -179,13 +179,15 @@ namespace Sytanex.TORTEDOR.Services.Config
             return LoadProfile(Path.Combine(ProgramDataFolder, ObsoleteProfileFileName));
         }
 
+        /// <summary>
+        /// A profile read is made the one in use and saved at once, as an import is.
+        /// </summary>
         private bool Apply(string uri)
         {
             var profile = Read(uri);
             if (profile == null)
                 return false;
-            _profile = profile;
-            return true;
+            return SaveProfile(profile);
         }
 
         /// <summary>
