@@ -172,6 +172,27 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             SetMenuDropAlignment();
             DialPadGroupBox.ItemsSource = NumList;
+            menuBold.IsChecked = Profile.IsBoldFont;
+        }
+
+        /// <summary>
+        /// View menu: the font size picked is kept in the profile and given to every window.
+        /// </summary>
+        private void menuFontSize_Click(object sender, RoutedEventArgs e)
+        {
+            Profile.FontSize = double.Parse((string)((MenuItem)sender).Header, System.Globalization.CultureInfo.InvariantCulture);
+            ProfileConfigurationService.Current.SaveProfile();
+            EventManager.InitFont();
+        }
+
+        /// <summary>
+        /// View menu: bold text or not, kept in the profile and given to every window.
+        /// </summary>
+        private void menuBold_Click(object sender, RoutedEventArgs e)
+        {
+            Profile.IsBoldFont = menuBold.IsChecked;
+            ProfileConfigurationService.Current.SaveProfile();
+            EventManager.InitFont();
         }
 
         /// <summary>
