@@ -34,6 +34,8 @@ namespace Sytanex.TORTEDOR.Tests
             service.GetCallGridViewColumnDisplayIndex("Select", string.Empty, 0);
             service.GetCallGridViewColumnDisplayIndex("Entity", "Entity", 1);
             service.GetCallGridViewColumnDisplayIndex("Note", "Note", 2);
+            // The window loads the layout after the grids registered their columns.
+            service.LoadLayout();
 
             service.UpdateCallGridViewColumnsInfo("Note", 0);
             service.SaveLayout();

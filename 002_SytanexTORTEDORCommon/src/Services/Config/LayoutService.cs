@@ -52,11 +52,20 @@ namespace Sytanex.TORTEDOR.Services.Config
 
         /// <summary>
         /// Reads the layout file again and returns it; without a file the layout is a new one
-        /// (nothing saved: window values -1, no dock tree, no columns).
+        /// (nothing saved: window values -1, no dock tree, no columns). The columns the calls,
+        /// parked-calls and queued-calls grids registered, which the file does not hold yet, are
+        /// kept.
         /// </summary>
         public Layout LoadLayout()
         {
+            Layout registered = layout;
             layout = File.Exists(LayoutFile) ? ReadLayout(XElement.Load(LayoutFile)) : new Layout();
+            if (registered != null)
+            {
+                KeepColumns(registered.CallGridViewColumnsInfo, layout.CallGridViewColumnsInfo);
+                KeepColumns(registered.ParkGridViewColumnsInfo, layout.ParkGridViewColumnsInfo);
+                KeepColumns(registered.QueueGridViewColumnsInfo, layout.QueueGridViewColumnsInfo);
+            }
             return layout;
         }
 
@@ -158,6 +167,11 @@ namespace Sytanex.TORTEDOR.Services.Config
             }
             column.Name = name;
             return column.DisplayIndex;
+        }
+
+        private static void KeepColumns(List<GridViewColumnInfo> registered, List<GridViewColumnInfo> loaded)
+        {
+            loaded.AddRange(registered.Where(r => loaded.All(l => l.ColumnId != r.ColumnId)));
         }
 
         /// <summary>A column not saved yet is visible.</summary>
