@@ -349,10 +349,12 @@ namespace Sytanex.TORTEDOR.Desktop
         }
 
         /// <summary>
-        /// Default view: every pane back in its zone, the zones at their sides.
+        /// Default view: the zones back at the docks of their first start (which InicializateZones
+        /// then captures again), every pane back in its zone.
         /// </summary>
         private void DefaultAlignmentMenuClick()
         {
+            ResetWindowSize();
             InicializateZones();
         }
 

@@ -590,6 +590,8 @@ namespace Sytanex.TORTEDOR.Desktop
             Logger.Log("ReestablishDialog JTC Line subscriber");
 
             // Invoke P2P
+            // The zones go back to the docks of their first start, which InicializateZones captures.
+            ResetWindowSize();
             InitializeP2PSettings();
             Logger.Log("ReestablishDialog TrayIcon initializatio");
 
