@@ -60,7 +60,7 @@ namespace Sytanex.TORTEDOR.Desktop.Properties {
         }
         
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Departments.txt")]
         public string DepartmentsUrl {
             get {
                 return ((string)(this["DepartmentsUrl"]));

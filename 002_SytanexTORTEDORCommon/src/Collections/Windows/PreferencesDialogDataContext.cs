@@ -22,7 +22,7 @@ namespace Sytanex.TORTEDOR.Collections.Windows
         private string _selectedDepartment;
         private bool _isChanged;
 
-        /// <param name="departmentsUrl">An address of the web or a file path; no departments when empty or unreadable.</param>
+        /// <param name="departmentsUrl">An address of the web or a file path (a relative one is beside the program); no departments when empty or unreadable.</param>
         /// <param name="owner">The dialog that shows this data context.</param>
         public PreferencesDialogDataContext(string departmentsUrl, object owner)
         {
@@ -72,7 +72,7 @@ namespace Sytanex.TORTEDOR.Collections.Windows
                 return new List<string>();
             try
             {
-                using (var client = new WebClient())
+                using (var client = new WebClient { BaseAddress = AppDomain.CurrentDomain.BaseDirectory })
                 {
                     return client.DownloadString(url)
                         .Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
