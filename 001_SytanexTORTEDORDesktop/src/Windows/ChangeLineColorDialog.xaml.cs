@@ -26,8 +26,9 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 		{
 			this.InitializeComponent();
             
-			// The starting colour comes from the TextColorMonitor application setting.
-			var dataContext = new ChangeLineColorDialogDataContext(selectedLine,Settings.Default["TextColorMonitor"].ToString());
+			// The starting colour comes from the TextColorMonitor application setting, the line
+			// colours from the theme in use.
+			var dataContext = new ChangeLineColorDialogDataContext(selectedLine,Settings.Default["TextColorMonitor"].ToString(), Settings.Default["Theme"].ToString());
 			// The data context is told when the dialog closes, and it can close the dialog itself
 			// through ClosingRequest.
 			this.Closed += dataContext.OnPreferencesDialogClosed;

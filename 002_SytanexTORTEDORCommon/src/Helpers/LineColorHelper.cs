@@ -63,9 +63,9 @@ namespace Sytanex.TORTEDOR.Common.Helpers
         {
             List<Color> availableColors = new List<Color>();
 
-            // A null, empty or "0" theme is treated as the default "None" theme; the same
-            // normalisation is repeated in every method.
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme)) ? "None" : currentTheme;
+            // A null, empty or "0" theme and the program's light themes are treated as the default
+            // "None" theme; the same normalisation is repeated in every method.
+            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
 
             // Any theme other than these three falls through, so the list comes back empty.
             if (currentTheme == "None" || currentTheme == "HighContrast")
@@ -91,7 +91,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
             // Stays transparent for a negative number or an unknown theme.
             string color = Colors.Transparent.ToString();
 
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme)) ? "None" : currentTheme;
+            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
 
             if (colorNumber > 0)
             {
@@ -142,7 +142,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
 
             int colorNumber = 0;
 
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme)) ? "None" : currentTheme;
+            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
 
             if (currentTheme == "None" || currentTheme == "HighContrast")
             {
@@ -171,7 +171,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
         {
             string color = null;
 
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme)) ? "None" : currentTheme;
+            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
 
             if (colorNumber > 0)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Sytanex.TORTEDOR.Common.Helpers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Models.BaseEntities;
@@ -13,12 +14,15 @@ namespace Sytanex.TORTEDOR.Collections.Windows
     public class ChangeLineColorDialogDataContext
     {
         private readonly Line _line;
+        private readonly string _theme;
         private bool _isChanged;
 
-        public ChangeLineColorDialogDataContext(Line line, string textColor)
+        /// <param name="theme">The name of the theme in use, which sets the line colours.</param>
+        public ChangeLineColorDialogDataContext(Line line, string textColor, string theme)
         {
             _line = line;
             TextColor = textColor;
+            _theme = theme;
         }
 
         public event EventHandler ClosingRequest;
@@ -29,8 +33,8 @@ namespace Sytanex.TORTEDOR.Collections.Windows
         /// <summary>The colour of the monitored lines' text.</summary>
         public string TextColor { get; }
 
-        /// <summary>The line colours, as "#RRGGBB".</summary>
-        public IEnumerable<string> Colors => LineColorHelper.DefaultColors.Values;
+        /// <summary>The line colours of the theme, as "#RRGGBB".</summary>
+        public IEnumerable<string> Colors => LineColorHelper.DefaultColors.Keys.Select(number => LineColorHelper.GetColor(number, _theme));
 
         public string SelectedColor
         {
