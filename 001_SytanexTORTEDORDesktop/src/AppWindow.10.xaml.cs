@@ -41,9 +41,6 @@ namespace Sytanex.TORTEDOR.Desktop
         private bool IsReady;
         private bool _parkLinesRegistered;
         private string ProviderStatus;
-        private bool ce202fa2cca5fa7e78c72631cbc3fb605;
-        private bool ca429bc040bff41d7f419be55db9905b0;
-        private bool c75cac339ef011b5217be5d2d9f2ec22d;
 
         private readonly GeolocationCollection geolocationCollection = new GeolocationCollection();
 
@@ -175,6 +172,27 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             SetMenuDropAlignment();
             DialPadGroupBox.ItemsSource = NumList;
+            menuBold.IsChecked = Profile.IsBoldFont;
+        }
+
+        /// <summary>
+        /// View menu: the font size picked is kept in the profile and given to every window.
+        /// </summary>
+        private void menuFontSize_Click(object sender, RoutedEventArgs e)
+        {
+            Profile.FontSize = double.Parse((string)((MenuItem)sender).Header, System.Globalization.CultureInfo.InvariantCulture);
+            ProfileConfigurationService.Current.SaveProfile();
+            EventManager.InitFont();
+        }
+
+        /// <summary>
+        /// View menu: bold text or not, kept in the profile and given to every window.
+        /// </summary>
+        private void menuBold_Click(object sender, RoutedEventArgs e)
+        {
+            Profile.IsBoldFont = menuBold.IsChecked;
+            ProfileConfigurationService.Current.SaveProfile();
+            EventManager.InitFont();
         }
 
         /// <summary>
@@ -331,10 +349,12 @@ namespace Sytanex.TORTEDOR.Desktop
         }
 
         /// <summary>
-        /// Default view: every pane back in its zone, the zones at their sides.
+        /// Default view: the zones back at the docks of their first start (which InicializateZones
+        /// then captures again), every pane back in its zone.
         /// </summary>
         private void DefaultAlignmentMenuClick()
         {
+            ResetWindowSize();
             InicializateZones();
         }
 
