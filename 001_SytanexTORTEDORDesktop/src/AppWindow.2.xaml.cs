@@ -235,6 +235,9 @@ namespace Sytanex.TORTEDOR.Desktop
             // The first run's language, import or remote configuration, and the wizard while the
             // profile lacks a connection; run once the window is shown, which owns their dialogs.
             InitialConfiguration();
+            // A profile imported there replaces the one the window took when it was made.
+            if (_profile != ProfileConfigurationService.Current.Profile)
+                ReloadProfileEvent(this, EventArgs.Empty);
 
             #region Initialize Menus
 

@@ -305,6 +305,7 @@ namespace Sytanex.TORTEDOR.Services.License
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is System.Xml.XmlException || ex is ArgumentException)
             {
+                Logger.Log("LicenseService.ReadLicense : " + ex.Message, Logger.LEVEL.INFO);
                 return null;
             }
         }
