@@ -21,6 +21,7 @@ using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Monitoring;
 using Sytanex.TORTEDOR.Services.CallHistory;
 using Sytanex.TORTEDOR.Services.Config;
+using Sytanex.TORTEDOR.Services.Directory;
 using Sytanex.TORTEDOR.Services.Endpoint;
 using Sytanex.TORTEDOR.Services.Java;
 using Sytanex.TORTEDOR.Services.Profiles;
@@ -33,7 +34,9 @@ namespace Sytanex.TORTEDOR.Tests
     /// <summary>
     /// The call jobs through EventManager and CUCMCommandManager, against the phone-system stand-in
     /// started as a process (dotnet PhoneSystem.dll) on a free port of 127.0.0.1. The lines 1001 and
-    /// 1002 of one phone are monitored; 5551234 is an outside number, which answers.
+    /// 1002 of one phone are monitored; 5551234 is an outside number, which answers. Also what the
+    /// main window waits for from the services: the directory read, the keypad of the calls list,
+    /// and the JTAPI helper's refusals and end.
     /// </summary>
     [Collection("LocalData")]
     public class TelephonyTests : IDisposable
@@ -56,6 +59,7 @@ namespace Sytanex.TORTEDOR.Tests
             ApplicationConfigurationService.Init(new NameValueCollection
             {
                 { "LocalDataDirectory", _folder },
+                { "DirectoryRefreshInterval", "60" },
                 { "JTAPIHelperExecutable", "dotnet" },
                 { "JTAPIHelperArguments", "PhoneSystem.dll --jtapi-port {0}" },
                 { "JTAPIHelperPort", _port.ToString(CultureInfo.InvariantCulture) }
@@ -306,6 +310,116 @@ namespace Sytanex.TORTEDOR.Tests
             }
         }
 
+
+        [Fact]
+        public void ADirectoryThatCannotBeReadIsDoneAllTheSameOnTheThreadThatStartedIt()
+        {
+            var service = new CSVDirectoryService { CSVFilePath = Path.Combine(_folder, "Missing.csv") };
+            Thread doneOn = null;
+            EventHandler handler = (sender, e) => doneOn = Thread.CurrentThread;
+            EventManager.RefreshDirectoryDone += handler;
+            var context = SynchronizationContext.Current;
+            try
+            {
+                SynchronizationContext.SetSynchronizationContext(Events);
+                service.StartRefreshing();
+                SynchronizationContext.SetSynchronizationContext(context);
+                WaitFor(() => doneOn != null);
+                Assert.Same(Events.Get(() => Thread.CurrentThread), doneOn);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+                service.StopRefreshing();
+                EventManager.RefreshDirectoryDone -= handler;
+            }
+        }
+
+        [Fact]
+        public void TheCallsListsKeypadOpensTheTonePadOnlyForASelectedCall()
+        {
+            var call = new DirectCallVM { ID = 1, Line = new Line { MAC = "SEP0011AA220001", Number = "1001" }, State = CallStates.Active };
+            var calls = Events.Get(() =>
+            {
+                EventManager.GetDirectCallCollection().Add(call);
+                return new DirectCallDataContext();
+            });
+            DialPadEventArg asked = null;
+            EventHandler<DialPadEventArg> handler = (sender, e) => asked = e;
+            DirectCallDataContext.DialPadWindow += handler;
+            try
+            {
+                calls.KeypadCommand.Execute(null);
+                Assert.Null(asked);
+
+                call.IsSelected = true;
+                calls.KeypadCommand.Execute(null);
+                Assert.True(asked.IsVoid);
+            }
+            finally
+            {
+                DirectCallDataContext.DialPadWindow -= handler;
+            }
+        }
+
+        [Fact]
+        public void AWrongCtiPasswordOpensNoProviderAndNoLineIsMonitored()
+        {
+            _phoneSystem = StandIns.StartPhoneSystem("--jtapi-port " + _port);
+            var profile = ProfileConfigurationService.Current.Profile;
+            profile.CUCMPrimaryIP = "127.0.0.1";
+            profile.CUCMAppUser = "ctiuser";
+            profile.CUCMAppPassword = "wrong";
+            var inService = false;
+            var refused = false;
+            EventHandler<JavaProviderInServiceEventArg> inServiceHandler = (sender, e) => inService = true;
+            EventHandler refusedHandler = (sender, e) => refused = true;
+            EventManager.JavaProviderInServiceEvent += inServiceHandler;
+            EventManager.DeviceSubscribeFailedEvent += refusedHandler;
+            var context = SynchronizationContext.Current;
+            try
+            {
+                var device = new Profile();
+                device.MonitoredDev.Lines.Add(new Line { MAC = "SEP0011AA220001", Number = "1001", Partition = new Partition("Internal", null, null) });
+                device.StartMonitoringDevice();
+                SynchronizationContext.SetSynchronizationContext(Events);
+                JTAPIProcessor.Instance.StartListening();
+                SynchronizationContext.SetSynchronizationContext(context);
+
+                WaitFor(() => refused);
+                Assert.False(Events.Get(() => inService));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+                EventManager.JavaProviderInServiceEvent -= inServiceHandler;
+                EventManager.DeviceSubscribeFailedEvent -= refusedHandler;
+            }
+        }
+
+        [Fact]
+        public void TheHelperEndingUnaskedIsACrashAndEndingItIsNot()
+        {
+            var crashes = 0;
+            EventHandler handler = (sender, e) => Interlocked.Increment(ref crashes);
+            EventManager.JavaCrashEvent += handler;
+            try
+            {
+                Assert.True(JavaLauncher.StartJava(AppContext.BaseDirectory));
+                JavaLauncher.KillJavaPID();
+                Assert.True(JavaLauncher.StartJava(AppContext.BaseDirectory));
+                var pid = File.ReadAllText(Path.Combine(_folder, "JTAPIHelper.pid")).Split(' ')[0];
+                using (var helper = Process.GetProcessById(int.Parse(pid, CultureInfo.InvariantCulture)))
+                    helper.Kill();
+
+                WaitFor(() => crashes > 0);
+                Assert.Equal(1, crashes);
+            }
+            finally
+            {
+                EventManager.JavaCrashEvent -= handler;
+            }
+        }
 
         /// <summary>
         /// Starts the stand-in with its console in the test's hands, connects and monitors the lines.
