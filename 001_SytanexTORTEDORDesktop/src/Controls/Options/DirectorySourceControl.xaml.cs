@@ -338,6 +338,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             this._initialDirectorySource = this._profile.DirectoryService.CopyService();
 
             this.SetDirectorySource();
+            // The options show one page at a time, so Loaded comes only once this page is opened;
+            // the stored values reach the fields now, for an OK given without opening it.
+            this.BaseControlLoaded(this, null);
         }
 
         private void SetDirectorySource()
