@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using Sytanex.Logging;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
+using Sytanex.TORTEDOR.Common.Helpers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.States;
@@ -193,11 +194,7 @@ namespace Sytanex.TORTEDOR.JavaProxy
 
         private void Post(Action action)
         {
-            var context = _context;
-            if (context != null)
-                context.Post(state => Run(action), null);
-            else
-                Run(action);
+            _context.PostOrRun(() => Run(action));
         }
 
         private static void Run(Action action)

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using AXLAPI;
 using Sytanex.Logging;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
+using Sytanex.TORTEDOR.Common.Helpers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.Entities.Directories;
@@ -45,8 +46,8 @@ namespace Sytanex.TORTEDOR.Collections.Directory
             ConferenceCommand = new RelayCommand(Conference);
             SendTextCommand = new RelayCommand(SendText);
             NoteCommand = new RelayCommand(ShowNotes);
-            EventManager.RefreshDirectoryDone += (sender, e) => OnOwnThread(() => Reload(sender));
-            ExchangeService.StatusesChanged += (sender, e) => OnOwnThread(ShowPresence);
+            EventManager.RefreshDirectoryDone += (sender, e) => _context.PostOrRun(() => Reload(sender));
+            ExchangeService.StatusesChanged += (sender, e) => _context.PostOrRun(ShowPresence);
             Reload(ProfileConfigurationService.Current.Profile.DirectoryService);
         }
 
@@ -239,14 +240,6 @@ namespace Sytanex.TORTEDOR.Collections.Directory
         {
             if (!string.IsNullOrEmpty(Destination))
                 EventManager.RaiseNotesListPopWindow(Destination, NotesTypes.Standard);
-        }
-
-        private void OnOwnThread(Action action)
-        {
-            if (_context == null)
-                action();
-            else
-                _context.Post(state => action(), null);
         }
 
         private void OnPropertyChanged(string propertyName)

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Sytanex.Logging;
+using Sytanex.TORTEDOR.Common.Helpers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities.Directories;
 using Sytanex.TORTEDOR.Models.States;
@@ -247,7 +248,7 @@ namespace Sytanex.TORTEDOR.Services.Directory
 
         private void RaiseRefreshDone()
         {
-            SendOrPostCallback raise = state =>
+            _context.PostOrRun(() =>
             {
                 try
                 {
@@ -257,11 +258,7 @@ namespace Sytanex.TORTEDOR.Services.Directory
                 {
                     Logger.Log("Handling the read " + GetServiceType() + " directory failed", Logger.LEVEL.ERROR, ex);
                 }
-            };
-            if (_context != null)
-                _context.Post(raise, null);
-            else
-                raise(null);
+            });
         }
 
         private static string FullName(DirectoryEntity entity)

@@ -1,9 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Sytanex.TORTEDOR.Collections.SpeedDials;
+using Sytanex.TORTEDOR.Common.Helpers;
 using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
@@ -32,7 +32,7 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
 
         private SpeedDialCollection()
         {
-            ExchangeService.StatusesChanged += (sender, e) => OnTabsThread(ShowPresence);
+            ExchangeService.StatusesChanged += (sender, e) => _context.PostOrRun(ShowPresence);
         }
 
         public static SpeedDialCollection GetInstance()
@@ -196,14 +196,6 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.SpeedDials
                     speedDial.OnExchangeStatusChanged();
                 }
             }
-        }
-
-        private void OnTabsThread(Action action)
-        {
-            if (_context == null)
-                action();
-            else
-                _context.Post(state => action(), null);
         }
 
         private List<SpeedDial> SpeedDials()

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using Sytanex.Logging;
+using Sytanex.TORTEDOR.Common.Helpers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities.Calls;
 using Sytanex.TORTEDOR.Services.Config;
@@ -103,7 +104,7 @@ namespace Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus
                     ExceptionEventHandler?.Invoke(this, new ErrorEventArgs(failure));
                 }
                 _isFailing = failure != null;
-                Post(() => Show(timer, calls));
+                _context.PostOrRun(() => Show(timer, calls));
                 _timer.Change(RefreshInterval, Timeout.Infinite);
             }
         }
@@ -136,14 +137,6 @@ namespace Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus
                     Status = status
                 }).ToList();
             }
-        }
-
-        private void Post(Action action)
-        {
-            if (_context != null)
-                _context.Post(state => action(), null);
-            else
-                action();
         }
     }
 }
