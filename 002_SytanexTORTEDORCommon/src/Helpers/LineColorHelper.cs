@@ -56,6 +56,15 @@ namespace Sytanex.TORTEDOR.Common.Helpers
                                                        };
 
         /// <summary>
+        /// The theme whose table a method reads: a null, empty or "0" theme and the program's light
+        /// themes are the default "None" theme.
+        /// </summary>
+        private static string TableTheme(string currentTheme)
+        {
+            return (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
+        }
+
+        /// <summary>
         /// Returns the line colours for a theme in dictionary order, which for these literal tables
         /// is keys 1 to 6.
         /// </summary>
@@ -63,9 +72,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
         {
             List<Color> availableColors = new List<Color>();
 
-            // A null, empty or "0" theme and the program's light themes are treated as the default
-            // "None" theme; the same normalisation is repeated in every method.
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
+            currentTheme = TableTheme(currentTheme);
 
             // Any theme other than these three falls through, so the list comes back empty.
             if (currentTheme == "None" || currentTheme == "HighContrast")
@@ -91,7 +98,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
             // Stays transparent for a negative number or an unknown theme.
             string color = Colors.Transparent.ToString();
 
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
+            currentTheme = TableTheme(currentTheme);
 
             if (colorNumber > 0)
             {
@@ -142,7 +149,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
 
             int colorNumber = 0;
 
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
+            currentTheme = TableTheme(currentTheme);
 
             if (currentTheme == "None" || currentTheme == "HighContrast")
             {
@@ -171,7 +178,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
         {
             string color = null;
 
-            currentTheme = (currentTheme == "0" || string.IsNullOrEmpty(currentTheme) || currentTheme == "DefaultTheme" || currentTheme == "ExpressionLight") ? "None" : currentTheme;
+            currentTheme = TableTheme(currentTheme);
 
             if (colorNumber > 0)
             {
