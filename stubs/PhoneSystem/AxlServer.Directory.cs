@@ -51,7 +51,7 @@ namespace PhoneSystem
 
         private IEnumerable<XElement> EndUsers()
         {
-            return _data.Elements("user").Where(u => u.Attribute("lastName") != null);
+            return Data.Elements("user").Where(u => u.Attribute("lastName") != null);
         }
 
         /// <summary>

@@ -26,56 +26,25 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace PhoneSystem
 {
-    public partial class AxlServer : IDisposable
+    public partial class AxlServer : HttpStandIn
     {
         private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _folder;
-        private readonly XElement _data;
 
-        /// <param name="folder">Holds AxlData.xml and jtapi.jar.</param>
-        public AxlServer(int port, string folder)
+        /// <param name="folder">Holds jtapi.jar.</param>
+        /// <param name="data">The root of AxlData.xml.</param>
+        public AxlServer(int port, string folder, XElement data)
+            : base(port, data)
         {
-            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _folder = folder;
-            _data = XDocument.Load(Path.Combine(folder, "AxlData.xml")).Root;
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            Task.Run(Listen);
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-
-        private async Task Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync();
-                }
-                catch (Exception ex) when (ex is HttpListenerException || ex is ObjectDisposedException)
-                {
-                    return;
-                }
-                Answer(context);
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
+        protected override void Answer(HttpListenerContext context)
         {
             var request = context.Request;
             var what = request.HttpMethod + " " + request.Url.AbsolutePath;
@@ -97,7 +66,7 @@ namespace PhoneSystem
                 status = 404;
                 body = Encoding.UTF8.GetBytes("Not found");
             }
-            else if (!SignedIn(_data, request.Headers["Authorization"]))
+            else if (!SignedIn(request.Headers["Authorization"]))
             {
                 status = 401;
                 body = Encoding.UTF8.GetBytes("Unauthorized");
@@ -133,21 +102,6 @@ namespace PhoneSystem
         }
 
         /// <summary>
-        /// Whether a basic Authorization header names a user of the data file (its root) with its
-        /// password.
-        /// </summary>
-        internal static bool SignedIn(XElement data, string authorization)
-        {
-            const string Basic = "Basic ";
-            if (authorization == null || !authorization.StartsWith(Basic, StringComparison.Ordinal))
-                return false;
-            var pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(Basic.Length)));
-            var colon = pair.IndexOf(':');
-            return colon > 0 && data.Elements("user").Any(u =>
-                (string)u.Attribute("id") == pair.Substring(0, colon) && (string)u.Attribute("password") == pair.Substring(colon + 1));
-        }
-
-        /// <summary>
         /// What the answer's return element holds; a request that cannot be answered throws
         /// InvalidOperationException, which becomes a Fault.
         /// </summary>
@@ -156,10 +110,10 @@ namespace PhoneSystem
             switch (call.Name.LocalName)
             {
                 case "getCCMVersion":
-                    return new XElement("componentVersion", new XElement("version", (string)_data.Attribute("version")));
+                    return new XElement("componentVersion", new XElement("version", (string)Data.Attribute("version")));
                 case "getPhone":
                     var name = (string)call.Element("name");
-                    var phone = _data.Elements("device").FirstOrDefault(d => (string)d.Attribute("name") == name);
+                    var phone = Data.Elements("device").FirstOrDefault(d => (string)d.Attribute("name") == name);
                     if (phone == null)
                         throw new InvalidOperationException("Item not valid: the phone " + name + " was not found.");
                     return new XElement("phone",
@@ -173,21 +127,21 @@ namespace PhoneSystem
                             new XElement("dirn", Dirn(l))))));
                 case "listLine":
                     var pattern = (string)call.Element("searchCriteria")?.Element("pattern");
-                    return _data.Elements("line").Where(l => (string)l.Attribute("pattern") == pattern).Select(l => new XElement("line",
+                    return Data.Elements("line").Where(l => (string)l.Attribute("pattern") == pattern).Select(l => new XElement("line",
                         Dirn(l),
-                        new XElement("associatedDevices", _data.Elements("device")
+                        new XElement("associatedDevices", Data.Elements("device")
                             .Where(d => d.Elements("line").Any(dl => IsSameLine(dl, l)))
                             .Select(d => new XElement("device", (string)d.Attribute("name"))))));
                 case "getUser":
                     var userId = (string)call.Element("userid");
-                    var user = _data.Elements("user").FirstOrDefault(u => (string)u.Attribute("id") == userId);
+                    var user = Data.Elements("user").FirstOrDefault(u => (string)u.Attribute("id") == userId);
                     if (user == null)
                         throw new InvalidOperationException("Item not valid: the user " + userId + " was not found.");
                     return new XElement("user",
                         new XElement("userid", userId),
                         new XElement("lines", user.Elements("line").Select(l => new XElement("line", Dirn(l), new XElement("e164Number", E164(l))))));
                 case "doAuthenticateUser":
-                    var signingIn = _data.Elements("user").FirstOrDefault(u => (string)u.Attribute("id") == (string)call.Element("userid"));
+                    var signingIn = Data.Elements("user").FirstOrDefault(u => (string)u.Attribute("id") == (string)call.Element("userid"));
                     return new XElement("userAuthenticated", signingIn != null && (string)signingIn.Attribute("password") == (string)call.Element("password"));
                 case "listApplicationDialRules":
                     return DialRules("application");
@@ -202,7 +156,7 @@ namespace PhoneSystem
 
         private object DialRules(string kind)
         {
-            return _data.Elements("dialRule").Where(r => (string)r.Attribute("kind") == kind).Select(r => new XElement("dialRule",
+            return Data.Elements("dialRule").Where(r => (string)r.Attribute("kind") == kind).Select(r => new XElement("dialRule",
                 new[] { "name", "numberBeginsWith", "numberOfDigits", "digitsToBeRemoved", "prefixPattern" }
                     .Select(field => new XElement(field, (string)r.Attribute(field)))));
         }
@@ -221,7 +175,7 @@ namespace PhoneSystem
 
         private string E164(XElement reference)
         {
-            var line = _data.Elements("line").FirstOrDefault(l => IsSameLine(l, reference));
+            var line = Data.Elements("line").FirstOrDefault(l => IsSameLine(l, reference));
             return (string)line?.Attribute("e164");
         }
 

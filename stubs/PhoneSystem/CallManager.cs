@@ -225,7 +225,7 @@ namespace PhoneSystem
         {
             if (address.Split(':')[0] != "127.0.0.1")
                 throw new CommandException("no call manager at " + address);
-            if (!_data.Elements("user").Any(u => (string)u.Attribute("id") == user && (string)u.Attribute("password") == password))
+            if (!HttpStandIn.IsUser(_data, user, password))
                 throw new CommandException("the call manager at " + address + " refused the user " + user);
             _provider = address;
             Send("PROVIDERINSERVICE", address);

@@ -31,7 +31,7 @@ namespace PhoneSystem
 
             var data = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AxlData.xml")).Root;
             var manager = new CallManager(Console.WriteLine, data);
-            using (var axl = axlPort > 0 ? new AxlServer(axlPort, AppContext.BaseDirectory) : null)
+            using (var axl = axlPort > 0 ? new AxlServer(axlPort, AppContext.BaseDirectory, data) : null)
             using (var realTime = realTimePort > 0 ? new RealTimeServer(realTimePort, manager, data) : null)
             using (var server = new JtapiServer(port, manager))
             {

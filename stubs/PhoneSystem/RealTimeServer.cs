@@ -10,56 +10,24 @@
 using System;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace PhoneSystem
 {
-    public class RealTimeServer : IDisposable
+    public class RealTimeServer : HttpStandIn
     {
         private const string QueuePath = "/realtime/huntpilots/";
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly CallManager _manager;
-        private readonly XElement _data;
 
         /// <param name="data">The root of AxlData.xml.</param>
         public RealTimeServer(int port, CallManager manager, XElement data)
+            : base(port, data)
         {
-            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _manager = manager;
-            _data = data;
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            Task.Run(Listen);
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-
-        private async Task Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync();
-                }
-                catch (Exception ex) when (ex is HttpListenerException || ex is ObjectDisposedException)
-                {
-                    return;
-                }
-                Answer(context);
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
+        protected override void Answer(HttpListenerContext context)
         {
             var path = context.Request.Url.AbsolutePath;
             var queue = path.StartsWith(QueuePath, StringComparison.Ordinal) && path.EndsWith("/queue", StringComparison.Ordinal)
@@ -67,7 +35,7 @@ namespace PhoneSystem
                 : null;
             int status;
             string body;
-            if (!AxlServer.SignedIn(_data, context.Request.Headers["Authorization"]))
+            if (!SignedIn(context.Request.Headers["Authorization"]))
             {
                 status = 401;
                 body = "Unauthorized";
