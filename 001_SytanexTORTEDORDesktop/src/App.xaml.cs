@@ -109,8 +109,9 @@ namespace Sytanex.TORTEDOR.Desktop
             if (isAlreadyRunning())
             {
                 BringApplicationToFront();
-                Shutdown();
-                return;
+                // Shutdown would still let WPF load StartupUri and close that window, whose Closing
+                // saves over the running console's files and stops its JTAPI helper.
+                Environment.Exit(0);
             }
 
             JavaLauncher.InitialJavaStartup();

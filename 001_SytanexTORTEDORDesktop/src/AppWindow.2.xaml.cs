@@ -190,6 +190,8 @@ namespace Sytanex.TORTEDOR.Desktop
             #region CUSTOMER PREINIT
             // Runs on every start that gets past the language check, not only on first run.
             ApplicationConfigurationService.Current.CopyDataFolders();
+            // The constructor read the notes before these copies; read again the ones copied in.
+            Sytanex.TORTEDOR.Services.Note.NotesService.Init();
             #endregion
 
             #region SPECIFIC CUSTOMER IF EMPTY GO FOR CONFIGU

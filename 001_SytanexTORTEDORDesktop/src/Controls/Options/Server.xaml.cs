@@ -36,9 +36,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             btnGetConfig.IsHitTestVisible = false;
             prGetConfig.IsIndeterminate = true;
 
-            // The options go on with the configuration downloaded, which OK saves.
-            if (await _context.Authenticate())
-                FindUpVisualTree<Windows.Options>(this)?.Load(ProfileConfigurationService.Current.Profile);
+            // The options go on with the configuration downloaded, which OK applies.
+            var downloaded = await _context.Authenticate();
+            if (downloaded != null)
+                FindUpVisualTree<Windows.Options>(this)?.Load(downloaded);
 
             // This resumes on the UI thread after the await.
             prGetConfig.IsIndeterminate = false;

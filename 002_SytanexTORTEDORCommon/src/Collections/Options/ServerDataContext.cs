@@ -58,10 +58,11 @@ namespace Sytanex.TORTEDOR.Collections.Options
         public bool IsServerTemporarilyDisabled { get; set; }
 
         /// <summary>
-        /// Signs in with the page's values and makes the server's configuration the profile in
-        /// use (true once it is); a refusal or a server that cannot be used is shown as a message.
+        /// Signs in with the page's values and gives back the server's configuration, which the
+        /// options apply on OK; a refusal or a server that cannot be used is shown as a message
+        /// (null).
         /// </summary>
-        public async Task<bool> Authenticate()
+        public async Task<Profile> Authenticate()
         {
             var profile = ApplyTo(ProfileConfigurationService.Current.Profile.Copy());
             var userName = UserName;
@@ -69,14 +70,14 @@ namespace Sytanex.TORTEDOR.Collections.Options
             var status = await Task.Run(() => ServerService.Instance.DownloadConfigurationForUser(profile, userName, password));
             if (status.Result)
             {
-                return await Task.Run(() => ServerService.Instance.SaveConfig());
+                return ServerService.Instance.GetDownloadedProfile();
             }
             var refused = status.HttpStatusCode == HttpStatusCode.Unauthorized || status.HttpStatusCode == HttpStatusCode.NotFound;
             EventManager.ShowCustomErrorMessage(
                 refused ? LanguageService.Current.CredentialDialogInvalidCredentials : LanguageService.Current.MainWindowStatusServerUnreachable,
                 LanguageService.Current.ServerControlHeader,
                 this);
-            return false;
+            return null;
         }
 
         /// <summary>Writes the page's values into the profile in use and saves it.</summary>

@@ -190,13 +190,16 @@ namespace Sytanex.TORTEDOR.Services.Config
         }
 
         /// <summary>
-        /// A profile read is made the one in use and saved at once, as an import is.
+        /// A profile read is made the one in use and saved at once, as an import is; without a
+        /// language of its own it keeps the one chosen.
         /// </summary>
         private bool Apply(string uri)
         {
             var profile = Read(uri);
             if (profile == null)
                 return false;
+            if (string.IsNullOrEmpty(profile.Culture))
+                profile.Culture = Profile.Culture;
             return SaveProfile(profile);
         }
 

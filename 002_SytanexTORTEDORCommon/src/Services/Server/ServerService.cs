@@ -87,20 +87,29 @@ namespace Sytanex.TORTEDOR.Services.Server
         }
 
         /// <summary>
-        /// Makes the downloaded profile the one in use, with the server connection it was signed
-        /// in with, and has the program reload it.
+        /// The downloaded profile, with the server connection it was signed in with; null when
+        /// none was downloaded.
         /// </summary>
-        public bool SaveConfig()
+        public Profile GetDownloadedProfile()
         {
             var profile = OperatorsConfig?.Profile;
             if (profile == null)
-                return false;
+                return null;
             profile.IsConsoleManegedByServer = _profile.IsConsoleManegedByServer;
             profile.IsServerTemporarilyDisabled = _profile.IsServerTemporarilyDisabled;
             profile.Aco4XWepApiPath = _profile.Aco4XWepApiPath;
             profile.IsServerMultiTenant = _profile.IsServerMultiTenant;
             profile.TenantId = _profile.TenantId;
-            if (!ProfileConfigurationService.Current.SaveProfile(profile))
+            return profile;
+        }
+
+        /// <summary>
+        /// Makes the downloaded profile the one in use and has the program reload it.
+        /// </summary>
+        public bool SaveConfig()
+        {
+            var profile = GetDownloadedProfile();
+            if (profile == null || !ProfileConfigurationService.Current.SaveProfile(profile))
                 return false;
             EventManager.ReloadProfile();
             return true;
