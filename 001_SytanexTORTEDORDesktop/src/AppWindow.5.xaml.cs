@@ -613,7 +613,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
         private void RemoveLastSession()
         {
-            // Dispatcher.Invoke is synchronous, so this blocks until OnRemoveLastSession finishes
+            // Dispatcher.Invoke is synchronous, so this blocks until StopLineMonitoring finishes
             // on the UI thread.
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(StopLineMonitoring));
         }

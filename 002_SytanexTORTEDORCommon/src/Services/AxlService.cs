@@ -194,8 +194,9 @@ namespace Sytanex.TORTEDOR.Services
                 using (var stream = response.GetResponseStream())
                     answer = XDocument.Load(stream).Root?.Element(Soap + "Body")?.Elements().FirstOrDefault();
             }
-            catch (XmlException)
+            catch (XmlException ex)
             {
+                Logger.Log("The AXL answer of " + uri.Authority + " is no XML: " + ex.Message, Logger.LEVEL.ERROR);
             }
             if (answer == null)
                 throw new AXLException("The AXL service at " + uri.Authority + " gave no SOAP answer.");

@@ -25,8 +25,8 @@ namespace C1.WPF.Docking
 
         /// <summary>
         /// Raised after an item is added, removed or moved anywhere in the dock tree (also inside
-        /// groups and panes), and after the Dock, DockMode, DockWidth or DockHeight of a pane or
-        /// group in the tree changes.
+        /// groups and panes), and after the Dock, DockWidth or DockHeight of a pane or group in
+        /// the tree changes.
         /// </summary>
         public event EventHandler ViewChanged;
 

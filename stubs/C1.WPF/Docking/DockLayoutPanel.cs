@@ -8,8 +8,8 @@ namespace C1.WPF.Docking
     /// <summary>
     /// The items panel of C1DockControl and C1DockGroup. In the order of its children, each child
     /// is placed against the side its Dock names, in the space the earlier children left; the last
-    /// visible child fills what is left. Along its side a pane takes its DockWidth or DockHeight
-    /// (only its tab strip while a sliding pane is slid in), and any other child its desired size.
+    /// visible child fills what is left. Along its side a pane takes its DockWidth or DockHeight,
+    /// and any other child its desired size.
     /// </summary>
     internal sealed class DockLayoutPanel : Panel
     {

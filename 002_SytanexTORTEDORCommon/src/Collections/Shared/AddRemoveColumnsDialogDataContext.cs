@@ -9,8 +9,9 @@ using Sytanex.TORTEDOR.ViewModels;
 namespace Sytanex.TORTEDOR.Collections.Shared
 {
     /// <summary>
-    /// The directory grid's column chooser: the saved columns in their order, each shown or
-    /// hidden. OK keeps the choice (the order stays) and has the grid build its columns again.
+    /// A grid's column chooser, here the directory grid's: the saved columns in their order, each
+    /// shown or hidden. OK keeps the choice (the order stays) and has the grid build its columns
+    /// again.
     /// </summary>
     public class AddRemoveColumnsDialogDataContext
     {
@@ -43,8 +44,14 @@ namespace Sytanex.TORTEDOR.Collections.Shared
             {
                 _columns.First(c => c.ColumnId == column.ColumnId).IsVisible = column.IsVisible;
             }
-            EventManager.UpdateDirectoryGrid();
+            Applied();
             Close();
+        }
+
+        /// <summary>After OK: the grid builds its columns again.</summary>
+        protected virtual void Applied()
+        {
+            EventManager.UpdateDirectoryGrid();
         }
 
         private void Close()

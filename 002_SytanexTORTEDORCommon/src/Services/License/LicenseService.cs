@@ -125,6 +125,8 @@ namespace Sytanex.TORTEDOR.Services.License
             {
                 // An error status is still an answer.
                 ex.Response?.Dispose();
+                if (ex.Response == null)
+                    Logger.Log("Internet check failed: " + ex.Message, Logger.LEVEL.ERROR);
                 return ex.Response != null;
             }
             catch (Exception ex)
@@ -276,8 +278,9 @@ namespace Sytanex.TORTEDOR.Services.License
                     {
                         return rsa.VerifyData(data, CryptoConfig.MapNameToOID("SHA256"), Convert.FromBase64String(license["Signature"]));
                     }
-                    catch (FormatException)
+                    catch (FormatException ex)
                     {
+                        Logger.Log("License signature unreadable: " + ex.Message, Logger.LEVEL.ERROR);
                         return false;
                     }
                 }
