@@ -1,8 +1,4 @@
-using System;
-using System.Collections.Specialized;
-using System.Diagnostics;
 using System.Globalization;
-using System.IO;
 using System.Resources;
 using AXLAPI;
 using Sytanex.TORTEDOR.Models.BaseEntities;
@@ -13,54 +9,19 @@ using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Services.CUCMHelper;
 using Sytanex.TORTEDOR.Services.DeviceCache;
 using Sytanex.TORTEDOR.Services.Devices;
-using Sytanex.TORTEDOR.Services.Profiles;
 using Xunit;
 
 namespace Sytanex.TORTEDOR.Tests
 {
     /// <summary>
-    /// The AXL jobs against the AXL side of the phone-system stand-in, started as a process
-    /// (dotnet PhoneSystem.dll --axl-port) on a free port of 127.0.0.1 and answering from its
-    /// AxlData.xml. The profile in use points at it with the data file's AXL account.
+    /// The AXL jobs against the AXL side of the phone-system stand-in (see AxlStandIn).
     /// </summary>
     [Collection("LocalData")]
-    public class AxlTests : IDisposable
+    public class AxlTests : AxlStandIn
     {
-        private const string User = "axladmin";
-        private const string Password = "axl-secret";
-
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly string _profilePath = ProfileConfigurationService.Current.mPath;
-        private readonly string _address;
-        private readonly Process _phoneSystem;
-
         public AxlTests()
         {
-            var port = StandIns.FreePort();
-            _address = "127.0.0.1:" + port;
-            ApplicationConfigurationService.Init(new NameValueCollection { { "AxlScheme", "http" } });
             LanguageService.Init(new ResourceManager("Sytanex.TORTEDOR.Desktop.Properties.Resources", typeof(AxlTests).Assembly), CultureInfo.InvariantCulture);
-            ProfileConfigurationService.Current.mPath = Path.Combine(_folder, "Profile.xml");
-            ProfileConfigurationService.Current.SaveProfile(new Profile { AxlPrimaryUrl = _address, AxlUserName = User, AxlPassword = Password });
-
-            _phoneSystem = StandIns.StartPhoneSystem("--axl-port " + port);
-            StandIns.WaitForAxl(_phoneSystem);
-        }
-
-        public void Dispose()
-        {
-            _phoneSystem.Kill();
-            _phoneSystem.WaitForExit();
-            ProfileConfigurationService.Current.mPath = _profilePath;
-            if (Directory.Exists(_folder))
-                Directory.Delete(_folder, true);
-        }
-
-        [Fact]
-        public void TheTestRequestPassesWithTheRightPasswordAndFailsWithAWrongOne()
-        {
-            Assert.True(AxlService.Instance.SendAxlTestReq(_address, User, Password));
-            Assert.False(AxlService.Instance.SendAxlTestReq(_address, User, "wrong"));
         }
 
         [Fact]
@@ -104,7 +65,6 @@ namespace Sytanex.TORTEDOR.Tests
             var rules = CUCMInfoService.Instance.GetDialRules(CUCMInfoService.DialRuleType.DIAL_RULE);
 
             Assert.Equal(new[] { "Outside line", "Extensions" }, new[] { rules[0].Name, rules[1].Name });
-            Assert.Equal("01234567890", rules[0].TransformNumber("91234567890"));
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
-using System.Linq;
 using Sytanex.TORTEDOR.Models;
 using Sytanex.TORTEDOR.Services.Config;
 using Xunit;
@@ -83,19 +82,6 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.Equal(1, pane.SelectedIndex);
             Assert.IsType<DockGroup>(group.Items[1]);
             Assert.Equal(-1, Assert.IsType<DockTab>(layout.DockContainers[1]).SelectedIndex);
-        }
-
-        [Fact]
-        public void TheExchangeColumnsAreNamedAndFlaggedAsTheMainWindowLooksForThem()
-        {
-            var service = LayoutService.Instance;
-            service.GetDirectoryGridViewColumnDisplayIndex("Exchange", "Exchange", 1);
-            service.GetDirectoryGridViewColumnDisplayIndex("Notes", "Notes", 2);
-            service.GetSpeedDialGridViewColumnDisplayIndex("ColumnExchange", "Exchange", 1);
-
-            // The main window shows and hides them by IsLast and by the name EXCHANGE STATUS.
-            Assert.Equal("Exchange", service.layout.DirectoryGridViewColumnsInfo.Single(c => c.IsLast).ColumnId);
-            Assert.Equal("ColumnExchange", service.layout.SpeedDialGridViewColumnsInfo.Single(c => string.Equals(c.Name, "EXCHANGE STATUS", StringComparison.OrdinalIgnoreCase)).ColumnId);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
@@ -11,28 +10,11 @@ using Xunit;
 namespace Sytanex.TORTEDOR.Tests
 {
     /// <summary>
-    /// The departments come from a small web server on 127.0.0.1; the profile file is put in a
-    /// temporary folder.
+    /// The departments come from a small web server on 127.0.0.1.
     /// </summary>
     [Collection("LocalData")]
-    public class PreferencesDialogTests : IDisposable
+    public class PreferencesDialogTests : ProfileFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly string _profilePath;
-
-        public PreferencesDialogTests()
-        {
-            _profilePath = ProfileConfigurationService.Current.mPath;
-            ProfileConfigurationService.Current.mPath = Path.Combine(_folder, "Profile.xml");
-        }
-
-        public void Dispose()
-        {
-            ProfileConfigurationService.Current.mPath = _profilePath;
-            if (Directory.Exists(_folder))
-                Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public async Task AnotherDepartmentChosenIsSavedInTheProfile()
         {

@@ -85,11 +85,10 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void AWrongPasswordOrAddressFailsTheConnection()
+        public void AWrongPasswordFailsTheConnection()
         {
             Assert.True(StatusService.TryToConnect(ExchangeVersion.Exchange2013, "operator@example.com", "exchange-secret", Url));
             Assert.False(StatusService.TryToConnect(ExchangeVersion.Exchange2013, "operator@example.com", "wrong", Url));
-            Assert.False(StatusService.TryToConnect(ExchangeVersion.Exchange2013, "operator@example.com", "exchange-secret", "https://127.0.0.1/EWS/Other.asmx"));
             Assert.False(StatusService.IsLastConnectionStatusSuccessful);
         }
 

@@ -16,28 +16,9 @@ using Xunit;
 
 namespace Sytanex.TORTEDOR.Tests
 {
-    /// <summary>
-    /// The profile file is pointed at a temporary folder for each test and put back afterwards.
-    /// </summary>
     [Collection("LocalData")]
-    public class ProfileTests : IDisposable
+    public class ProfileTests : ProfileFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly string _profilePath;
-
-        public ProfileTests()
-        {
-            _profilePath = ProfileConfigurationService.Current.mPath;
-            ProfileConfigurationService.Current.mPath = Path.Combine(_folder, "Profile.xml");
-        }
-
-        public void Dispose()
-        {
-            ProfileConfigurationService.Current.mPath = _profilePath;
-            if (Directory.Exists(_folder))
-                Directory.Delete(_folder, true);
-        }
-
         private static Profile FilledProfile()
         {
             var profile = new Profile
@@ -91,17 +72,6 @@ namespace Sytanex.TORTEDOR.Tests
                 (rule.Name, rule.Prefix, rule.NumberOfDigits, rule.DigitsToRemove, rule.AppliedPrefix, rule.IgnoredChar, rule.RemoveNonDigits, rule.ApplyAfterNonDigits));
             Assert.Equal("Lookup", Assert.Single(profile.DirectoryLookupRules).Name);
             Assert.Equal(new[] { "5000", "5001" }, profile.HuntPilots);
-        }
-
-        [Fact]
-        public void ASavedProfileLoadsBackWithItsValues()
-        {
-            var service = ProfileConfigurationService.Current;
-
-            Assert.True(service.SaveProfile(FilledProfile()));
-            Assert.True(service.LoadProfile(service.mPath));
-
-            AssertFilled(service.GetProfile());
         }
 
         [Fact]

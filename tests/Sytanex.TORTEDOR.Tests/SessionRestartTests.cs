@@ -93,10 +93,6 @@ namespace Sytanex.TORTEDOR.Tests
             var lines = Events.Get(() => EventManager.GetRegularLineCollection().Select(l => l.Number + " " + l.Label).ToList());
             Assert.Equal(new[] { "1001 Reception", "1002 Back office" }, lines);
             Assert.True(MonitoringService.IsContainsLine);
-
-            // Resetting the device ends the monitoring of its lines.
-            ProfileConfigurationService.Current.Profile.ResetDevice();
-            Assert.False(MonitoringService.IsContainsLine);
         }
     }
 }

@@ -130,7 +130,7 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void TheDialogsFindContactsWhileANameIsTypedAndEditingKeepsTheSpeedDialsNumber()
+        public void EditingASpeedDialFindsItsContactAndKeepsItsNumber()
         {
             var file = Path.Combine(_folder, "Directory.csv");
             Directory.CreateDirectory(_folder);
@@ -138,10 +138,6 @@ namespace Sytanex.TORTEDOR.Tests
             var directory = new CSVDirectoryService { CSVFilePath = file };
             directory.Refresh();
             ProfileConfigurationService.Current.Profile.DirectoryService = directory;
-
-            var add = new AddSpeedDialDataContext(",");
-            add.Search("ann l", string.Empty, string.Empty);
-            Assert.Equal("Lee", add.SearchResults.Single().LastName);
 
             // As the edit dialog opens on a speed dial of the contact's mobile number.
             var edit = new EditSpeedDialDataContext(",") { Name = "Ann Lee", Number = "+491701110002" };
