@@ -44,12 +44,19 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void TheDevicesOfALineComeFromTheDataFile()
+        public void TheWizardsDeviceStepIsCompleteOnceADeviceFoundOverAxlIsPicked()
         {
-            var profile = ProfileConfigurationService.Current.Profile;
+            // As the device step's search: the AXL address that answers, then the devices of the line.
+            var step = new DeviceOptionsModel();
+            var axl = AxlService.Instance.GetValidCucm("", _address, "", true, User, Password);
+            Assert.Empty(DeviceInfoService.Current.GetDevicesForLine(new[] { axl, "4711" }));
+            Assert.False(step.IsComplete);
 
-            Assert.Equal(new[] { "SEP0011AA220001", "CSFOPERATOR" }, DeviceInfoService.Current.GetDevicesForLine(profile, new[] { _address, "1001" }));
-            Assert.Empty(DeviceInfoService.Current.GetDevicesForLine(new[] { _address, "4711" }));
+            var devices = DeviceInfoService.Current.GetDevicesForLine(ProfileConfigurationService.Current.Profile, new[] { axl, "1001" });
+            Assert.Equal(new[] { "SEP0011AA220001", "CSFOPERATOR" }, devices);
+            // The search selects the first device; the list hands its selection to the model.
+            step.Device = devices[0];
+            Assert.True(step.IsComplete);
         }
 
         [Fact]

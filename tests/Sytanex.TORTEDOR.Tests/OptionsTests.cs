@@ -1,5 +1,6 @@
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Services.Profiles;
+using Sytanex.TORTEDOR.Services.ShortcutKeys;
 using Xunit;
 
 namespace Sytanex.TORTEDOR.Tests
@@ -37,6 +38,20 @@ namespace Sytanex.TORTEDOR.Tests
             managedEdited.TenantId = "tenant-2";
             Assert.True(ProfileChanges.IsServerOptionChanged(managed, managedEdited));
             Assert.False(ProfileChanges.NeedsConsoleRestart(managed, managedEdited));
+        }
+
+        [Fact]
+        public void AShortcutKeyReadsBackFromTheSettingTextAndAKeyAlreadyTakenIsRefused()
+        {
+            // As the shortcut keys dialog reads the userShortCuts setting and takes the keys pressed.
+            var dialog = ShortcutKeySettings.Parse("ParkCall=F9");
+            Assert.False(dialog.Set("HoldCall", "F9"));
+            Assert.False(dialog.Set("HoldCall", "D"));
+            Assert.True(dialog.Set("HoldCall", "F8"));
+
+            // As ShortcutKeyManager writes the setting and reads it for the main window.
+            var read = ShortcutKeySettings.Parse(dialog.ToString());
+            Assert.Equal(new[] { "F9", "F8", "W" }, new[] { read["ParkCall"], read["HoldCall"], read["AnswerCall"] });
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Sytanex.TORTEDOR.Collections.Windows;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.BaseEntities;
@@ -100,6 +102,35 @@ namespace Sytanex.TORTEDOR.Tests
             }
 
             AssertFilled(service.Profile);
+        }
+
+        [Fact]
+        public void ALinesLabelAndColourAreKeptThroughTheProfilesSaveAndReload()
+        {
+            var service = ProfileConfigurationService.Current;
+            var profile = new Profile();
+            profile.MonitoredDev.Lines.Add(new Line { MAC = "SEP0011AA220001", Number = "1001", Partition = new Partition("Internal", null, null), Label = "Reception" });
+            service.SaveProfile(profile);
+            var line = profile.MonitoredDev.Lines[0];
+            EventManager.AddRegularLine(line.Number, line.MAC, line.Partition, line.Label, line.IsSilenced, line.LineColor);
+            try
+            {
+                // As the lines panel's label edit and its colour dialog set them on the listed line.
+                var listed = EventManager.GetRegularLineCollection().Single();
+                listed.Label = "Front desk";
+                EventManager.SaveProfileLines();
+                new ChangeLineColorDialogDataContext(listed, "#000000", "DefaultTheme") { SelectedColor = "#ACD5FD" }.OnPreferencesDialogClosed(null, EventArgs.Empty);
+            }
+            finally
+            {
+                EventManager.ClearLineCollection();
+            }
+
+            // As the main window saves the profile when it closes and it is read at the next start.
+            Assert.True(service.SaveProfile());
+            Assert.True(service.LoadProfile(service.mPath));
+            line = Assert.Single(service.Profile.MonitoredDev.Lines);
+            Assert.Equal(("Front desk", "#ACD5FD"), (line.Label, line.LineColor));
         }
 
         [Fact]
