@@ -105,6 +105,19 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
+        public void AnImportedProfileWithoutALanguageKeepsTheOneChosen()
+        {
+            var service = ProfileConfigurationService.Current;
+            service.SaveProfile(new Profile { MonitoredDevice = "SEP001122334455" });
+            var import = service.mPath + ".import";
+            File.Copy(service.mPath, import);
+            service.SaveProfile(new Profile { Culture = "fr-FR" });
+
+            Assert.True(service.LoadProfile(import));
+            Assert.Equal(("SEP001122334455", "fr-FR"), (service.Profile.MonitoredDevice, service.Profile.Culture));
+        }
+
+        [Fact]
         public void ALinesLabelAndColourAreKeptThroughTheProfilesSaveAndReload()
         {
             var service = ProfileConfigurationService.Current;

@@ -8,6 +8,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Sytanex.TORTEDOR.Collections.Options;
 using Sytanex.TORTEDOR.Collections.Windows;
 using Sytanex.TORTEDOR.Services.SpeedDial;
 using Sytanex.TORTEDOR.EventManagers.Classes;
@@ -66,6 +67,18 @@ namespace Sytanex.TORTEDOR.Tests
         private void SignIn()
         {
             Assert.True(ServerService.Instance.DownloadConfigurationForUser(_profile, User, Password).Result);
+        }
+
+        [Fact]
+        public async Task TheServerPagesDownloadLeavesTheProfileInUseUntilTheOptionsApplyIt()
+        {
+            ProfileConfigurationService.Current.SaveProfile(_profile);
+            var page = new ServerDataContext { IsConsoleManagedByServer = true, Aco4XWepApiPath = _address, UserName = User, Password = Password };
+
+            var downloaded = await page.Authenticate();
+
+            Assert.Same(_profile, ProfileConfigurationService.Current.Profile);
+            Assert.Equal(("SEP0011AA220001", _address), (downloaded.MonitoredDevice, downloaded.Aco4XWepApiPath));
         }
 
         [Fact]
