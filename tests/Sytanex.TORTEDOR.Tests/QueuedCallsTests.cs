@@ -85,5 +85,18 @@ namespace Sytanex.TORTEDOR.Tests
             TelephonyTests.WaitFor(() => queue.Count == 1);
             Assert.Equal("5552222", Events.Get(() => queue.Single().Caller));
         }
+
+        [Fact]
+        public void AnAddressWithoutSchemeFailsAsAnUnreachableOneDoes()
+        {
+            var profile = ProfileConfigurationService.Current.Profile;
+            profile.RealTimeServerUrl = profile.RealTimeServerUrl.Replace("http://127.0.0.1", "localhost");
+            var failures = 0;
+            EventHandler<System.IO.ErrorEventArgs> handler = (sender, e) => Interlocked.Increment(ref failures);
+            CallQueueStatusService.ExceptionEventHandler += handler;
+            CallQueueStatusService.Current.Start();
+            TelephonyTests.WaitFor(() => failures == 1);
+            CallQueueStatusService.ExceptionEventHandler -= handler;
+        }
     }
 }
