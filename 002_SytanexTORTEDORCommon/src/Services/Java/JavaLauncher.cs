@@ -59,11 +59,12 @@ namespace Sytanex.TORTEDOR.Services.Java
 
         /// <summary>
         /// Starts the helper, looked for in path first, with path as its working folder; true when
-        /// it runs (also when it was running already).
+        /// it runs (also when it was running already). A helper whose link just dropped may still be
+        /// ending: it is given StopTimeout to end before it counts as running.
         /// </summary>
         public static bool StartJava(string path)
         {
-            if (_process != null && !_process.HasExited)
+            if (_process != null && !_process.WaitForExit(StopTimeout))
                 return true;
             var settings = ApplicationConfigurationService.Current;
             var executable = Path.Combine(path, settings.JTAPIHelperExecutable);
