@@ -270,11 +270,17 @@ namespace Sytanex.TORTEDOR.Tests
         [Fact]
         public void TheDiagnosticsCountTheMonitoredLines()
         {
+            StartPhoneSystem();
+            var refused = false;
+            EventHandler handler = (sender, e) => refused = true;
+            EventManager.DeviceSubscribeFailedEvent += handler;
             var profile = new Profile();
-            profile.MonitoredDev.Lines.Add(new Line { MAC = Mac, Number = "1001", Partition = _internal });
-            profile.MonitoredDev.Lines.Add(new Line { MAC = Mac, Number = "1002", Partition = _internal });
+            // 1001 and 1002 are monitored; the phone has no line 1999, which the helper refuses.
+            profile.MonitoredDev.Lines.Add(new Line { MAC = Mac, Number = "1999", Partition = _internal });
 
             profile.StartMonitoringDevice();
+            WaitFor(() => refused);
+            EventManager.DeviceSubscribeFailedEvent -= handler;
             Assert.Equal(2, EndpointCount.Current.Count);
             profile.ResetDevice();
             Assert.Equal(0, EndpointCount.Current.Count);

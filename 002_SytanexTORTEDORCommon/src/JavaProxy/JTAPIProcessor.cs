@@ -230,6 +230,7 @@ namespace Sytanex.TORTEDOR.JavaProxy
                     break;
                 case "MONITORFAILED":
                     Logger.Log("The JTAPI helper cannot monitor " + f[2] + " on " + f[1] + ": " + f[4], Logger.LEVEL.ERROR);
+                    MonitoringService.Refused(f[1], f[2], f[3]);
                     EventManager.RaiseDeviceSubscribeFailed();
                     break;
                 case "CALLADDED":

@@ -65,6 +65,18 @@ namespace Sytanex.TORTEDOR.Monitoring
             }
         }
 
+        /// <summary>
+        /// The helper refused to monitor the line: it is no longer kept nor counted.
+        /// </summary>
+        internal static void Refused(string mac, string number, string partition)
+        {
+            lock (MonitoredPoints)
+            {
+                MonitoredPoints.RemoveAll(l => l.MAC == mac && l.Number == number && l.PartitionName == partition);
+                EndpointCount.Current.Count = MonitoredPoints.Count;
+            }
+        }
+
         internal static List<Line> GetMonitoredPoints()
         {
             lock (MonitoredPoints)
