@@ -68,6 +68,11 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
             }
         }
 
+        protected void OnPropertyChanged(string name)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+
         public void AnswerCall()
         {
             CUCMCommandManager.AnswerCall(Line.MAC, Line.Number, RemoteNumber, ID, Line.PartitionName);

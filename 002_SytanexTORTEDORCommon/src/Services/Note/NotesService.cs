@@ -55,16 +55,22 @@ namespace Sytanex.TORTEDOR.Services.Note
             }
         }
 
+        /// <summary>Raised with the note after Save kept it.</summary>
+        public static event EventHandler Saved;
+
         /// <summary>Keeps the note (a new one is added) and writes the file; false when it could not be written.</summary>
         public static bool Save(Models.Entities.Note note)
         {
+            bool written;
             lock (_lock)
             {
                 note.Modified = DateTime.Now;
                 if (!_notes.Contains(note))
                     _notes.Add(note);
-                return Write();
+                written = Write();
             }
+            Saved?.Invoke(note, EventArgs.Empty);
+            return written;
         }
 
         public static bool Delete(Models.Entities.Note note)

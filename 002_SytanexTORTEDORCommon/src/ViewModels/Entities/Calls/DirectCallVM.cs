@@ -1,3 +1,5 @@
+using System.Linq;
+using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities.Calls;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Note;
@@ -9,6 +11,16 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.Calls
     /// </summary>
     public class DirectCallVM : DirectCall
     {
+        static DirectCallVM()
+        {
+            // A note saved on a number shows in the note cells of the calls already listed.
+            NotesService.Saved += (sender, e) =>
+            {
+                foreach (var call in EventManager.GetDirectCallCollection().ToList())
+                    call.OnPropertyChanged(nameof(Note));
+            };
+        }
+
         /// <summary>
         /// Set while the call is selected in the list.
         /// </summary>
