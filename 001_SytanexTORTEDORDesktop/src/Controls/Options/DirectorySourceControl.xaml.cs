@@ -338,8 +338,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             this._initialDirectorySource = this._profile.DirectoryService.CopyService();
 
             this.SetDirectorySource();
-            // The options show one page at a time, so Loaded comes only once this page is opened;
-            // the stored values reach the fields now, for an OK given without opening it.
+            // The stored values reach the fields once, now, also for an OK given without opening
+            // the page; not at Loaded, which comes again at every return to the page's tab.
             this.BaseControlLoaded(this, null);
         }
 
