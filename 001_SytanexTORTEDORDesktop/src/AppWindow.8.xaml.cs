@@ -172,12 +172,13 @@ namespace Sytanex.TORTEDOR.Desktop
             Logger.Log("Loading directory configuration.", Logger.LEVEL.INFO);
             ProfileConfigurationService.Current.Profile.InitDirectoryService();
             CallQueueStatusService.Current.Start();
-            Application.Current.Dispatcher.Invoke(new Action(SetDirectoryColumnsVisibility));
             CallForwardStatusBG.Current.Init();
             Logger.Log("Initializing logging service.", Logger.LEVEL.INFO);
             LogFilePackageService.Current.Init(ApplicationConfigurationService.Current.LocalDataDirectory);
             Application.Current.Dispatcher.Invoke(new Action(c39106741b809c891704fd3e00fbdf4f7));
             await this.SetSpeedDials();
+            // After the speed-dial tabs registered their columns, so their Exchange column is found too.
+            Application.Current.Dispatcher.Invoke(new Action(SetDirectoryColumnsVisibility));
             if (ProfileConfigurationService.Current.Profile.IsConsoleManegedByServer)
             {
                 await SharedNoteService.Instance().SharedNotesStartup();

@@ -91,6 +91,8 @@ namespace Sytanex.TORTEDOR.Tests
             var service = LayoutService.Instance;
             service.GetDirectoryGridViewColumnDisplayIndex("Exchange", "Exchange", 1);
             service.GetDirectoryGridViewColumnDisplayIndex("Notes", "Notes", 2);
+            // The window loads the layout after the directory grid registered its columns.
+            service.LoadLayout();
             service.GetSpeedDialGridViewColumnDisplayIndex("ColumnExchange", "Exchange", 1);
 
             // The main window shows and hides them by IsLast and by the name EXCHANGE STATUS.

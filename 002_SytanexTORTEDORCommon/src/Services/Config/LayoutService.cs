@@ -58,9 +58,8 @@ namespace Sytanex.TORTEDOR.Services.Config
 
         /// <summary>
         /// Reads the layout file again and returns it; without a file the layout is a new one
-        /// (nothing saved: window values -1, no dock tree, no columns). The columns the calls,
-        /// parked-calls and queued-calls grids registered, which the file does not hold yet, are
-        /// kept.
+        /// (nothing saved: window values -1, no dock tree, no columns). The columns the grids
+        /// registered, which the file does not hold yet, are kept.
         /// </summary>
         public Layout LoadLayout()
         {
@@ -71,6 +70,8 @@ namespace Sytanex.TORTEDOR.Services.Config
                 KeepColumns(registered.CallGridViewColumnsInfo, layout.CallGridViewColumnsInfo);
                 KeepColumns(registered.ParkGridViewColumnsInfo, layout.ParkGridViewColumnsInfo);
                 KeepColumns(registered.QueueGridViewColumnsInfo, layout.QueueGridViewColumnsInfo);
+                KeepColumns(registered.DirectoryGridViewColumnsInfo, layout.DirectoryGridViewColumnsInfo);
+                KeepColumns(registered.SpeedDialGridViewColumnsInfo, layout.SpeedDialGridViewColumnsInfo);
             }
             return layout;
         }
