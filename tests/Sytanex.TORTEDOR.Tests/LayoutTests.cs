@@ -83,5 +83,18 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.IsType<DockGroup>(group.Items[1]);
             Assert.Equal(-1, Assert.IsType<DockTab>(layout.DockContainers[1]).SelectedIndex);
         }
+
+        [Fact]
+        public void TheColumnsTheGridsRegisteredAreKeptWhenAFirstStartLoadsNoLayoutFile()
+        {
+            var service = LayoutService.Instance;
+            service.GetDirectoryGridViewColumnDisplayIndex("Exchange", "Exchange", 1);
+            service.GetSpeedDialGridViewColumnDisplayIndex("ColumnExchange", "Exchange", 1);
+
+            // The main window then looks for the Exchange columns to show or hide them.
+            service.LoadLayout();
+            Assert.Contains(service.layout.DirectoryGridViewColumnsInfo, c => c.ColumnId == "Exchange");
+            Assert.Contains(service.layout.SpeedDialGridViewColumnsInfo, c => c.ColumnId == "ColumnExchange");
+        }
     }
 }
