@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities;
-using Sytanex.TORTEDOR.ViewModels;
 
 namespace Sytanex.TORTEDOR.Collections.Shared
 {
