@@ -54,7 +54,7 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
             set
             {
                 _remoteNumber = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RemoteNumber)));
+                OnPropertyChanged(nameof(RemoteNumber));
             }
         }
 
@@ -64,7 +64,7 @@ namespace Sytanex.TORTEDOR.Models.BaseEntities
             set
             {
                 _state = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(State)));
+                OnPropertyChanged(nameof(State));
             }
         }
 
