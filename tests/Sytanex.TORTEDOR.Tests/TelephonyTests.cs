@@ -369,7 +369,7 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void AWrongCtiPasswordOpensNoProviderAndNoLineIsMonitored()
+        public void AWrongCtiPasswordOpensNoProviderAndTheLinesAreMonitoredOnTheLinkAfterItIsPutRight()
         {
             _phoneSystem = StandIns.StartPhoneSystem("--jtapi-port " + _port);
             var profile = ProfileConfigurationService.Current.Profile;
@@ -380,6 +380,8 @@ namespace Sytanex.TORTEDOR.Tests
             var refused = false;
             EventHandler<JavaProviderInServiceEventArg> inServiceHandler = (sender, e) => inService = true;
             EventHandler refusedHandler = (sender, e) => refused = true;
+            var monitored = false;
+            EventHandler monitoredHandler = (sender, e) => monitored = true;
             EventManager.JavaProviderInServiceEvent += inServiceHandler;
             EventManager.DeviceSubscribeFailedEvent += refusedHandler;
             var context = SynchronizationContext.Current;
@@ -394,12 +396,22 @@ namespace Sytanex.TORTEDOR.Tests
 
                 WaitFor(() => refused);
                 Assert.False(Events.Get(() => inService));
+                Assert.Equal(0, EndpointCount.Current.Count);
+
+                profile.CUCMAppPassword = "cti-secret";
+                EventManager.ActiveLineDetectedEvent += monitoredHandler;
+                SynchronizationContext.SetSynchronizationContext(Events);
+                JTAPIProcessor.Instance.StartListening();
+                SynchronizationContext.SetSynchronizationContext(context);
+                WaitFor(() => monitored);
+                Assert.Equal(1, EndpointCount.Current.Count);
             }
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(context);
                 EventManager.JavaProviderInServiceEvent -= inServiceHandler;
                 EventManager.DeviceSubscribeFailedEvent -= refusedHandler;
+                EventManager.ActiveLineDetectedEvent -= monitoredHandler;
             }
         }
 

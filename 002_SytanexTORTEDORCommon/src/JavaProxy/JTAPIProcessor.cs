@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Sytanex.Logging;
-using Sytanex.TORTEDOR.CommandManagers.Classes;
 using Sytanex.TORTEDOR.Common.Helpers;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
@@ -39,6 +38,10 @@ namespace Sytanex.TORTEDOR.JavaProxy
         private StreamWriter _writer;
         private SynchronizationContext _context;
         private volatile int _session;
+
+        // Whether the helper's provider is in service on the current link; a line refused while it
+        // is not stays kept, to be asked for again on the next link.
+        private static bool _providerInService;
 
         private JTAPIProcessor()
         {
@@ -118,10 +121,10 @@ namespace Sytanex.TORTEDOR.JavaProxy
             }
 
             var profile = ProfileConfigurationService.Current.Profile;
+            Post(() => _providerInService = false);
             Send("PROVIDER", AxlService.Instance.CucmIp, profile.CUCMAppUser, profile.CUCMAppPassword);
             // A helper started anew knows no lines yet.
-            foreach (var line in MonitoringService.GetMonitoredPoints())
-                CUCMCommandManager.MonitorLine(line.MAC, line.Number, line.PartitionName);
+            MonitoringService.StartMonitoringLines(MonitoringService.GetMonitoredPoints());
             SpeedDialCollection.GetInstance().WatchAgain();
 
             try
@@ -220,6 +223,7 @@ namespace Sytanex.TORTEDOR.JavaProxy
                     EventManager.RaiseJavaCommunicationReady(true);
                     break;
                 case "PROVIDERINSERVICE":
+                    _providerInService = true;
                     EventManager.RaiseJavaProviderInService(f[1]);
                     break;
                 case "PARKREGDONE":
@@ -230,7 +234,7 @@ namespace Sytanex.TORTEDOR.JavaProxy
                     break;
                 case "MONITORFAILED":
                     Logger.Log("The JTAPI helper cannot monitor " + f[2] + " on " + f[1] + ": " + f[4], Logger.LEVEL.ERROR);
-                    MonitoringService.Refused(f[1], f[2], f[3]);
+                    MonitoringService.Refused(f[1], f[2], f[3], _providerInService);
                     EventManager.RaiseDeviceSubscribeFailed();
                     break;
                 case "CALLADDED":

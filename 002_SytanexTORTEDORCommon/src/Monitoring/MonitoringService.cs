@@ -66,14 +66,17 @@ namespace Sytanex.TORTEDOR.Monitoring
         }
 
         /// <summary>
-        /// The helper refused to monitor the line: it is no longer kept nor counted.
+        /// The helper refused to monitor the line. With its provider in service the line is not
+        /// there: it is no longer kept nor counted. Without, no line is monitored: the line is kept,
+        /// to be asked for again on the next link to the helper.
         /// </summary>
-        internal static void Refused(string mac, string number, string partition)
+        internal static void Refused(string mac, string number, string partition, bool providerInService)
         {
             lock (MonitoredPoints)
             {
-                MonitoredPoints.RemoveAll(l => l.MAC == mac && l.Number == number && l.PartitionName == partition);
-                EndpointCount.Current.Count = MonitoredPoints.Count;
+                if (providerInService)
+                    MonitoredPoints.RemoveAll(l => l.MAC == mac && l.Number == number && l.PartitionName == partition);
+                EndpointCount.Current.Count = providerInService ? MonitoredPoints.Count : 0;
             }
         }
 
