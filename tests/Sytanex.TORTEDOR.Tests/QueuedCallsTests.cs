@@ -87,15 +87,20 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void AnAddressWithoutSchemeFailsAsAnUnreachableOneDoes()
+        public void AnAddressWithoutSchemeOrOfAnotherSchemeFailsAsAnUnreachableOneDoes()
         {
             var profile = ProfileConfigurationService.Current.Profile;
-            profile.RealTimeServerUrl = profile.RealTimeServerUrl.Replace("http://127.0.0.1", "localhost");
+            var url = profile.RealTimeServerUrl;
             var failures = 0;
             EventHandler<System.IO.ErrorEventArgs> handler = (sender, e) => Interlocked.Increment(ref failures);
             CallQueueStatusService.ExceptionEventHandler += handler;
-            CallQueueStatusService.Current.Start();
-            TelephonyTests.WaitFor(() => failures == 1);
+            foreach (var address in new[] { "localhost", "ftp://127.0.0.1" })
+            {
+                profile.RealTimeServerUrl = url.Replace("http://127.0.0.1", address);
+                var before = failures;
+                CallQueueStatusService.Current.Start();
+                TelephonyTests.WaitFor(() => failures == before + 1);
+            }
             CallQueueStatusService.ExceptionEventHandler -= handler;
         }
     }

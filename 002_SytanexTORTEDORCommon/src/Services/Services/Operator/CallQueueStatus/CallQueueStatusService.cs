@@ -89,7 +89,7 @@ namespace Sytanex.TORTEDOR.Services.Services.Operator.CallQueueStatus
                 {
                     calls.AddRange(Read(profile.RealTimeServerUrl, profile.RealTimeServerUsername, profile.RealTimeServerPassword, pilot));
                 }
-                catch (Exception ex) when (ex is WebException || ex is XmlException || ex is FormatException || ex is NotSupportedException)
+                catch (Exception ex) when (ex is WebException || ex is XmlException || ex is FormatException || ex is NotSupportedException || ex is InvalidCastException)
                 {
                     failure = new WebException("The queue of the hunt pilot " + pilot + " could not be read from " + profile.RealTimeServerUrl + ": " + ex.Message, ex);
                 }
