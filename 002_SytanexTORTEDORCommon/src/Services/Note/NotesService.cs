@@ -55,8 +55,8 @@ namespace Sytanex.TORTEDOR.Services.Note
             }
         }
 
-        /// <summary>Raised with the note after Save kept it.</summary>
-        public static event EventHandler Saved;
+        /// <summary>Raised with the note after Save kept it or Delete dropped it.</summary>
+        public static event EventHandler Changed;
 
         /// <summary>Keeps the note (a new one is added) and writes the file; false when it could not be written.</summary>
         public static bool Save(Models.Entities.Note note)
@@ -69,17 +69,20 @@ namespace Sytanex.TORTEDOR.Services.Note
                     _notes.Add(note);
                 written = Write();
             }
-            Saved?.Invoke(note, EventArgs.Empty);
+            Changed?.Invoke(note, EventArgs.Empty);
             return written;
         }
 
         public static bool Delete(Models.Entities.Note note)
         {
+            bool written;
             lock (_lock)
             {
                 _notes.Remove(note);
-                return Write();
+                written = Write();
             }
+            Changed?.Invoke(note, EventArgs.Empty);
+            return written;
         }
 
         private static bool Write()

@@ -13,8 +13,8 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.Calls
     {
         static DirectCallVM()
         {
-            // A note saved on a number shows in the note cells of the calls already listed.
-            NotesService.Saved += (sender, e) =>
+            // A note saved or deleted on a number shows in the note cells of the calls already listed.
+            NotesService.Changed += (sender, e) =>
             {
                 foreach (var call in EventManager.GetDirectCallCollection().ToList())
                     call.OnPropertyChanged(nameof(Note));

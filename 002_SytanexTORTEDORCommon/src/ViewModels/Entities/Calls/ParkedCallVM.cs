@@ -1,3 +1,5 @@
+using System.Linq;
+using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.Models.Entities.Calls;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Note;
@@ -9,6 +11,16 @@ namespace Sytanex.TORTEDOR.ViewModels.Entities.Calls
     /// </summary>
     public class ParkedCallVM : ParkedCall
     {
+        static ParkedCallVM()
+        {
+            // A note saved or deleted on a number shows in the note cells of the calls already parked.
+            NotesService.Changed += (sender, e) =>
+            {
+                foreach (var call in EventManager.ParkedCalls.ToList())
+                    call.OnPropertyChanged(nameof(Note));
+            };
+        }
+
         /// <summary>
         /// Set while the call is selected in the list.
         /// </summary>
