@@ -82,12 +82,20 @@ namespace Sytanex.TORTEDOR.Tests
         }
 
         [Fact]
-        public void AWrongPasswordIsRefused()
+        public async Task AWrongPasswordIsRefusedAndTheSessionSignedInGoesOn()
         {
+            SignIn();
             var refused = ServerService.Instance.DownloadConfigurationForUser(_profile, User, "wrong");
             Assert.False(refused.Result);
             Assert.Equal(HttpStatusCode.Unauthorized, refused.HttpStatusCode);
             Assert.True(refused.IsServerCompatible);
+
+            UpdateInfoEventArg offered = null;
+            EventHandler<UpdateInfoEventArg> onUpdate = (sender, e) => offered = e;
+            EventManager.UpdateAvailableEvent += onUpdate;
+            await UpdateManager.Instance.GetUpdateFromServer(_profile);
+            EventManager.UpdateAvailableEvent -= onUpdate;
+            Assert.NotNull(offered);
         }
 
         [Fact]
@@ -98,7 +106,10 @@ namespace Sytanex.TORTEDOR.Tests
             EventManager.ReloadProfileEvent += onReload;
             try
             {
+                ProfileConfigurationService.Current.SaveProfile(new Profile { Culture = "fr-FR" });
                 SignIn();
+                // As a profile stored on the server without a language.
+                ServerService.Instance.OperatorsConfig.Profile.Culture = null;
                 Assert.True(ServerService.Instance.SaveConfig());
             }
             finally
@@ -109,7 +120,7 @@ namespace Sytanex.TORTEDOR.Tests
             Assert.True(reloaded);
             Assert.Equal("op-1", ServerService.Instance.OperatorsConfig.op.Id);
             var profile = ProfileConfigurationService.Current.Profile;
-            Assert.Equal(("127.0.0.1", "axladmin", "SEP0011AA220001"), (profile.AxlPrimaryUrl, profile.AxlUserName, profile.MonitoredDevice));
+            Assert.Equal(("127.0.0.1", "axladmin", "SEP0011AA220001", "fr-FR"), (profile.AxlPrimaryUrl, profile.AxlUserName, profile.MonitoredDevice, profile.Culture));
             Assert.True(profile.IsConsoleManegedByServer);
             Assert.Equal(_address, profile.Aco4XWepApiPath);
             Assert.True(File.Exists(ProfileConfigurationService.Current.mPath));

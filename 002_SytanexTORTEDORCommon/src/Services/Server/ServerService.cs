@@ -47,11 +47,14 @@ namespace Sytanex.TORTEDOR.Services.Server
 
         /// <summary>
         /// Signs the user in on the profile's server and downloads the configuration. Every
-        /// failure comes back as the status (HttpStatusCode 0 when no answer came).
+        /// failure comes back as the status (HttpStatusCode 0 when no answer came) and leaves the
+        /// session found as it was.
         /// </summary>
         public RequestStatus DownloadConfigurationForUser(Profile profile, string username, string password)
         {
             var status = new RequestStatus();
+            var address = Address;
+            var token = Token;
             try
             {
                 Address = new Uri(profile.Aco4XWepApiPath.TrimEnd('/') + "/");
@@ -83,12 +86,20 @@ namespace Sytanex.TORTEDOR.Services.Server
             {
                 Logger.Log("Sign-in on the management server failed: " + ex.Message, Logger.LEVEL.ERROR);
             }
+            finally
+            {
+                if (!status.Result)
+                {
+                    Address = address;
+                    Token = token;
+                }
+            }
             return status;
         }
 
         /// <summary>
-        /// The downloaded profile, with the server connection it was signed in with; null when
-        /// none was downloaded.
+        /// The downloaded profile, with the server connection it was signed in with and, without a
+        /// language of its own, the one in use; null when none was downloaded.
         /// </summary>
         public Profile GetDownloadedProfile()
         {
@@ -100,6 +111,8 @@ namespace Sytanex.TORTEDOR.Services.Server
             profile.Aco4XWepApiPath = _profile.Aco4XWepApiPath;
             profile.IsServerMultiTenant = _profile.IsServerMultiTenant;
             profile.TenantId = _profile.TenantId;
+            if (string.IsNullOrEmpty(profile.Culture))
+                profile.Culture = ProfileConfigurationService.Current.Profile.Culture;
             return profile;
         }
 
