@@ -30,10 +30,27 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 			// ++ [TORTEDOR ver 4.2] Change Font -Size and -Weight
 			//    change font Size
 			FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-			EventManager.ChangeFontSizeEvent += delegate(object obj, ChangeFontSizeEventArg args) { FontSize = args.FontSize; };
+			EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 			//	  change font weight
 			FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-			EventManager.ChangeFontWeightEvent += delegate(object obj, ChangeFontWeightEventArg args) { FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal; };
+			EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+		}
+
+		private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+		{
+			FontSize = args.FontSize;
+		}
+
+		private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+		{
+			FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+		}
+
+		private void BaseControlUnloaded(object sender, RoutedEventArgs e)
+		{
+			// Loaded subscribes again and re-reads the profile's font.
+			EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+			EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
 		}
 
 		#endregion

@@ -36,14 +36,23 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
 
-            EventManagers.Classes.EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                FontSize = args.FontSize;
-            };
+            EventManagers.Classes.EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ?
                 FontWeights.Bold : FontWeights.Normal;
             EventManagers.Classes.EventManager.ChangeFontWeightEvent += OnChangeFontWeight;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, Sytanex.TORTEDOR.EventsArgs.Events.ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void WindowUnloaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded subscribes again and re-reads the profile's font.
+            EventManagers.Classes.EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManagers.Classes.EventManager.ChangeFontWeightEvent -= OnChangeFontWeight;
         }
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)

@@ -43,15 +43,22 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         private void WindowLoaded(object sender, RoutedEventArgs e)
         {
             FontSize = Services.Config.ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += new System.EventHandler<Sytanex.TORTEDOR.EventsArgs.Events.ChangeFontSizeEventArg>((obj, args) =>
-            {
-                FontSize = args.FontSize;
-            });
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = Sytanex.TORTEDOR.Services.Config.ProfileConfigurationService.Current.Profile.IsBoldFont
                 ? FontWeights.Bold
                 : FontWeights.Normal;
             EventManager.ChangeFontWeightEvent += EventManagerChangeFontWeightEvent;
+        }
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+        private void WindowUnloaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded subscribes again and re-reads the profile's font.
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManagerChangeFontWeightEvent;
         }
         /// <summary>
         /// Load the screen

@@ -32,19 +32,32 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // never reaches the profile service.
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
 
-                // Later profile font-size changes are applied to this control as they arrive.
-                EventManager.ChangeFontSizeEvent += (obj, args) =>
-                    {
-                        this.FontSize = args.FontSize;
-                    };
+                // Later profile font-size changes are applied to this control while it is loaded.
+                EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
                 // Only two weights are used: bold when the profile flag is set, otherwise normal;
                 // the handler below follows the same rule.
                 this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont
                                       ? FontWeights.Bold
                                       : FontWeights.Normal;
-                EventManager.ChangeFontWeightEvent +=
-                    (obj, args) => this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+                EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+            }
+
+            private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+            {
+                this.FontSize = args.FontSize;
+            }
+
+            private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+            {
+                this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+            }
+
+            private void BaseControlUnloaded(object sender, RoutedEventArgs e)
+            {
+                // Loaded subscribes again and re-reads the profile's font.
+                EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+                EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
             }
 
             private void PasswordChanged(object sender, RoutedEventArgs e)

@@ -69,21 +69,36 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
             // Starts from the stored profile size, then follows later changes raised through
             // EventManager.
-            EventManager.ChangeFontSizeEvent += (obj, args) =>
-                {
-                    FontSize = args.FontSize;
-                };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont
                         ? FontWeights.Bold
                         : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) =>
-                {
-                    FontWeight = args.IsBold
-                                    ? FontWeights.Bold
-                                    : FontWeights.Normal;
-                };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
         }     
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            FontWeight = args.IsBold
+                            ? FontWeights.Bold
+                            : FontWeights.Normal;
+        }
+
+        /// <summary>
+        /// The base control unloaded: Loaded subscribes again and re-reads the profile's font.
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The e.</param>
+        private void BaseControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
+        }
 
         #endregion
 

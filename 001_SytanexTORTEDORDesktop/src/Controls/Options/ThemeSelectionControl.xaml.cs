@@ -85,15 +85,26 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 return;
 
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                this.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) =>
-            {
-                this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        private void BaseControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded subscribes again and re-reads the profile's font.
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
