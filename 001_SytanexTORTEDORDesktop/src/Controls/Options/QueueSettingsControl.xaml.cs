@@ -30,17 +30,18 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
 		public void Load(Profile profile)
 		{
+			// The old values are kept trimmed, as IsChanged compares them with the trimmed boxes.
 			if (!string.IsNullOrEmpty(profile.RealTimeServerUrl))
 			{
-				_oldServer = TxtServer.Text = profile.RealTimeServerUrl;
+				_oldServer = (TxtServer.Text = profile.RealTimeServerUrl).Trim();
 			}
 			else
 			{
 				_oldServer = TxtServer.Text = "http://" + profile.AxlPrimaryUrl + ":8080";
 			}
-			_oldUser = TxtUser.Text = profile.RealTimeServerUsername ?? "";
-			_oldPassword = TxtPassword.Password = profile.RealTimeServerPassword ?? "";
-			_oldPilots = TxtPilots.Text = profile.HuntPilotsAsString;
+			_oldUser = (TxtUser.Text = profile.RealTimeServerUsername ?? "").Trim();
+			_oldPassword = (TxtPassword.Password = profile.RealTimeServerPassword ?? "").Trim();
+			_oldPilots = (TxtPilots.Text = profile.HuntPilotsAsString).Trim();
 		}
 		public Profile Save(Profile profile)
 		{
