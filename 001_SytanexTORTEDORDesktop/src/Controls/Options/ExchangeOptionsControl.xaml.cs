@@ -116,7 +116,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
         private void comboVersions_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // The cast holds because Load fills the combo only with ExchangeVersion values.
+            // The cast holds because Load fills the combo only with ExchangeVersion values; a
+            // second Load's Items.Clear clears the selection, which leaves the version as it is.
+            if (comboVersions.SelectedItem == null)
+                return;
             _exchangeUserInformation.Version = (ExchangeVersion)comboVersions.SelectedItem;
         }
         #endregion
