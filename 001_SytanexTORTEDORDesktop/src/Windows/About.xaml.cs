@@ -77,17 +77,12 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void WindowLoaded(object sender, RoutedEventArgs e)
         {
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent +=
-                delegate(object obj, ChangeFontSizeEventArg args) { FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = !ProfileConfigurationService.Current.Profile.IsBoldFont
                 ? FontWeights.Normal
                 : FontWeights.Bold;
-            EventManager.ChangeFontWeightEvent +=
-                delegate(object obj, ChangeFontWeightEventArg args)
-                {
-                    FontWeight = !args.IsBold ? FontWeights.Normal : FontWeights.Bold;
-                };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
             try
             {
                 string siteUrl = ApplicationConfigurationService.Current.SiteUrlForUserGuide;
@@ -139,6 +134,16 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             {
                 Logger.Log("ERROR: " + exc.StackTrace, Logger.LEVEL.INFO);
             }
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            FontWeight = !args.IsBold ? FontWeights.Normal : FontWeights.Bold;
         }
 
         private void ReloadLicenseInformation()
@@ -232,6 +237,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             {
                 return "";
             }
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ReloadLicenseInformation -= ReloadLicenseInformationEvet;
+            EventManager.ChangeThemeEvent -= OnChangeThemeEvent;
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
