@@ -95,11 +95,21 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 			// Font size and weight follow the current profile and then track later changes while
 			// the dialog is open.
 			this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-			EventManager.ChangeFontSizeEvent += (obj, args) => this.FontSize = args.FontSize;
+			EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 			this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-			EventManager.ChangeFontWeightEvent += (obj, args) => this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+			EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 			// Sets the initial OK state, because no change event has fired yet.
 			CheckButtonEvent();
+		}
+
+		private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+		{
+			this.FontSize = args.FontSize;
+		}
+
+		private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+		{
+			this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
 		}
 
 
@@ -331,6 +341,14 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
             EventManager.RaiseShowOptionsPasswordDialog(this);
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ReloadProfileEvent -= ReloadProfileEvent;
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         /// <summary>
