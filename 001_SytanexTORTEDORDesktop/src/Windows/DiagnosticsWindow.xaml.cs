@@ -1,3 +1,4 @@
+using System;
 using Sytanex.TORTEDOR.EventManagers.Classes;
 using Sytanex.TORTEDOR.EventsArgs.Events;
 using System.Windows.Controls;
@@ -34,22 +35,33 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
             statusBar.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
 
-            EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                this.FontSize = args.FontSize;
-                statusBar.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             this.FontWeight = statusBar.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
 
-            EventManager.ChangeFontWeightEvent += (obj, args) =>
-            {
-                this.FontWeight = statusBar.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
 
             // Gives the status label the shared endpoint count instance as its data source.
             statusInfo.DataContext = EndpointCount.Current;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
+            statusBar.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            this.FontWeight = statusBar.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
 
