@@ -186,13 +186,22 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void WindowLoaded(object sender, RoutedEventArgs e)
         {
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                this.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += this.EventManager_ChangeFontSizeEvent;
 
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
             EventManager.ChangeFontWeightEvent += this.ChangeBoldnessEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= this.EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= this.ChangeBoldnessEvent;
         }
 
 
