@@ -79,5 +79,11 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // Every way of closing passes here, so no download outlives the window.
             updateDataContext.CancelDownload();
         }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.CloseAllWindowsEvent -= CloseAllWindowsEvent;
+        }
     }
 }
