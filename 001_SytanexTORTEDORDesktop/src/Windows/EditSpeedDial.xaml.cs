@@ -124,11 +124,27 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
             // Subscribes to the EventManager events, so font changes made while the dialog is open
             // also apply here.
-            EventManager.ChangeFontSizeEvent += (obj, args) => { FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent +=
-                (obj, args) => FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         private void TxtNameKeyDown(object sender, KeyEventArgs e)
