@@ -89,17 +89,29 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void WindowLoaded(object sender, RoutedEventArgs e)
         {
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent +=
-                delegate(object obj, ChangeFontSizeEventArg args) { FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont
                 ? FontWeights.Bold
                 : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent +=
-                delegate(object obj, ChangeFontWeightEventArg args)
-                {
-                    FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-                };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         private void TxtNameKeyDown(object sender, KeyEventArgs e)
