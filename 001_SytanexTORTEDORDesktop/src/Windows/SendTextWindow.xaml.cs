@@ -70,10 +70,27 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void WindowLoaded ( object sender, RoutedEventArgs e )
         {
             FontSize = (double) ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += ( obj, args ) => this.FontSize = (double)args.FontSize;
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += ( obj, args ) => this.FontWeight = args.IsBold  ? FontWeights.Bold : FontWeights.Normal;
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent ( object obj, ChangeFontSizeEventArg args )
+        {
+            this.FontSize = (double)args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent ( object obj, ChangeFontWeightEventArg args )
+        {
+            this.FontWeight = args.IsBold  ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed ( EventArgs e )
+        {
+            base.OnClosed ( e );
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
