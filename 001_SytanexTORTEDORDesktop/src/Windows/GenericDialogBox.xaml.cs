@@ -63,12 +63,14 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // through the EventManager size and weight events.
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
             //for different font sizes
-            EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                this.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
             EventManager.ChangeFontWeightEvent += new System.EventHandler<ChangeFontWeightEventArg>(EventManager_ChangeFontWeightEvent);
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
         }
 
 
@@ -80,6 +82,13 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
         {
             this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
