@@ -19,10 +19,19 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
     {
         public GenericDialogBox()
         {
-            this.WindowStartupLocation = this.Owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
             InitializeComponent();
 
             this.Icon = GenericHelper.GetWinIcon();
+        }
+
+        /// <summary>
+        /// Callers set Owner after construction, so the startup location is chosen here, when the
+        /// dialog is shown: centered on the owner if one was set, else on the screen.
+        /// </summary>
+        public new bool? ShowDialog()
+        {
+            this.WindowStartupLocation = this.Owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
+            return base.ShowDialog();
         }
 
         /// <summary>
