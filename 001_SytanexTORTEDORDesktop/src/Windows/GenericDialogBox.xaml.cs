@@ -19,10 +19,19 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
     {
         public GenericDialogBox()
         {
-            this.WindowStartupLocation = this.Owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
             InitializeComponent();
 
             this.Icon = GenericHelper.GetWinIcon();
+        }
+
+        /// <summary>
+        /// Callers set Owner after construction, so the startup location is chosen here, when the
+        /// dialog is shown: centered on the owner if one was set, else on the screen.
+        /// </summary>
+        public new bool? ShowDialog()
+        {
+            this.WindowStartupLocation = this.Owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
+            return base.ShowDialog();
         }
 
         /// <summary>
@@ -63,12 +72,14 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // through the EventManager size and weight events.
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
             //for different font sizes
-            EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                this.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
             EventManager.ChangeFontWeightEvent += new System.EventHandler<ChangeFontWeightEventArg>(EventManager_ChangeFontWeightEvent);
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
         }
 
 
@@ -80,6 +91,13 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
         {
             this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
