@@ -230,10 +230,13 @@ namespace Sytanex.TORTEDOR.Desktop
                         newProfile.ConfigPassword = window.NewConfigPassword;
 
                         // This overload passes alert_for_error as true, so validation may show its
-                        // own alerts before the error box below.
+                        // own alerts before the error box below. The copy only proves the
+                        // credentials; as above, only the new config password is applied and saved.
                         if (VerifyValidPasswords(newProfile))
                         {
                             // can reset
+                            ProfileConfigurationService.Current.Profile.ConfigPassword = newProfile.ConfigPassword;
+                            ProfileConfigurationService.Current.SaveProfile();
                             return true;
                         }
                         CustomMessageBox.ShowOK(LanguageService.Current.MainWindowMessageTitleContentError);
