@@ -275,8 +275,8 @@ namespace Sytanex.TORTEDOR.Desktop
                 options.ShowDialog();
                 var dialogResult = options.DialogResult;
 
-                // Here a null DialogResult counts as cancel, unlike the password prompt. Only this
-                // cancel path restarts the hunt log timer inside this method.
+                // Here a null DialogResult counts as cancel, unlike the password prompt. The hunt
+                // log timer runs again once the dialog is cancelled, or accepted (below the loop).
                 if (dialogResult.GetValueOrDefault() == false)
                 {
                     EventManager.StartHuntLogTimer();
@@ -310,6 +310,9 @@ namespace Sytanex.TORTEDOR.Desktop
                     realTimeServiceChanged = options.IsRealTimeServiceChanged;
                 }
             } while (profileNOTValid);
+
+            // The options dialog is closed, accepted: the hunt log timer runs again.
+            EventManager.StartHuntLogTimer();
 
             // Always reset the park partition change list
             auxProfile.ResetParkPartitionChanges();
