@@ -86,15 +86,16 @@ namespace Sytanex.TORTEDOR.Desktop
                     }
 
                     // When a later slot answers, it is swapped into the primary slot and the old
-                    // primary takes its place. Example: primary A fails, second B answers on pass
-                    // 2, giving Primary=B and Second=A. This changes the profile the caller passed
-                    // in.
-                    if (i != 1)
+                    // primary takes its place. Example: primary A fails, second B answers, giving
+                    // Primary=B and Second=A. The slot is the one of the address that answered,
+                    // not the pass: an address kept after another exception may answer on a later
+                    // pass. This changes the profile the caller passed in.
+                    if (!Tip.Equals(profile.AxlPrimaryUrl))
                     {
                         if (shuffle)
                         {
                             string temp = profile.AxlPrimaryUrl;
-                            switch (i)
+                            switch (Tip.Equals(profile.AxlSecondUrl) ? 2 : 3)
                             {
                                 case 2:
                                     profile.AxlPrimaryUrl = profile.AxlSecondUrl;
@@ -192,14 +193,15 @@ namespace Sytanex.TORTEDOR.Desktop
                         throw new AXLAPI.AXLException("Refused");
                     }
 
-                    // Same swap as in ValidateAxlUrl. Example: primary A fails, tertiary C answers
-                    // on pass 3, giving Primary=C and Tertiary=A.
-                    if (i != 1)
+                    // Same swap as in ValidateAxlUrl, by the slot of the address that answered.
+                    // Example: primary A and secondary B fail, tertiary C answers, giving
+                    // Primary=C and Tertiary=A.
+                    if (!Tip.Equals(profile.CUCMPrimaryIP))
                     {
                         if (shuffle)
                         {
                             string temp = profile.CUCMPrimaryIP;
-                            switch (i)
+                            switch (Tip.Equals(profile.CUCMSecondaryIP) ? 2 : 3)
                             {
                                 case 2:
                                     profile.CUCMPrimaryIP = profile.CUCMSecondaryIP;
