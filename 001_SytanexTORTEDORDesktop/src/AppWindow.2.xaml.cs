@@ -425,9 +425,9 @@ namespace Sytanex.TORTEDOR.Desktop
 
         /// <summary>
         /// Order matters here. Column widths are set before the mapping list is saved, and window
-        /// geometry and layout root are written before SaveLayout. An exception in any step skips
-        /// every later step, including stopping Java and removing the power handler. The close
-        /// itself is never cancelled.
+        /// geometry and layout root are written before SaveLayout. An exception in a saving step
+        /// skips the later saving steps only: the server is still told, Java still stopped and the
+        /// power handler still removed. The close itself is never cancelled.
         /// </summary>
         private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -461,7 +461,14 @@ namespace Sytanex.TORTEDOR.Desktop
                 LayoutService.Instance.LayoutRoot = MainDockControl;
                 LayoutService.Instance.SaveLayout();
 #endregion
+            }
+            catch (Exception ex)
+            {
+                Logger.Log("CloseSaveSettings: " + ex.Message, Logger.LEVEL.ERROR);
+            }
 
+            try
+            {
                 if (ProfileConfigurationService.Current.Profile.IsConsoleManegedByServer)
                 {
                     // Blocks the UI thread until the server has been told the operator is ending.
