@@ -61,7 +61,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 lpcc = cdc.Calls.Current.Line.Owner.MonitoredPoints.ToList();
             }
 
-            string extension = "*" + LogsExtensionComboBox.Text + "*";
+            string extension = LogsExtensionComboBox.Text;
 
             // The view groups by ActualExtension only when the combo text matches a monitored
             // point's Number and PartitionName joined with (char)4, ignoring case. If there are no
@@ -119,6 +119,9 @@ namespace Sytanex.TORTEDOR.Desktop
 
             if (menuItem != null)
             {
+                // A menu item is loaded each time its menu opens: the handler is added and the
+                // initial state applied once, at the first load.
+                menuItem.Loaded -= GroupMenuItem_OnLoaded;
                 // Any later IsChecked change reruns the grouping logic. The direct call applies
                 // the initial state.
                 DependencyPropertyDescriptor.FromProperty(MenuItem.IsCheckedProperty, typeof(MenuItem)).AddValueChanged(menuItem, (a, es) => GroupingMenuItem_OnLoaded(sender, e));
@@ -142,9 +145,9 @@ namespace Sytanex.TORTEDOR.Desktop
                     var box = GetDataGrid();
 
                     // A "sendtype" grouping goes in at index 1, so it nests under the first
-                    // existing grouping; any other tag becomes the outermost level. Index 1 needs
-                    // at least one description already in the list.
-                    currentCollection.GroupedDescriptions.Insert(menuItem.Tag.Equals("sendtype") ? 1 : 0, groupingInfo);
+                    // existing grouping; any other tag becomes the outermost level. Without a
+                    // grouping yet, a "sendtype" grouping is the first one.
+                    currentCollection.GroupedDescriptions.Insert(menuItem.Tag.Equals("sendtype") ? Math.Min(1, currentCollection.GroupedDescriptions.Count) : 0, groupingInfo);
                     // Columns bound to the tag's path get the same group and sort member, so
                     // sorting follows the grouped property.
                     foreach (var i in box.Columns.OfType<DataGridTextColumn>().Where(x =>
