@@ -230,10 +230,13 @@ namespace Sytanex.TORTEDOR.Desktop
                         newProfile.ConfigPassword = window.NewConfigPassword;
 
                         // This overload passes alert_for_error as true, so validation may show its
-                        // own alerts before the error box below.
+                        // own alerts before the error box below. The copy only proves the
+                        // credentials; as above, only the new config password is applied and saved.
                         if (VerifyValidPasswords(newProfile))
                         {
                             // can reset
+                            ProfileConfigurationService.Current.Profile.ConfigPassword = newProfile.ConfigPassword;
+                            ProfileConfigurationService.Current.SaveProfile();
                             return true;
                         }
                         CustomMessageBox.ShowOK(LanguageService.Current.MainWindowMessageTitleContentError);
@@ -272,8 +275,8 @@ namespace Sytanex.TORTEDOR.Desktop
                 options.ShowDialog();
                 var dialogResult = options.DialogResult;
 
-                // Here a null DialogResult counts as cancel, unlike the password prompt. Only this
-                // cancel path restarts the hunt log timer inside this method.
+                // Here a null DialogResult counts as cancel, unlike the password prompt. The hunt
+                // log timer runs again once the dialog is cancelled, or accepted (below the loop).
                 if (dialogResult.GetValueOrDefault() == false)
                 {
                     EventManager.StartHuntLogTimer();
@@ -307,6 +310,9 @@ namespace Sytanex.TORTEDOR.Desktop
                     realTimeServiceChanged = options.IsRealTimeServiceChanged;
                 }
             } while (profileNOTValid);
+
+            // The options dialog is closed, accepted: the hunt log timer runs again.
+            EventManager.StartHuntLogTimer();
 
             // Always reset the park partition change list
             auxProfile.ResetParkPartitionChanges();
