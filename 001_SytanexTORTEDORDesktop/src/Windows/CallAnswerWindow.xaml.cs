@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -132,13 +133,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         {
             SetWindowPosition();
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManagers.Classes.EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                this.FontSize = args.FontSize;
-            };
+            EventManagers.Classes.EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
             EventManagers.Classes.EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
         }
 
         private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
@@ -157,6 +160,13 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void CloseWindow(object sender, RoutedEventArgs e)
         {
             this.Close();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManagers.Classes.EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManagers.Classes.EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         private string _LineColor;
