@@ -191,9 +191,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
 
             //change text size event handler
-            EventManager.ChangeFontSizeEvent += (obj, args) => {
-                FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             //set font boldness
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont
@@ -201,14 +199,20 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 : FontWeights.Normal;
 
             //change font boldness event handler
-            EventManager.ChangeFontWeightEvent += (obj, args) => {
-                FontWeight = args.IsBold
-                    ? FontWeights.Bold
-                    : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
             // Focus goes to the text box so typing starts at once.
             var focus = CommentsBox.Focus();
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args) {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args) {
+            FontWeight = args.IsBold
+                ? FontWeights.Bold
+                : FontWeights.Normal;
         }
 
         private void BtnDeleteMouseLeftButtonDown(object sender, RoutedEventArgs routedEventArgs) {
@@ -246,6 +250,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // Removes every matching entry, so repeated windows for the same id and type leave
             // none behind.
             Entities.RemoveAll(info => info.ID == _id && info.Type == _noteType);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
         #endregion
     }
