@@ -115,11 +115,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private static NotePop NotePopWindow { get; set; }
 
         /// <summary>
-        /// Only one window is kept. When it already exists, only the note and the text change; _id,
-        /// _noteType, the title and the Entities entry stay as given at construction.
+        /// Only one window is kept. When it already shows this note, the note and the text are read
+        /// again; a window showing another note is closed (which saves its text) and one is built
+        /// for this note, so the title, _id, _noteType and the Entities entry are this note's.
         /// </summary>
         public static NotePop ShowNote(string id, NotesTypes noteType) {
             if (NotePopWindow == null) {
+                NotePopWindow = new NotePop(id, noteType);
+            } else if (NotePopWindow._id != id || NotePopWindow._noteType != noteType) {
+                NotePopWindow.Close();
                 NotePopWindow = new NotePop(id, noteType);
             } else {
                 if (!NotePopWindow.IsInitialized) {
@@ -250,6 +254,9 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // Removes every matching entry, so repeated windows for the same id and type leave
             // none behind.
             Entities.RemoveAll(info => info.ID == _id && info.Type == _noteType);
+            // Whatever closed the window, ShowNote must not hand it out again.
+            if (NotePopWindow == this)
+                NotePopWindow = null;
             EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
             EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
