@@ -138,20 +138,27 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             return NotePopWindow;
         }
 
-        private void Save() {
+        /// <summary>
+        /// False when the note service could not store the note: no listener is told, and the
+        /// callers keep the window open so the text is not lost.
+        /// </summary>
+        private bool Save() {
             // A note with no Number is never written, and a Delete on it only clears the box.
             if (NotesItem.Number == null)
-                return;
+                return true;
 
             NotesItem.Content = CommentsBox.Text;
 
             var success = NotesService.Save(NotesItem);
+            if (!success)
+                return false;
 
-            // Raised whatever NotesService.Save returned; listeners get null event args.
+            // Listeners get null event args.
             if (NoteSaved != null)
                 NoteSaved(this, null);
 
             Logger.Log("A pop up note save " + _id + " " + _noteType);
+            return true;
         }
 
         private void UpdateContent() {
@@ -184,7 +191,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         /// <param name="e"></param>
         private void WindowKeyUp(object sender, KeyEventArgs e) {
             if (e.Key == Key.Escape) {
-                Save();
+                if (!Save())
+                    return;
                 Close();
                 NotePopWindow = null;
             }
@@ -225,24 +233,26 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             CommentsBox.Text = "";
 
             //after clearing save and close
-            Save();
+            if (!Save())
+                return;
             Close();
             NotePopWindow = null;
         }
 
         private void BtnSaveMouseLeftButtonDown(object sender, RoutedEventArgs routedEventArgs) {
             //save and close
-            Save();
+            if (!Save())
+                return;
             Close();
             NotePopWindow = null;
         }
 
         /// <summary>
         /// Close always passes through here, so the Save, Delete and Escape paths save twice and
-        /// raise NoteSaved twice.
+        /// raise NoteSaved twice. A note that could not be stored keeps the window open.
         /// </summary>
         private void WindowClosing(object sender, CancelEventArgs e) {
-            Save();
+            e.Cancel = !Save();
         }
 
         public bool PresenceCheck() {
