@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Sytanex.TORTEDOR.Collections.Notes;
 using Sytanex.TORTEDOR.Collections.Notes.Support;
 using Sytanex.TORTEDOR.EventManagers.Classes;
+using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Models.States;
 using Sytanex.TORTEDOR.Services.Config;
@@ -51,16 +52,10 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             this.noteText.Focus();
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
             // The initial font comes from the profile; these handlers keep the window in step with
-            // later changes raised through EventManager.
-            EventManager.ChangeFontSizeEvent += (obj, args) => 
-            { 
-                this.FontSize = args.FontSize; 
-            };
+            // later changes raised through EventManager until it has closed.
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) =>
-            {
-                this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
             this.Icon = GenericHelper.GetWinIcon();
             this.Id = id;
             this.NType = noteType;
@@ -72,6 +67,16 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             Entities.Add(new NoteEntityInfo(id, noteType));
             // Unsubscribed in OnClosing, so a closed window no longer reacts to this event.
             EventManager.SelectFirstNoteEvent += new System.EventHandler(this.SelectFirstNoteEvent);
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
         }
 
         /// <summary>
@@ -213,6 +218,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // RemoveAll drops every entry for this id/type pair, including duplicates added by
             // repeated opens.
             Entities.RemoveAll(entity => entity.ID == this.Id && entity.Type == this.NType);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         /// <summary>
