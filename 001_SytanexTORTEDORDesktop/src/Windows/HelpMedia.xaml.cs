@@ -39,12 +39,12 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
             }
             var trainingVideo = ApplicationConfigurationService.Current.TrainingVideo;
-            if (!string.IsNullOrEmpty(trainingVideo))
+            // Only an absolute address is played; an empty, relative or malformed value shows the
+            // window's own text instead.
+            Uri project;
+            if (Uri.TryCreate(trainingVideo, UriKind.Absolute, out project))
             {
                 wbMain.Visibility = Visibility.Visible;
-                // This Uri must be absolute. A relative or malformed value throws here, outside
-                // the try, and the exception leaves the constructor.
-                var project = new Uri(trainingVideo);
                 wbMain.Navigate(project);
             }
             else
@@ -65,9 +65,26 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void WindowLoaded(object sender, RoutedEventArgs e)
         {
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) => FontSize = args.FontSize;
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) => FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
