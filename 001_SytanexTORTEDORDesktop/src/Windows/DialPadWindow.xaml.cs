@@ -133,19 +133,23 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         {
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
 
-            EventManager.ChangeFontSizeEvent += (obj, args) =>
-            {
-                this.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
 
-            EventManager.ChangeFontWeightEvent += (obj, args) =>
-            {
-                this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
             dialPadCtl.Focus();
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            this.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
         }
 
         /// <summary>
@@ -180,6 +184,13 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // keeps reacting.
             EventManager.UnlockDialPadOKButtonEvent -= UnlockDialPadOKButtonEvent;
             dialPadCtl.ButtonActionClicked -= ButtonActionClicked;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
