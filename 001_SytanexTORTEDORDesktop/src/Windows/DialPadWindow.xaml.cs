@@ -69,7 +69,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 case DialPadButtonStates.Conference:
                     return LanguageService.Current.DialPadButtonConference;
                 case DialPadButtonStates.ConsultConference:
-                    return LanguageService.Current.DialPadButtonConsultTransfer;
+                    return LanguageService.Current.DialPadButtonConference;
                 case DialPadButtonStates.Transfer:
                     return LanguageService.Current.DialPadButtonTransfer;
                 case DialPadButtonStates.InitiateOutboundCall:
