@@ -4,6 +4,7 @@ using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.Models.Entities;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.Logging;
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -89,9 +90,26 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // Apply the saved profile values first, then follow later font changes raised through
             // EventManager.
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) => FontSize = args.FontSize;
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) => FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }
