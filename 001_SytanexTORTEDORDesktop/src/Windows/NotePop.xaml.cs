@@ -115,11 +115,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private static NotePop NotePopWindow { get; set; }
 
         /// <summary>
-        /// Only one window is kept. When it already exists, only the note and the text change; _id,
-        /// _noteType, the title and the Entities entry stay as given at construction.
+        /// Only one window is kept. When it already shows this note, the note and the text are read
+        /// again; a window showing another note is closed (which saves its text) and one is built
+        /// for this note, so the title, _id, _noteType and the Entities entry are this note's.
         /// </summary>
         public static NotePop ShowNote(string id, NotesTypes noteType) {
             if (NotePopWindow == null) {
+                NotePopWindow = new NotePop(id, noteType);
+            } else if (NotePopWindow._id != id || NotePopWindow._noteType != noteType) {
+                NotePopWindow.Close();
                 NotePopWindow = new NotePop(id, noteType);
             } else {
                 if (!NotePopWindow.IsInitialized) {
@@ -134,20 +138,27 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             return NotePopWindow;
         }
 
-        private void Save() {
+        /// <summary>
+        /// False when the note service could not store the note: no listener is told, and the
+        /// callers keep the window open so the text is not lost.
+        /// </summary>
+        private bool Save() {
             // A note with no Number is never written, and a Delete on it only clears the box.
             if (NotesItem.Number == null)
-                return;
+                return true;
 
             NotesItem.Content = CommentsBox.Text;
 
             var success = NotesService.Save(NotesItem);
+            if (!success)
+                return false;
 
-            // Raised whatever NotesService.Save returned; listeners get null event args.
+            // Listeners get null event args.
             if (NoteSaved != null)
                 NoteSaved(this, null);
 
             Logger.Log("A pop up note save " + _id + " " + _noteType);
+            return true;
         }
 
         private void UpdateContent() {
@@ -180,7 +191,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         /// <param name="e"></param>
         private void WindowKeyUp(object sender, KeyEventArgs e) {
             if (e.Key == Key.Escape) {
-                Save();
+                if (!Save())
+                    return;
                 Close();
                 NotePopWindow = null;
             }
@@ -191,9 +203,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
 
             //change text size event handler
-            EventManager.ChangeFontSizeEvent += (obj, args) => {
-                FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             //set font boldness
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont
@@ -201,14 +211,20 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 : FontWeights.Normal;
 
             //change font boldness event handler
-            EventManager.ChangeFontWeightEvent += (obj, args) => {
-                FontWeight = args.IsBold
-                    ? FontWeights.Bold
-                    : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
             // Focus goes to the text box so typing starts at once.
             var focus = CommentsBox.Focus();
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args) {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args) {
+            FontWeight = args.IsBold
+                ? FontWeights.Bold
+                : FontWeights.Normal;
         }
 
         private void BtnDeleteMouseLeftButtonDown(object sender, RoutedEventArgs routedEventArgs) {
@@ -217,24 +233,26 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             CommentsBox.Text = "";
 
             //after clearing save and close
-            Save();
+            if (!Save())
+                return;
             Close();
             NotePopWindow = null;
         }
 
         private void BtnSaveMouseLeftButtonDown(object sender, RoutedEventArgs routedEventArgs) {
             //save and close
-            Save();
+            if (!Save())
+                return;
             Close();
             NotePopWindow = null;
         }
 
         /// <summary>
         /// Close always passes through here, so the Save, Delete and Escape paths save twice and
-        /// raise NoteSaved twice.
+        /// raise NoteSaved twice. A note that could not be stored keeps the window open.
         /// </summary>
         private void WindowClosing(object sender, CancelEventArgs e) {
-            Save();
+            e.Cancel = !Save();
         }
 
         public bool PresenceCheck() {
@@ -246,6 +264,11 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // Removes every matching entry, so repeated windows for the same id and type leave
             // none behind.
             Entities.RemoveAll(info => info.ID == _id && info.Type == _noteType);
+            // Whatever closed the window, ShowNote must not hand it out again.
+            if (NotePopWindow == this)
+                NotePopWindow = null;
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
         #endregion
     }
