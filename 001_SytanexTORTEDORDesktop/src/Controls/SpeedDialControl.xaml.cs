@@ -720,6 +720,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 catch (Exception ex)
                 {
                     Logger.Log("Contact List Load Error: " + ex.Message, Logger.LEVEL.ERROR);
+                    // The tabs not loaded would be lost by the next Save, so the stored tabs are
+                    // not written over, as when the file cannot be read.
+                    _speedDials = null;
                 }
             }
 
@@ -872,8 +875,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 }
             }         
 
-            // Before LoadTabs, or when loading returned null, there is no container and nothing is
-            // written.
+            // Before LoadTabs, when loading returned null, or when a saved tab failed to load,
+            // there is no container and nothing is written.
             if (_speedDials != null)
             {
                 _speedDials.SpeedDialTabs = speedDialTabs.ToArray();
