@@ -246,8 +246,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 // A cancelled dialog or an empty path leaves the event arguments untouched.
                 if (!string.IsNullOrEmpty(speedDialRemoteImportWindow.Path))
                 {
-                    // DialogResult is set before downloading and reset to false only if the
-                    // download fails.
+                    // DialogResult is set before downloading and reset to false if the download
+                    // fails or the file yields no speed dials.
                     speedDialRemoteImportEventArg.Url = speedDialRemoteImportWindow.Path;
                     speedDialRemoteImportEventArg.DialogResult = true;
                     if (SpeedDialService.DownloadFileByUrl(speedDialRemoteImportEventArg.Url))
@@ -271,6 +271,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             List<SpeedDial> speedDials = ReadSpeedDials(speedDialImportEventArg.Title, filename);
             if (speedDials == null)
             {
+                speedDialImportEventArg.DialogResult = false;
                 return;
             }
 
@@ -602,6 +603,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             }
 
             TabControl.Items.Remove(tab);
+            SpeedDialTabItems?.Remove(tab);
 
             // The server copy is deleted only for server-managed consoles, only for tabs with a
             // server Id, and only when the current operator owns the tab. Every other tab is
@@ -727,7 +729,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             }
 
             // Rebuilt after loading from the tabs in display order, leaving out the search tab.
-            // AddTab and RemoveTab do not update it.
+            // AddTab and RemoveTab add and remove their tab.
             SpeedDialTabItems = new ObservableCollection<SpeedDialTabItem>();
             if (TabControl.Items != null)
             {
@@ -842,6 +844,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 // A new tab goes at the end, after the search tab, then it is selected and saved.
                 int index = TabControl.Items.Add(speedDialTabItem);
             }
+            SpeedDialTabItems?.Add(speedDialTabItem);
 
             TabControl.SelectedItem = speedDialTabItem;
 
