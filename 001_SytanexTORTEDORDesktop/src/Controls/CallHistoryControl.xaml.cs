@@ -62,10 +62,26 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             // The profile gives the starting size and weight. The events below keep them in step
             // with later profile changes.
             FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) => { FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) => { FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal; };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        private void BaseControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
     }
 }

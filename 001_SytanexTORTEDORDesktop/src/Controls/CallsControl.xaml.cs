@@ -13,6 +13,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
     using Sytanex.TORTEDOR.Desktop.Helpers;
     using Sytanex.TORTEDOR.Desktop.Windows;
     using Sytanex.TORTEDOR.EventManagers.Classes;
+    using Sytanex.TORTEDOR.EventsArgs.Events;
     using Sytanex.TORTEDOR.Models.BaseEntities;
     using Sytanex.TORTEDOR.Models.Entities.Calls;
     using Sytanex.TORTEDOR.Models.States;
@@ -173,9 +174,25 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             // The context menu starts from the profile's font settings and then follows later size
             // and weight changes.
             ContextMenu1.FontSize = Sytanex.TORTEDOR.Services.Config.ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) => { ContextMenu1.FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             ContextMenu1.FontWeight = Sytanex.TORTEDOR.Services.Config.ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) => { ContextMenu1.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal; };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            ContextMenu1.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            ContextMenu1.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        private void CallsControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         private void CallsControlMouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -10,6 +10,7 @@ using Sytanex.TORTEDOR.Desktop.Windows;
 using Sytanex.TORTEDOR.Services.Config;
 using Sytanex.TORTEDOR.Collections.Calls;
 using Sytanex.TORTEDOR.EventManagers.Classes;
+using Sytanex.TORTEDOR.EventsArgs.Events;
 using Sytanex.TORTEDOR.ViewModels.Entities.Calls;
 using Sytanex.TORTEDOR.Models.Entities.Calls;
 using Sytanex.TORTEDOR.Models.States;
@@ -300,12 +301,28 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             
             // The stored profile values are applied first, then later font size and weight changes
             // are followed.
-            EventManager.ChangeFontSizeEvent += (obj, args) => ParkedCallsContextMenu.FontSize = args.FontSize;
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             ParkedCallsContextMenu.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
 
-            EventManager.ChangeFontWeightEvent += (obj, args) => ParkedCallsContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            ParkedCallsContextMenu.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            ParkedCallsContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        private void BaseControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         #region Unpark
