@@ -604,6 +604,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
             TabControl.Items.Remove(tab);
             SpeedDialTabItems?.Remove(tab);
+            tab.RemoveEventHandlers();
 
             // The server copy is deleted only for server-managed consoles, only for tabs with a
             // server Id, and only when the current operator owns the tab. Every other tab is
@@ -754,6 +755,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             {
                 (tab.DataContext as ISpeedDials)?.StopMonitoring();
                 TabControl.Items.Remove(tab);
+                tab.RemoveEventHandlers();
             }
             _onLoadExecuted = false;
             LoadTabs();

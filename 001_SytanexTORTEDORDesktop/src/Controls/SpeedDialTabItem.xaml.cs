@@ -104,16 +104,33 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             // ContextMenu here is the tab's New/Rename/Delete menu; it takes the profile font and
             // then follows later changes.
             ContextMenu.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += ( obj, args ) =>
-                                                    {
-                                                        ContextMenu.FontSize = args.FontSize;
-                                                    };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             ContextMenu.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += ( obj, args ) =>
-                                                      {
-                                                          ContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-                                                      };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
+        }
+
+        private void EventManager_ChangeFontSizeEvent( object obj, ChangeFontSizeEventArg args )
+        {
+            ContextMenu.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent( object obj, ChangeFontWeightEventArg args )
+        {
+            ContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        /// <summary>
+        /// Removes what the constructor added to the static events, once the tab is deleted or
+        /// the tabs are rebuilt.
+        /// </summary>
+        internal void RemoveEventHandlers()
+        {
+            UpdateSpeedDialEventHandler -= UpdateSpeedDial;
+            SearchAllSpeedDialDataContext.DeleteSpeedDialEventHandler -= DeleteSpeedDial;
+            EventManager.SpeedDialGridUpdateEvent -= SpeedDialGridUpdateEvent;
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
 
         #endregion
@@ -877,28 +894,44 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             // The row menu and the column header menu take the profile font, then follow size and
             // weight changes.
             this.SpeedDialContextMenu.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += ( obj, args ) =>
-            {
-                this.SpeedDialContextMenu.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent_SpeedDialContextMenu;
 
             this.SpeedDialContextMenu.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += ( obj, args ) =>
-            {
-                this.SpeedDialContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent_SpeedDialContextMenu;
 
             this.cmDirect.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += ( obj, args ) =>
-            {
-                this.cmDirect.FontSize = args.FontSize;
-            };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent_cmDirect;
 
             this.cmDirect.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += ( obj, args ) =>
-            {
-                this.cmDirect.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-            };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent_cmDirect;
+        }
+
+        private void EventManager_ChangeFontSizeEvent_SpeedDialContextMenu( object obj, ChangeFontSizeEventArg args )
+        {
+            this.SpeedDialContextMenu.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent_SpeedDialContextMenu( object obj, ChangeFontWeightEventArg args )
+        {
+            this.SpeedDialContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        private void EventManager_ChangeFontSizeEvent_cmDirect( object obj, ChangeFontSizeEventArg args )
+        {
+            this.cmDirect.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent_cmDirect( object obj, ChangeFontWeightEventArg args )
+        {
+            this.cmDirect.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        private void C1TabItemUnloaded( object sender, RoutedEventArgs e )
+        {
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent_SpeedDialContextMenu;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent_SpeedDialContextMenu;
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent_cmDirect;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent_cmDirect;
         }
         #endregion
 
