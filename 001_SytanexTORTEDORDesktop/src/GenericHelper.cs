@@ -163,6 +163,7 @@ namespace Sytanex.TORTEDOR.Desktop
             // Returns only once the started process exits, so the commands written above must end
             // it. Otherwise the caller blocks here.
             process.WaitForExit();
+            process.Dispose();
         }
     }
 }
