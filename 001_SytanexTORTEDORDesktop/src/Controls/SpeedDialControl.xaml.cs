@@ -246,8 +246,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 // A cancelled dialog or an empty path leaves the event arguments untouched.
                 if (!string.IsNullOrEmpty(speedDialRemoteImportWindow.Path))
                 {
-                    // DialogResult is set before downloading and reset to false only if the
-                    // download fails.
+                    // DialogResult is set before downloading and reset to false if the download
+                    // fails or the file yields no speed dials.
                     speedDialRemoteImportEventArg.Url = speedDialRemoteImportWindow.Path;
                     speedDialRemoteImportEventArg.DialogResult = true;
                     if (SpeedDialService.DownloadFileByUrl(speedDialRemoteImportEventArg.Url))
@@ -271,6 +271,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             List<SpeedDial> speedDials = ReadSpeedDials(speedDialImportEventArg.Title, filename);
             if (speedDials == null)
             {
+                speedDialImportEventArg.DialogResult = false;
                 return;
             }
 
@@ -602,6 +603,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             }
 
             TabControl.Items.Remove(tab);
+            SpeedDialTabItems?.Remove(tab);
+            tab.RemoveEventHandlers();
 
             // The server copy is deleted only for server-managed consoles, only for tabs with a
             // server Id, and only when the current operator owns the tab. Every other tab is
@@ -720,11 +723,14 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 catch (Exception ex)
                 {
                     Logger.Log("Contact List Load Error: " + ex.Message, Logger.LEVEL.ERROR);
+                    // The tabs not loaded would be lost by the next Save, so the stored tabs are
+                    // not written over, as when the file cannot be read.
+                    _speedDials = null;
                 }
             }
 
             // Rebuilt after loading from the tabs in display order, leaving out the search tab.
-            // AddTab and RemoveTab do not update it.
+            // AddTab and RemoveTab add and remove their tab.
             SpeedDialTabItems = new ObservableCollection<SpeedDialTabItem>();
             if (TabControl.Items != null)
             {
@@ -749,6 +755,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             {
                 (tab.DataContext as ISpeedDials)?.StopMonitoring();
                 TabControl.Items.Remove(tab);
+                tab.RemoveEventHandlers();
             }
             _onLoadExecuted = false;
             LoadTabs();
@@ -839,6 +846,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 // A new tab goes at the end, after the search tab, then it is selected and saved.
                 int index = TabControl.Items.Add(speedDialTabItem);
             }
+            SpeedDialTabItems?.Add(speedDialTabItem);
 
             TabControl.SelectedItem = speedDialTabItem;
 
@@ -872,8 +880,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 }
             }         
 
-            // Before LoadTabs, or when loading returned null, there is no container and nothing is
-            // written.
+            // Before LoadTabs, when loading returned null, or when a saved tab failed to load,
+            // there is no container and nothing is written.
             if (_speedDials != null)
             {
                 _speedDials.SpeedDialTabs = speedDialTabs.ToArray();
