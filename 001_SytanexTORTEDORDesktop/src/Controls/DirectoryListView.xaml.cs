@@ -289,7 +289,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                             TextBlock txtBlock = (TextBlock)senderObject;
                             if (!string.IsNullOrEmpty(txtBlock.Text))
                             {
-                                if (!System.Text.RegularExpressions.Regex.IsMatch(txtBlock.Text, @"[^a-zA-Z]"))
+                                // A cell without letters is a number: it is underlined and goes to the dial box.
+                                if (!System.Text.RegularExpressions.Regex.IsMatch(txtBlock.Text, @"\p{L}"))
                                 {
                                     txtBlock.TextDecorations = TextDecorations.Underline;
                                     EventManager.PopulateDialBox(txtBlock.Text);
