@@ -771,16 +771,42 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
         private void BaseControlLoaded(object sender, RoutedEventArgs e)
         {
             contextMenu.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) => { contextMenu.FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
             contextMenu.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
             EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
 
             contextMenu_DirectoryList.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) => { contextMenu_DirectoryList.FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent_DirectoryList;
             contextMenu_DirectoryList.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) => { contextMenu_DirectoryList.FontWeight = (args.IsBold) ? FontWeights.Bold : FontWeights.Normal; };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent_DirectoryList;
 
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            contextMenu.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontSizeEvent_DirectoryList(object obj, ChangeFontSizeEventArg args)
+        {
+            contextMenu_DirectoryList.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent_DirectoryList(object obj, ChangeFontWeightEventArg args)
+        {
+            contextMenu_DirectoryList.FontWeight = (args.IsBold) ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        /// <summary>
+        /// Leaves the events Loaded follows; the next Loaded follows them again and re-reads the values.
+        /// </summary>
+        private void BaseControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent_DirectoryList;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent_DirectoryList;
         }
 
         /// <summary>
