@@ -617,10 +617,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             // Apply values from UI controls
             var ldap = _currentDirectorySource as LDAPDirectoryService;
-            // This returns true without connecting when the current source is not LDAP or the flag
-            // is clear. In that case the test button can report success without any connection
-            // attempt.
-            if (ldap == null || !AreLDAPStringsChanged)
+            // This returns true without connecting only when the current source is not LDAP; the
+            // test button connects also with the loaded values, unedited.
+            if (ldap == null)
                 return true;
 
             ldap.ConnectionString = this.txtLdapConnectionString.Text.Trim();
@@ -678,7 +677,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             // Apply values from UI controls
             var ldap = _currentDirectorySource as MySqlDirectoryService;
-            if (ldap == null || !AreMySqlStringsChanged)
+            if (ldap == null)
                 return true;
 
             ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
@@ -722,7 +721,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             // Apply values from UI controls
             var ldap = _currentDirectorySource as MSSQLDirectoryService;
-            if (ldap == null || !AreMySqlStringsChanged)
+            if (ldap == null)
                 return true;
 
             ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
