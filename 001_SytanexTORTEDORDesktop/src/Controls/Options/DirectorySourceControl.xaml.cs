@@ -191,6 +191,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.LDAPConnectionString = ldapService.ConnectionString;
             dtx.LDAPUserName = ldapService.UserName;
             dtx.LDAPPassword = ldapService.Password;
+            // The password box has no binding, so the test and OK use the stored password only if it is shown.
+            this.txtLdapDefaultPassword.Password = ldapService.Password;
             dtx.LDAPSearchFilter = ldapService.SearchFilter;
             dtx.LDAPFieldMapping = ldapService.FieldMapping;
 
@@ -215,6 +217,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.MySqlConnectionString = ldapService.ConnectionString;
             dtx.MySqlUserName = ldapService.UserName;
             dtx.MySqlPassword = ldapService.Password;
+            this.txtMySqlDefaultPassword.Password = ldapService.Password;
             dtx.MySqlSearchFilter = ldapService.SearchFilter;
             dtx.MySqlFieldMapping = ldapService.FieldMapping;
 
@@ -237,6 +240,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.MySqlConnectionString = ldapService.ConnectionString;
             dtx.MySqlUserName = ldapService.UserName;
             dtx.MySqlPassword = ldapService.Password;
+            this.txtMySqlDefaultPassword.Password = ldapService.Password;
             dtx.MySqlSearchFilter = ldapService.SearchFilter;
             dtx.MySqlFieldMapping = ldapService.FieldMapping;
 
