@@ -695,7 +695,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
 
-                errorMessage = LanguageService.Current.DirectorySourceControlLDAPConnectionFailed;
+                errorMessage = "Connection to mysql server failed";
                 return false;
             }
 
@@ -739,7 +739,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
 
-                errorMessage = LanguageService.Current.DirectorySourceControlLDAPConnectionFailed;
+                errorMessage = "Connection to MS SQL server failed";
                 return false;
             }
 
