@@ -794,10 +794,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this.lblDirCsvPath.Foreground = new SolidColorBrush(Colors.Black);
 
-                    // Opening with ReadWrite fails for a read-only file or one held open by
-                    // another program. Either case lands in the catch below, which shows the
-                    // access-denied text in red.
-                    using (Stream file = File.Open(dialog.FileName, FileMode.Open, FileAccess.ReadWrite))
+                    // Opened for reading only and shared, as the CSV source reads it, so a read-only
+                    // file or one open in another program can be mapped too.
+                    using (Stream file = File.Open(dialog.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     using (CsvReader csv =
                                new CsvReader(new StreamReader(file), true))
                     {
@@ -911,8 +910,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // Open file as text
             try
             {
-                // The headers come from the downloaded temp file, opened with the same ReadWrite
-                // access as a local CSV.
+                // The headers come from the downloaded temp file.
                 using (Stream file = File.Open(remoteCsvService.TempCacheFilePath, FileMode.Open, FileAccess.ReadWrite))
                 using (CsvReader csv =
                            new CsvReader(new StreamReader(file), true))
