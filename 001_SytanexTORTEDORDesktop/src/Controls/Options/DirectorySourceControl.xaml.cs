@@ -403,8 +403,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this._currentDirectorySource = new CSVDirectoryService();
                     // The CSV path is also read from the label, which is set after a confirmed
-                    // mapping or on load.
-                    if (this.lblDirCsvPath.HasContent)
+                    // mapping or on load; the access-denied text of a failed browse is no path.
+                    if (this.lblDirCsvPath.HasContent && !Equals(this.lblDirCsvPath.Content, LanguageService.Current.DirectorySourceControlMessageAccessDenied))
                     {
                         ((CSVDirectoryService)this._currentDirectorySource).CSVFilePath = this.lblDirCsvPath.Content.ToString();
                     }
@@ -459,8 +459,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                     this._currentDirectorySource = new RemotedCSVDirectoryService();
                     // The remote URL comes from the label, which is filled only after a confirmed
                     // field mapping or from the loaded profile. A URL typed into txtRemote but
-                    // never mapped is not saved.
-                    if (this.lblDirRemoteUrl.HasContent)
+                    // never mapped is not saved, nor the access-denied text of a failed mapping.
+                    if (this.lblDirRemoteUrl.HasContent && !Equals(this.lblDirRemoteUrl.Content, LanguageService.Current.DirectorySourceControlMessageAccessDenied))
                     {
                         ((RemotedCSVDirectoryService)this._currentDirectorySource).DirectoryUrl = this.lblDirRemoteUrl.Content.ToString();
                     }
