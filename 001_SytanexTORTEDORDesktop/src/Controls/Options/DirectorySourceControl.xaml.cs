@@ -495,14 +495,16 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         /// </summary>
         private void SaveDefaultDepartment(ref Profile profile)
         {
-            // Reset the default department only if source was changed.
-            if (this._currentDirectorySource != this._initialDirectorySource)
+            // Reset the default department only if source was changed. Save has just built a new
+            // service, also for the stored source, so the kind and the file or address are compared.
+            var saved = this._currentDirectorySource.Settings;
+            var initial = this._initialDirectorySource.Settings;
+            if (saved.SourceType != initial.SourceType || saved.CSVFilePath != initial.CSVFilePath ||
+                saved.DirectoryUrl != initial.DirectoryUrl || saved.UDSDirectoryUrl != initial.UDSDirectoryUrl)
             {
                 // If directory source was changed, reset the default department
                 profile.SelectedDepartmentIndex = -1;
-                // The comparison above is by reference. Save has just assigned a newly built
-                // service whenever a radio button is checked, so that path always clears the
-                // department. An index of -1 with an empty name means nothing is selected.
+                // An index of -1 with an empty name means nothing is selected.
                 profile.DefaultDepartment = "";
             }
         }
