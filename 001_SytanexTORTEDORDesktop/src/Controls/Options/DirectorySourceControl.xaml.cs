@@ -191,6 +191,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.LDAPConnectionString = ldapService.ConnectionString;
             dtx.LDAPUserName = ldapService.UserName;
             dtx.LDAPPassword = ldapService.Password;
+            // The password box has no binding, so the test and OK use the stored password only if it is shown.
+            this.txtLdapDefaultPassword.Password = ldapService.Password;
             dtx.LDAPSearchFilter = ldapService.SearchFilter;
             dtx.LDAPFieldMapping = ldapService.FieldMapping;
 
@@ -215,6 +217,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.MySqlConnectionString = ldapService.ConnectionString;
             dtx.MySqlUserName = ldapService.UserName;
             dtx.MySqlPassword = ldapService.Password;
+            this.txtMySqlDefaultPassword.Password = ldapService.Password;
             dtx.MySqlSearchFilter = ldapService.SearchFilter;
             dtx.MySqlFieldMapping = ldapService.FieldMapping;
 
@@ -237,6 +240,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             dtx.MySqlConnectionString = ldapService.ConnectionString;
             dtx.MySqlUserName = ldapService.UserName;
             dtx.MySqlPassword = ldapService.Password;
+            this.txtMySqlDefaultPassword.Password = ldapService.Password;
             dtx.MySqlSearchFilter = ldapService.SearchFilter;
             dtx.MySqlFieldMapping = ldapService.FieldMapping;
 
@@ -399,8 +403,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this._currentDirectorySource = new CSVDirectoryService();
                     // The CSV path is also read from the label, which is set after a confirmed
-                    // mapping or on load.
-                    if (this.lblDirCsvPath.HasContent)
+                    // mapping or on load; the access-denied text of a failed browse is no path.
+                    if (this.lblDirCsvPath.HasContent && !Equals(this.lblDirCsvPath.Content, LanguageService.Current.DirectorySourceControlMessageAccessDenied))
                     {
                         ((CSVDirectoryService)this._currentDirectorySource).CSVFilePath = this.lblDirCsvPath.Content.ToString();
                     }
@@ -455,8 +459,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                     this._currentDirectorySource = new RemotedCSVDirectoryService();
                     // The remote URL comes from the label, which is filled only after a confirmed
                     // field mapping or from the loaded profile. A URL typed into txtRemote but
-                    // never mapped is not saved.
-                    if (this.lblDirRemoteUrl.HasContent)
+                    // never mapped is not saved, nor the access-denied text of a failed mapping.
+                    if (this.lblDirRemoteUrl.HasContent && !Equals(this.lblDirRemoteUrl.Content, LanguageService.Current.DirectorySourceControlMessageAccessDenied))
                     {
                         ((RemotedCSVDirectoryService)this._currentDirectorySource).DirectoryUrl = this.lblDirRemoteUrl.Content.ToString();
                     }
@@ -491,14 +495,16 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         /// </summary>
         private void SaveDefaultDepartment(ref Profile profile)
         {
-            // Reset the default department only if source was changed.
-            if (this._currentDirectorySource != this._initialDirectorySource)
+            // Reset the default department only if source was changed. Save has just built a new
+            // service, also for the stored source, so the kind and the file or address are compared.
+            var saved = this._currentDirectorySource.Settings;
+            var initial = this._initialDirectorySource.Settings;
+            if (saved.SourceType != initial.SourceType || saved.CSVFilePath != initial.CSVFilePath ||
+                saved.DirectoryUrl != initial.DirectoryUrl || saved.UDSDirectoryUrl != initial.UDSDirectoryUrl)
             {
                 // If directory source was changed, reset the default department
                 profile.SelectedDepartmentIndex = -1;
-                // The comparison above is by reference. Save has just assigned a newly built
-                // service whenever a radio button is checked, so that path always clears the
-                // department. An index of -1 with an empty name means nothing is selected.
+                // An index of -1 with an empty name means nothing is selected.
                 profile.DefaultDepartment = "";
             }
         }
@@ -617,10 +623,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             // Apply values from UI controls
             var ldap = _currentDirectorySource as LDAPDirectoryService;
-            // This returns true without connecting when the current source is not LDAP or the flag
-            // is clear. In that case the test button can report success without any connection
-            // attempt.
-            if (ldap == null || !AreLDAPStringsChanged)
+            // This returns true without connecting only when the current source is not LDAP; the
+            // test button connects also with the loaded values, unedited.
+            if (ldap == null)
                 return true;
 
             ldap.ConnectionString = this.txtLdapConnectionString.Text.Trim();
@@ -678,7 +683,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             // Apply values from UI controls
             var ldap = _currentDirectorySource as MySqlDirectoryService;
-            if (ldap == null || !AreMySqlStringsChanged)
+            if (ldap == null)
                 return true;
 
             ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
@@ -692,7 +697,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
 
-                errorMessage = LanguageService.Current.DirectorySourceControlLDAPConnectionFailed;
+                errorMessage = "Connection to mysql server failed";
                 return false;
             }
 
@@ -722,7 +727,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             // Apply values from UI controls
             var ldap = _currentDirectorySource as MSSQLDirectoryService;
-            if (ldap == null || !AreMySqlStringsChanged)
+            if (ldap == null)
                 return true;
 
             ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
@@ -736,7 +741,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
 
-                errorMessage = LanguageService.Current.DirectorySourceControlLDAPConnectionFailed;
+                errorMessage = "Connection to MS SQL server failed";
                 return false;
             }
 
@@ -791,10 +796,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this.lblDirCsvPath.Foreground = new SolidColorBrush(Colors.Black);
 
-                    // Opening with ReadWrite fails for a read-only file or one held open by
-                    // another program. Either case lands in the catch below, which shows the
-                    // access-denied text in red.
-                    using (Stream file = File.Open(dialog.FileName, FileMode.Open, FileAccess.ReadWrite))
+                    // Opened for reading only and shared, as the CSV source reads it, so a read-only
+                    // file or one open in another program can be mapped too.
+                    using (Stream file = File.Open(dialog.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     using (CsvReader csv =
                                new CsvReader(new StreamReader(file), true))
                     {
@@ -908,8 +912,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // Open file as text
             try
             {
-                // The headers come from the downloaded temp file, opened with the same ReadWrite
-                // access as a local CSV.
+                // The headers come from the downloaded temp file.
                 using (Stream file = File.Open(remoteCsvService.TempCacheFilePath, FileMode.Open, FileAccess.ReadWrite))
                 using (CsvReader csv =
                            new CsvReader(new StreamReader(file), true))
