@@ -249,10 +249,11 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         /// <summary>
         /// Close always passes through here, so the Save, Delete and Escape paths save twice and
-        /// raise NoteSaved twice. A note that could not be stored keeps the window open.
+        /// raise NoteSaved twice. The Save, Delete and Escape paths keep the window open when the
+        /// note could not be stored; a close asked for otherwise still closes.
         /// </summary>
         private void WindowClosing(object sender, CancelEventArgs e) {
-            e.Cancel = !Save();
+            Save();
         }
 
         public bool PresenceCheck() {
