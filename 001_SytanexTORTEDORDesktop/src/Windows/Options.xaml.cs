@@ -155,6 +155,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         {
             if (DialogResult != true)
                 themeSelection.RollbackCurrentScheme();
+            directorySource.RemoveEventHandlers();
         }
     }
 }

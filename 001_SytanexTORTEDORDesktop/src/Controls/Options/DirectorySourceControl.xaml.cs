@@ -289,11 +289,13 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             // Everything below assumes Load has already run, since _profile is used without a
             // check.
+            // A second Load (a configuration got on the Server page) subscribes once, not twice.
+            this.RemoveEventHandlers();
             this.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += (obj, args) => { this.FontSize = args.FontSize; };
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             this.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += (obj, args) => { this.FontWeight = args.IsBold == true ? FontWeights.Bold : FontWeights.Normal; };
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
             // Load page for selected directory source.
             this.ShowControlByServiceType(_profile.DirectoryService);
@@ -316,6 +318,26 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             }
             else
                 this.InitLdapElements();
+        }
+
+        private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
+        {
+            this.FontSize = args.FontSize;
+        }
+
+        private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
+        {
+            this.FontWeight = args.IsBold == true ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        /// <summary>
+        /// Removes the font handlers BaseControlLoaded adds; the options window calls it once it
+        /// has closed.
+        /// </summary>
+        internal void RemoveEventHandlers()
+        {
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
         }
         #endregion
 
