@@ -776,26 +776,16 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
 
+            // The two handlers above follow the changes for both menus.
             contextMenu_DirectoryList.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent_DirectoryList;
             contextMenu_DirectoryList.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent_DirectoryList;
 
         }
 
         private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args)
         {
             contextMenu.FontSize = args.FontSize;
-        }
-
-        private void EventManager_ChangeFontSizeEvent_DirectoryList(object obj, ChangeFontSizeEventArg args)
-        {
             contextMenu_DirectoryList.FontSize = args.FontSize;
-        }
-
-        private void EventManager_ChangeFontWeightEvent_DirectoryList(object obj, ChangeFontWeightEventArg args)
-        {
-            contextMenu_DirectoryList.FontWeight = (args.IsBold) ? FontWeights.Bold : FontWeights.Normal;
         }
 
         /// <summary>
@@ -805,8 +795,6 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
         {
             EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent;
             EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent;
-            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent_DirectoryList;
-            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent_DirectoryList;
         }
 
         /// <summary>
@@ -840,6 +828,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
         private void EventManager_ChangeFontWeightEvent(object obj, ChangeFontWeightEventArg args)
         {
             contextMenu.FontWeight = (args.IsBold) ? FontWeights.Bold : FontWeights.Normal;
+            contextMenu_DirectoryList.FontWeight = (args.IsBold) ? FontWeights.Bold : FontWeights.Normal;
         }
     }
 }

@@ -894,44 +894,32 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             // The row menu and the column header menu take the profile font, then follow size and
             // weight changes.
             this.SpeedDialContextMenu.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent_SpeedDialContextMenu;
+            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent_Menus;
 
             this.SpeedDialContextMenu.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent_SpeedDialContextMenu;
+            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent_Menus;
 
             this.cmDirect.FontSize = ProfileConfigurationService.Current.Profile.FontSize;
-            EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent_cmDirect;
 
             this.cmDirect.FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
-            EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent_cmDirect;
         }
 
-        private void EventManager_ChangeFontSizeEvent_SpeedDialContextMenu( object obj, ChangeFontSizeEventArg args )
+        private void EventManager_ChangeFontSizeEvent_Menus( object obj, ChangeFontSizeEventArg args )
         {
             this.SpeedDialContextMenu.FontSize = args.FontSize;
-        }
-
-        private void EventManager_ChangeFontWeightEvent_SpeedDialContextMenu( object obj, ChangeFontWeightEventArg args )
-        {
-            this.SpeedDialContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
-        }
-
-        private void EventManager_ChangeFontSizeEvent_cmDirect( object obj, ChangeFontSizeEventArg args )
-        {
             this.cmDirect.FontSize = args.FontSize;
         }
 
-        private void EventManager_ChangeFontWeightEvent_cmDirect( object obj, ChangeFontWeightEventArg args )
+        private void EventManager_ChangeFontWeightEvent_Menus( object obj, ChangeFontWeightEventArg args )
         {
+            this.SpeedDialContextMenu.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
             this.cmDirect.FontWeight = args.IsBold ? FontWeights.Bold : FontWeights.Normal;
         }
 
         private void C1TabItemUnloaded( object sender, RoutedEventArgs e )
         {
-            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent_SpeedDialContextMenu;
-            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent_SpeedDialContextMenu;
-            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent_cmDirect;
-            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent_cmDirect;
+            EventManager.ChangeFontSizeEvent -= EventManager_ChangeFontSizeEvent_Menus;
+            EventManager.ChangeFontWeightEvent -= EventManager_ChangeFontWeightEvent_Menus;
         }
         #endregion
 
