@@ -45,18 +45,18 @@ namespace Sytanex.TORTEDOR.Desktop
         private readonly GeolocationCollection geolocationCollection = new GeolocationCollection();
 
         /// <summary>The JTAPI version getVersions finds.</summary>
-        private string c5ab5465532d291479d17b798b08ef3ff;
-        private bool c24816b59f2e1f38b726fa6eb69b9e42f;
+        private string _jtapiVersion;
+        private bool _isOpeningOptions;
 
         // The Dock and DockMode of the zones before the vertical view moved them.
-        private C1.WPF.Dock cb21288eccc512849fecabdb18c798c78;
-        private DockMode c57e722ac54551f76009d5ebcf007f8da;
-        private C1.WPF.Dock ce4d400d0740999fa7afeb52a97a99152;
-        private DockMode c35770b89d70eb351529d3087918429ca;
-        private C1.WPF.Dock cbd8a2f9c842fc59953ac8d2ebc3f336a;
-        private DockMode ce3d68adb16c696d9b10b0960a59542d5;
-        private C1.WPF.Dock cdf9a82507b89527d2eaac56696952bd9;
-        private DockMode cbe98126a81f043724c744fedbe3536f4;
+        private C1.WPF.Dock _optionsTabsDockBeforeVertical;
+        private DockMode _optionsTabsModeBeforeVertical;
+        private C1.WPF.Dock _monitorTabsDockBeforeVertical;
+        private DockMode _monitorTabsModeBeforeVertical;
+        private C1.WPF.Dock _statusTabsDockBeforeVertical;
+        private DockMode _statusTabsModeBeforeVertical;
+        private C1.WPF.Dock _rightTabsDockBeforeVertical;
+        private DockMode _rightTabsModeBeforeVertical;
 
         // The Dock and DockMode of the zones before InicializateZones placed them.
         private C1.WPF.Dock _leftOperatorOptionsTabsDock;
@@ -88,7 +88,7 @@ namespace Sytanex.TORTEDOR.Desktop
         private string _monitoringStatus;
 
         /// <summary>The phone image the flashing one replaces.</summary>
-        private ImageSource cc6472d9ad5eda8185d2aa90a04f7362d;
+        private ImageSource _storedPhoneImage;
 
         /// <summary>The call-log tab the grouping applies to; none is chosen.</summary>
         private FrameworkElement _activeTabItem;
@@ -276,21 +276,21 @@ namespace Sytanex.TORTEDOR.Desktop
         /// <summary>
         /// A start-up step run on the UI thread; nothing tells its job, so it does nothing.
         /// </summary>
-        private static void c6f6025cc4db0693cb75fad6190de906b()
+        private static void WarmUpConsoleInitialization()
         {
         }
 
         /// <summary>
         /// A start-up step run on the UI thread; nothing tells its job, so it does nothing.
         /// </summary>
-        private static void c39106741b809c891704fd3e00fbdf4f7()
+        private static void OnConsoleServicesInitialized()
         {
         }
 
         /// <summary>
         /// Before another try at the connection; the try itself tests it again.
         /// </summary>
-        private void c7cc83dfc9e1293fbe23e96dc6716f7c7()
+        private void PrepareConnectionRetry()
         {
         }
 
@@ -314,7 +314,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// <summary>
         /// The Options menu opens the options behind the configuration password.
         /// </summary>
-        private void LeftAlignMenuClick()
+        private void ShowOptions()
         {
             CheckProfilePassword();
         }
@@ -420,7 +420,7 @@ namespace Sytanex.TORTEDOR.Desktop
         private void ApplyConnectionStatus(string state, StringBuilder details)
         {
             WindowStatusText = state;
-            cc73756ff4865027045a872bf0a59162a.ToolTip = details.ToString();
+            phoneImage.ToolTip = details.ToString();
         }
 
         #endregion

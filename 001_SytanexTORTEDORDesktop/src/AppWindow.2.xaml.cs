@@ -364,11 +364,11 @@ namespace Sytanex.TORTEDOR.Desktop
             menuItemCheckForUpdate.IsEnabled = false;
         }
 
-        private void UpdateDebugMode(Profile obsahe)
+        private void UpdateDebugMode(Profile profile)
         {
             try
             {
-                if (!obsahe.IsDebugMode)
+                if (!profile.IsDebugMode)
                 {
                     lock (this)
                     {

@@ -25,7 +25,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             // The configured JTAPI version is the fallback. It stays in place when CUCM returns
             // null, returns an empty list or throws.
-            c5ab5465532d291479d17b798b08ef3ff = ApplicationConfigurationService.Current.JtapiVersion;
+            _jtapiVersion = ApplicationConfigurationService.Current.JtapiVersion;
             try
             {
                 string[] versions = CUCMInfoService.GetCUCMVersion();
@@ -35,7 +35,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 }
                 else if (versions.Length > 0)
                 {
-                    c5ab5465532d291479d17b798b08ef3ff = CUCMInfoService.GetJTAPIVersion();
+                    _jtapiVersion = CUCMInfoService.GetJTAPIVersion();
                 }
                 else
                 {
@@ -61,10 +61,10 @@ namespace Sytanex.TORTEDOR.Desktop
         }
         private void mnuItemOptions_Click(object sender, EventArgs e)
         {
-            // The field is raised around LeftAlignMenuClick and lowered after it returns.
-            c24816b59f2e1f38b726fa6eb69b9e42f = true;
-            LeftAlignMenuClick();
-            c24816b59f2e1f38b726fa6eb69b9e42f = false;
+            // The field is raised around ShowOptions and lowered after it returns.
+            _isOpeningOptions = true;
+            ShowOptions();
+            _isOpeningOptions = false;
         }
         private void menuItemPreferences_Click(object sender, EventArgs e)
         {
@@ -108,11 +108,11 @@ namespace Sytanex.TORTEDOR.Desktop
             // time.
             if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
             {
-                this.cc32cff7dcc7061d590946556bd11396d.Visibility = Visibility.Visible;
+                this.menuItemDiagnostics.Visibility = Visibility.Visible;
             }
             else
             {
-                this.cc32cff7dcc7061d590946556bd11396d.Visibility = Visibility.Collapsed;
+                this.menuItemDiagnostics.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -632,23 +632,23 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             // The previous Dock and DockMode of each control are saved before moving it to the
             // bottom. Calling this twice overwrites the saved values with Bottom and Docked.
-            cb21288eccc512849fecabdb18c798c78 = this.ZoneLeftOperatorOptionsTabs.Dock;
-            c57e722ac54551f76009d5ebcf007f8da = this.ZoneLeftOperatorOptionsTabs.DockMode;
+            _optionsTabsDockBeforeVertical = this.ZoneLeftOperatorOptionsTabs.Dock;
+            _optionsTabsModeBeforeVertical = this.ZoneLeftOperatorOptionsTabs.DockMode;
             this.ZoneLeftOperatorOptionsTabs.Dock = C1.WPF.Dock.Bottom;
             this.ZoneLeftOperatorOptionsTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            ce4d400d0740999fa7afeb52a97a99152 = this.ZoneLeftOperatorMonitorTabs.Dock;
-            c35770b89d70eb351529d3087918429ca = this.ZoneLeftOperatorMonitorTabs.DockMode;
+            _monitorTabsDockBeforeVertical = this.ZoneLeftOperatorMonitorTabs.Dock;
+            _monitorTabsModeBeforeVertical = this.ZoneLeftOperatorMonitorTabs.DockMode;
             this.ZoneLeftOperatorMonitorTabs.Dock = C1.WPF.Dock.Bottom;
             this.ZoneLeftOperatorMonitorTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            cbd8a2f9c842fc59953ac8d2ebc3f336a = this.ZoneLeftOperatorStatusTabs.Dock;
-            ce3d68adb16c696d9b10b0960a59542d5 = this.ZoneLeftOperatorStatusTabs.DockMode;
+            _statusTabsDockBeforeVertical = this.ZoneLeftOperatorStatusTabs.Dock;
+            _statusTabsModeBeforeVertical = this.ZoneLeftOperatorStatusTabs.DockMode;
             this.ZoneLeftOperatorStatusTabs.Dock = C1.WPF.Dock.Bottom;
             this.ZoneLeftOperatorStatusTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            cdf9a82507b89527d2eaac56696952bd9 = this.ZoneRightOperatorTabs.Dock;
-            cbe98126a81f043724c744fedbe3536f4 = this.ZoneRightOperatorTabs.DockMode;
+            _rightTabsDockBeforeVertical = this.ZoneRightOperatorTabs.Dock;
+            _rightTabsModeBeforeVertical = this.ZoneRightOperatorTabs.DockMode;
             this.ZoneRightOperatorTabs.Dock = C1.WPF.Dock.Bottom;
             this.ZoneRightOperatorTabs.DockMode = C1.WPF.Docking.DockMode.Docked;
         }

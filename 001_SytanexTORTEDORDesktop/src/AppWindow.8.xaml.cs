@@ -116,7 +116,7 @@ namespace Sytanex.TORTEDOR.Desktop
                         bool? retry = this.ShowValidateMessage("App", LanguageService.Current.MainWindowStatusCannotCommunicate, true);
                         if (retry == true)
                         {
-                            this.c7cc83dfc9e1293fbe23e96dc6716f7c7();
+                            this.PrepareConnectionRetry();
                         }
                         else
                         {
@@ -136,7 +136,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     bool? retry = this.ShowValidateMessage("App", LanguageService.Current.MainWindowStatusCannotCommunicate, true);
                     if (retry == true)
                     {
-                        this.c7cc83dfc9e1293fbe23e96dc6716f7c7();
+                        this.PrepareConnectionRetry();
                     }
                     else
                     {
@@ -153,7 +153,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 ProfileConfigurationService.Current.Profile.DirectoryLookupRules = CUCMInfoService.Instance.GetDialRules(CUCMInfoService.DialRuleType.DIRECTORY_RULE);
             }
             Logger.Log("Warming up console initialization logic.", Logger.LEVEL.INFO);
-            Application.Current.Dispatcher.Invoke(new Action(c6f6025cc4db0693cb75fad6190de906b));
+            Application.Current.Dispatcher.Invoke(new Action(WarmUpConsoleInitialization));
             if (ProfileConfigurationService.Current.Profile.IsConsoleManegedByServer)
             {
                 await SharedNoteService.Instance().SharedNotesStartup();
@@ -175,7 +175,7 @@ namespace Sytanex.TORTEDOR.Desktop
             CallForwardStatusBG.Current.Init();
             Logger.Log("Initializing logging service.", Logger.LEVEL.INFO);
             LogFilePackageService.Current.Init(ApplicationConfigurationService.Current.LocalDataDirectory);
-            Application.Current.Dispatcher.Invoke(new Action(c39106741b809c891704fd3e00fbdf4f7));
+            Application.Current.Dispatcher.Invoke(new Action(OnConsoleServicesInitialized));
             await this.SetSpeedDials();
             // After the speed-dial tabs registered their columns, so their Exchange column is found too.
             Application.Current.Dispatcher.Invoke(new Action(SetDirectoryColumnsVisibility));
@@ -260,18 +260,18 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             // A clone of the current image is kept so that RestorePhoneImage can put it back after
             // the flash image replaces it.
-            this.cc6472d9ad5eda8185d2aa90a04f7362d = this.cc73756ff4865027045a872bf0a59162a.Source.Clone();
+            this._storedPhoneImage = this.phoneImage.Source.Clone();
         }
 
         private void ShowFlashingPhoneImage()
         {
             // The pack URI loads an image built into the application as a resource.
-            this.cc73756ff4865027045a872bf0a59162a.Source = BitmapFrame.Create(new Uri("pack://application:,,,/Images/phone-flash-48.png"));
+            this.phoneImage.Source = BitmapFrame.Create(new Uri("pack://application:,,,/Images/phone-flash-48.png"));
         }
 
         private void RestorePhoneImage()
         {
-            this.cc73756ff4865027045a872bf0a59162a.Source = this.cc6472d9ad5eda8185d2aa90a04f7362d;
+            this.phoneImage.Source = this._storedPhoneImage;
         }
 
         #endregion
