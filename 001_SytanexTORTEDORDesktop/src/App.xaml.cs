@@ -70,7 +70,6 @@ namespace Sytanex.TORTEDOR.Desktop
             try
             {
                 RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly;
-                RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly;
                 UpdateLogDebugMode(ProfileConfigurationService.Current.Profile);
             }
             catch (Exception ex)
@@ -304,7 +303,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     }
                     else if (!string.IsNullOrEmpty(lMail))
                     {
-                        var lFailedResult = CustomMessageBox.Show(string.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, ApplicationConfigurationService.Current.LocalDataDirectory, lMail));
+                        CustomMessageBox.Show(string.Format(LanguageService.Current.LogFilePackageServiceMessagePackageFailed, ApplicationConfigurationService.Current.LocalDataDirectory, lMail));
                     }
 
                     Logger.Log(@"TORTEDOR Desktop version " + Extensions.Extensions.GetApplicationVersion() + @" stopped", Logger.LEVEL.Debug);
