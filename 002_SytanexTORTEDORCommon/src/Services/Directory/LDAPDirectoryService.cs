@@ -77,7 +77,7 @@ namespace Sytanex.TORTEDOR.Services.Directory
             return new DirectoryEntry(ConnectionString,
                 string.IsNullOrEmpty(UserName) ? null : UserName,
                 string.IsNullOrEmpty(Password) ? null : Password,
-                (AuthenticationTypes)(AuthenticationType ?? 1));
+                (AuthenticationTypes)(AuthenticationType ?? (int)AuthenticationTypes.Secure));
         }
     }
 }
