@@ -403,7 +403,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             SelectFirstNoteEvent?.Invoke(null, EventArgs.Empty);
         }
 
-        // Issues 5 and 7 (call panels): call history, toolbar refresh, messages
+        // Call panels: call history, toolbar refresh, messages
         public static event EventHandler UpdateToolbarEvent;
         public static event EventHandler<CustomErrorEventArg> CustomErrorMessage;
 
@@ -437,7 +437,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             return history;
         }
 
-        // Issue 6: AXL
+        // AXL
         public static event EventHandler AxlConnectionFailedEvent;
 
         /// <summary>Tells the main window that the call manager's AXL service could not be used.</summary>
@@ -446,7 +446,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             AxlConnectionFailedEvent?.Invoke(null, EventArgs.Empty);
         }
 
-        // Speed dials (issue 8)
+        // Speed dials
         public static event EventHandler<DirectoryGridUpdateEventArg> SpeedDialGridUpdateEvent;
         public static event EventHandler<SearchBehaviorEventArgs> SearchBehaviorEvent;
         public static event EventHandler<SpeedDialRemoteImportEventArg> SpeedDialRemoteImportEventHandler;
@@ -521,7 +521,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             ViewModels.Entities.SpeedDials.SpeedDialCollection.GetInstance().SetCallForward(number, state, destination);
         }
 
-        // Issue 5: main-window events
+        // Main-window events
         public static event EventHandler ClearDialBoxEvent;
         public static event EventHandler UpdateStatusEvent;
         public static event EventHandler<ConfigurationChangedEventArg> ConfigurationChangedEvent;
@@ -593,7 +593,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             ChangeLineColorPopupWindowEvent?.Invoke(null, new GenericEventArg<Line>(line));
         }
 
-        // Issue 11: management server updates
+        // Management server updates
         public static event EventHandler<UpdateInfoEventArg> UpdateAvailableEvent;
 
         /// <summary>Tells what the management server offers as the newest version.</summary>
@@ -602,7 +602,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             UpdateAvailableEvent?.Invoke(null, updateInfo);
         }
 
-        // Issue 10: options pages
+        // Options pages
         public static event EventHandler<CustomDataChangedEventArg> CustomDataChangedEvent;
 
         /// <summary>Tells whether the named options page holds changed data.</summary>
@@ -611,7 +611,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             CustomDataChangedEvent?.Invoke(null, new CustomDataChangedEventArg { Name = name, IsChanged = isChanged });
         }
 
-        // Issue 9: directory, its columns and options, Exchange presence
+        // Directory, its columns and options, Exchange presence
         public static event EventHandler<DirectoryGridUpdateEventArg> DirectoryGridUpdateEvent;
         /// <summary>The directory service (the sender) has read its source.</summary>
         public static event EventHandler RefreshDirectoryDone;
@@ -651,7 +651,7 @@ namespace Sytanex.TORTEDOR.EventManagers.Classes
             NotesListPopWindowEvent?.Invoke(null, new NotesListPopWindowEventArg { Number = number, NotesType = notesType });
         }
 
-        // Issue 13: the main window's options flow
+        // The main window's options flow
         /// <summary>The hunt-group log-in refresh is to run (true) or pause (false).</summary>
         public static event EventHandler<GenericEventArg<bool>> HuntLogTimerEvent;
         /// <summary>The hunt-group log-in button is to be hidden (true) or shown (false).</summary>
