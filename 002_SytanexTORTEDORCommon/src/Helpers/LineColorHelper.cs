@@ -144,7 +144,7 @@ namespace Sytanex.TORTEDOR.Common.Helpers
                 // A value longer than 7 characters is taken as "#AARRGGBB"; removing the two alpha
                 // digits gives "#RRGGBB", e.g. "#FFFFABA5" becomes "#FFABA5", the form stored in
                 // the tables.
-                color = color.ToString().Remove(1, 2);
+                color = color.Remove(1, 2);
             }
 
             int colorNumber = 0;
