@@ -69,7 +69,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         private void WindowLoaded ( object sender, RoutedEventArgs e )
         {
-            FontSize = (double) ProfileConfigurationService.Current.Profile.FontSize;
+            FontSize = ProfileConfigurationService.Current.Profile.FontSize;
             EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
@@ -78,7 +78,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         private void EventManager_ChangeFontSizeEvent ( object obj, ChangeFontSizeEventArg args )
         {
-            this.FontSize = (double)args.FontSize;
+            this.FontSize = args.FontSize;
         }
 
         private void EventManager_ChangeFontWeightEvent ( object obj, ChangeFontWeightEventArg args )
