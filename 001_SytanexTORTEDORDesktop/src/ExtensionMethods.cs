@@ -12,8 +12,7 @@ namespace Sytanex.TORTEDOR.Desktop
         internal static ImageSource ToImageSource(this Icon icon)
         {
             // Int32Rect.Empty converts the whole icon. The handle stays owned by the Icon.
-            ImageSource imageSource = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-            return imageSource;
+            return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
         }
 
         internal static string EnsureForwardSlash(this string url)

@@ -153,7 +153,7 @@ namespace Sytanex.TORTEDOR.Desktop
             process.ErrorDataReceived += new System.Diagnostics.DataReceivedEventHandler((sender, eventArgs) => { });
             process.OutputDataReceived += new System.Diagnostics.DataReceivedEventHandler((sender, eventArgs) => { });
             process.EnableRaisingEvents = true;
-            bool result = process.Start();
+            process.Start();
             // Asynchronous reading can begin only after Start, and the handlers above must already
             // be attached.
             process.BeginOutputReadLine();

@@ -33,7 +33,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             InitializeComponent();
             this.Icon = GenericHelper.GetWinIcon();
             this.profile = profile;
-            bool b = txtUsername.Focus();
+            txtUsername.Focus();
 
             
 

@@ -76,12 +76,12 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         private void Network_GotFocus(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult result = MessageBox.Show(MetaData.Network.ReconnectToUseNewSettings);
+            MessageBox.Show(MetaData.Network.ReconnectToUseNewSettings);
         }
 
         private void JTAPI_GotFocus(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult result = MessageBox.Show(MetaData.Network.ProgramJtapiCompleteSettings);
+            MessageBox.Show(MetaData.Network.ProgramJtapiCompleteSettings);
         }
 
         #endregion

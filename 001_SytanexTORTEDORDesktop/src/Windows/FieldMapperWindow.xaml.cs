@@ -60,7 +60,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         private void FieldMappingCheckEvent(object sender, FieldMappingsCheckEventArg fieldMappingsCheckEventArg)
         {
-            var result = CustomMessageBox.Show(fieldMappingsCheckEventArg.Message);
+            CustomMessageBox.Show(fieldMappingsCheckEventArg.Message);
         }
 
         
@@ -72,7 +72,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // sets DialogResult, which ends the modal ShowDialog call.
             if (mDataContext.IsManadatoryViolated())
             {
-                var result = CustomMessageBox.Show(mDataContext.ErrorString);
+                CustomMessageBox.Show(mDataContext.ErrorString);
                 return;
             }
 

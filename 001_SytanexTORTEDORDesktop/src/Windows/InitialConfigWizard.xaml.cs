@@ -260,7 +260,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 // this step and the profile is not saved.
                 try
                 {
-                    string result = AxlService.Instance.GetValidCucm(cucm1, cucm2, cucm3, cucmUsername, cucmPassword);
+                    AxlService.Instance.GetValidCucm(cucm1, cucm2, cucm3, cucmUsername, cucmPassword);
                 }
                 catch (Exception ex)
                 {
@@ -270,7 +270,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
                 try
                 {
-                    string result = AxlService.Instance.GetValidAxl(axlIp1, axlIp2, axlIp3, ucmUsername, ucmPassword);
+                    AxlService.Instance.GetValidAxl(axlIp1, axlIp2, axlIp3, ucmUsername, ucmPassword);
                 }
                 catch (Exception ex)
                 {
@@ -307,8 +307,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // The owner keeps the message over the wizard. ShowDialog blocks until it is
             // dismissed, after which the caller returns and stays on the step.
             messageDialog.Owner = this;
-            var isactivated = messageDialog.Activate();
-            var isFocussed = messageDialog.Focus();
+            messageDialog.Activate();
+            messageDialog.Focus();
             messageDialog.ShowDialog();
         }
 

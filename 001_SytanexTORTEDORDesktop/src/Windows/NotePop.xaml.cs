@@ -214,7 +214,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             EventManager.ChangeFontWeightEvent += EventManager_ChangeFontWeightEvent;
 
             // Focus goes to the text box so typing starts at once.
-            var focus = CommentsBox.Focus();
+            CommentsBox.Focus();
         }
 
         private void EventManager_ChangeFontSizeEvent(object obj, ChangeFontSizeEventArg args) {

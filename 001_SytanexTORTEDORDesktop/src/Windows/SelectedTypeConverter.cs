@@ -29,9 +29,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             types.Add("Dokaz SMIT");
             types.Add("Sto");
             types.Add("Preuzet aud");
-            var observableCollection = types;
 
-            return observableCollection.IndexOf(value.ToString()) >= 0 ? observableCollection.IndexOf(value.ToString()) : 0;
+            return types.IndexOf(value.ToString()) >= 0 ? types.IndexOf(value.ToString()) : 0;
         }
         /// <summary>
         /// Passes the value back unchanged; an index is not mapped back to its string.
