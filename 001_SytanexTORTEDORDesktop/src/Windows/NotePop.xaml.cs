@@ -227,7 +227,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 : FontWeights.Normal;
         }
 
-        private void BtnDeleteMouseLeftButtonDown(object sender, RoutedEventArgs routedEventArgs) {
+        private void BtnDeleteClick(object sender, RoutedEventArgs routedEventArgs) {
             // The empty text is what Save writes, so the stored note becomes empty rather than
             // removed.
             CommentsBox.Text = "";
@@ -239,7 +239,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             NotePopWindow = null;
         }
 
-        private void BtnSaveMouseLeftButtonDown(object sender, RoutedEventArgs routedEventArgs) {
+        private void BtnSaveClick(object sender, RoutedEventArgs routedEventArgs) {
             //save and close
             if (!Save())
                 return;

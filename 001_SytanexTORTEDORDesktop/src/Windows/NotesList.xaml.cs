@@ -227,7 +227,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
-        private void MenuItem_Click_1(object sender, RoutedEventArgs e)
+        private void DeleteMenuItem_Click(object sender, RoutedEventArgs e)
         {
             var selectedNote = this.NotesListView.SelectedItem as NoteListListViewItem;
             // selectedNote is null when nothing is selected or the item is not a

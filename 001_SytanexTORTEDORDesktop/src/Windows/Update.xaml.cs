@@ -61,7 +61,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         /// <summary>
         /// Handler for the Close button.
         /// </summary>
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
         }
@@ -69,7 +69,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         /// <summary>
         /// Handler for the Download button.
         /// </summary>
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void DownloadButton_Click(object sender, RoutedEventArgs e)
         {
             updateDataContext.DownloadUpdate();
         }
