@@ -59,9 +59,9 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             }
         }
 
-        private void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeFontSizeEventArg)
+        private void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeThemeEventArgs)
         {
-            SetImageForTheme(changeFontSizeEventArg.ThemeName);
+            SetImageForTheme(changeThemeEventArgs.ThemeName);
         }
 
         private void ReloadLicenseInformationEvet(object sender, EventArgs e)

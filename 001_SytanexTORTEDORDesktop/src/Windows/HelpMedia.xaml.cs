@@ -29,8 +29,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 var appLogo = ApplicationConfigurationService.Current.AppLogo;
                 if (!string.IsNullOrEmpty(appLogo))
                 {
-                    var u = new Uri(appLogo, UriKind.RelativeOrAbsolute);
-                    Icon = System.Windows.Media.Imaging.BitmapFrame.Create(u);
+                    var appLogoUri = new Uri(appLogo, UriKind.RelativeOrAbsolute);
+                    Icon = System.Windows.Media.Imaging.BitmapFrame.Create(appLogoUri);
                 }
             }
             catch (Exception e)
@@ -41,11 +41,11 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             var trainingVideo = ApplicationConfigurationService.Current.TrainingVideo;
             // Only an absolute address is played; an empty, relative or malformed value shows the
             // window's own text instead.
-            Uri project;
-            if (Uri.TryCreate(trainingVideo, UriKind.Absolute, out project))
+            Uri trainingVideoUri;
+            if (Uri.TryCreate(trainingVideo, UriKind.Absolute, out trainingVideoUri))
             {
                 wbMain.Visibility = Visibility.Visible;
-                wbMain.Navigate(project);
+                wbMain.Navigate(trainingVideoUri);
             }
             else
             {

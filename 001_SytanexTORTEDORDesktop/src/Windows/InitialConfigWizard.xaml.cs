@@ -399,15 +399,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
             // Builds a file URI from the executable's folder and the configured help path.
-            string helpMessage = @"file:///" + Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), ApplicationConfigurationService.Current.HelpContent);
+            string helpUrl = @"file:///" + Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), ApplicationConfigurationService.Current.HelpContent);
             try
             {
-                Help.ShowHelp(null, helpMessage);
+                Help.ShowHelp(null, helpUrl);
             }
             catch (Exception)
             {
-                Logger.Log("can't Open " + helpMessage, Logger.LEVEL.ERROR);
-                Sytanex.TORTEDOR.EventManagers.Classes.EventManager.ShowCustomErrorMessage(LanguageService.Current.InitialConfigWizardHelpOpenMessage + helpMessage, LanguageService.Current.InitialConfigWizardHelpOpenTitle);
+                Logger.Log("can't Open " + helpUrl, Logger.LEVEL.ERROR);
+                Sytanex.TORTEDOR.EventManagers.Classes.EventManager.ShowCustomErrorMessage(LanguageService.Current.InitialConfigWizardHelpOpenMessage + helpUrl, LanguageService.Current.InitialConfigWizardHelpOpenTitle);
             }
         }
         #endregion

@@ -88,7 +88,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         /// <summary>
         /// Compares the credentials with the ones stored in the current profile
         /// </summary>
-        private void CheckIfCucmCredentialsAreValid(string nickname, string password)
+        private void CheckIfCucmCredentialsAreValid(string username, string password)
         {
             var currentProfile = ProfileConfigurationService.Current.Profile;
             // No loaded profile counts as invalid rather than failing.
@@ -98,7 +98,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 return;
             }
             // Exact, case-sensitive comparison with the user and password stored in the profile.
-            this.ValidCredentials = currentProfile.CUCMAppUser == nickname
+            this.ValidCredentials = currentProfile.CUCMAppUser == username
                                     && currentProfile.CUCMAppPassword == password;
         }
 
@@ -159,9 +159,9 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         {
             // Input is trimmed only for this check; the CucmUsername and CucmPassword properties
             // return the untrimmed text.
-            var nickname = this.txtCucmUsername.Text.Trim();
+            var username = this.txtCucmUsername.Text.Trim();
             var password = this.txtCucmPassword.Password.Trim();
-            this.IsValidCredentials(nickname, password);
+            this.IsValidCredentials(username, password);
             // A failed check also locks both boxes again, so a previous success is not carried
             // over.
             this.txtNewConfigPasswordConfirm.IsEnabled = this.txtNewConfigPassword.IsEnabled = this.ValidCredentials;
