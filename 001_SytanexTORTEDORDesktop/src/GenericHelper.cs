@@ -93,8 +93,8 @@ namespace Sytanex.TORTEDOR.Desktop
             //Display the path to the system folder
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_WINDOWS_FOLDER + Environment.GetFolderPath(Environment.SpecialFolder.System));
             // Get the logical drives
-            string[] arrayOfString = Environment.GetLogicalDrives();
-            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_WINDOWS_DRIVE + string.Join(Sytanex.TORTEDOR.Common.Constants.Config.COMMA_DELIMITER, arrayOfString));
+            string[] logicalDrives = Environment.GetLogicalDrives();
+            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_WINDOWS_DRIVE + string.Join(Sytanex.TORTEDOR.Common.Constants.Config.COMMA_DELIMITER, logicalDrives));
 
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.SPACE_SEPARATOR);
         }
@@ -108,7 +108,7 @@ namespace Sytanex.TORTEDOR.Desktop
             IPGlobalProperties ipGlobalProperties = IPGlobalProperties.GetIPGlobalProperties();
             //Getting all available IP Address
             var allipEndPoints = ipGlobalProperties.GetActiveTcpListeners().OrderBy(x => x.Port);
-            var availableEndPoints = allipEndPoints.Where(IPEndPoint => IPEndPoint.Port >= 80 && IPEndPoint.Port <= 9000);
+            var availableEndPoints = allipEndPoints.Where(endPoint => endPoint.Port >= 80 && endPoint.Port <= 9000);
             // The same port can be listed once per address, for example on IPv4 and IPv6. Without
             // Distinct, the second copy would end the walk below early.
             var ports = availableEndPoints.Select(x => x.Port).ToArray().Distinct();
@@ -135,18 +135,18 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         public static void GetNetStat()
         {
-            System.Diagnostics.ProcessStartInfo startInfo1 = new System.Diagnostics.ProcessStartInfo
+            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo
             {
                 FileName = Constants.Process.PROCESS_CMD
             };
-            startInfo1.RedirectStandardOutput = true;
-            startInfo1.RedirectStandardError = true;
-            startInfo1.RedirectStandardInput = true;
-            startInfo1.UseShellExecute = false;
-            startInfo1.CreateNoWindow = true;
+            startInfo.RedirectStandardOutput = true;
+            startInfo.RedirectStandardError = true;
+            startInfo.RedirectStandardInput = true;
+            startInfo.UseShellExecute = false;
+            startInfo.CreateNoWindow = true;
             System.Diagnostics.Process process = new System.Diagnostics.Process
             {
-                StartInfo = startInfo1
+                StartInfo = startInfo
             };
             // Both streams are read and thrown away. Reading them keeps the child process from
             // stalling on a full pipe.

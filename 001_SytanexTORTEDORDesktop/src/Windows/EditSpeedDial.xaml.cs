@@ -42,21 +42,21 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             TxtName.Focus();
         }
 
-        public EditSpeedDial(EditSpeedDialEventArgs EditSpeedDialEventArg)
+        public EditSpeedDial(EditSpeedDialEventArgs editSpeedDialEventArg)
         {
             InitializeComponent();
             Icon = GenericHelper.GetWinIcon();
             DataContext = _searchDataContext;
             TxtName.Focus();
-            _editSpeedDialEventArgs = EditSpeedDialEventArg;
+            _editSpeedDialEventArgs = editSpeedDialEventArg;
 
-            SpeedDialDisplayName = EditSpeedDialEventArg.SpeedDial.DisplayName;
-            SpeedDialName = EditSpeedDialEventArg.SpeedDial.Name;
+            SpeedDialDisplayName = editSpeedDialEventArg.SpeedDial.DisplayName;
+            SpeedDialName = editSpeedDialEventArg.SpeedDial.Name;
             // Number is read through the MonitoredPoint cast, which throws InvalidCastException if
             // the speed dial is not a MonitoredPoint.
-            SpeedDialNumber = ((MonitoredPoint)EditSpeedDialEventArg.SpeedDial).Number;
-            SpeedDialEmail = EditSpeedDialEventArg.SpeedDial.Email;
-            SpeedDialDepartment = EditSpeedDialEventArg.SpeedDial.Department;
+            SpeedDialNumber = ((MonitoredPoint)editSpeedDialEventArg.SpeedDial).Number;
+            SpeedDialEmail = editSpeedDialEventArg.SpeedDial.Email;
+            SpeedDialDepartment = editSpeedDialEventArg.SpeedDial.Department;
             // Runs a search with the pre-filled name, number and e-mail so the list shows matches
             // before the user types anything.
             _searchDataContext.Search(SpeedDialName, SpeedDialNumber, SpeedDialEmail);

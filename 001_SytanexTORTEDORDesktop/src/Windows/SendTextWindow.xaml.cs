@@ -53,15 +53,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // and MessageTitle remain readable after Close.
             Close ();
 
-            Line select_line = EventManager.GetSelectedLine ();
+            Line selectedLine = EventManager.GetSelectedLine ();
 
             // With no selected line the message is dropped without any notice.
-            if ( select_line == null )
+            if ( selectedLine == null )
                 return;
 
             // The partition is read from the line selected at send time, not when the dialog
             // opened.
-            CUCMCommandManager.SendText ( Text, MessageTitle, MAC, select_line.PartitionName );
+            CUCMCommandManager.SendText ( Text, MessageTitle, MAC, selectedLine.PartitionName );
 
             // Title, built in the constructor from the recipient name, serves as the caption.
             EventManager.ShowCustomErrorMessage ( LanguageService.Current.SendTextWindowSendMessage, Title, null );
