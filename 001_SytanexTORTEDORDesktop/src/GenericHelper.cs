@@ -50,7 +50,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             string strEnvironmentDetails;
             // Let's print all the environment related details on the running application base server
-            string System_Environment_NewLine = Environment.NewLine;
+            string newLine = Environment.NewLine;
 
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.ENVIRONMENT_DETAILS_OF_RUNNING_APP);
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.ENVIRONMENT_VAR_COMMAND_LINE + Environment.CommandLine);
@@ -78,9 +78,9 @@ namespace Sytanex.TORTEDOR.Desktop
             string str = "%SystemRoot%";
             // If SystemRoot is not defined, the text comes back unchanged as "%SystemRoot%".
             strEnvironmentDetails = System.Environment.ExpandEnvironmentVariables(str);
-            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.EXPANDED_ENVIRONMENT_VAR + System_Environment_NewLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + strEnvironmentDetails);
+            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.EXPANDED_ENVIRONMENT_VAR + newLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + strEnvironmentDetails);
             // Get the system root environment varaible
-            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_ROOT_ENVIRONMENT_VAR + System_Environment_NewLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + "%SystemRoot% = " + Environment.GetEnvironmentVariable("SystemRoot"));
+            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_ROOT_ENVIRONMENT_VAR + newLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + "%SystemRoot% = " + Environment.GetEnvironmentVariable("SystemRoot"));
 
             // The environment block comes back as a hashtable, so the order of the logged lines is
             // not fixed from run to run.
