@@ -50,7 +50,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             string strEnvironmentDetails;
             // Let's print all the environment related details on the running application base server
-            string System_Environment_NewLine = Environment.NewLine;
+            string newLine = Environment.NewLine;
 
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.ENVIRONMENT_DETAILS_OF_RUNNING_APP);
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.ENVIRONMENT_VAR_COMMAND_LINE + Environment.CommandLine);
@@ -78,9 +78,9 @@ namespace Sytanex.TORTEDOR.Desktop
             string str = "%SystemRoot%";
             // If SystemRoot is not defined, the text comes back unchanged as "%SystemRoot%".
             strEnvironmentDetails = System.Environment.ExpandEnvironmentVariables(str);
-            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.EXPANDED_ENVIRONMENT_VAR + System_Environment_NewLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + strEnvironmentDetails);
+            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.EXPANDED_ENVIRONMENT_VAR + newLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + strEnvironmentDetails);
             // Get the system root environment varaible
-            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_ROOT_ENVIRONMENT_VAR + System_Environment_NewLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + "%SystemRoot% = " + Environment.GetEnvironmentVariable("SystemRoot"));
+            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_ROOT_ENVIRONMENT_VAR + newLine + Sytanex.TORTEDOR.Common.Constants.Initialization.BLANK_SPACE + "%SystemRoot% = " + Environment.GetEnvironmentVariable("SystemRoot"));
 
             // The environment block comes back as a hashtable, so the order of the logged lines is
             // not fixed from run to run.
@@ -93,8 +93,8 @@ namespace Sytanex.TORTEDOR.Desktop
             //Display the path to the system folder
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_WINDOWS_FOLDER + Environment.GetFolderPath(Environment.SpecialFolder.System));
             // Get the logical drives
-            string[] arrayOfString = Environment.GetLogicalDrives();
-            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_WINDOWS_DRIVE + string.Join(Sytanex.TORTEDOR.Common.Constants.Config.COMMA_DELIMITER, arrayOfString));
+            string[] logicalDrives = Environment.GetLogicalDrives();
+            Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.CURRENT_WINDOWS_DRIVE + string.Join(Sytanex.TORTEDOR.Common.Constants.Config.COMMA_DELIMITER, logicalDrives));
 
             Logger.Log(Sytanex.TORTEDOR.Common.Constants.Log.SPACE_SEPARATOR);
         }
@@ -108,7 +108,7 @@ namespace Sytanex.TORTEDOR.Desktop
             IPGlobalProperties ipGlobalProperties = IPGlobalProperties.GetIPGlobalProperties();
             //Getting all available IP Address
             var allipEndPoints = ipGlobalProperties.GetActiveTcpListeners().OrderBy(x => x.Port);
-            var availableEndPoints = allipEndPoints.Where(IPEndPoint => IPEndPoint.Port >= 80 && IPEndPoint.Port <= 9000);
+            var availableEndPoints = allipEndPoints.Where(endPoint => endPoint.Port >= 80 && endPoint.Port <= 9000);
             // The same port can be listed once per address, for example on IPv4 and IPv6. Without
             // Distinct, the second copy would end the walk below early.
             var ports = availableEndPoints.Select(x => x.Port).ToArray().Distinct();
@@ -135,25 +135,25 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         public static void GetNetStat()
         {
-            System.Diagnostics.ProcessStartInfo startInfo1 = new System.Diagnostics.ProcessStartInfo
+            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo
             {
                 FileName = Constants.Process.PROCESS_CMD
             };
-            startInfo1.RedirectStandardOutput = true;
-            startInfo1.RedirectStandardError = true;
-            startInfo1.RedirectStandardInput = true;
-            startInfo1.UseShellExecute = false;
-            startInfo1.CreateNoWindow = true;
+            startInfo.RedirectStandardOutput = true;
+            startInfo.RedirectStandardError = true;
+            startInfo.RedirectStandardInput = true;
+            startInfo.UseShellExecute = false;
+            startInfo.CreateNoWindow = true;
             System.Diagnostics.Process process = new System.Diagnostics.Process
             {
-                StartInfo = startInfo1
+                StartInfo = startInfo
             };
             // Both streams are read and thrown away. Reading them keeps the child process from
             // stalling on a full pipe.
             process.ErrorDataReceived += new System.Diagnostics.DataReceivedEventHandler((sender, eventArgs) => { });
             process.OutputDataReceived += new System.Diagnostics.DataReceivedEventHandler((sender, eventArgs) => { });
             process.EnableRaisingEvents = true;
-            bool result = process.Start();
+            process.Start();
             // Asynchronous reading can begin only after Start, and the handlers above must already
             // be attached.
             process.BeginOutputReadLine();

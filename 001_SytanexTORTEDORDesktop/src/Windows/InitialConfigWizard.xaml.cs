@@ -167,8 +167,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             QuestionLabel.Text = LanguageService.Current.InitialConfigWizardTextCallManager;
             BackBtn.IsEnabled = false;
             NextBtn.DataContext = Server.DataContext;
-            CUCMAdd1Grid.DataContext = Server.DataContext;
-            cucmAdd2Rw.DataContext = Server.DataContext;
+            ButtonsColumn.DataContext = Server.DataContext;
+            HelpColumn.DataContext = Server.DataContext;
             OkBtn.DataContext = Server.DataContext;
         }
 
@@ -260,7 +260,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                 // this step and the profile is not saved.
                 try
                 {
-                    string result = AxlService.Instance.GetValidCucm(cucm1, cucm2, cucm3, cucmUsername, cucmPassword);
+                    AxlService.Instance.GetValidCucm(cucm1, cucm2, cucm3, cucmUsername, cucmPassword);
                 }
                 catch (Exception ex)
                 {
@@ -270,7 +270,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
                 try
                 {
-                    string result = AxlService.Instance.GetValidAxl(axlIp1, axlIp2, axlIp3, ucmUsername, ucmPassword);
+                    AxlService.Instance.GetValidAxl(axlIp1, axlIp2, axlIp3, ucmUsername, ucmPassword);
                 }
                 catch (Exception ex)
                 {
@@ -307,8 +307,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // The owner keeps the message over the wizard. ShowDialog blocks until it is
             // dismissed, after which the caller returns and stays on the step.
             messageDialog.Owner = this;
-            var isactivated = messageDialog.Activate();
-            var isFocussed = messageDialog.Focus();
+            messageDialog.Activate();
+            messageDialog.Focus();
             messageDialog.ShowDialog();
         }
 
@@ -399,15 +399,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
             // Builds a file URI from the executable's folder and the configured help path.
-            string helpMessage = @"file:///" + Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), ApplicationConfigurationService.Current.HelpContent);
+            string helpUrl = @"file:///" + Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), ApplicationConfigurationService.Current.HelpContent);
             try
             {
-                Help.ShowHelp(null, helpMessage);
+                Help.ShowHelp(null, helpUrl);
             }
             catch (Exception)
             {
-                Logger.Log("can't Open " + helpMessage, Logger.LEVEL.ERROR);
-                Sytanex.TORTEDOR.EventManagers.Classes.EventManager.ShowCustomErrorMessage(LanguageService.Current.InitialConfigWizardHelpOpenMessage + helpMessage, LanguageService.Current.InitialConfigWizardHelpOpenTitle);
+                Logger.Log("can't Open " + helpUrl, Logger.LEVEL.ERROR);
+                Sytanex.TORTEDOR.EventManagers.Classes.EventManager.ShowCustomErrorMessage(LanguageService.Current.InitialConfigWizardHelpOpenMessage + helpUrl, LanguageService.Current.InitialConfigWizardHelpOpenTitle);
             }
         }
         #endregion

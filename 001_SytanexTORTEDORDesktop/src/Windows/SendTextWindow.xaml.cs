@@ -53,15 +53,15 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             // and MessageTitle remain readable after Close.
             Close ();
 
-            Line select_line = EventManager.GetSelectedLine ();
+            Line selectedLine = EventManager.GetSelectedLine ();
 
             // With no selected line the message is dropped without any notice.
-            if ( select_line == null )
+            if ( selectedLine == null )
                 return;
 
             // The partition is read from the line selected at send time, not when the dialog
             // opened.
-            CUCMCommandManager.SendText ( Text, MessageTitle, MAC, select_line.PartitionName );
+            CUCMCommandManager.SendText ( Text, MessageTitle, MAC, selectedLine.PartitionName );
 
             // Title, built in the constructor from the recipient name, serves as the caption.
             EventManager.ShowCustomErrorMessage ( LanguageService.Current.SendTextWindowSendMessage, Title, null );
@@ -69,7 +69,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         private void WindowLoaded ( object sender, RoutedEventArgs e )
         {
-            FontSize = (double) ProfileConfigurationService.Current.Profile.FontSize;
+            FontSize = ProfileConfigurationService.Current.Profile.FontSize;
             EventManager.ChangeFontSizeEvent += EventManager_ChangeFontSizeEvent;
 
             FontWeight = ProfileConfigurationService.Current.Profile.IsBoldFont ? FontWeights.Bold : FontWeights.Normal;
@@ -78,7 +78,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
 
         private void EventManager_ChangeFontSizeEvent ( object obj, ChangeFontSizeEventArg args )
         {
-            this.FontSize = (double)args.FontSize;
+            this.FontSize = args.FontSize;
         }
 
         private void EventManager_ChangeFontWeightEvent ( object obj, ChangeFontWeightEventArg args )
