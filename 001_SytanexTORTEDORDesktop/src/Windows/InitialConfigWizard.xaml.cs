@@ -167,8 +167,8 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             QuestionLabel.Text = LanguageService.Current.InitialConfigWizardTextCallManager;
             BackBtn.IsEnabled = false;
             NextBtn.DataContext = Server.DataContext;
-            ButtonsColumn.DataContext = Server.DataContext;
-            HelpColumn.DataContext = Server.DataContext;
+            CUCMAdd1Grid.DataContext = Server.DataContext;
+            cucmAdd2Rw.DataContext = Server.DataContext;
             OkBtn.DataContext = Server.DataContext;
         }
 
