@@ -275,9 +275,9 @@ namespace Sytanex.TORTEDOR.Desktop
                 dialog.Owner = this;
             // ShowDialog blocks until the operator closes the box, so validation waits on each
             // message.
-            var active = dialog.Activate();
-            var focus = dialog.Focus();
-            var showDialog = dialog.ShowDialog();
+            dialog.Activate();
+            dialog.Focus();
+            dialog.ShowDialog();
             return dialog.DialogResult;
         }
 
@@ -296,7 +296,7 @@ namespace Sytanex.TORTEDOR.Desktop
             if (!JavaLauncher.GetJTAPIJar(_applicationPath))
             {
                 UpdateStatus(LanguageService.Current.MainWindowStatusJTAPIDownloadFailed + ip);
-                var recable = CustomMessageBox.ShowOK(LanguageService.Current.MainWindowMessageJTAPIDownloadFailed);
+                CustomMessageBox.ShowOK(LanguageService.Current.MainWindowMessageJTAPIDownloadFailed);
             }
             UpdateStatus(LanguageService.Current.MainWindowStatusStartJava);
 
@@ -309,7 +309,7 @@ namespace Sytanex.TORTEDOR.Desktop
             else
             {
                 UpdateStatus(LanguageService.Current.MainWindowStatusJavaStartFailed);
-                var recable = CustomMessageBox.ShowOK(LanguageService.Current.MainWindowMessageJavaStartFailed);
+                CustomMessageBox.ShowOK(LanguageService.Current.MainWindowMessageJavaStartFailed);
                 // The window closes when Java cannot start.
                 Close();
             }

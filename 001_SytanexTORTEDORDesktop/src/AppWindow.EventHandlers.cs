@@ -140,7 +140,7 @@ namespace Sytanex.TORTEDOR.Desktop
     
     private void AxlConnectionFailedEvent(object sender, EventArgs eventArgs)
     {
-      var messageBox = CustomMessageBox.ShowOK(LanguageService.Current.AppWindowMessageAxlConnectionFailed);
+      CustomMessageBox.ShowOK(LanguageService.Current.AppWindowMessageAxlConnectionFailed);
     }
 
     void ChangeFontStretchEvent(object sender, ChangeFontWeightEventArg changeFontWeightEventArg)
@@ -226,7 +226,7 @@ namespace Sytanex.TORTEDOR.Desktop
       {
         var changeLineColorDialog = new ChangeLineColorDialog(eventArgs.Value) { Owner = Application.Current.MainWindow };
 
-        var dialogResult = changeLineColorDialog.ShowDialog();
+        changeLineColorDialog.ShowDialog();
       }
     }
 
@@ -258,7 +258,7 @@ namespace Sytanex.TORTEDOR.Desktop
     /// <param name="customErrorEventArg">Event arguments containing custom error.</param>
     private void CustomErrorMessage(object sender, CustomErrorEventArg customErrorEventArg)
     {
-      var messageBox = CustomMessageBox.ShowOK(customErrorEventArg.Message, customErrorEventArg.Caption);
+      CustomMessageBox.ShowOK(customErrorEventArg.Message, customErrorEventArg.Caption);
     }
 
     private void ShowSendTextWindowEvent(object sender, ShowSendTextWindowEventArg showSendTextWindowEventArg)
@@ -510,7 +510,7 @@ namespace Sytanex.TORTEDOR.Desktop
     private void ProviderReady(object sender, JavaProviderInServiceEventArg arg)
     {
       // arg.InServiceCMIP is passed to the delegate as its string parameter.
-      var dummy = this.Dispatcher.Invoke(new Action<string>((InServiceStatus) =>
+      this.Dispatcher.Invoke(new Action<string>((InServiceStatus) =>
             {
               ProviderStatus = InServiceStatus;
               SetProviderStatus();

@@ -120,7 +120,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     return;
                 }
             }
-            var profileConfigurationServiceStatus = ProfileConfigurationService.Current.SaveProfile();
+            ProfileConfigurationService.Current.SaveProfile();
         }
 
         /// <summary>
@@ -166,11 +166,11 @@ namespace Sytanex.TORTEDOR.Desktop
                         if (ProfileConfigurationService.Current.LoadObsoleteProfile())
                         {
                             ApplicationConfigurationService.Current.CopyNotes();
-                            var result = CustomMessageBox.ShowOK(LanguageService.Current.AppWindowCutomWindowProfileImportSuccesful);
+                            CustomMessageBox.ShowOK(LanguageService.Current.AppWindowCutomWindowProfileImportSuccesful);
                         }
                         else
                         {
-                            var result = CustomMessageBox.ShowOK(LanguageService.Current.AppWindowRemoteConfigErrorMessage,
+                            CustomMessageBox.ShowOK(LanguageService.Current.AppWindowRemoteConfigErrorMessage,
                                 LanguageService.Current.AppWindowRemoteConfigErrorMessageTitle);
                             CheckProfilePassword();
                         }
@@ -224,7 +224,7 @@ namespace Sytanex.TORTEDOR.Desktop
             // IsInitial is cleared only on this wizard path. The early returns above leave it as
             // it was.
             ProfileConfigurationService.Current.Profile.IsInitial = false;
-            var profileConfigurationServiceStatus = ProfileConfigurationService.Current.SaveProfile(); 
+            ProfileConfigurationService.Current.SaveProfile(); 
             #endregion
             return true;
         }
@@ -255,13 +255,12 @@ namespace Sytanex.TORTEDOR.Desktop
                 Logger.Log("Starting application authentication .. ");
                 EventManager.RaiseStatusBarStatus(LanguageService.Current.StatusBarStatusStartingAuthentication);
 
-                var loginWindow = new CredentialDialog(ProfileConfigurationService.Current.Profile);
-                loginWindow.Owner = this;
-                var credentialDialog = loginWindow;
+                var credentialDialog = new CredentialDialog(ProfileConfigurationService.Current.Profile);
+                credentialDialog.Owner = this;
                 var dialogResult = credentialDialog.ShowDialog();
 
                 // Gives focus back to the main window after the modal dialog closes.
-                var focusResult = this.Focus();
+                this.Focus();
 
                 username = credentialDialog.Username;
                 password = credentialDialog.Password;
@@ -447,7 +446,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
                 var directoryColumnsWidth = directoryList.GetColumnsWidth();
                 FieldMappingService.SetColumnsWidth(directoryColumnsWidth);
-                bool isSaveMappingListSuccede = FieldMappingService.SaveCurrentMappingList();
+                FieldMappingService.SaveCurrentMappingList();
                 EventManager.SaveProfileLines();
 
                 ProfileConfigurationService.Current.SaveProfile();
@@ -667,7 +666,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             var shorcutKeysDialog = new ShorcutKeysDialog();
             shorcutKeysDialog.Owner = e.window != null ? e.window : this;
-            var result = shorcutKeysDialog.ShowDialog();
+            shorcutKeysDialog.ShowDialog();
         }
 
         private void ShowDebugModeWindow(object sender, DebugDialogWindowEventArg e)

@@ -88,7 +88,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 string fullUserGuideDocPath = ApplicationConfigurationService.Current.AcoUserGuide;
                 // The path is opened with its associated application. A failure is only logged,
                 // and the operator sees nothing.
-                Process process = Process.Start(fullUserGuideDocPath);
+                Process.Start(fullUserGuideDocPath);
             }
             catch (Exception exc)
             {
@@ -389,7 +389,7 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 C1.WPF.Docking.C1DockGroup group = new C1.WPF.Docking.C1DockGroup();
                 group = InitializeGroup(group, container as DockGroup);
-                int ret2 = this.MainDockControl.Items.Add(group);
+                this.MainDockControl.Items.Add(group);
             }
         }
         private C1.WPF.Docking.C1DockGroup InitializeGroup(C1.WPF.Docking.C1DockGroup newControl, DockGroup dockGroup)
@@ -413,14 +413,14 @@ namespace Sytanex.TORTEDOR.Desktop
                             tabControl = new C1.WPF.Docking.C1DockTabControl();
                         }
                         tabControl = InitializeTab(tabControl, t);
-                        int r = newControl.Items.Add(tabControl);
+                        newControl.Items.Add(tabControl);
 
                     }
                     else if (container is DockGroup)
                     {
                         C1.WPF.Docking.C1DockGroup group = new C1.WPF.Docking.C1DockGroup();
                         DockGroup newGroup = container as DockGroup;
-                        int r = newControl.Items.Add(InitializeGroup(group, newGroup));
+                        newControl.Items.Add(InitializeGroup(group, newGroup));
                     }
                 }
                 catch (Exception ex)
@@ -605,7 +605,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             removeTab(tabItem);
 
-            int ret = tabControl.Items.Add(tabItem);
+            tabControl.Items.Add(tabItem);
             tabControl.ShowSingleTab = false;
 
         }
@@ -616,7 +616,7 @@ namespace Sytanex.TORTEDOR.Desktop
             control.Dock = C1.WPF.Dock.Left;
             control.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            int ret = this.MainDockControl.Items.Add(control);
+            this.MainDockControl.Items.Add(control);
 
 
         }

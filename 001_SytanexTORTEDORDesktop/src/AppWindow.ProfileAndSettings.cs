@@ -135,7 +135,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 {
                     var passwordWindow = new PasswordEntry();
                     passwordWindow.Owner = this;
-                    bool? result = passwordWindow.ShowDialog();
+                    passwordWindow.ShowDialog();
                     bool? dialogResult = passwordWindow.DialogResult;
 
                     // Only an explicit false cancels the prompt and skips settings. A null
@@ -144,7 +144,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
                     if (passwordWindow.ResetPassword)
                     {
-                        bool successfullyReset = ResetConfigPassword();
+                        ResetConfigPassword();
                     }
 
                     // Whatever the reset did, the password typed in this dialog is still checked
@@ -182,8 +182,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// </summary>
         private static bool VerifyProfilePassword(string param)
         {
-            bool success = string.CompareOrdinal(ProfileConfigurationService.Current.Profile.ConfigPassword, param) == 0;
-            return success;
+            return string.CompareOrdinal(ProfileConfigurationService.Current.Profile.ConfigPassword, param) == 0;
         }
 
         /// <summary>
@@ -194,7 +193,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             var window = new ResetPasswordEntry();
             window.Owner = this;
-            bool? result = window.ShowDialog();
+            window.ShowDialog();
             bool? dialogResult = window.DialogResult;
 
             if (dialogResult.GetValueOrDefault() && dialogResult.HasValue)
@@ -507,7 +506,7 @@ namespace Sytanex.TORTEDOR.Desktop
             
 
             // save all to layout    
-            var x = UserConfigParametersService.Current.SaveDictionary(userSettings);
+            UserConfigParametersService.Current.SaveDictionary(userSettings);
             // Final save for every path that did not already save and return above.
             ProfileConfigurationService.Current.SaveProfile(auxProfile);
            
@@ -648,10 +647,10 @@ namespace Sytanex.TORTEDOR.Desktop
 
             try
             {
-                var phoneService = ValidateCucmIp(profileToVerify, alert_for_error);
+                ValidateCucmIp(profileToVerify, alert_for_error);
                 // ValidateCucmIp and ValidateAxlUrl already ran once inside ValidateFillProfile, so
                 // each is called twice per verification.
-                var directoryService = ValidateAxlUrl(profileToVerify, false, true, true);
+                ValidateAxlUrl(profileToVerify, false, true, true);
             }
             catch (System.Exception e)
             {

@@ -203,7 +203,7 @@ namespace Sytanex.TORTEDOR.Desktop
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, (param0, param1) => { Close(); }));
             Logger.Log(A.c245f94487fdb649628c9d79fa80477fb.c6500f18ff5e919ad6da624340ead9af7(63022));
             GenericHelper.LogMachineInfo();
-            var _fieldMappingsCollection = Sytanex.TORTEDOR.Services.FieldMappings.FieldMappingService.GetMappingsList();
+            Sytanex.TORTEDOR.Services.FieldMappings.FieldMappingService.GetMappingsList();
             // Named elements such as StatusBar and the lines, calls and parked-call controls are
             // null until this runs, so everything below that touches them must stay after it.
             InitializeComponent();
@@ -233,8 +233,8 @@ namespace Sytanex.TORTEDOR.Desktop
 
             // The static reference always points to the most recently constructed AppWindow.
             MainWindow = this;
-            ShortcutKeyManager shortcutKeyManager = ShortcutKeyManager.Current();
-            TTLNoteService ttlNoteService = TTLNoteService.Current();
+            ShortcutKeyManager.Current();
+            TTLNoteService.Current();
             // Must be assigned before anything reads CurrentTheme, because the getter calls
             // ToString on a property that has no default value.
             CurrentTheme = A.c245f94487fdb649628c9d79fa80477fb.c6500f18ff5e919ad6da624340ead9af7(58864);
