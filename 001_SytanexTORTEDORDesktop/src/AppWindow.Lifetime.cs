@@ -19,8 +19,6 @@ using Sytanex.TORTEDOR.Services;
 using Sytanex.TORTEDOR.Services.FieldMappings;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Sytanex.Logging;
-using Sytanex.TORTEDOR.Desktop.Windows;
-using Sytanex.TORTEDOR.Services;
 using System.Reflection;
 using Sytanex.TORTEDOR.Services.Server;
 using Sytanex.TORTEDOR.Services.Server.UpdateManager;
