@@ -143,7 +143,7 @@ namespace Sytanex.TORTEDOR.Desktop
       CustomMessageBox.ShowOK(LanguageService.Current.AppWindowMessageAxlConnectionFailed);
     }
 
-    void ChangeFontStretchEvent(object sender, ChangeFontWeightEventArg changeFontWeightEventArg)
+    void ChangeFontWeightEvent(object sender, ChangeFontWeightEventArg changeFontWeightEventArg)
     {
       FontWeight = changeFontWeightEventArg.IsBold ? FontWeights.Bold : FontWeights.Normal;
       SpeedDialMonitor.FontWeight = changeFontWeightEventArg.IsBold ? FontWeights.Bold : FontWeights.Normal;
@@ -157,13 +157,13 @@ namespace Sytanex.TORTEDOR.Desktop
       this.StatusBar.FontSize = changeFontSizeEventArg.FontSize;
     }
 
-    void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeFontSizeEventArg)
+    void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeThemeEventArgs)
     {
       // The theme name maps to a relative resource path; for example, "Blue" loads
       // Styles/Styles.Blue.xaml.
-      ResourceDictionary resDic = new ResourceDictionary { Source = new Uri("Styles/Styles." + changeFontSizeEventArg.ThemeName + ".xaml", UriKind.Relative) };
+      ResourceDictionary resDic = new ResourceDictionary { Source = new Uri("Styles/Styles." + changeThemeEventArgs.ThemeName + ".xaml", UriKind.Relative) };
 
-      SetCurrentTheme(changeFontSizeEventArg.ThemeName);
+      SetCurrentTheme(changeThemeEventArgs.ThemeName);
 
       // Slot 0 of the merged dictionaries is used as the theme slot; it must already exist, or the
       // indexer throws.
@@ -172,7 +172,7 @@ namespace Sytanex.TORTEDOR.Desktop
       ApplyTemplate();
 
       // Saved under Theme, which LoadTheme reads, so the choice survives a restart.
-      Properties.Settings.Default["Theme"] = changeFontSizeEventArg.ThemeName;
+      Properties.Settings.Default["Theme"] = changeThemeEventArgs.ThemeName;
       Properties.Settings.Default.Save();
     }
 

@@ -348,7 +348,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
                 foreach (DockContainer dockcontainer in containers.DockContainers)
                 {
-                    AddContainer2(dockcontainer);
+                    AddContainer(dockcontainer);
                 }
             }
             else
@@ -364,7 +364,7 @@ namespace Sytanex.TORTEDOR.Desktop
             }
         }
 
-        private void AddContainer2(DockContainer container)
+        private void AddContainer(DockContainer container)
         {
             // A container that is neither a DockTab nor a DockGroup is skipped.
             if (container is DockTab)

@@ -43,7 +43,7 @@ namespace Sytanex.TORTEDOR.Desktop
         /// <returns>
         ///   The uri of the status image.
         /// </returns>
-        private Uri IsTapiServiceIncompatible()
+        private Uri GetTapiServiceStatusImage()
         {
             // RockAndRollAgain recalculates _monitoringStatus from the line and park flags, so it
             // has to run before the comparisons below.
@@ -255,9 +255,9 @@ namespace Sytanex.TORTEDOR.Desktop
                     // Runs only for a sliding control with more than one tab; a newly created
                     // control has one tab and skips it. Collapsed tabs are collected with ToList
                     // first, because removing items while enumerating Items would throw.
-                    List<C1DockTabItem> tabs1 = parentControl.Items.Cast<C1DockTabItem>().Where(t => t.Visibility == Visibility.Collapsed).ToList();
+                    List<C1DockTabItem> collapsedTabs = parentControl.Items.Cast<C1DockTabItem>().Where(t => t.Visibility == Visibility.Collapsed).ToList();
 
-                    foreach (C1DockTabItem tab in tabs1)
+                    foreach (C1DockTabItem tab in collapsedTabs)
                         parentControl.Items.Remove(tab);
                 }
             }

@@ -156,9 +156,9 @@ namespace Sytanex.TORTEDOR.Desktop
             GoToSettingsWindow();
         }
 
-        private void ChangeDebugMode(bool _isDebugMode)
+        private void ChangeDebugMode(bool isDebugMode)
         {
-            if (_isDebugMode)
+            if (isDebugMode)
             {
                 Logger.Log(
                     "[Taskbar Menu->Debug]Application was set to fully log all data. File will be PHYSICAL_FILENAME_LESS_EXTENSION 'PHYSICAL_FILENAME_EXTENSION'",
@@ -172,17 +172,17 @@ namespace Sytanex.TORTEDOR.Desktop
             }
             lock (this)
             {
-                Logger.AllowDebugMode(_isDebugMode);
+                Logger.AllowDebugMode(isDebugMode);
             }
         }
 
         /// <summary>
-        /// The comparison is ordinal and case-sensitive. A null param never matches a non-empty
+        /// The comparison is ordinal and case-sensitive. A null enteredPassword never matches a non-empty
         /// stored password.
         /// </summary>
-        private static bool VerifyProfilePassword(string param)
+        private static bool VerifyProfilePassword(string enteredPassword)
         {
-            return string.CompareOrdinal(ProfileConfigurationService.Current.Profile.ConfigPassword, param) == 0;
+            return string.CompareOrdinal(ProfileConfigurationService.Current.Profile.ConfigPassword, enteredPassword) == 0;
         }
 
         /// <summary>

@@ -265,7 +265,7 @@ namespace Sytanex.TORTEDOR.Desktop
             _jtapiEventObtained = true;
             try
             {
-                IsTapiServiceIncompatible();
+                GetTapiServiceStatusImage();
             }
             catch (UriFormatException)
             {

@@ -153,7 +153,7 @@ namespace Sytanex.TORTEDOR.Desktop
             EventManager.DialPadWindow += ShowTransferWindow;
             EventManager.ChangeFontSizeEvent += ChangeFontEvent;
             EventManager.ChangeThemeEvent += OnChangeThemeEvent;
-            EventManager.ChangeFontWeightEvent += ChangeFontStretchEvent;
+            EventManager.ChangeFontWeightEvent += ChangeFontWeightEvent;
             EventManager.AxlConnectionFailedEvent += AxlConnectionFailedEvent;
             EventManager.ActivateMainWindowEvent += ActivateMainWindowEvent;
             EventManager.ActiveLineDetectedEvent += ActiveLineDetectedEvent;
@@ -200,7 +200,7 @@ namespace Sytanex.TORTEDOR.Desktop
             // every access.
             _profile = ProfileConfigurationService.Current.Profile;
             EventManager.InitDirectoryService();
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, (param0, param1) => { Close(); }));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, (sender, args) => { Close(); }));
             Logger.Log(A.c245f94487fdb649628c9d79fa80477fb.c6500f18ff5e919ad6da624340ead9af7(63022));
             GenericHelper.LogMachineInfo();
             Sytanex.TORTEDOR.Services.FieldMappings.FieldMappingService.GetMappingsList();
