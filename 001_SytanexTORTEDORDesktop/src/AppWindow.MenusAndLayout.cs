@@ -624,8 +624,8 @@ namespace Sytanex.TORTEDOR.Desktop
         private void SetDefaultWindowSize()
         {
             // These values are in device-independent units of 1/96 inch.
-            this.Width = 1000;
-            this.Height = 800;
+            this.Width = defaultWidth;
+            this.Height = defaultHeight;
         }
 
         private void VerticalAlignmentMenuClick()
