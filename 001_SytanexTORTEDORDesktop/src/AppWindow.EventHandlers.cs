@@ -140,10 +140,10 @@ namespace Sytanex.TORTEDOR.Desktop
     
     private void AxlConnectionFailedEvent(object sender, EventArgs eventArgs)
     {
-      var messageBox = CustomMessageBox.ShowOK(LanguageService.Current.AppWindowMessageAxlConnectionFailed);
+      CustomMessageBox.ShowOK(LanguageService.Current.AppWindowMessageAxlConnectionFailed);
     }
 
-    void ChangeFontStretchEvent(object sender, ChangeFontWeightEventArg changeFontWeightEventArg)
+    void ChangeFontWeightEvent(object sender, ChangeFontWeightEventArg changeFontWeightEventArg)
     {
       FontWeight = changeFontWeightEventArg.IsBold ? FontWeights.Bold : FontWeights.Normal;
       SpeedDialMonitor.FontWeight = changeFontWeightEventArg.IsBold ? FontWeights.Bold : FontWeights.Normal;
@@ -157,13 +157,13 @@ namespace Sytanex.TORTEDOR.Desktop
       this.StatusBar.FontSize = changeFontSizeEventArg.FontSize;
     }
 
-    void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeFontSizeEventArg)
+    void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeThemeEventArgs)
     {
       // The theme name maps to a relative resource path; for example, "Blue" loads
       // Styles/Styles.Blue.xaml.
-      ResourceDictionary resDic = new ResourceDictionary { Source = new Uri("Styles/Styles." + changeFontSizeEventArg.ThemeName + ".xaml", UriKind.Relative) };
+      ResourceDictionary resDic = new ResourceDictionary { Source = new Uri("Styles/Styles." + changeThemeEventArgs.ThemeName + ".xaml", UriKind.Relative) };
 
-      SetCurrentTheme(changeFontSizeEventArg.ThemeName);
+      SetCurrentTheme(changeThemeEventArgs.ThemeName);
 
       // Slot 0 of the merged dictionaries is used as the theme slot; it must already exist, or the
       // indexer throws.
@@ -172,7 +172,7 @@ namespace Sytanex.TORTEDOR.Desktop
       ApplyTemplate();
 
       // Saved under Theme, which LoadTheme reads, so the choice survives a restart.
-      Properties.Settings.Default["Theme"] = changeFontSizeEventArg.ThemeName;
+      Properties.Settings.Default["Theme"] = changeThemeEventArgs.ThemeName;
       Properties.Settings.Default.Save();
     }
 
@@ -226,7 +226,7 @@ namespace Sytanex.TORTEDOR.Desktop
       {
         var changeLineColorDialog = new ChangeLineColorDialog(eventArgs.Value) { Owner = Application.Current.MainWindow };
 
-        var dialogResult = changeLineColorDialog.ShowDialog();
+        changeLineColorDialog.ShowDialog();
       }
     }
 
@@ -258,7 +258,7 @@ namespace Sytanex.TORTEDOR.Desktop
     /// <param name="customErrorEventArg">Event arguments containing custom error.</param>
     private void CustomErrorMessage(object sender, CustomErrorEventArg customErrorEventArg)
     {
-      var messageBox = CustomMessageBox.ShowOK(customErrorEventArg.Message, customErrorEventArg.Caption);
+      CustomMessageBox.ShowOK(customErrorEventArg.Message, customErrorEventArg.Caption);
     }
 
     private void ShowSendTextWindowEvent(object sender, ShowSendTextWindowEventArg showSendTextWindowEventArg)
@@ -510,7 +510,7 @@ namespace Sytanex.TORTEDOR.Desktop
     private void ProviderReady(object sender, JavaProviderInServiceEventArg arg)
     {
       // arg.InServiceCMIP is passed to the delegate as its string parameter.
-      var dummy = this.Dispatcher.Invoke(new Action<string>((InServiceStatus) =>
+      this.Dispatcher.Invoke(new Action<string>((InServiceStatus) =>
             {
               ProviderStatus = InServiceStatus;
               SetProviderStatus();

@@ -19,8 +19,6 @@ using Sytanex.TORTEDOR.Services;
 using Sytanex.TORTEDOR.Services.FieldMappings;
 using Sytanex.TORTEDOR.Services.Profiles;
 using Sytanex.Logging;
-using Sytanex.TORTEDOR.Desktop.Windows;
-using Sytanex.TORTEDOR.Services;
 using System.Reflection;
 using Sytanex.TORTEDOR.Services.Server;
 using Sytanex.TORTEDOR.Services.Server.UpdateManager;
@@ -120,7 +118,7 @@ namespace Sytanex.TORTEDOR.Desktop
                     return;
                 }
             }
-            var profileConfigurationServiceStatus = ProfileConfigurationService.Current.SaveProfile();
+            ProfileConfigurationService.Current.SaveProfile();
         }
 
         /// <summary>
@@ -166,11 +164,11 @@ namespace Sytanex.TORTEDOR.Desktop
                         if (ProfileConfigurationService.Current.LoadObsoleteProfile())
                         {
                             ApplicationConfigurationService.Current.CopyNotes();
-                            var result = CustomMessageBox.ShowOK(LanguageService.Current.AppWindowCutomWindowProfileImportSuccesful);
+                            CustomMessageBox.ShowOK(LanguageService.Current.AppWindowCutomWindowProfileImportSuccesful);
                         }
                         else
                         {
-                            var result = CustomMessageBox.ShowOK(LanguageService.Current.AppWindowRemoteConfigErrorMessage,
+                            CustomMessageBox.ShowOK(LanguageService.Current.AppWindowRemoteConfigErrorMessage,
                                 LanguageService.Current.AppWindowRemoteConfigErrorMessageTitle);
                             CheckProfilePassword();
                         }
@@ -224,7 +222,7 @@ namespace Sytanex.TORTEDOR.Desktop
             // IsInitial is cleared only on this wizard path. The early returns above leave it as
             // it was.
             ProfileConfigurationService.Current.Profile.IsInitial = false;
-            var profileConfigurationServiceStatus = ProfileConfigurationService.Current.SaveProfile(); 
+            ProfileConfigurationService.Current.SaveProfile(); 
             #endregion
             return true;
         }
@@ -255,13 +253,12 @@ namespace Sytanex.TORTEDOR.Desktop
                 Logger.Log("Starting application authentication .. ");
                 EventManager.RaiseStatusBarStatus(LanguageService.Current.StatusBarStatusStartingAuthentication);
 
-                var loginWindow = new CredentialDialog(ProfileConfigurationService.Current.Profile);
-                loginWindow.Owner = this;
-                var credentialDialog = loginWindow;
+                var credentialDialog = new CredentialDialog(ProfileConfigurationService.Current.Profile);
+                credentialDialog.Owner = this;
                 var dialogResult = credentialDialog.ShowDialog();
 
                 // Gives focus back to the main window after the modal dialog closes.
-                var focusResult = this.Focus();
+                this.Focus();
 
                 username = credentialDialog.Username;
                 password = credentialDialog.Password;
@@ -447,7 +444,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
                 var directoryColumnsWidth = directoryList.GetColumnsWidth();
                 FieldMappingService.SetColumnsWidth(directoryColumnsWidth);
-                bool isSaveMappingListSuccede = FieldMappingService.SaveCurrentMappingList();
+                FieldMappingService.SaveCurrentMappingList();
                 EventManager.SaveProfileLines();
 
                 ProfileConfigurationService.Current.SaveProfile();
@@ -667,7 +664,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             var shorcutKeysDialog = new ShorcutKeysDialog();
             shorcutKeysDialog.Owner = e.window != null ? e.window : this;
-            var result = shorcutKeysDialog.ShowDialog();
+            shorcutKeysDialog.ShowDialog();
         }
 
         private void ShowDebugModeWindow(object sender, DebugDialogWindowEventArg e)

@@ -88,7 +88,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 string fullUserGuideDocPath = ApplicationConfigurationService.Current.AcoUserGuide;
                 // The path is opened with its associated application. A failure is only logged,
                 // and the operator sees nothing.
-                Process process = Process.Start(fullUserGuideDocPath);
+                Process.Start(fullUserGuideDocPath);
             }
             catch (Exception exc)
             {
@@ -348,7 +348,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
                 foreach (DockContainer dockcontainer in containers.DockContainers)
                 {
-                    AddContainer2(dockcontainer);
+                    AddContainer(dockcontainer);
                 }
             }
             else
@@ -364,7 +364,7 @@ namespace Sytanex.TORTEDOR.Desktop
             }
         }
 
-        private void AddContainer2(DockContainer container)
+        private void AddContainer(DockContainer container)
         {
             // A container that is neither a DockTab nor a DockGroup is skipped.
             if (container is DockTab)
@@ -389,7 +389,7 @@ namespace Sytanex.TORTEDOR.Desktop
             {
                 C1.WPF.Docking.C1DockGroup group = new C1.WPF.Docking.C1DockGroup();
                 group = InitializeGroup(group, container as DockGroup);
-                int ret2 = this.MainDockControl.Items.Add(group);
+                this.MainDockControl.Items.Add(group);
             }
         }
         private C1.WPF.Docking.C1DockGroup InitializeGroup(C1.WPF.Docking.C1DockGroup newControl, DockGroup dockGroup)
@@ -413,14 +413,14 @@ namespace Sytanex.TORTEDOR.Desktop
                             tabControl = new C1.WPF.Docking.C1DockTabControl();
                         }
                         tabControl = InitializeTab(tabControl, t);
-                        int r = newControl.Items.Add(tabControl);
+                        newControl.Items.Add(tabControl);
 
                     }
                     else if (container is DockGroup)
                     {
                         C1.WPF.Docking.C1DockGroup group = new C1.WPF.Docking.C1DockGroup();
                         DockGroup newGroup = container as DockGroup;
-                        int r = newControl.Items.Add(InitializeGroup(group, newGroup));
+                        newControl.Items.Add(InitializeGroup(group, newGroup));
                     }
                 }
                 catch (Exception ex)
@@ -605,7 +605,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             removeTab(tabItem);
 
-            int ret = tabControl.Items.Add(tabItem);
+            tabControl.Items.Add(tabItem);
             tabControl.ShowSingleTab = false;
 
         }
@@ -616,7 +616,7 @@ namespace Sytanex.TORTEDOR.Desktop
             control.Dock = C1.WPF.Dock.Left;
             control.DockMode = C1.WPF.Docking.DockMode.Docked;
 
-            int ret = this.MainDockControl.Items.Add(control);
+            this.MainDockControl.Items.Add(control);
 
 
         }
@@ -624,8 +624,8 @@ namespace Sytanex.TORTEDOR.Desktop
         private void SetDefaultWindowSize()
         {
             // These values are in device-independent units of 1/96 inch.
-            this.Width = 1000;
-            this.Height = 800;
+            this.Width = defaultWidth;
+            this.Height = defaultHeight;
         }
 
         private void VerticalAlignmentMenuClick()

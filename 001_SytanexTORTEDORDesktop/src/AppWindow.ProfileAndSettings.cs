@@ -135,7 +135,7 @@ namespace Sytanex.TORTEDOR.Desktop
                 {
                     var passwordWindow = new PasswordEntry();
                     passwordWindow.Owner = this;
-                    bool? result = passwordWindow.ShowDialog();
+                    passwordWindow.ShowDialog();
                     bool? dialogResult = passwordWindow.DialogResult;
 
                     // Only an explicit false cancels the prompt and skips settings. A null
@@ -144,7 +144,7 @@ namespace Sytanex.TORTEDOR.Desktop
 
                     if (passwordWindow.ResetPassword)
                     {
-                        bool successfullyReset = ResetConfigPassword();
+                        ResetConfigPassword();
                     }
 
                     // Whatever the reset did, the password typed in this dialog is still checked
@@ -156,9 +156,9 @@ namespace Sytanex.TORTEDOR.Desktop
             GoToSettingsWindow();
         }
 
-        private void ChangeDebugMode(bool _isDebugMode)
+        private void ChangeDebugMode(bool isDebugMode)
         {
-            if (_isDebugMode)
+            if (isDebugMode)
             {
                 Logger.Log(
                     "[Taskbar Menu->Debug]Application was set to fully log all data. File will be PHYSICAL_FILENAME_LESS_EXTENSION 'PHYSICAL_FILENAME_EXTENSION'",
@@ -172,18 +172,17 @@ namespace Sytanex.TORTEDOR.Desktop
             }
             lock (this)
             {
-                Logger.AllowDebugMode(_isDebugMode);
+                Logger.AllowDebugMode(isDebugMode);
             }
         }
 
         /// <summary>
-        /// The comparison is ordinal and case-sensitive. A null param never matches a non-empty
+        /// The comparison is ordinal and case-sensitive. A null enteredPassword never matches a non-empty
         /// stored password.
         /// </summary>
-        private static bool VerifyProfilePassword(string param)
+        private static bool VerifyProfilePassword(string enteredPassword)
         {
-            bool success = string.CompareOrdinal(ProfileConfigurationService.Current.Profile.ConfigPassword, param) == 0;
-            return success;
+            return string.CompareOrdinal(ProfileConfigurationService.Current.Profile.ConfigPassword, enteredPassword) == 0;
         }
 
         /// <summary>
@@ -194,7 +193,7 @@ namespace Sytanex.TORTEDOR.Desktop
         {
             var window = new ResetPasswordEntry();
             window.Owner = this;
-            bool? result = window.ShowDialog();
+            window.ShowDialog();
             bool? dialogResult = window.DialogResult;
 
             if (dialogResult.GetValueOrDefault() && dialogResult.HasValue)
@@ -507,7 +506,7 @@ namespace Sytanex.TORTEDOR.Desktop
             
 
             // save all to layout    
-            var x = UserConfigParametersService.Current.SaveDictionary(userSettings);
+            UserConfigParametersService.Current.SaveDictionary(userSettings);
             // Final save for every path that did not already save and return above.
             ProfileConfigurationService.Current.SaveProfile(auxProfile);
            
@@ -648,10 +647,10 @@ namespace Sytanex.TORTEDOR.Desktop
 
             try
             {
-                var phoneService = ValidateCucmIp(profileToVerify, alert_for_error);
+                ValidateCucmIp(profileToVerify, alert_for_error);
                 // ValidateCucmIp and ValidateAxlUrl already ran once inside ValidateFillProfile, so
                 // each is called twice per verification.
-                var directoryService = ValidateAxlUrl(profileToVerify, false, true, true);
+                ValidateAxlUrl(profileToVerify, false, true, true);
             }
             catch (System.Exception e)
             {
