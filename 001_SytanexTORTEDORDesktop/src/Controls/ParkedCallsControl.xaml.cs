@@ -56,27 +56,27 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             var customGridViewColumns = new List<CustomGridViewColumn>();
 
             const string columnName = "Caller";
-            var caller = new CustomGridViewColumn
+            var callerColumn = new CustomGridViewColumn
             {
                 DisplayMemberBinding = CallStartTimeCGVC.DisplayMemberBinding,
                 Header = columnName,
                 DisplayIndex = LayoutService.Instance.GetParkGridViewColumnDisplayIndex(columnName, columnName, 0),
                 ColumnId = columnName
             };
-            customGridViewColumns.Add(caller);
+            customGridViewColumns.Add(callerColumn);
 
             const string number = "Number";           
-            var num = new CustomGridViewColumn
+            var numberColumn = new CustomGridViewColumn
             {
                 CellTemplate = (DataTemplate)FindResource("NumberCell"),
                 Header = number,
                 DisplayIndex = LayoutService.Instance.GetParkGridViewColumnDisplayIndex(number, number, 1),
                 ColumnId = number
             };
-            customGridViewColumns.Add(num);
+            customGridViewColumns.Add(numberColumn);
 
             const string comment = "Comments";            
-            var com = new CustomGridViewColumn
+            var commentsColumn = new CustomGridViewColumn
             {
                 DisplayMemberBinding = CallDurationCGVC.DisplayMemberBinding,
 
@@ -84,10 +84,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 DisplayIndex = LayoutService.Instance.GetParkGridViewColumnDisplayIndex(comment, comment, 2),
                 ColumnId = comment
             };
-            customGridViewColumns.Add(com);
+            customGridViewColumns.Add(commentsColumn);
 
             const string customer = "Company";            
-            var cust = new CustomGridViewColumn
+            var companyColumn = new CustomGridViewColumn
             {
                 DisplayMemberBinding = CompanyNameCGVC.DisplayMemberBinding,
 
@@ -95,10 +95,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 DisplayIndex = LayoutService.Instance.GetParkGridViewColumnDisplayIndex(customer, customer, 3),
                 ColumnId = customer
             };
-            customGridViewColumns.Add(cust);
+            customGridViewColumns.Add(companyColumn);
 
             const string note = "Note";            
-            var n = new CustomGridViewColumn
+            var noteColumn = new CustomGridViewColumn
             {
                 DisplayMemberBinding = NoteCGVC.DisplayMemberBinding,
 
@@ -106,13 +106,13 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 DisplayIndex = LayoutService.Instance.GetParkGridViewColumnDisplayIndex(note, note, 4),
                 ColumnId = note
             };
-            customGridViewColumns.Add(n);
+            customGridViewColumns.Add(noteColumn);
 
             ParkedCallsGrid.Columns.Clear();
             // The size handler sizes CallDurationCGVC and CompanyNameCGVC: point them at the
             // copies shown.
-            CallDurationCGVC = com;
-            CompanyNameCGVC = cust;
+            CallDurationCGVC = commentsColumn;
+            CompanyNameCGVC = companyColumn;
 
             // Columns are re-added sorted by their saved display index so the grid opens in the
             // order the operator last left it.
@@ -132,10 +132,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             // saved.
             if (e.Action != NotifyCollectionChangedAction.Move) return;
             
-            var c = e.NewItems.Cast<CustomGridViewColumn>().FirstOrDefault();
+            var movedColumn = e.NewItems.Cast<CustomGridViewColumn>().FirstOrDefault();
             // Only the moved column is stored. Dragging Note from position 4 to 0 stores Note at
             // 0; the columns it pushed aside are not written here.
-            LayoutService.Instance.UpdateParkGridViewColumnsInfo(c.ColumnId, e.NewStartingIndex);
+            LayoutService.Instance.UpdateParkGridViewColumnsInfo(movedColumn.ColumnId, e.NewStartingIndex);
         }
         #endregion
 
