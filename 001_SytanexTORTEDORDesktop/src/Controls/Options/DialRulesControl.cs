@@ -297,9 +297,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             chkRemoveNonDigits.IsChecked = rule.RemoveNonDigits;
             chkApplyAfterNonDigits.IsChecked = rule.ApplyAfterNonDigits;
             txtIgnoreChar.Text = rule.IgnoredChar;
-            int num;
+            int digitsToRemove;
             // Leaves the box empty rather than showing a value that would fail IsNumeric.
-            if (!int.TryParse(txtDigitsRemoved.Text, out num))
+            if (!int.TryParse(txtDigitsRemoved.Text, out digitsToRemove))
             {
                 txtDigitsRemoved.Text = string.Empty;
             }
