@@ -281,10 +281,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                     e.Data.GetDataPresent(typeof(DirectoryEntityVM)) ||
                     e.Data.GetDataPresent(typeof(SpeedDialVM)))
                 {
-                    var destinationCall = e.Data.GetData(typeof(DirectCallVM)) as DirectCallVM;
+                    var draggedCall = e.Data.GetData(typeof(DirectCallVM)) as DirectCallVM;
                     // A call dropped on its own row is refused; any other call, contact or speed
                     // dial over a row is offered as a copy.
-                    if (destinationCall != null && currentItem == destinationCall)
+                    if (draggedCall != null && currentItem == draggedCall)
                     {
                         e.Effects = DragDropEffects.None;
                     }
@@ -336,15 +336,15 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
             if (e.Data.GetDataPresent(typeof(DirectCallVM)))
             {
-                var destinationCall = (DirectCallVM)e.Data.GetData(typeof(DirectCallVM));
+                var draggedCall = (DirectCallVM)e.Data.GetData(typeof(DirectCallVM));
                 // The dragged call goes first and the call under the pointer second; both are
                 // passed to the join.
                 var selectedCalls = new List<Call>
                     {
-                        destinationCall,
+                        draggedCall,
                         currentItem
                     };
-                EventManager.JoinCalls(destinationCall, selectedCalls);
+                EventManager.JoinCalls(draggedCall, selectedCalls);
             }
             else if (e.Data.GetDataPresent(typeof(DirectoryEntityVM)))
             {
@@ -355,8 +355,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             }
             else if (e.Data.GetDataPresent(typeof(SpeedDialVM)))
             {
-                var selectedDirectory = (SpeedDialVM)e.Data.GetData(typeof(SpeedDialVM));
-                EventManager.Conference(currentItem, selectedDirectory.Number, false);
+                var selectedSpeedDial = (SpeedDialVM)e.Data.GetData(typeof(SpeedDialVM));
+                EventManager.Conference(currentItem, selectedSpeedDial.Number, false);
             }
         }
 
