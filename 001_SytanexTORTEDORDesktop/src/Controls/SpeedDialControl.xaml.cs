@@ -136,9 +136,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 _currentTheme = value;
             }
         }
-        private void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeFontSizeEventArg)
+        private void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeThemeEventArgs)
         {
-            CurrentTheme = changeFontSizeEventArg.ThemeName;
+            CurrentTheme = changeThemeEventArgs.ThemeName;
         }
 
         #endregion
