@@ -75,14 +75,14 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
         /// </param>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Button click = sender as Button;
+            Button button = sender as Button;
 
-            if (click != null)
+            if (button != null)
             {
                 string text = null;
                 // Names not listed here leave text null. BtnActionDTMF only raises
                 // ButtonActionClicked, so nothing is added or sent for it.
-                switch (click.Name)
+                switch (button.Name)
                 {
                     case "BtnDigit1":
                         text = "1";
