@@ -95,8 +95,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             {
                 // The prefix is used as a regular-expression pattern, and every match is removed,
                 // not only a leading one.
-                string img2 = Regex.Replace(newProfile.Aco4XWepApiPath, ApplicationConfigurationService.Current.serverhttp, "");
-                _context.Aco4XWepApiPath = img2;
+                _context.Aco4XWepApiPath = Regex.Replace(newProfile.Aco4XWepApiPath, ApplicationConfigurationService.Current.serverhttp, "");
                 return;
             }
             _context.Aco4XWepApiPath = newProfile.Aco4XWepApiPath;
