@@ -321,18 +321,18 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             {
                 if (e.Data.GetDataPresent(typeof(DirectCallVM)))
                 {
-                    DependencyObject obj = e.OriginalSource as DependencyObject;
+                    DependencyObject source = e.OriginalSource as DependencyObject;
 
-                    if (obj != null)
+                    if (source != null)
                     {
-                        if (obj.GetType() == typeof(TextBlock))
+                        if (source.GetType() == typeof(TextBlock))
                         {
-                            TextBlock t = (TextBlock)obj;
-                            if (!string.IsNullOrEmpty(t.Text))
+                            TextBlock textBlock = (TextBlock)source;
+                            if (!string.IsNullOrEmpty(textBlock.Text))
                             {
-                                if (!Regex.IsMatch(t.Text, @"^[1-9][0-9]*$"))
+                                if (!Regex.IsMatch(textBlock.Text, @"^[1-9][0-9]*$"))
                                 {
-                                    t.TextDecorations = TextDecorations.Underline;
+                                    textBlock.TextDecorations = TextDecorations.Underline;
                                 }
                             }
                         }
@@ -351,16 +351,16 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             {
                 if (e.Data.GetDataPresent(typeof(DirectCallVM)))
                 {
-                    DependencyObject obj = e.OriginalSource as DependencyObject;
+                    DependencyObject source = e.OriginalSource as DependencyObject;
 
-                    if (obj != null)
+                    if (source != null)
                     {
-                        if (obj.GetType() == typeof(TextBlock))
+                        if (source.GetType() == typeof(TextBlock))
                         {
-                            TextBlock t = (TextBlock)obj;
+                            TextBlock textBlock = (TextBlock)source;
                             // Cleared without checking the text, since the underline may have been
                             // set on entry.
-                            t.TextDecorations = null;
+                            textBlock.TextDecorations = null;
                         }
                     }
                 }
@@ -988,8 +988,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 // A user dragging a column header raises Move. The column's new position is stored
                 // under its id; for example, dragging Email to the front stores ("ColumnEmail",
                 // 0).
-                var movedColumnFrom = e.NewItems.Cast<CustomGridViewColumn>().FirstOrDefault();
-                LayoutService.Instance.UpdateSpeedDialGridViewColumnsInfo(movedColumnFrom.ColumnId, e.NewStartingIndex);
+                var movedColumn = e.NewItems.Cast<CustomGridViewColumn>().FirstOrDefault();
+                LayoutService.Instance.UpdateSpeedDialGridViewColumnsInfo(movedColumn.ColumnId, e.NewStartingIndex);
             }
         }
 
@@ -1003,8 +1003,8 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             // used by the layout. The index advances once per column in the order they are built
             // here. When visible, the status column is pinned to 75 wide; hidden columns get width
             // 0 rather than being left out, so they keep their slot and can be shown again.
-            var img = new FixedWidthColumn { Header = LanguageService.Current.DirectoryListViewColumnStatus, FixedWidth = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id) ? 75 : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id), CellTemplate = (DataTemplate)this.FindResource("AvailabilityInfo"), IsSortable = false, ColumnId = id , DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(id, LanguageService.Current.DirectoryListViewColumnStatus, index++) };
-            viewList.Add(img);
+            var statusColumn = new FixedWidthColumn { Header = LanguageService.Current.DirectoryListViewColumnStatus, FixedWidth = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id) ? 75 : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id), CellTemplate = (DataTemplate)this.FindResource("AvailabilityInfo"), IsSortable = false, ColumnId = id , DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(id, LanguageService.Current.DirectoryListViewColumnStatus, index++) };
+            viewList.Add(statusColumn);
 
             // The Exchange column exists only for non-SYTANEX directory services, and the default
             // index of every later column moves with it. With Exchange, Notes defaults to 2 and
@@ -1016,14 +1016,14 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 // FindResource runs from the constructor, before the tab has a parent. So
                 // "AvailabilityInfo" and "Exchange" can only come from this element or application
                 // resources, and a key that is not found throws.
-                var gvc1 = new CustomGridViewColumn { Header = LanguageService.Current.DirectoryListViewColumnExchange, Width = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id) ? double.NaN : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id), CellTemplate = (DataTemplate)this.FindResource("Exchange"), ColumnId = id, DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(id, LanguageService.Current.DirectoryListViewColumnExchange, index++) };
-                viewList.Add(gvc1);
+                var exchangeColumn = new CustomGridViewColumn { Header = LanguageService.Current.DirectoryListViewColumnExchange, Width = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id) ? double.NaN : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id), CellTemplate = (DataTemplate)this.FindResource("Exchange"), ColumnId = id, DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(id, LanguageService.Current.DirectoryListViewColumnExchange, index++) };
+                viewList.Add(exchangeColumn);
             }
 
             id = "ColumnNotes";
 
-            var gvc2 = new CustomGridViewColumn { Header = LanguageService.Current.DirectoryListViewColumnNotes, Width = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id) ? double.NaN : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id), CellTemplate = (DataTemplate)this.SpeedDialList.Resources["Notes"], ColumnId = id, DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(id, LanguageService.Current.DirectoryListViewColumnNotes, index++) };
-            viewList.Add(gvc2);
+            var notesColumn = new CustomGridViewColumn { Header = LanguageService.Current.DirectoryListViewColumnNotes, Width = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id) ? double.NaN : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id), CellTemplate = (DataTemplate)this.SpeedDialList.Resources["Notes"], ColumnId = id, DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(id, LanguageService.Current.DirectoryListViewColumnNotes, index++) };
+            viewList.Add(notesColumn);
 
             id = "ColumnName";
 
@@ -1044,10 +1044,10 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
 
             foreach (string column in columns)
             {
-                string id1 = column.Split(',')[0];
+                string columnId = column.Split(',')[0];
                 string columnText = column.Split(',')[1];
 
-                var propertyColumn = new CustomGridViewColumn { Header = columnText, DisplayMemberBinding = new Binding(id1), ColumnId = id1, Width = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id1) ? double.NaN : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(id1), DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(id1, columnText, index++) };
+                var propertyColumn = new CustomGridViewColumn { Header = columnText, DisplayMemberBinding = new Binding(columnId), ColumnId = columnId, Width = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(columnId) ? double.NaN : 0, IsVisible = LayoutService.Instance.GetSpeedDialGridViewColumnIsVisible(columnId), DisplayIndex = LayoutService.Instance.GetSpeedDialGridViewColumnDisplayIndex(columnId, columnText, index++) };
 
                 viewList.Add(propertyColumn);
             }
