@@ -670,13 +670,13 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 return;
 
             var senderObject = e.OriginalSource as DependencyObject;
-            ListViewItem itemRow = GetListViewItem(senderObject) as ListViewItem;
+            ListViewItem itemRow = GetListViewItem(senderObject);
 
             if (itemRow != null)
             {
                 if (e.OriginalSource.GetType() == typeof(TextBlock))
                 {
-                    DirectoryEntity itemViewModel = GetDirectoryVM(itemRow) as DirectoryEntity;
+                    DirectoryEntity itemViewModel = GetDirectoryVM(itemRow);
                     if (itemViewModel != null)
                     {
                         Point currentPosition = e.GetPosition(null);

@@ -161,7 +161,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 // With no selection the stored monitored device is left as it was. A null profile
                 // is returned as null.
                 if (ddlDevices.SelectedItem != null)
-                    p.SetMonitoredDevice((string)ddlDevices.SelectedItem.ToString());
+                    p.SetMonitoredDevice(ddlDevices.SelectedItem.ToString());
             }
 
             return p;

@@ -414,7 +414,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // If the directory source is CSV or Remote (and also cached UDS), then check if datasource file was removed.
             if (this._currentDirectorySource.GetServiceType() != this._initialDirectorySource.GetServiceType() ||
                 (this._currentDirectorySource is CSVDirectoryService && this._initialDirectorySource is CSVDirectoryService && ((CSVDirectoryService)this._currentDirectorySource).CSVFilePath != ((CSVDirectoryService)this._initialDirectorySource).CSVFilePath) ||
-                (this._currentDirectorySource is UDSDirectoryService && this._initialDirectorySource is UDSDirectoryService && ((CachedDirectoryService)this._currentDirectorySource as UDSDirectoryService).UDSDirectoryUrl != ((CachedDirectoryService)this._initialDirectorySource as UDSDirectoryService).UDSDirectoryUrl) ||
+                (this._currentDirectorySource is UDSDirectoryService && this._initialDirectorySource is UDSDirectoryService && (this._currentDirectorySource as UDSDirectoryService).UDSDirectoryUrl != (this._initialDirectorySource as UDSDirectoryService).UDSDirectoryUrl) ||
                 (this._currentDirectorySource is RemotedCSVDirectoryService && this._initialDirectorySource is RemotedCSVDirectoryService && ((RemotedCSVDirectoryService)this._currentDirectorySource).DirectoryUrl != ((RemotedCSVDirectoryService)this._initialDirectorySource).DirectoryUrl))
             {
                 // This block is reached when the selected type differs from the loaded one, or
@@ -503,7 +503,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 }
 
                 // Save directory source service
-                profile.DirectoryService = this._currentDirectorySource as IDirectoryService;
+                profile.DirectoryService = this._currentDirectorySource;
 
                 // Reset the default department only if source was changed.
                 SaveDefaultDepartment(ref profile);
