@@ -97,9 +97,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 {
                     if (IsMouseOverTarget(listViewItem, getPosition))
                     {
-                        DirectoryEntity directoryVM = directoryList.Items[i] as DirectoryEntity;
-
-                        return directoryVM;
+                        return directoryList.Items[i] as DirectoryEntity;
                     }
                 }
             }

@@ -392,9 +392,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                                 // A partition filter that keeps nothing becomes null rather than
                                 // an empty list, so the email and number steps below still get
                                 // their turn.
-                                var matchedList = matchedEntities != null && matchedEntities.Count() > 0 ? matchedEntities.ToList() : null;
-
-                                matchedEntity = matchedList;
+                                matchedEntity = matchedEntities != null && matchedEntities.Count() > 0 ? matchedEntities.ToList() : null;
                             }
                         }
 

@@ -623,9 +623,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 {
                     if ( IsMouseOverTarget( listViewItem, getPosition ) )
                     {
-                        SpeedDial item = SpeedDialList.Items[i] as SpeedDial;
-
-                        return item;
+                        return SpeedDialList.Items[i] as SpeedDial;
                     }
                 }
             }

@@ -53,8 +53,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 item = (ComboBoxItem)e.AddedItems[0];
 
                 // Tag must be a string scheme name, e.g. "Dark" loads "/Styles/Styles.Dark.xaml".
-                string newValue = ((string)item.Tag);
-                this._scheme = newValue;
+                this._scheme = (string)item.Tag;
                 ResourceDictionary dictionalyToApply = new ResourceDictionary() 
                 { 
                     Source=new Uri("/Styles/Styles." + _scheme + ".xaml", UriKind.Relative)
