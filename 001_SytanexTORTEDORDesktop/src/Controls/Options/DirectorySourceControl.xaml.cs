@@ -206,20 +206,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         /// </summary>
 		private void LoadStoredMySqlStrings()
 		{
-            var ldapService = _profile.DirectoryService as MySqlDirectoryService;
-            if (ldapService == null)
+            var mySqlService = _profile.DirectoryService as MySqlDirectoryService;
+            if (mySqlService == null)
                 return;
 
             var dtx = this.DataContext as DirectorySourceDataContext;
             if (dtx == null)
                 return;
 
-            dtx.MySqlConnectionString = ldapService.ConnectionString;
-            dtx.MySqlUserName = ldapService.UserName;
-            dtx.MySqlPassword = ldapService.Password;
-            this.txtMySqlDefaultPassword.Password = ldapService.Password;
-            dtx.MySqlSearchFilter = ldapService.SearchFilter;
-            dtx.MySqlFieldMapping = ldapService.FieldMapping;
+            dtx.MySqlConnectionString = mySqlService.ConnectionString;
+            dtx.MySqlUserName = mySqlService.UserName;
+            dtx.MySqlPassword = mySqlService.Password;
+            this.txtMySqlDefaultPassword.Password = mySqlService.Password;
+            dtx.MySqlSearchFilter = mySqlService.SearchFilter;
+            dtx.MySqlFieldMapping = mySqlService.FieldMapping;
 
             AreMySqlStringsChanged = false;
 		}
@@ -229,20 +229,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         /// </summary>
         private void LoadStoredMSSqlStrings()
         {
-            var ldapService = _profile.DirectoryService as MSSQLDirectoryService;
-            if (ldapService == null)
+            var msSqlService = _profile.DirectoryService as MSSQLDirectoryService;
+            if (msSqlService == null)
                 return;
 
             var dtx = this.DataContext as DirectorySourceDataContext;
             if (dtx == null)
                 return;
 
-            dtx.MySqlConnectionString = ldapService.ConnectionString;
-            dtx.MySqlUserName = ldapService.UserName;
-            dtx.MySqlPassword = ldapService.Password;
-            this.txtMySqlDefaultPassword.Password = ldapService.Password;
-            dtx.MySqlSearchFilter = ldapService.SearchFilter;
-            dtx.MySqlFieldMapping = ldapService.FieldMapping;
+            dtx.MySqlConnectionString = msSqlService.ConnectionString;
+            dtx.MySqlUserName = msSqlService.UserName;
+            dtx.MySqlPassword = msSqlService.Password;
+            this.txtMySqlDefaultPassword.Password = msSqlService.Password;
+            dtx.MySqlSearchFilter = msSqlService.SearchFilter;
+            dtx.MySqlFieldMapping = msSqlService.FieldMapping;
 
             AreMySqlStringsChanged = false;
         }
@@ -454,12 +454,12 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this._currentDirectorySource = new MySqlDirectoryService();
 
-                    var ldap = _currentDirectorySource as MySqlDirectoryService;
-                    ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-                    ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-                    ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-                    ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-                    ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+                    var mySql = _currentDirectorySource as MySqlDirectoryService;
+                    mySql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+                    mySql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+                    mySql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+                    mySql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+                    mySql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
                     AreMySqlStringsChanged = true;
                 }
@@ -467,12 +467,12 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this._currentDirectorySource = new MSSQLDirectoryService();
 
-                    var ldap = _currentDirectorySource as MSSQLDirectoryService;
-                    ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-                    ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-                    ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-                    ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-                    ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+                    var mssql = _currentDirectorySource as MSSQLDirectoryService;
+                    mssql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+                    mssql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+                    mssql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+                    mssql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+                    mssql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
                     AreMySqlStringsChanged = true;
                 }
@@ -677,25 +677,25 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         public string ApplyMySqlChanges(Profile profile)
         {
             // Apply values from UI controls
-            var ldap = _currentDirectorySource as MySqlDirectoryService;
-            if (ldap == null || !AreMySqlStringsChanged)
+            var mySql = _currentDirectorySource as MySqlDirectoryService;
+            if (mySql == null || !AreMySqlStringsChanged)
                 return null;
 
-            ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-            ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-            ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-            ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-            ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+            mySql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+            mySql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+            mySql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+            mySql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+            mySql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
             string errorMessage = string.Empty;
-            if (ldap.CheckMySqlConnection(ref errorMessage) == false)
+            if (mySql.CheckMySqlConnection(ref errorMessage) == false)
             {
                 return "Connection to mysql server failed";
             }
 
             cucmRefreshChanged = true;
             profile.IsConfigurationChanged = true;
-            profile.DirectoryService = ldap;
+            profile.DirectoryService = mySql;
             return null;
         }
 
@@ -704,17 +704,17 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             errorMessage = string.Empty;
 
             // Apply values from UI controls
-            var ldap = _currentDirectorySource as MySqlDirectoryService;
-            if (ldap == null)
+            var mySql = _currentDirectorySource as MySqlDirectoryService;
+            if (mySql == null)
                 return true;
 
-            ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-            ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-            ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-            ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-            ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+            mySql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+            mySql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+            mySql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+            mySql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+            mySql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
-            if (ldap.CheckMySqlConnection(ref errorMessage) == false)
+            if (mySql.CheckMySqlConnection(ref errorMessage) == false)
             {
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
@@ -748,17 +748,17 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             errorMessage = string.Empty;
 
             // Apply values from UI controls
-            var ldap = _currentDirectorySource as MSSQLDirectoryService;
-            if (ldap == null)
+            var mssql = _currentDirectorySource as MSSQLDirectoryService;
+            if (mssql == null)
                 return true;
 
-            ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-            ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-            ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-            ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-            ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+            mssql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+            mssql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+            mssql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+            mssql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+            mssql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
-            if (ldap.CheckMSSQLConnection(ref errorMessage) == false)
+            if (mssql.CheckMSSQLConnection(ref errorMessage) == false)
             {
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
