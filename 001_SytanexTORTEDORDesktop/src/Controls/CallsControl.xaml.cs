@@ -261,8 +261,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                                     Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance)
                                 {
                                     this.isDraging = true;
-                                    DragDropEffects de =
-                                        DragDrop.DoDragDrop(CallsListBox, callToDrag, DragDropEffects.All);
+                                    DragDrop.DoDragDrop(CallsListBox, callToDrag, DragDropEffects.All);
                                     this.isDraging = false;
                                 }
                             }

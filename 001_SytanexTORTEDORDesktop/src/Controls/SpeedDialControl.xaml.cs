@@ -305,7 +305,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                     // null.
                     if (!csv.ReadNextRecord())
                     {
-                        var result = CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageCSVNoData);
+                        CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageCSVNoData);
                         return null;
                     }
 
@@ -486,7 +486,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             {
                 Logger.Log("LIST CSV ADDER: " + ex.StackTrace, Logger.LEVEL.ERROR);
 
-                var result = CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageErrorReadingFile + ex.Message);
+                CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageErrorReadingFile + ex.Message);
                 return null;
             }
         }
@@ -842,7 +842,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             if (TabControl.Items != null)
             {
                 // A new tab goes at the end, after the search tab, then it is selected and saved.
-                int index = TabControl.Items.Add(speedDialTabItem);
+                TabControl.Items.Add(speedDialTabItem);
             }
             SpeedDialTabItems?.Add(speedDialTabItem);
 

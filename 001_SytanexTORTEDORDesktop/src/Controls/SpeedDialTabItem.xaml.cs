@@ -694,8 +694,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                                                 // that happen during it.
                                                 this._draggingInProgress = true;
                                                 // initiate the drag-and-drop operation
-                                                var result = DragDrop.DoDragDrop( SpeedDialList, speedDial,
-                                                                                DragDropEffects.Copy );
+                                                DragDrop.DoDragDrop( SpeedDialList, speedDial, DragDropEffects.Copy );
                                                 this._draggingInProgress = false;
                                             }
                                         }

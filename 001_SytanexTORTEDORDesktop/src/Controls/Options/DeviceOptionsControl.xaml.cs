@@ -116,16 +116,16 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                     }
                     else
                     {
-                        MessageBoxResult result = CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
+                        CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
                     }
                 }
                 catch (KeyNotFoundException)
                 {
-                    MessageBoxResult result = CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
+                    CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
                 }
                 catch (Exception)
                 {
-                    MessageBoxResult result = CustomMessageBox.ShowOK(LanguageService.Current.AXLServiceUnableToConnect);
+                    CustomMessageBox.ShowOK(LanguageService.Current.AXLServiceUnableToConnect);
                 }
             }
         }

@@ -976,7 +976,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                                 this.lblDirRemoteUrl.Content = remoteCsvService.DirectoryUrl;
                                 // The cache is built from the temp file only after the mapping is
                                 // confirmed.
-                                var cacheCreated = remoteCsvService.CreateCacheFromTemp();
+                                remoteCsvService.CreateCacheFromTemp();
                                 EventManager.ConfigurationChanged(true);
                             }
                             else
@@ -1185,7 +1185,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             if (!string.IsNullOrEmpty(strErr))
             {
-                MessageBoxResult result = CustomMessageBox.Show(strErr);
+                CustomMessageBox.Show(strErr);
                 return;
             }
 
@@ -1194,19 +1194,19 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // and one set of fields, so both write AreMySqlSettingsValid.
             if (this.rdbMySqlSource.IsChecked != null && this.rdbMySqlSource.IsChecked.Value && !CheckMySqlChanges(_profile, out errorMessage))
             {
-                MessageBoxResult result = CustomMessageBox.Show(errorMessage);
+                CustomMessageBox.Show(errorMessage);
                 _profile.AreMySqlSettingsValid = false;
                 return;
             }
 
             if (this.rdbMsSqlSource.IsChecked != null && this.rdbMsSqlSource.IsChecked.Value && !CheckMSSqlChanges(_profile, out errorMessage))
             {
-                MessageBoxResult result = CustomMessageBox.Show(errorMessage);
+                CustomMessageBox.Show(errorMessage);
                 _profile.AreMySqlSettingsValid = false;
                 return;
             }
 
-           MessageBoxResult resultMbox = CustomMessageBox.Show("SQL Connection successful");
+            CustomMessageBox.Show("SQL Connection successful");
             _profile.AreMySqlSettingsValid = true;
         }
 
@@ -1227,20 +1227,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             if (!string.IsNullOrEmpty(strErr))
             {
-                MessageBoxResult result = CustomMessageBox.Show(strErr);
+                CustomMessageBox.Show(strErr);
                 return;
             }
 
             string errorMessage = string.Empty;
             if (!CheckLDAPChanges(_profile, out errorMessage))
             {
-                MessageBoxResult result = CustomMessageBox.Show(errorMessage);
+                CustomMessageBox.Show(errorMessage);
                 // A failed test marks the profile's LDAP settings invalid.
                 _profile.AreLDAPSettingsValid = false;
                 return;
             }
 
-            MessageBoxResult resultMbox = CustomMessageBox.Show(LanguageService.Current.DirectorySourceLDAPValidateSuccessMessage);
+            CustomMessageBox.Show(LanguageService.Current.DirectorySourceLDAPValidateSuccessMessage);
             _profile.AreLDAPSettingsValid = true;
         }
 

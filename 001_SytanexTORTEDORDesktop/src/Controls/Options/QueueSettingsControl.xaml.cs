@@ -49,7 +49,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 			profile.RealTimeServerUsername = TxtUser.Text.Trim();
 			profile.RealTimeServerPassword = TxtPassword.Password.Trim();
 			// Tabs are stripped before the pilot list is parsed.
-			bool b = profile.SetHuntPilots(TxtPilots.Text.Replace("\t", ""));
+			profile.SetHuntPilots(TxtPilots.Text.Replace("\t", ""));
 			return profile;
 		}
 	}

@@ -62,7 +62,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 // Replacing slot 0 swaps the whole scheme and leaves other merged dictionaries in
                 // place.
                 Application.Current.Resources.MergedDictionaries[0] = dictionalyToApply;
-                bool isResApplied = this.ApplyTemplate();
+                this.ApplyTemplate();
             }
         }
 
