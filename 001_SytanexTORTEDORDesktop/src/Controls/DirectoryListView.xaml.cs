@@ -750,9 +750,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
         /// </summary>
         private void ImgNotesMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            TextBlock b = e.OriginalSource as TextBlock;
-            if (b == null) return;
-            var vm = b.DataContext as DirectoryEntityVM;
+            TextBlock textBlock = e.OriginalSource as TextBlock;
+            if (textBlock == null) return;
+            var vm = textBlock.DataContext as DirectoryEntityVM;
             if (vm == null || vm.Note.Length == 0)
                 return;
 
