@@ -313,9 +313,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                     var headers = csv.GetFieldHeaders();
 
                     var fieldMappings = new List<FieldMapping>();
-                    foreach (var t in headers)
+                    foreach (var header in headers)
                     {
-                        var record = new FieldMapping(t, t, t, FieldTypes.Text, csv[t]);
+                        var record = new FieldMapping(header, header, header, FieldTypes.Text, csv[header]);
 
                         fieldMappings.Add(record);
                     }
@@ -458,17 +458,17 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                             var listRegular = EventManager.GetRegularLineCollection();
 
                             RegularLineVM regularLine = listRegular.FirstOrDefault(x => x.Number == number.Replace("+", ""));
-                            Partition partition1 = new Partition("", null, "");
+                            Partition linePartition = new Partition("", null, "");
 
                             if (regularLine != null)
                             {
                                 if (regularLine.Partition != null)
                                 {
-                                    partition1.Name = regularLine.Partition.Name;
+                                    linePartition.Name = regularLine.Partition.Name;
                                 }
                             }
 
-                            SpeedDial speedDial = new SpeedDial(string.IsNullOrEmpty(displayName) ? name : displayName, name, number.Replace("+", ""), title, partition1)
+                            SpeedDial speedDial = new SpeedDial(string.IsNullOrEmpty(displayName) ? name : displayName, name, number.Replace("+", ""), title, linePartition)
                             {
                                 Email = email,
                                 Department = department
