@@ -97,9 +97,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 {
                     if (IsMouseOverTarget(listViewItem, getPosition))
                     {
-                        DirectoryEntity directoryVM = directoryList.Items[i] as DirectoryEntity;
-
-                        return directoryVM;
+                        return directoryList.Items[i] as DirectoryEntity;
                     }
                 }
             }
@@ -670,13 +668,13 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 return;
 
             var senderObject = e.OriginalSource as DependencyObject;
-            ListViewItem itemRow = GetListViewItem(senderObject) as ListViewItem;
+            ListViewItem itemRow = GetListViewItem(senderObject);
 
             if (itemRow != null)
             {
                 if (e.OriginalSource.GetType() == typeof(TextBlock))
                 {
-                    DirectoryEntity itemViewModel = GetDirectoryVM(itemRow) as DirectoryEntity;
+                    DirectoryEntity itemViewModel = GetDirectoryVM(itemRow);
                     if (itemViewModel != null)
                     {
                         Point currentPosition = e.GetPosition(null);
@@ -752,9 +750,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
         /// </summary>
         private void ImgNotesMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            TextBlock b = e.OriginalSource as TextBlock;
-            if (b == null) return;
-            var vm = b.DataContext as DirectoryEntityVM;
+            TextBlock textBlock = e.OriginalSource as TextBlock;
+            if (textBlock == null) return;
+            var vm = textBlock.DataContext as DirectoryEntityVM;
             if (vm == null || vm.Note.Length == 0)
                 return;
 

@@ -136,9 +136,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                 _currentTheme = value;
             }
         }
-        private void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeFontSizeEventArg)
+        private void OnChangeThemeEvent(object sender, ChangeThemeEventArgs changeThemeEventArgs)
         {
-            CurrentTheme = changeFontSizeEventArg.ThemeName;
+            CurrentTheme = changeThemeEventArgs.ThemeName;
         }
 
         #endregion
@@ -305,7 +305,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                     // null.
                     if (!csv.ReadNextRecord())
                     {
-                        var result = CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageCSVNoData);
+                        CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageCSVNoData);
                         return null;
                     }
 
@@ -313,9 +313,9 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                     var headers = csv.GetFieldHeaders();
 
                     var fieldMappings = new List<FieldMapping>();
-                    foreach (var t in headers)
+                    foreach (var header in headers)
                     {
-                        var record = new FieldMapping(t, t, t, FieldTypes.Text, csv[t]);
+                        var record = new FieldMapping(header, header, header, FieldTypes.Text, csv[header]);
 
                         fieldMappings.Add(record);
                     }
@@ -392,9 +392,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                                 // A partition filter that keeps nothing becomes null rather than
                                 // an empty list, so the email and number steps below still get
                                 // their turn.
-                                var matchedList = matchedEntities != null && matchedEntities.Count() > 0 ? matchedEntities.ToList() : null;
-
-                                matchedEntity = matchedList;
+                                matchedEntity = matchedEntities != null && matchedEntities.Count() > 0 ? matchedEntities.ToList() : null;
                             }
                         }
 
@@ -460,17 +458,17 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
                             var listRegular = EventManager.GetRegularLineCollection();
 
                             RegularLineVM regularLine = listRegular.FirstOrDefault(x => x.Number == number.Replace("+", ""));
-                            Partition partition1 = new Partition("", null, "");
+                            Partition linePartition = new Partition("", null, "");
 
                             if (regularLine != null)
                             {
                                 if (regularLine.Partition != null)
                                 {
-                                    partition1.Name = regularLine.Partition.Name;
+                                    linePartition.Name = regularLine.Partition.Name;
                                 }
                             }
 
-                            SpeedDial speedDial = new SpeedDial(string.IsNullOrEmpty(displayName) ? name : displayName, name, number.Replace("+", ""), title, partition1)
+                            SpeedDial speedDial = new SpeedDial(string.IsNullOrEmpty(displayName) ? name : displayName, name, number.Replace("+", ""), title, linePartition)
                             {
                                 Email = email,
                                 Department = department
@@ -488,7 +486,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             {
                 Logger.Log("LIST CSV ADDER: " + ex.StackTrace, Logger.LEVEL.ERROR);
 
-                var result = CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageErrorReadingFile + ex.Message);
+                CustomMessageBox.Show(LanguageService.Current.SpeedDialControlMessageErrorReadingFile + ex.Message);
                 return null;
             }
         }
@@ -844,7 +842,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls
             if (TabControl.Items != null)
             {
                 // A new tab goes at the end, after the search tab, then it is selected and saved.
-                int index = TabControl.Items.Add(speedDialTabItem);
+                TabControl.Items.Add(speedDialTabItem);
             }
             SpeedDialTabItems?.Add(speedDialTabItem);
 

@@ -116,16 +116,16 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                     }
                     else
                     {
-                        MessageBoxResult result = CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
+                        CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
                     }
                 }
                 catch (KeyNotFoundException)
                 {
-                    MessageBoxResult result = CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
+                    CustomMessageBox.ShowOK(LanguageService.Current.DeviceOptionsControlMessageNoDevice);
                 }
                 catch (Exception)
                 {
-                    MessageBoxResult result = CustomMessageBox.ShowOK(LanguageService.Current.AXLServiceUnableToConnect);
+                    CustomMessageBox.ShowOK(LanguageService.Current.AXLServiceUnableToConnect);
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 // With no selection the stored monitored device is left as it was. A null profile
                 // is returned as null.
                 if (ddlDevices.SelectedItem != null)
-                    p.SetMonitoredDevice((string)ddlDevices.SelectedItem.ToString());
+                    p.SetMonitoredDevice(ddlDevices.SelectedItem.ToString());
             }
 
             return p;

@@ -206,20 +206,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         /// </summary>
 		private void LoadStoredMySqlStrings()
 		{
-            var ldapService = _profile.DirectoryService as MySqlDirectoryService;
-            if (ldapService == null)
+            var mySqlService = _profile.DirectoryService as MySqlDirectoryService;
+            if (mySqlService == null)
                 return;
 
             var dtx = this.DataContext as DirectorySourceDataContext;
             if (dtx == null)
                 return;
 
-            dtx.MySqlConnectionString = ldapService.ConnectionString;
-            dtx.MySqlUserName = ldapService.UserName;
-            dtx.MySqlPassword = ldapService.Password;
-            this.txtMySqlDefaultPassword.Password = ldapService.Password;
-            dtx.MySqlSearchFilter = ldapService.SearchFilter;
-            dtx.MySqlFieldMapping = ldapService.FieldMapping;
+            dtx.MySqlConnectionString = mySqlService.ConnectionString;
+            dtx.MySqlUserName = mySqlService.UserName;
+            dtx.MySqlPassword = mySqlService.Password;
+            this.txtMySqlDefaultPassword.Password = mySqlService.Password;
+            dtx.MySqlSearchFilter = mySqlService.SearchFilter;
+            dtx.MySqlFieldMapping = mySqlService.FieldMapping;
 
             AreMySqlStringsChanged = false;
 		}
@@ -229,20 +229,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         /// </summary>
         private void LoadStoredMSSqlStrings()
         {
-            var ldapService = _profile.DirectoryService as MSSQLDirectoryService;
-            if (ldapService == null)
+            var msSqlService = _profile.DirectoryService as MSSQLDirectoryService;
+            if (msSqlService == null)
                 return;
 
             var dtx = this.DataContext as DirectorySourceDataContext;
             if (dtx == null)
                 return;
 
-            dtx.MySqlConnectionString = ldapService.ConnectionString;
-            dtx.MySqlUserName = ldapService.UserName;
-            dtx.MySqlPassword = ldapService.Password;
-            this.txtMySqlDefaultPassword.Password = ldapService.Password;
-            dtx.MySqlSearchFilter = ldapService.SearchFilter;
-            dtx.MySqlFieldMapping = ldapService.FieldMapping;
+            dtx.MySqlConnectionString = msSqlService.ConnectionString;
+            dtx.MySqlUserName = msSqlService.UserName;
+            dtx.MySqlPassword = msSqlService.Password;
+            this.txtMySqlDefaultPassword.Password = msSqlService.Password;
+            dtx.MySqlSearchFilter = msSqlService.SearchFilter;
+            dtx.MySqlFieldMapping = msSqlService.FieldMapping;
 
             AreMySqlStringsChanged = false;
         }
@@ -414,7 +414,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // If the directory source is CSV or Remote (and also cached UDS), then check if datasource file was removed.
             if (this._currentDirectorySource.GetServiceType() != this._initialDirectorySource.GetServiceType() ||
                 (this._currentDirectorySource is CSVDirectoryService && this._initialDirectorySource is CSVDirectoryService && ((CSVDirectoryService)this._currentDirectorySource).CSVFilePath != ((CSVDirectoryService)this._initialDirectorySource).CSVFilePath) ||
-                (this._currentDirectorySource is UDSDirectoryService && this._initialDirectorySource is UDSDirectoryService && ((CachedDirectoryService)this._currentDirectorySource as UDSDirectoryService).UDSDirectoryUrl != ((CachedDirectoryService)this._initialDirectorySource as UDSDirectoryService).UDSDirectoryUrl) ||
+                (this._currentDirectorySource is UDSDirectoryService && this._initialDirectorySource is UDSDirectoryService && (this._currentDirectorySource as UDSDirectoryService).UDSDirectoryUrl != (this._initialDirectorySource as UDSDirectoryService).UDSDirectoryUrl) ||
                 (this._currentDirectorySource is RemotedCSVDirectoryService && this._initialDirectorySource is RemotedCSVDirectoryService && ((RemotedCSVDirectoryService)this._currentDirectorySource).DirectoryUrl != ((RemotedCSVDirectoryService)this._initialDirectorySource).DirectoryUrl))
             {
                 // This block is reached when the selected type differs from the loaded one, or
@@ -454,12 +454,12 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this._currentDirectorySource = new MySqlDirectoryService();
 
-                    var ldap = _currentDirectorySource as MySqlDirectoryService;
-                    ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-                    ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-                    ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-                    ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-                    ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+                    var mySql = _currentDirectorySource as MySqlDirectoryService;
+                    mySql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+                    mySql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+                    mySql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+                    mySql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+                    mySql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
                     AreMySqlStringsChanged = true;
                 }
@@ -467,12 +467,12 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 {
                     this._currentDirectorySource = new MSSQLDirectoryService();
 
-                    var ldap = _currentDirectorySource as MSSQLDirectoryService;
-                    ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-                    ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-                    ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-                    ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-                    ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+                    var mssql = _currentDirectorySource as MSSQLDirectoryService;
+                    mssql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+                    mssql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+                    mssql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+                    mssql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+                    mssql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
                     AreMySqlStringsChanged = true;
                 }
@@ -503,7 +503,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                 }
 
                 // Save directory source service
-                profile.DirectoryService = this._currentDirectorySource as IDirectoryService;
+                profile.DirectoryService = this._currentDirectorySource;
 
                 // Reset the default department only if source was changed.
                 SaveDefaultDepartment(ref profile);
@@ -677,25 +677,25 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
         public string ApplyMySqlChanges(Profile profile)
         {
             // Apply values from UI controls
-            var ldap = _currentDirectorySource as MySqlDirectoryService;
-            if (ldap == null || !AreMySqlStringsChanged)
+            var mySql = _currentDirectorySource as MySqlDirectoryService;
+            if (mySql == null || !AreMySqlStringsChanged)
                 return null;
 
-            ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-            ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-            ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-            ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-            ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+            mySql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+            mySql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+            mySql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+            mySql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+            mySql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
             string errorMessage = string.Empty;
-            if (ldap.CheckMySqlConnection(ref errorMessage) == false)
+            if (mySql.CheckMySqlConnection(ref errorMessage) == false)
             {
                 return "Connection to mysql server failed";
             }
 
             cucmRefreshChanged = true;
             profile.IsConfigurationChanged = true;
-            profile.DirectoryService = ldap;
+            profile.DirectoryService = mySql;
             return null;
         }
 
@@ -704,17 +704,17 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             errorMessage = string.Empty;
 
             // Apply values from UI controls
-            var ldap = _currentDirectorySource as MySqlDirectoryService;
-            if (ldap == null)
+            var mySql = _currentDirectorySource as MySqlDirectoryService;
+            if (mySql == null)
                 return true;
 
-            ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-            ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-            ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-            ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-            ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+            mySql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+            mySql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+            mySql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+            mySql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+            mySql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
-            if (ldap.CheckMySqlConnection(ref errorMessage) == false)
+            if (mySql.CheckMySqlConnection(ref errorMessage) == false)
             {
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
@@ -748,17 +748,17 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             errorMessage = string.Empty;
 
             // Apply values from UI controls
-            var ldap = _currentDirectorySource as MSSQLDirectoryService;
-            if (ldap == null)
+            var mssql = _currentDirectorySource as MSSQLDirectoryService;
+            if (mssql == null)
                 return true;
 
-            ldap.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
-            ldap.UserName = this.txtMySqlDefaultUserName.Text.Trim();
-            ldap.Password = this.txtMySqlDefaultPassword.Password.Trim();
-            ldap.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
-            ldap.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
+            mssql.ConnectionString = this.txtMySqlConnectionString.Text.Trim();
+            mssql.UserName = this.txtMySqlDefaultUserName.Text.Trim();
+            mssql.Password = this.txtMySqlDefaultPassword.Password.Trim();
+            mssql.SearchFilter = this.txtMySqlSearchFilter.Text.Trim();
+            mssql.FieldMapping = this.txtMySqlFieldMapping.Text.Trim();
 
-            if (ldap.CheckMSSQLConnection(ref errorMessage) == false)
+            if (mssql.CheckMSSQLConnection(ref errorMessage) == false)
             {
                 if (!string.IsNullOrEmpty(errorMessage))
                     return false;
@@ -976,7 +976,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
                                 this.lblDirRemoteUrl.Content = remoteCsvService.DirectoryUrl;
                                 // The cache is built from the temp file only after the mapping is
                                 // confirmed.
-                                var cacheCreated = remoteCsvService.CreateCacheFromTemp();
+                                remoteCsvService.CreateCacheFromTemp();
                                 EventManager.ConfigurationChanged(true);
                             }
                             else
@@ -1185,7 +1185,7 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             if (!string.IsNullOrEmpty(strErr))
             {
-                MessageBoxResult result = CustomMessageBox.Show(strErr);
+                CustomMessageBox.Show(strErr);
                 return;
             }
 
@@ -1194,19 +1194,19 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
             // and one set of fields, so both write AreMySqlSettingsValid.
             if (this.rdbMySqlSource.IsChecked != null && this.rdbMySqlSource.IsChecked.Value && !CheckMySqlChanges(_profile, out errorMessage))
             {
-                MessageBoxResult result = CustomMessageBox.Show(errorMessage);
+                CustomMessageBox.Show(errorMessage);
                 _profile.AreMySqlSettingsValid = false;
                 return;
             }
 
             if (this.rdbMsSqlSource.IsChecked != null && this.rdbMsSqlSource.IsChecked.Value && !CheckMSSqlChanges(_profile, out errorMessage))
             {
-                MessageBoxResult result = CustomMessageBox.Show(errorMessage);
+                CustomMessageBox.Show(errorMessage);
                 _profile.AreMySqlSettingsValid = false;
                 return;
             }
 
-           MessageBoxResult resultMbox = CustomMessageBox.Show("SQL Connection successful");
+            CustomMessageBox.Show("SQL Connection successful");
             _profile.AreMySqlSettingsValid = true;
         }
 
@@ -1227,20 +1227,20 @@ namespace Sytanex.TORTEDOR.Desktop.Controls.Options
 
             if (!string.IsNullOrEmpty(strErr))
             {
-                MessageBoxResult result = CustomMessageBox.Show(strErr);
+                CustomMessageBox.Show(strErr);
                 return;
             }
 
             string errorMessage = string.Empty;
             if (!CheckLDAPChanges(_profile, out errorMessage))
             {
-                MessageBoxResult result = CustomMessageBox.Show(errorMessage);
+                CustomMessageBox.Show(errorMessage);
                 // A failed test marks the profile's LDAP settings invalid.
                 _profile.AreLDAPSettingsValid = false;
                 return;
             }
 
-            MessageBoxResult resultMbox = CustomMessageBox.Show(LanguageService.Current.DirectorySourceLDAPValidateSuccessMessage);
+            CustomMessageBox.Show(LanguageService.Current.DirectorySourceLDAPValidateSuccessMessage);
             _profile.AreLDAPSettingsValid = true;
         }
 
