@@ -252,7 +252,6 @@ namespace Sytanex.TORTEDOR.Desktop
             // afterwards.
             var auxProfile = ProfileConfigurationService.Current.Profile.Copy();
             bool currentFocusStatus = ProfileConfigurationService.Current.Profile.IsAutoFocus;
-            bool currentDebugMode = ProfileConfigurationService.Current.Profile.IsDebugMode;
             bool currentIsDisableHLOG = ProfileConfigurationService.Current.Profile.IsDisableHLOG;
             bool currentIsSpeedDialMultiPartition = ProfileConfigurationService.Current.Profile.IsSpeedDialMultiPartition;
             // The hunt log timer stays stopped while the options dialog is open.

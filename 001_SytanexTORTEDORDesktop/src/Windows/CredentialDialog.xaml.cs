@@ -222,7 +222,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
                                 Logger.Log("ServerIntegrationDialog > btnOk_Click > User selected Yes [TRUE]");
                                 this.profile.IsServerTemporarilyDisabled = true;
                                 this.profile.IsConsoleManegedByServer = false;
-                                bool wasProfileSaveSuccessful = ProfileConfigurationService.Current.SaveProfile(this.profile);
+                                ProfileConfigurationService.Current.SaveProfile(this.profile);
                                 clickedYes = true;
                             }
                         }
@@ -252,7 +252,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
             catch(AXLAPI.AXLException ae)
             {
                 String message = Sytanex.TORTEDOR.Services.Config.LanguageService.Current.CredentialDialogMessageAuthFailed + ae.Message;
-                MessageBoxResult result = CustomMessageBox.Show(message);
+                CustomMessageBox.Show(message);
             }
 
             this.dialogPanel.Visibility = Visibility.Hidden;

@@ -170,11 +170,7 @@ namespace Sytanex.TORTEDOR.Desktop.Windows
         {
             for (int i = 0; i < mylist.Items.Count; i++)
             {
-                var lbi = mylist.ItemContainerGenerator.ContainerFromIndex(i);
-
-                var listViewItem = mylist.Items[i] as DirectoryEntity;
-
-                return listViewItem;
+                return mylist.Items[i] as DirectoryEntity;
             }
             return null;
         }
