@@ -342,57 +342,57 @@ namespace Sytanex.TORTEDOR.Desktop
             {
 
                 //  Apply call commands requiring only one call to be selected to the right call (Direct Call)
-                var s1 = SelectedCalls[0] as Call;
-                // s1 comes from SelectedCalls, while the count above comes from
+                var selectedCall = SelectedCalls[0] as Call;
+                // selectedCall comes from SelectedCalls, while the count above comes from
                 // GetSelectedDirectCalls. The cast yields null when the first item is not a Call,
                 // and then no single-call command runs.
-                if (s1 != null)
+                if (selectedCall != null)
                 {
                     //Hold shortcut key
-                    if (s1.State == CallStates.Connected)
+                    if (selectedCall.State == CallStates.Connected)
                     {
                         if (e.Key == ShortcutKeyManager.Current().HoldCallShortcutKey.InputKey)
                         {
                             // For a connected call the hold command takes RemoteNumber and true.
                             // The dialling branch below passes Number and false.
-                            CUCMCommandManager.HoldUnholdCall(s1.Line.MAC, s1.Line.Number, s1.RemoteNumber, s1.ID, s1.Line.PartitionName, true);
+                            CUCMCommandManager.HoldUnholdCall(selectedCall.Line.MAC, selectedCall.Line.Number, selectedCall.RemoteNumber, selectedCall.ID, selectedCall.Line.PartitionName, true);
                             e.Handled = true;
                         }
                     }
                 }
 
                 //Answer shortcut key
-                if (s1 != null)
+                if (selectedCall != null)
                 {
-                    if (s1.State == CallStates.Ringin)
+                    if (selectedCall.State == CallStates.Ringin)
                     {
                         if (e.Key == ShortcutKeyManager.Current().AnswerCallShortcutKey.InputKey)
                         {
-                            CUCMCommandManager.AnswerCall(s1.Line.MAC, s1.Line.Number, s1.Number, s1.ID, s1.Line.PartitionName);
+                            CUCMCommandManager.AnswerCall(selectedCall.Line.MAC, selectedCall.Line.Number, selectedCall.Number, selectedCall.ID, selectedCall.Line.PartitionName);
                             e.Handled = true;
                         }
                     }
                 }
 
                 // other call control functions
-                if (s1 != null)
+                if (selectedCall != null)
                 {
                     // End, hold, notes, transfer, consult, voicemail and conference run only for a
                     // call in OutboundDialling state, and only if nothing above handled the key.
-                    if (s1.State == CallStates.OutboundDialling && !e.Handled)
+                    if (selectedCall.State == CallStates.OutboundDialling && !e.Handled)
                     {
                         // end shortcut key
                         if (e.Key == ShortcutKeyManager.Current().EndCallShortcutKey.InputKey)
                         {
                             // EndCall takes the call's own Partition, while the other commands
                             // take the partition from the line.
-                            CUCMCommandManager.EndCall(s1.Line.MAC, s1.Line.Number, s1.Number, s1.ID, s1.Partition);
+                            CUCMCommandManager.EndCall(selectedCall.Line.MAC, selectedCall.Line.Number, selectedCall.Number, selectedCall.ID, selectedCall.Partition);
                             e.Handled = true;
                         }
                         // hold shortcut key
                         else if (e.Key == ShortcutKeyManager.Current().HoldCallShortcutKey.InputKey)
                         {
-                            CUCMCommandManager.HoldUnholdCall(s1.Line.MAC, s1.Line.Number, s1.Number, s1.ID, s1.Line.PartitionName, false);
+                            CUCMCommandManager.HoldUnholdCall(selectedCall.Line.MAC, selectedCall.Line.Number, selectedCall.Number, selectedCall.ID, selectedCall.Line.PartitionName, false);
                             e.Handled = true;
                         }
                         // notes shortcut key
@@ -402,9 +402,9 @@ namespace Sytanex.TORTEDOR.Desktop
                             {
                                 // A read-write notes window already open for this number is not
                                 // opened a second time.
-                                if (NotesList.IsAlreadyOpened(s1.Number, NotesTypes.ReadWrite) == false)
+                                if (NotesList.IsAlreadyOpened(selectedCall.Number, NotesTypes.ReadWrite) == false)
                                 {
-                                    NotesList _notesList = new NotesList(s1.Number, NotesTypes.ReadWrite);
+                                    NotesList _notesList = new NotesList(selectedCall.Number, NotesTypes.ReadWrite);
                                     _notesList.Owner = Application.Current.MainWindow;
                                     _notesList.Show();
                                 }
@@ -433,7 +433,7 @@ namespace Sytanex.TORTEDOR.Desktop
                             // apply rules in the number
                             number = DialRuleService.Current.ApplyDialRules(number);
                             // command the transfer
-                            CUCMCommandManager.TransferCall(s1.Line.MAC, s1.Line.Number, s1.Number, number, s1.ID, s1.Line.Partition);
+                            CUCMCommandManager.TransferCall(selectedCall.Line.MAC, selectedCall.Line.Number, selectedCall.Number, number, selectedCall.ID, selectedCall.Line.Partition);
                             e.Handled = true;
                         }
                         // consult shortcut key
@@ -447,7 +447,7 @@ namespace Sytanex.TORTEDOR.Desktop
                             // return if the user cancel the operation
                             if (!eventArg.DialogResult) return;
                             // consult the number
-                            EventManager.ConsultTransfer(s1, eventArg.Number, true);
+                            EventManager.ConsultTransfer(selectedCall, eventArg.Number, true);
                             e.Handled = true;
                         }
                         // voicemail shortcut key
@@ -466,7 +466,7 @@ namespace Sytanex.TORTEDOR.Desktop
                             // apply rules in the number
                             voicemailPrefix = DialRuleService.Current.ApplyDialRules(voicemailPrefix);
                             // command the transfer
-                            CUCMCommandManager.TransferCall(s1.Line.MAC, s1.Line.Number, s1.Number, voicemailPrefix, s1.ID, s1.Line.Partition);
+                            CUCMCommandManager.TransferCall(selectedCall.Line.MAC, selectedCall.Line.Number, selectedCall.Number, voicemailPrefix, selectedCall.ID, selectedCall.Line.Partition);
                             e.Handled = true;
                         }
                         // conference shortcut key
@@ -478,7 +478,7 @@ namespace Sytanex.TORTEDOR.Desktop
                             // return if the user cancel the operation
                             if (!eventArg.DialogResult) return;
                             // conference the number
-                            EventManager.Conference(s1, eventArg.Number, true);
+                            EventManager.Conference(selectedCall, eventArg.Number, true);
                             e.Handled = true;
                         }
                     }
